@@ -1,0 +1,17 @@
+using UnityEngine;
+using UI.Reuse;
+using JALNEDOR;
+using JALNEDOR.Slot;
+using CF.Sound;
+using Caltador.Manager;
+using Caltador.Popup;
+
+namespace Caltador.Slot.Slot17
+{
+    /// <summary>
+    /// Uses the base pay table popup unchanged, as a slot-specific component.
+    /// </summary>
+    public class Slot17_PayTable : Caltador.Popup.PayTable
+    {
+    }
+}
