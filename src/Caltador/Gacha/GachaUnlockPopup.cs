@@ -1,6 +1,5 @@
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using Framework;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,14 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR;
-using CRIWARE;
 using DG.Tweening;
 using Caltador.Lobby;
 using Caltador.Model;
 using Caltador.Net;
 using Caltador.Scene;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 

@@ -3,7 +3,6 @@ using JALNEDOR;
 using JALNEDOR.Popup;
 using Caltador.Net;
 using Caltador.Popup;
-using Caltador.Sales;
 using LitJson;
 using UnityEngine;
 using Caltador.UI;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Caltador.Net;
-using Caltador.Analytics;
 
 namespace Caltador.Lobby
 {

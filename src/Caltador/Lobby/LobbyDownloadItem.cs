@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using JALNEDOR.Popup;
-using Caltador.Analytics;
 using Caltador.Net;
 
 namespace Caltador.Lobby

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Caltador.Net;
-using Caltador.Analytics;
 
 namespace Caltador.Lobby
 {

@@ -4,7 +4,6 @@ using System.Text;
 using LitJson;
 using UnityEngine;
 using UniRx;
-using CF.Retro;
 
 namespace Caltador.Lobby
 {

@@ -6,17 +6,10 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Caltador;
-using Caltador.Internal;
 using Caltador.UI;
 using Caltador.Model;
 using Caltador.Net;
-using Caltador.String;
-using Caltador.Utility;
-using FreeCoinWin;
 using DG.Tweening;
-using UnityEngine.Purchasing;
-using Caltador.Analytics;
-using DG.DOTweenPro.Core;
 using CF.Sound;
 using Caltador.Popup;
 

@@ -9,13 +9,8 @@ using Caltador;
 using Caltador.UI;
 using Caltador.Model;
 using Caltador.Net;
-using Caltador.Internal;
-using Caltador.String;
-using Caltador.Utility;
 using JALNEDOR.UI;
-using JALNEDOR.Popup.External;
 using JALNEDOR.Popup;
-using FreeCoinWin;
 using Caltador.Lobby;
 using CF.Sound;
 

@@ -1,5 +1,4 @@
 using JALNEDOR.Popup;
-using Caltador.GameUI;
 using Caltador.Lobby;
 using UnityEngine;
 using UnityEngine.UI;

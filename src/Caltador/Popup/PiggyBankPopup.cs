@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using JALNEDOR.Popup;
 using CF.Sound;
-using Caltador.InApp;
 using Caltador.Model;
 using Caltador.Net;
 using LitJson;

@@ -5,7 +5,6 @@ using Caltador.Lobby;
 using Caltador.Net;
 using Caltador.Popup;
 using Caltador.Slot;
-using I2.Loc;
 using LitJson;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,7 @@
 namespace Caltador.Slot
 {
-    using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
-    using I2.Loc;
     using Caltador;
     using Caltador.UI;
 

@@ -1,6 +1,5 @@
 namespace Caltador.Slot
 {
-    using K15.Event;
     using UnityEngine;
     using UnityEngine.UI;
 	using Caltador;

@@ -1,7 +1,5 @@
 using JALNEDOR.Slot;
 using DG.Tweening;
-using Caltador.Assist;
-using Caltador.Facebook;
 using Caltador.Lobby;
 using Caltador.Popup;
 using Caltador.Scene;

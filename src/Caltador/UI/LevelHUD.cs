@@ -4,7 +4,6 @@ using UniRx;
 using UniRx.Triggers;
 using DG.Tweening;
 using LitJson;
-using CF.Frontend;
 
 using Caltador.Net;
 

@@ -1,4 +1,3 @@
-using CF.Frontend;
 using Caltador.Lobby;
 using UnityEngine;
 using UniRx;

@@ -1,4 +1,3 @@
-using CF.Frontend;
 using UnityEngine;
 using UniRx;
 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using JALNEDOR.Utility;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.Events;
-using ZergRush.CodeGen;
 
 namespace JALNEDOR.Slot
 {

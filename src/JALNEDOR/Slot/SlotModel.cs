@@ -1,5 +1,4 @@
 using LitJson;
-using JALNEDOR.Extension;
 using System.Collections.Generic;
 using System;
 

@@ -1,9 +1,7 @@
 using System;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using EnumExtension;
 
-using Muks.DataBind;
 using Caltador.Popup;
 
 namespace Caltador.Slot.Slot1

@@ -6,11 +6,8 @@ using DG.Tweening;
 using JALNEDOR;
 using JALNEDOR.Slot;
 using JALNEDOR.Popup;
-using CF.Help;
 using CF.Sound;
-using EnumExtension;
 
-using Muks.DataBind;
 
 using Caltador.Popup;
 

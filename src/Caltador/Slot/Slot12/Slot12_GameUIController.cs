@@ -1,4 +1,3 @@
-using Caltador.GameUI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR.Slot;
-using Caltador.Slot.Slot13;
 using Spine.Unity;
 using UnityEngine;
 

@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using CF.World;
 using CF.Sound;
-using CF.Util;
 using JALNEDOR.Popup;
 using Spine.Unity;
 

@@ -4,7 +4,6 @@ namespace Caltador.Slot.Slot16
     using JALNEDOR;
     using JALNEDOR.Slot;
 	using Spine.Unity;
-    using Scene;
 
     /// <summary>
     /// Reacts to the symbol's state changes to drive either the lock overlay or the shine overlay.

@@ -1,9 +1,7 @@
 using UnityEngine;
-using UI.Reuse;
 using JALNEDOR;
 using JALNEDOR.Slot;
 using CF.Sound;
-using Caltador.Manager;
 using Caltador.Popup;
 
 namespace Caltador.Slot.Slot17

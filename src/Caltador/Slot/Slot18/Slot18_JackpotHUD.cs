@@ -1,4 +1,3 @@
-using JALNEDOR.Slot.Module;
 using JALNEDOR.UI;
 using DG.Tweening;
 using System.Collections;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using JALNEDOR.Slot.Module;
 using CF.Sound;
 using LitJson;
 

@@ -1,12 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR;
-using CF.Common;
-using CF.Math;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
 using CF.Sound;
-using CF.Vector;
 using Caltador.Popup;
 using Caltador.Util;
 using LitJson;

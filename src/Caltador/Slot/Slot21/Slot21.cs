@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using JALNEDOR.Popup;
-using CF.Scene;
 using JALNEDOR.Slot;
 using CF.Sound;
 using System;

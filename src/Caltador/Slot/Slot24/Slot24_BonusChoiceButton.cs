@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Caltador.Overlay;
 
 namespace Caltador.Slot.Slot24
 {

@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Spine.Unity;
-using Caltador.Overlay;
 using Caltador.Lobby;
 
 namespace Caltador.Slot.Slot24

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using JALNEDOR.Popup;
-using Caltador.Overlay;
 using Caltador.Lobby;
 
 namespace Caltador.Slot.Slot24

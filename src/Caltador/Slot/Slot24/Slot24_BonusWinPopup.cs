@@ -3,7 +3,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR.Popup;
-using Caltador.Overlay;
 using Caltador.Lobby;
 
 namespace Caltador.Slot.Slot24

@@ -11,9 +11,7 @@ using UnityEngine;
 using JALNEDOR.UI;
 using DG.Tweening;
 using Random = UnityEngine.Random;
-using Coffee.UIEffects;
 using UnityEngine.UI;
-using FENLEREN;
 
 namespace Caltador.Slot.Slot29
 {

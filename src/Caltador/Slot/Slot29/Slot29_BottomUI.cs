@@ -2,8 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using CF.Sound;
-using CF.Audio;
-using Caltador.Internal;
 using JALNEDOR.UI;
 using JALNEDOR.Popup;
 

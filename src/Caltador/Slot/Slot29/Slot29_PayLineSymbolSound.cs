@@ -1,6 +1,5 @@
 using UnityEngine;
 using CF.Sound;
-using CF.Audio;
 
 namespace Caltador.Slot.Slot29{
 	/// <summary>

@@ -4,8 +4,6 @@ using System;
 using System.Collections;
 using UnityEngine.UI;
 using CF.Sound;
-using CF.Audio;
-using Caltador.Internal;
 using JALNEDOR.UI;
 using Spine.Unity;
 using JALNEDOR.Popup;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using JALNEDOR;
-using CF.ExprFilter;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
 using CF.Sound;

@@ -1,5 +1,4 @@
 using JALNEDOR;
-using CF.ExprFilter;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
 using CF.Sound;

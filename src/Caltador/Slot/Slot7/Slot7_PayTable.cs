@@ -1,5 +1,4 @@
 using UnityEngine;
-using Caltador.Globals;
 using Caltador.Popup;
 using JALNEDOR.Popup;
 

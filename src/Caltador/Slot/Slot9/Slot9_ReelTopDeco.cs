@@ -1,5 +1,4 @@
 using UnityEngine;
-using Caltador.GameUI;
 using JALNEDOR.Slot;
 
 namespace Caltador.Slot.Slot9
