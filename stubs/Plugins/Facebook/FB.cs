@@ -1,0 +1,120 @@
+// Stand-in for the Facebook SDK (Facebook.Unity): a local sign-in service with one test user and no friends.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+    public delegate void HideUnityDelegate(bool isUnityShown);
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+    public enum HttpMethod { GET, POST, DELETE }
+
+    public interface IResult
+    {
+        string Error { get; }
+        bool Cancelled { get; }
+        string RawResult { get; }
+        IDictionary<string, object> ResultDictionary { get; }
+    }
+    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+    public interface IGraphResult : IResult { }
+    public interface IAppRequestResult : IResult { string RequestID { get; } IEnumerable<string> To { get; } }
+
+    sealed class Result : ILoginResult, IGraphResult, IAppRequestResult
+    {
+        public string Error { get; set; }
+        public bool Cancelled { get; set; }
+        public string RawResult { get; set; }
+        public IDictionary<string, object> ResultDictionary { get; set; }
+        public AccessToken AccessToken { get; set; }
+        public string RequestID { get; set; }
+        public IEnumerable<string> To { get; set; }
+
+        internal Result(Dictionary<string, object> data, string error = null)
+        {
+            ResultDictionary = data ?? new Dictionary<string, object>();
+            if (error != null) ResultDictionary["error"] = Error = error;
+            RawResult = JsonSerializer.Serialize(ResultDictionary);
+        }
+    }
+
+    public class AccessToken
+    {
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string TokenString { get; }
+        public string UserId { get; }
+        public DateTime ExpirationTime { get; }
+        public IEnumerable<string> Permissions { get; }
+
+        internal AccessToken(string token, string userId, IEnumerable<string> permissions)
+        {
+            TokenString = token; UserId = userId; Permissions = permissions; ExpirationTime = DateTime.UtcNow.AddDays(60);
+        }
+    }
+
+    public static class FB
+    {
+        // The one local test user of this stand-in, made once per process.
+        static readonly string userId = new System.Random().NextInt64(100000000000000, 999999999999999).ToString();
+        static readonly Dictionary<string, object> me = new Dictionary<string, object>
+        {
+            ["id"] = userId, ["name"] = "Test User", ["first_name"] = "Test", ["last_name"] = "User",
+            ["email"] = "test.user." + userId + "@example.com",
+        };
+
+        public static bool IsInitialized { get; private set; }
+        public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        {
+            IsInitialized = true;
+            onInitComplete?.Invoke();
+        }
+
+        public static void ActivateApp() => LogAppEvent("fb_mobile_activate_app");
+
+        public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+        {
+            if (!IsInitialized) { Debug.LogError("FB: LogAppEvent before FB.Init: " + logEvent); return; }
+            Debug.Log("FB event " + logEvent + (valueToSum.HasValue ? " " + valueToSum : "") + (parameters != null ? " " + JsonSerializer.Serialize(parameters) : ""));
+        }
+
+        // Signs the test user in at once with the asked permissions and a fresh token.
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            var perms = permissions?.ToList() ?? new List<string> { "public_profile" };
+            AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), userId, perms);
+            callback?.Invoke(new Result(new Dictionary<string, object>
+            {
+                ["user_id"] = userId, ["access_token"] = AccessToken.CurrentAccessToken.TokenString, ["granted_permissions"] = perms,
+            }) { AccessToken = AccessToken.CurrentAccessToken });
+        }
+
+        public static void LogOut() => AccessToken.CurrentAccessToken = null;
+
+        // Graph queries of the signed-in user: "me" (the fields asked for, or id and name) and "me/friends" (none).
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        {
+            var parts = (query ?? "").Split('?');
+            string path = parts[0].Trim('/');
+            var fields = parts.Length > 1 ? parts[1].Split('&').Where(p => p.StartsWith("fields=")).SelectMany(p => p.Substring(7).Split(',')).ToList() : new List<string>();
+            Result r;
+            if (!IsLoggedIn) r = new Result(null, "An active access token must be used to query information about the current user.");
+            else if (path == "me")
+                r = new Result((fields.Count > 0 ? fields : new List<string> { "id", "name" }).Where(me.ContainsKey).ToDictionary(f => f, f => me[f]));
+            else if (path == "me/friends") r = new Result(new Dictionary<string, object> { ["data"] = new List<object>() });
+            else r = new Result(null, "Unsupported get request: " + query);
+            callback?.Invoke(r);
+        }
+
+        // The test user has no friends to ask, so the dialog is closed without sending.
+        public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
+            int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
+        {
+            callback?.Invoke(new Result(new Dictionary<string, object> { ["cancelled"] = true }) { Cancelled = true, To = new List<string>() });
+        }
+    }
+}

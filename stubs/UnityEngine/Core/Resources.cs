@@ -1,0 +1,176 @@
+// Unity engine stand-in: Resources, TextAsset and AssetBundle, reading the plain JSON views and data in Resources/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static Dictionary<string, string> files;
+
+        public static Object Load(string path) => Get(path, typeof(Object), true);
+        public static T Load<T>(string path) where T : Object => Get(path, typeof(T), true) as T;
+        public static Object Load(string path, Type systemTypeInstance) => Get(path, systemTypeInstance, true);
+        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+        public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest { result = Load(path, type) }; r.Finish(); return r; }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        internal static void Clear() { foreach (var o in cache.Values) o.destroyed = true; cache.Clear(); }
+
+        static bool Prefabish(Type t) => t == typeof(Object) || t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+        static string Last(string path) => path.Substring(path.LastIndexOf('/') + 1);
+
+        internal static Object Get(string path, Type type, bool warn)
+        {
+            type = type ?? typeof(Object);
+            var file = FindFile(path);
+            bool text = type == typeof(TextAsset);
+            string key = path + "|" + (text ? "T" : file != null || Prefabish(type) ? "A" : type.FullName);
+            if (!cache.TryGetValue(key, out var o) || o.destroyed) { o = Make(path, file, type, text); if (o != null) cache[key] = o; }
+            Object r = o == null ? null : type.IsInstanceOfType(o) ? o : o is GameObject g && typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : null;
+            if (r == null && warn) Debug.LogWarning($"Resources.Load: nothing at '{path}' as {type.Name}");
+            return r;
+        }
+
+        // Resources/ indexed by lower-case path without extension (Unity's lookup ignores case); .json wins.
+        static string FindFile(string path)
+        {
+            if (files == null)
+            {
+                files = new Dictionary<string, string>();
+                var root = Path.Combine(AppContext.BaseDirectory, "Resources");
+                if (Directory.Exists(root))
+                    foreach (var f in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories))
+                    {
+                        var k = Path.ChangeExtension(Path.GetRelativePath(root, f), null).Replace('\\', '/').ToLowerInvariant();
+                        if (!files.ContainsKey(k) || f.EndsWith(".json")) files[k] = f;
+                    }
+            }
+            return files.TryGetValue(path.Replace('\\', '/').Trim('/').ToLowerInvariant(), out var hit) ? hit : null;
+        }
+
+        static Object Make(string path, string file, Type type, bool text)
+        {
+            var name = Last(path);
+            if (file != null)
+            {
+                var bytes = File.ReadAllBytes(file);
+                JsonObject j = null;
+                if (!text && (file.EndsWith(".json") || file.EndsWith(".txt"))) try { j = Ser.Parse(Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF')) as JsonObject; } catch (Exception) { }
+                if (j != null && (j.ContainsKey("component") || j.ContainsKey("components") || j.ContainsKey("children"))) return Prefab(j, name);
+                if (j != null && j["type"] is JsonValue tn)
+                {
+                    var t = Engine.FindType((string)tn);
+                    if (t == null) Debug.LogWarning($"Resources: no class {tn} for '{path}'");
+                    var a = Life.NewAsset(t, j["fields"] as JsonObject);
+                    if (a != null) a.m_Name = name;
+                    return a;
+                }
+                return new TextAsset(bytes) { m_Name = name };
+            }
+            if (text) return null;
+            if (Prefabish(type))
+            {
+                var t = Engine.FindType(name);
+                return t != null && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract ? Prefab(new JsonObject { ["component"] = t.FullName }, name) : null;
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type)) Debug.LogWarning($"Resources: no data file for '{path}', a blank {type.Name}");
+            var b = Life.NewAsset(type, null);
+            if (b != null) b.m_Name = name;
+            return b;
+        }
+
+        // A prefab template: not in the scene, gets no messages; Instantiate makes live copies.
+        internal static GameObject Prefab(JsonObject j, string name)
+        {
+            Life.building++;
+            try { return Node(j, name, null); }
+            finally { Life.building--; }
+        }
+
+        static GameObject Node(JsonObject j, string name, Transform parent)
+        {
+            var g = new GameObject((string)j["name"] ?? name);
+            if (parent != null) { g.tr.p = parent; parent.kids.Add(g.tr); }
+            if (j["active"] is JsonValue a) g.self = (bool)a;
+            if (j["tag"] is JsonValue tg) g.tag = (string)tg;
+            if (j["children"] is JsonArray ch) foreach (var c in ch) if (c is JsonObject co) Node(co, "GameObject", g.tr);
+            var names = new List<string>();
+            if (j["component"] is JsonValue one) names.Add((string)one);
+            if (j["components"] is JsonArray many) foreach (var n in many) names.Add((string)n);
+            foreach (var n in names)
+            {
+                var t = Engine.FindType(n);
+                if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogWarning($"Prefab {g.m_Name}: no component class {n}"); continue; }
+                var c = g.GetComponent(t) ?? Life.Add(g, t, j["counts"] as JsonObject);
+                if (c != null && j["fields"] is JsonObject f) Ser.Into(c, f);
+            }
+            return g;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+        public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
+        public byte[] bytes => data;
+        public override string ToString() => text;
+    }
+
+    // A bundle's assets come from Resources/: "<bundle>/<asset>", then "<asset>", then the asset path without extension.
+    public class AssetBundle : Object
+    {
+        static readonly List<AssetBundle> loaded = new List<AssetBundle>();
+        internal AssetBundle(string name) { m_Name = name; loaded.Add(this); }
+        public static AssetBundle LoadFromFile(string path) => new AssetBundle(Path.GetFileNameWithoutExtension(path));
+        // A bundle's body names it: {"name": "slot11"} or the bare name as text.
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            var s = Encoding.UTF8.GetString(binary ?? new byte[0]).Trim().TrimStart('\uFEFF');
+            try { if (Ser.Parse(s) is JsonObject j && j["name"] is JsonValue n) return new AssetBundle((string)n); } catch (Exception) { }
+            return new AssetBundle(s.Length < 200 && s.IndexOf('\n') < 0 ? s : "");
+        }
+        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => loaded.ToArray();
+        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (var b in loaded.ToArray()) b.Unload(unloadAllObjects); }
+        internal static void Clear() => loaded.Clear();
+
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
+        public Object LoadAsset(string name, Type type)
+        {
+            var o = Find(name, type);
+            if (o == null) Debug.LogWarning($"AssetBundle {m_Name}: no asset '{name}' as {type?.Name}");
+            return o;
+        }
+        Object Find(string name, Type type)
+        {
+            var n = name.Replace('\\', '/');
+            var stem = Path.GetFileNameWithoutExtension(n);
+            foreach (var p in new[] { m_Name + "/" + stem, stem, Path.ChangeExtension(n, null) })
+            {
+                var o = Resources.Get(p, type, false);
+                if (o != null) return o;
+            }
+            return null;
+        }
+        public bool Contains(string name) => Find(name, typeof(Object)) != null;
+        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest { result = LoadAsset(name, type) }; r.Finish(); return r; }
+        public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); destroyed = true; }
+    }
+
+    public class AssetBundleRequest : ResourceRequest
+    {
+        public Object[] allAssets => asset == null ? new Object[0] : new[] { asset };
+    }
+}

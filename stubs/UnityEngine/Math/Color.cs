@@ -1,0 +1,107 @@
+// Unity engine stand-in: Color, Color32, ColorUtility, Gradient.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>
+    {
+        public float r, g, b, a;
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+        public static Color white => new Color(1, 1, 1, 1);
+        public static Color black => new Color(0, 0, 0, 1);
+        public static Color clear => new Color(0, 0, 0, 0);
+        public static Color gray => new Color(.5f, .5f, .5f, 1);
+        public static Color grey => gray;
+        public static Color red => new Color(1, 0, 0, 1);
+        public static Color green => new Color(0, 1, 0, 1);
+        public static Color blue => new Color(0, 0, 1, 1);
+        public static Color yellow => new Color(1, 0.92156863f, 0.015686275f, 1);
+        public static Color cyan => new Color(0, 1, 1, 1);
+        public static Color magenta => new Color(1, 0, 1, 1);
+        public static Color Lerp(Color x, Color y, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
+        }
+        public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
+        public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
+        public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
+        public static Color operator *(Color x, float f) => new Color(x.r * f, x.g * f, x.b * f, x.a * f);
+        public static Color operator /(Color x, float f) => new Color(x.r / f, x.g / f, x.b / f, x.a / f);
+        public static bool operator ==(Color x, Color y) => x.Equals(y);
+        public static bool operator !=(Color x, Color y) => !x.Equals(y);
+        public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
+        public override bool Equals(object o) => o is Color c && Equals(c);
+        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+    }
+
+    [Serializable]
+    public struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+        public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+        public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
+    }
+
+    public static class ColorUtility
+    {
+        static readonly string[][] Names = {
+            new[] { "red", "ff0000" }, new[] { "cyan", "00ffff" }, new[] { "blue", "0000ff" }, new[] { "darkblue", "0000a0" },
+            new[] { "lightblue", "add8e6" }, new[] { "purple", "800080" }, new[] { "yellow", "ffff00" }, new[] { "lime", "00ff00" },
+            new[] { "fuchsia", "ff00ff" }, new[] { "white", "ffffff" }, new[] { "silver", "c0c0c0" }, new[] { "grey", "808080" },
+            new[] { "gray", "808080" }, new[] { "black", "000000" }, new[] { "orange", "ffa500" }, new[] { "brown", "a52a2a" },
+            new[] { "maroon", "800000" }, new[] { "green", "008000" }, new[] { "olive", "808000" }, new[] { "navy", "000080" },
+            new[] { "teal", "008080" }, new[] { "aqua", "00ffff" }, new[] { "magenta", "ff00ff" } };
+
+        // "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" or a colour name.
+        public static bool TryParseHtmlString(string html, out Color color)
+        {
+            color = new Color(0, 0, 0, 1);
+            if (string.IsNullOrEmpty(html)) return false;
+            string hex = null;
+            if (html[0] == '#') hex = html.Substring(1);
+            else foreach (var n in Names) if (string.Equals(n[0], html, StringComparison.OrdinalIgnoreCase)) hex = n[1];
+            if (hex == null || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out _)) return false;
+            if (hex.Length == 3 || hex.Length == 4)
+            {
+                var s = "";
+                foreach (char ch in hex) s += new string(ch, 2);
+                hex = s;
+            }
+            if (hex.Length != 6 && hex.Length != 8) return false;
+            if (hex.Length == 6) hex += "ff";
+            byte P(int i) => byte.Parse(hex.Substring(i * 2, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+            color = new Color32(P(0), P(1), P(2), P(3));
+            return true;
+        }
+    }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color; public float time;
+        public GradientColorKey(Color col, float time) { color = col; this.time = time; }
+    }
+
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha; public float time;
+        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+    }
+
+    [Serializable]
+    public class Gradient
+    {
+        public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
+        public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
+        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
+    }
+}
