@@ -1,6 +1,6 @@
 using UnityEngine;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 /// <summary>
 /// Drives the fold panel and the reel diamond and light animations; the fold and unfold sounds both

@@ -98,14 +98,14 @@ namespace Caltador
         /// <summary>
         /// 에셋번들 URL
         /// </summary>
-		public static readonly string ASSETBUNDLES_URL = "https://cdn.game-server.example/AssetBundles/"; // 에셋번들 URL
+		public static readonly string ASSETBUNDLES_URL = (Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://cdn.game-server.example/") + "AssetBundles/"; // 에셋번들 URL
         /// <summary>
         /// Shares the same base address as ASSETBUNDLES_URL.
         /// </summary>
-        public static readonly string ASSETBUNDLES_JSON_URL = "https://cdn.game-server.example/AssetBundles/"; // 에셋번들 URL
+        public static readonly string ASSETBUNDLES_JSON_URL = (Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://cdn.game-server.example/") + "AssetBundles/"; // 에셋번들 URL
 
-        public static readonly string CONFIG_INFO_URL = "https://cdn.game-server.example/Configs/config_info.json";   
-        public static readonly string SLOT_INGAME_URL = "https://cdn.game-server.example/InGameImages";
+        public static readonly string CONFIG_INFO_URL = (Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://cdn.game-server.example/") + "Configs/config_info.json";   
+        public static readonly string SLOT_INGAME_URL = (Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://cdn.game-server.example/") + "InGameImages";
 
         /// <summary>
         /// Directory names end with a slash so that they can be joined directly with the base URLs,
@@ -198,7 +198,7 @@ namespace Caltador
         public static readonly string HTTP_SIGNED_REQUEST = "signed_request";
 
         // 서버 HTTP API URL
-        public static readonly string HTTP_URL = "https://live01.game-server.example/";
+        public static readonly string HTTP_URL = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://live01.game-server.example/";
         /// <summary>
         /// Static readonly fields are initialised in textual order. HTTP_URL must stay above these
         /// lines, or the concatenation would use a null prefix and yield only the path. HTTP_URL

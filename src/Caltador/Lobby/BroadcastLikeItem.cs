@@ -43,7 +43,7 @@ namespace Caltador.Lobby
         [SerializeField] private Image m_ImgCoin;
         [SerializeField] private Text m_GetCoin;
         [SerializeField] private Text m_GetCoinFx;
-        [SerializeField] private CurveMotion m_BonusCoin;
+        [SerializeField] private Caltador.UI.UICurveMotion m_BonusCoin;
         [SerializeField] private Transform m_CoinSpawnPoint;
         [SerializeField] private Caltador.UI.TopUI topUI;
 

@@ -100,6 +100,13 @@ namespace Caltador.Lobby
 
         protected override List<LobbyItemInfo> CreateLobbyItemInfoList(LitJson.JsonData dataArr, string listName)
         {
+            // The base's lists (premium, new, old, gacha) keep the base's layout and item types:
+            // ValidateListItem below knows only its own four lists and left those lists empty.
+            if (listName != "main" && listName != "video" && listName != "classic" && listName != "favorite")
+            {
+                return base.CreateLobbyItemInfoList(dataArr, listName);
+            }
+
             List<LobbyItemInfo> lobbyItemList = new List<LobbyItemInfo>();
 
             for (int i = 0; i < dataArr.Count; ++i)

@@ -1,6 +1,6 @@
 using System;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using Caltador.Model;
 using UnityEngine;

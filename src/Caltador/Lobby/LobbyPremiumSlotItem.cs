@@ -31,7 +31,8 @@ namespace Caltador.Lobby
         protected override void Execute()
         {
             LobbyViewLocationManager.Save(LobbyItemType.SLOT, m_SlotInfo.id);
-            Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, m_SlotInfo.id, m_SlotInfo.version);
+            // GameLoadingScene reads three parameters, the slot info the third.
+            Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, m_SlotInfo.id, m_SlotInfo.version, m_SlotInfo);
         }
     }
 }

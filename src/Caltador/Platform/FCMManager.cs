@@ -12,7 +12,8 @@ namespace Caltador.Platform
         /// </summary>
         private DependencyStatus dependencyStatus = DependencyStatus.UnavailableOther;
 
-		private string topic = "Caltador studios";
+		// Topic names may not hold a space, so "Caltador studios" was refused: the space is an underscore.
+		private string topic = "Caltador_studios";
 
 		private FCMManager()
 		{

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JALNEDOR.Popup;
 using DG.Tweening;
+using Caltador.InApp;
 using Caltador.Lobby;
 using Caltador.Model;
 using Caltador.Net;

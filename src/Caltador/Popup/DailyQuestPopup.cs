@@ -10,7 +10,7 @@ using Caltador.Lobby;
 using Caltador.Model;
 using Caltador.Util;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Popup
 {

@@ -10,7 +10,7 @@ using Caltador.UI;
 using Caltador.Model;
 using Caltador.Net;
 using DG.Tweening;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Popup;
 
 namespace Caltador.Popup

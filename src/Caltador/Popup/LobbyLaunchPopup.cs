@@ -12,7 +12,7 @@ using Caltador.Net;
 using JALNEDOR.UI;
 using JALNEDOR.Popup;
 using Caltador.Lobby;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Popup
 {

@@ -1,6 +1,6 @@
 using JALNEDOR;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using LitJson;
 using System;
 using System.Collections;

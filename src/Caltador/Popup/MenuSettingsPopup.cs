@@ -1,7 +1,7 @@
 using System;
 using JALNEDOR;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Lobby;
 using Caltador.Net;
 using Caltador.Platform;

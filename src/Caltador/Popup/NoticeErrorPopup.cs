@@ -1,6 +1,6 @@
 using System;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
+using Caltador.InApp;
 using Caltador.Model;
 using Caltador.Net;
 using LitJson;

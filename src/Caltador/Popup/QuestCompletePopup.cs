@@ -1,5 +1,5 @@
 using System.Collections;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.UI;
 using DG.Tweening;
 using Caltador.Model;

@@ -4,7 +4,7 @@ using Caltador.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Scene;
 
 namespace Caltador.Popup
@@ -58,6 +58,25 @@ namespace Caltador.Popup
 
         public void OnRateUsHandler()
         {
+            // The menu's items open the menu popups every scene caches (Scene.CachedPopups); this
+            // body was empty and settings and about had no item, so nothing opened them.
+            OpenMenuPopup<MenuRateUsPopup>(DEF.CACHED_MENU_RATEUS_POPUP_ID);
+        }
+
+        public void OnSettingsHandler()
+        {
+            OpenMenuPopup<MenuSettingsPopup>(DEF.CACHED_MENU_SETTINGS_POPUP_ID);
+        }
+
+        public void OnAboutHandler()
+        {
+            OpenMenuPopup<MenuAboutPopup>(DEF.CACHED_MENU_ABOUT_POPUP_ID);
+        }
+
+        void OpenMenuPopup<T>(string id) where T : PausePopup
+        {
+            Close();
+            JALNEDOR.Popup.PopupManager.Instance.SequenceOpenCachedPopup<T>(id, (popup) => popup.Init(PausePopupType.INGAME), null);
         }
 
         public void OnSoundHandler()

@@ -48,6 +48,15 @@ namespace Caltador.Scene
                         }
 
                         string tag = string.Format(Constants.ASSETBUNDLE_GACHA_NAME, m_Kind);
+                        // The tag was left unused: the gacha opens here as GachaLoadingScene opens it.
+                        int version = GachaDataManager.Instance.GetVersion(m_Kind);
+                        GameObjectSingleton<JALNEDOR.AssetBundleManager>.Instance.Load(GachaDataManager.Instance.GetPath(m_Kind, version), tag, version, Constants.ASSETBUNDLE_DEFAULT_VARIANT, (success) =>
+                        {
+                            var model = new GachaModel();
+                            model.Init(m_Kind, 0, new UnlockInfo());
+                            m_Parameters = new object[] { model };
+                            base.OnEnterScene();
+                        });
                     });
                 }
             });

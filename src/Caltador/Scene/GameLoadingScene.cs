@@ -82,7 +82,8 @@ namespace Caltador.Scene
             {30, "Collect 5 or more Bonus symbols to activate Link Feature\n\n3 Scatters trigger 8 free spins and the spins can be retriggered"},
             {31, "Bonus symbols appearing on 3 or more reels\nfrom the leftmost activate Coin Feature\n\n3 Scatters trigger 10 free spins and the spins can be retriggered"},
             {32, "Bonus symbols appearing on 3 or more reels\nfrom the leftmost activate Coin Link Feature\n\n3 Scatters trigger 8 free spins and the spins can be retriggered"},
-            {33, string.Empty }
+            {33, string.Empty },
+            {1000, string.Empty }
         };
         
         protected override void Awake()
@@ -365,13 +366,13 @@ namespace Caltador.Scene
 
             // The game scene receives its parameters in this order: model, enter response, start
             // bet response, lobby slot info.
-            JALNEDOR.Scene.Load(Constants.SCENE_GAME, new object[] { model, m_EnterJsonData, m_StartBetJsonData, m_SlotInfo });
+            Scene.Load(Constants.SCENE_GAME, new object[] { model, m_EnterJsonData, m_StartBetJsonData, m_SlotInfo });
         }
         
         private void LoadLobbyScene()
         {
             RemovePopupCache();
-            JALNEDOR.Scene.Load(Constants.SCENE_LOBBY_LOADING, new object[0]);
+            Scene.Load(Constants.SCENE_LOBBY_LOADING, new object[0]);
         }
 
         private void UpdateLoading(float value)

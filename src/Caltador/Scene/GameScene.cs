@@ -18,6 +18,8 @@ namespace Caltador.Scene
     using UnityEngine.Networking;
     using UniRx;
 
+    // The scene object carries the Resolution that OnEnterScene updates (no scene file gives it one).
+    [RequireComponent(typeof(JALNEDOR.Resolution))]
     public class GameScene : Scene, ISlotHandler, ISlotUiHandler
     {
         public CaltadorSlotModel slotModel { get; protected set; }
@@ -145,7 +147,9 @@ namespace Caltador.Scene
 
                     // The win and free-result popups are cached only for normal lobbies. OnDestroy
                     // removes both caches.
-                    if(m_SlotInfo.kind == Caltador.Lobby.LobbyKind.Normal)
+                    // LobbyKind.Normal was never declared: a slot of the normal lobby is one that is
+                    // not from the premium lobby.
+                    if(!(m_SlotInfo is Caltador.Lobby.LobbyPremiumSlotInfo))
                     {
                         CachedIngamePopups();
                     }
@@ -158,8 +162,8 @@ namespace Caltador.Scene
 
         protected void CachedIngamePopups()
         {
-            PopupManager.Instance.AddPopupCache<SlotWinPopup>(DEF.CACHED_SLOT_WIN_POPUP_ID, PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_SLOT_WIN_POPUP_ID, DEF.CACHED_SLOT_WIN_POPUP_ID));
-            PopupManager.Instance.AddPopupCache<FreeResultPopup>(DEF.CACHED_FREERESULT_POPUP_ID, PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_FREERESULT_POPUP_ID, DEF.CACHED_FREERESULT_POPUP_ID));
+            PopupManager.Instance.AddPopupCache<SlotWinPopup>(DEF.CACHED_SLOT_WIN_POPUP_ID, PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_SLOT_WIN_POPUP_ID, id: DEF.CACHED_SLOT_WIN_POPUP_ID));
+            PopupManager.Instance.AddPopupCache<FreeResultPopup>(DEF.CACHED_FREERESULT_POPUP_ID, PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_FREERESULT_POPUP_ID, id: DEF.CACHED_FREERESULT_POPUP_ID));
         }
 
         public void Exit()
@@ -456,13 +460,13 @@ namespace Caltador.Scene
                 // Buttons stay usable only in ReadyState, and only while auto spin is off and the
                 // mode is neither "freespin" nor "respin".
                 slotUI.SetInteractableSlotButtons(
-                      state == SlotState.ReadyState
+                      state == SlotState.IdleState
                       && slot.model.activateAutoSpin.Value == false
                       && slot.model.mode.Value.Equals("freespin") == false
                       && slot.model.mode.Value.Equals("respin") == false
                );
             
-                if (state == SlotState.ReadyState)
+                if (state == SlotState.IdleState)
                 {
                     // Only one of these runs per ready state. A pending surprise bonus takes
                     // precedence over opening the shop for low coins.
@@ -529,7 +533,7 @@ namespace Caltador.Scene
             while (true)
             {
                 delayTime += Time.deltaTime;
-                if (slot.GetCurrentState() == SlotState.ReadyState)
+                if (slot.GetCurrentState() == SlotState.IdleState)
                 {
                     sleepTime += Time.deltaTime;
                 }
@@ -570,6 +574,10 @@ namespace Caltador.Scene
 
         public void OpenCommonFreespinResultPopup(ulong winCoin, Action onCloseCallback)
         {
+            // Left empty, a slot without its own result popup waited for this callback for ever
+            // at the end of free spins: the cached result popup is shown and calls back on close.
+            PopupManager.Instance.OpenCachedPopup<FreeResultPopup>(DEF.CACHED_FREERESULT_POPUP_ID, popup =>
+                popup.Init(winCoin, FreePopupType.CONGRATULATION, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, closeType => onCloseCallback()));
         }
 
         public void OnFreespinActive(bool value)

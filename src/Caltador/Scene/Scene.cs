@@ -162,7 +162,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<NoticeErrorPopup>(
                     DEF.CACHED_NOTICE_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_NOTICE_POPUP_ID, DEF.CACHED_NOTICE_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_NOTICE_POPUP_ID, id: DEF.CACHED_NOTICE_POPUP_ID),
                     true
                 );
             }
@@ -171,7 +171,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<SelectPopup>(
                     DEF.CACHED_SELECT_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_SELECT_POPUP_ID, DEF.CACHED_SELECT_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_SELECT_POPUP_ID, id: DEF.CACHED_SELECT_POPUP_ID),
                     true
                 );
             }
@@ -180,7 +180,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<CommonPopup>(
                     DEF.CACHED_COMMON_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_COMMON_POPUP_ID, DEF.CACHED_COMMON_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_COMMON_POPUP_ID, id: DEF.CACHED_COMMON_POPUP_ID),
                     true
                 );
             }
@@ -189,7 +189,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<MembershipClassUpPopup>(
                     DEF.CACHED_MEMBERSHIP_CLASSUP_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MEMBERSHIP_CLASSUP_POPUP_ID, DEF.CACHED_MEMBERSHIP_CLASSUP_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MEMBERSHIP_CLASSUP_POPUP_ID, id: DEF.CACHED_MEMBERSHIP_CLASSUP_POPUP_ID),
                     true
                 );
             }
@@ -198,7 +198,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<CoinShopPopup>(
                     DEF.CACHED_COINSHOP_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_COINSHOP_POPUP_ID, DEF.CACHED_COINSHOP_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_COINSHOP_POPUP_ID, id: DEF.CACHED_COINSHOP_POPUP_ID),
                     true
                 );
             }
@@ -217,7 +217,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<PiggyBankPopup>(
                     DEF.CACHED_PIGGYBANK_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_PIGGYBANK_POPUP_ID, DEF.CACHED_PIGGYBANK_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_PIGGYBANK_POPUP_ID, id: DEF.CACHED_PIGGYBANK_POPUP_ID),
                     true
                 );
             }
@@ -226,7 +226,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<FBConnectPopup>(
                     DEF.CACHED_FB_CONNECT_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_FB_CONNECT_POPUP_ID, DEF.CACHED_FB_CONNECT_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_FB_CONNECT_POPUP_ID, id: DEF.CACHED_FB_CONNECT_POPUP_ID),
                     true
                 );
             }
@@ -235,7 +235,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<SurpriseBonusPopup>(
                     DEF.CACHED_SURPRISE_BONUS_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_SURPRISE_BONUS_POPUP_ID, DEF.CACHED_SURPRISE_BONUS_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_SURPRISE_BONUS_POPUP_ID, id: DEF.CACHED_SURPRISE_BONUS_POPUP_ID),
                     true
                 );
             }
@@ -244,7 +244,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<ThanksPurchasePopup>(
                     DEF.CACHED_THANKS_PURCHASE_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_THANKS_PURCHASE_POPUP_ID, DEF.CACHED_THANKS_PURCHASE_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_THANKS_PURCHASE_POPUP_ID, id: DEF.CACHED_THANKS_PURCHASE_POPUP_ID),
                     true
                 );
             }
@@ -253,7 +253,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<InboxPopup>(
                     DEF.CACHED_INBOX_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_INBOX_POPUP_ID, DEF.CACHED_INBOX_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_INBOX_POPUP_ID, id: DEF.CACHED_INBOX_POPUP_ID),
                     true
                 );
             }
@@ -262,7 +262,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<DailyQuestPopup>(
                     DEF.CACHED_QUEST_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_QUEST_POPUP_ID, DEF.CACHED_QUEST_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_QUEST_POPUP_ID, id: DEF.CACHED_QUEST_POPUP_ID),
                     true
                 );
             }
@@ -271,7 +271,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<DealPopup>(
                     DEF.CACHED_DEAL_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_DEAL_POPUP_ID, DEF.CACHED_DEAL_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_DEAL_POPUP_ID, id: DEF.CACHED_DEAL_POPUP_ID),
                     true
                 );
             }
@@ -280,7 +280,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<MenuSettingsPopup>(
                     DEF.CACHED_MENU_SETTINGS_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MENU_SETTINGS_POPUP_ID, DEF.CACHED_MENU_SETTINGS_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MENU_SETTINGS_POPUP_ID, id: DEF.CACHED_MENU_SETTINGS_POPUP_ID),
                     true
                 );
             }
@@ -289,7 +289,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<MenuRateUsPopup>(
                     DEF.CACHED_MENU_RATEUS_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MENU_RATEUS_POPUP_ID, DEF.CACHED_MENU_RATEUS_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MENU_RATEUS_POPUP_ID, id: DEF.CACHED_MENU_RATEUS_POPUP_ID),
                     true
                 );
             }
@@ -298,7 +298,7 @@ namespace Caltador.Scene
             {
                 GameObjectSingleton<PopupManager>.Instance.AddPopupCache<MenuAboutPopup>(
                     DEF.CACHED_MENU_ABOUT_POPUP_ID,
-                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MENU_ABOUT_POPUP_ID, DEF.CACHED_MENU_ABOUT_POPUP_ID),
+                    PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MENU_ABOUT_POPUP_ID, id: DEF.CACHED_MENU_ABOUT_POPUP_ID),
                     true
                 );
             }

@@ -1,4 +1,4 @@
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Lobby;
 using Caltador.Slot;
 using Caltador.Util;
@@ -81,7 +81,7 @@ namespace Caltador.UI
                     slotUI.bottomUI.LockButton = true;
                     // When the coins can't cover the lower bet times paylines, the more-coin flow
                     // runs instead and the lock is released right away.
-                    if ((ulong)(slotUI.slot.GetPrevBet() * caltadorModel.paylineCount) > Singleton<User>.Instance.coin.Value)
+                    if ((ulong)(slotUI.slot.GetPrevBet() * (ulong)caltadorModel.paylineCount) > Singleton<User>.Instance.coin.Value)
                     {
                         slotUI.slot.slotHandler.MoreCoin();
                         slotUI.bottomUI.LockButton = false;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using UniRx;
 using UniRx.Triggers;
 using System.Collections;
@@ -45,7 +45,7 @@ namespace Caltador.UI
             // Reacts once per change into the ready or end-of-spin state and hides the stop button
             // then.
             this.UpdateAsObservable().Select(x => m_Slot.GetCurrentState()).DistinctUntilChanged()
-                .Where(x => x == SlotState.ReadyState || x == SlotState.EndSpinState)
+                .Where(x => x == SlotState.IdleState || x == SlotState.EndSpinState)
                 .Subscribe(x => OnChangeSlotState(x)).AddTo(gameObject);
 
             m_Slot.model.activateAutoSpin.AsObservable()

@@ -32,7 +32,7 @@ namespace JALNEDOR.Popup
         private Coroutine m_loadCoroutine;
         private long m_idCount;
         private string m_PopupLayerName;
-        private Resolution m_Resolution;
+        private JALNEDOR.Resolution m_Resolution;
 
         public bool forceSequenceAll = default(bool);
 
@@ -67,7 +67,7 @@ namespace JALNEDOR.Popup
             InitRoot();
             InitPanels();
 
-            m_Resolution = gameObject.AddComponent<Resolution>();
+            m_Resolution = gameObject.AddComponent<JALNEDOR.Resolution>();
             m_Resolution.useGlobalResolution = useGlobalResolution;
             if (!useGlobalResolution)
             {
@@ -492,7 +492,7 @@ namespace JALNEDOR.Popup
             object methodTarget = (OnOpen == null) ? (OnClose == null) ? null : OnClose.Target : OnOpen.Target;
             // Resource paths never carry an asset bundle name. The bundle name is cleared for them
             // so only PopupPathType decides how the popup loads.
-            return new PopupInfo(options.id, options.path, options.pathType == PopupPathType.RESOURCE ? string.Empty : options.assetBundleName, openMethodInfo, methodTarget, OnClose, options.ignoreBlock, options.popupLayer, options.pathType, options.groupName, options.backgroundAlpha, useAsync);
+            return new PopupInfo(options.id, options.path, options.pathType == PopupPathType.RESOURCES ? string.Empty : options.assetBundleName, openMethodInfo, methodTarget, OnClose, options.ignoreBlock, options.popupLayer, options.pathType, options.groupName, options.backgroundAlpha, useAsync);
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace JALNEDOR.Popup
         IEnumerator CreatePopupCoroutine(PopupInfo currentInfo, Action OnCompleteCallback = null)
         {
             Popup popup = null;
-            if (currentInfo.pathType == PopupPathType.RESOURCE)
+            if (currentInfo.pathType == PopupPathType.RESOURCES)
             {
                 if (currentInfo.useAsync == true)
                 {
@@ -607,6 +607,10 @@ namespace JALNEDOR.Popup
         /// </summary>
         IEnumerator LoadPopupCoroutine(PopupInfo currentInfo)
         {
+            // A cached popup loads nothing, so this coroutine ended inside StartCoroutine and Load then
+            // kept the finished coroutine in m_loadCoroutine, holding back every later popup: wait a frame.
+            yield return null;
+
             if (string.IsNullOrEmpty(currentInfo.cacheID))
             {
                 yield return StartCoroutine(CreatePopupCoroutine(currentInfo));

@@ -127,9 +127,9 @@ namespace JALNEDOR.Slot
                     ReelStripsSymbolInfo curInfo = m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex());
                     ReelStripsSymbolInfo info = m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsStopSymbolIndex());
 
-                    if (curInfo.id == m_Reel.BLANK_SYMBOL_ID)
+                    if (SymbolManager.Instance.IsBlank(curInfo.id))
                     {
-                        if (info.id == m_Reel.BLANK_SYMBOL_ID)
+                        if (SymbolManager.Instance.IsBlank(info.id))
                         {
                             MoveSymbolOneCell(spinSpeed);
                             SwapSymbols(m_GlobalDir, SymbolState.SPIN, spinSubIndex);
@@ -137,7 +137,7 @@ namespace JALNEDOR.Slot
                     }
                     else
                     {
-                        if (info.id != m_Reel.BLANK_SYMBOL_ID)
+                        if (!SymbolManager.Instance.IsBlank(info.id))
                         {
                             MoveSymbolOneCell(spinSpeed);
                             SwapSymbols(m_GlobalDir, SymbolState.SPIN, spinSubIndex);
@@ -230,7 +230,7 @@ namespace JALNEDOR.Slot
 
                         if (onSlowdownStart != null)
                         {
-                            onSlowdownStart();
+                            onSlowdownStart.Invoke();
                         }
                     }
 
@@ -269,7 +269,7 @@ namespace JALNEDOR.Slot
 
             if (onSlowdownEnd != null)
             {
-                onSlowdownEnd();
+                onSlowdownEnd.Invoke();
             }
 
             int appearSubIndex = GetSubIndex(SymbolState.APPEAR);
@@ -507,16 +507,16 @@ namespace JALNEDOR.Slot
             m_Reel.DestroySymbol(removeTargetSymbol);
 
             // 비런일 경우 릴 스트립스를 하나 더 넘김
-            if (otherSideSymbol.ID == m_Reel.BLANK_SYMBOL_ID)
+            if (otherSideSymbol.blank)
             {
-                if (m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id == m_Reel.BLANK_SYMBOL_ID)
+                if (SymbolManager.Instance.IsBlank(m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id))
                 {
                     m_Reel.NextReelStrips();
                 }
             }
             else
             {
-                if (m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id != m_Reel.BLANK_SYMBOL_ID)
+                if (!SymbolManager.Instance.IsBlank(m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id))
                 {
                     m_Reel.NextReelStrips();
                 }

@@ -1434,7 +1434,8 @@ namespace JALNEDOR.Slot {
 		}
 
 		public void RequestSlotBet(ulong bet, System.Action<JsonData> callback) {
-			slotHandler.RequestSlotBet(model.kind, model.paylineCount, bet, model.lineBetIndex.Value, model.betChansIndex.Value, callback);
+			// Sent as (chan, lob) = (betChansIndex, lineBetIndex), as every other request sends them.
+			slotHandler.RequestSlotBet(model.kind, model.paylineCount, bet, model.betChansIndex.Value, model.lineBetIndex.Value, callback);
 		}
 
 		public void RequestSlotSpin(System.Action<JsonData> callback) {

@@ -63,6 +63,26 @@ namespace UnityEngine
             }
         }
 
+        // Once a prefab is built: a blank part made for a reference to a project component that an ancestor carries is
+        // wired to that ancestor instead (as a table cell's link to its table) and the blank part is dropped.
+        internal static void LinkOwners(GameObject root, HashSet<GameObject> declared)
+        {
+            foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true))
+                foreach (var f in Ser.Fields(c.GetType()))
+                {
+                    if (f.FieldType.Assembly == typeof(Object).Assembly || !(f.GetValue(c) is Component v) || v.destroyed
+                        || declared.Contains(v.gameObject) || v.transform.parent != c.transform) continue;
+                    for (var p = c.transform.parent; p != null; p = p.parent)
+                    {
+                        var a = p.gameObject.GetComponent(f.FieldType);
+                        if (a == null) continue;
+                        f.SetValue(c, a);
+                        Life.DestroyNow(v.gameObject);
+                        break;
+                    }
+                }
+        }
+
         static Object Make(Component owner, Type t, string name)
         {
             if (t.IsAbstract || t == typeof(Object)) return null;

@@ -75,7 +75,7 @@ namespace UnityEngine
                 bool all = t.Assembly == engine;
                 foreach (var f in t.GetFields(Own))
                 {
-                    if (!all && !Ser.Serialized(f)) continue;
+                    if (f.IsNotSerialized || !all && !Ser.Serialized(f)) continue;
                     var v = f.GetValue(s);
                     if (!all && v != null && !Serializable(v.GetType())) continue;
                     f.SetValue(d, Value(v, map, depth));

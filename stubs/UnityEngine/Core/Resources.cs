@@ -90,13 +90,18 @@ namespace UnityEngine
         internal static GameObject Prefab(JsonObject j, string name)
         {
             Life.building++;
-            try { return Node(j, name, null); }
-            finally { Life.building--; }
+            var outer = declared;
+            declared = new HashSet<GameObject>();
+            try { var g = Node(j, name, null); Blank.LinkOwners(g, declared); return g; }
+            finally { Life.building--; declared = outer; }
         }
+
+        static HashSet<GameObject> declared;
 
         static GameObject Node(JsonObject j, string name, Transform parent)
         {
             var g = new GameObject((string)j["name"] ?? name);
+            declared.Add(g);
             if (parent != null) { g.tr.p = parent; parent.kids.Add(g.tr); }
             if (j["active"] is JsonValue a) g.self = (bool)a;
             if (j["tag"] is JsonValue tg) g.tag = (string)tg;
@@ -110,6 +115,12 @@ namespace UnityEngine
                 if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogWarning($"Prefab {g.m_Name}: no component class {n}"); continue; }
                 var c = g.GetComponent(t) ?? Life.Add(g, t, j["counts"] as JsonObject);
                 if (c != null && j["fields"] is JsonObject f) Ser.Into(c, f);
+            }
+            if (j["onClick"] != null || j["onValueChanged"] != null || j["events"] is JsonObject)
+            {
+                var w = (PersistentCalls)Life.Add(g, typeof(PersistentCalls), null);
+                w.onClick = (string)j["onClick"]; w.onValueChanged = (string)j["onValueChanged"];
+                if (j["events"] is JsonObject ev) { var l = new List<string>(); foreach (var kv in ev) { l.Add(kv.Key); l.Add((string)kv.Value); } w.events = l.ToArray(); }
             }
             return g;
         }

@@ -56,10 +56,18 @@ namespace UnityEngine.SceneManagement
             if (!names.Contains(name)) names.Add(name);
             active = new Scene { name = name, buildIndex = names.IndexOf(name) };
             loadedAt = Time.t;
-            var go = new GameObject(name);
             var t = Engine.FindType(name);
-            if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) go.AddComponent(t);
-            else Debug.Log($"Scene '{name}' has no class; it is an empty root object.");
+            if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
+            {
+                Debug.Log($"Scene '{name}' has no class; it is an empty root object.");
+                new GameObject(name);
+                return;
+            }
+            // The scene's own objects, where a view describes them (Resources/Scenes/<name>), under the root.
+            var view = Resources.Load("Scenes/" + name, typeof(GameObject)) as GameObject;
+            var go = view != null ? (GameObject)Object.Instantiate(view) : new GameObject(name);
+            go.name = name;
+            if (go.GetComponent(t) == null) go.AddComponent(t);
         }
 
         internal static void Clear() { names.Clear(); active = default; pending = null; pendingOp = null; loadedAt = 0; }

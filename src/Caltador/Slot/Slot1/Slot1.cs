@@ -6,7 +6,7 @@ using DG.Tweening;
 using JALNEDOR;
 using JALNEDOR.Slot;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 
 using Caltador.Popup;
@@ -29,7 +29,7 @@ namespace Caltador.Slot.Slot1
         public Slot1_Deco deco;
 
         [SerializeField]
-        FreeInfoPopup m_FreeSpinLCD = null;
+        FreeSpinLCD m_FreeSpinLCD = null;
 
         [SerializeField]
         private SFXAudioClipInfo freeStartMsg = null;
@@ -52,6 +52,9 @@ namespace Caltador.Slot.Slot1
         int wildCount = 0;
 
         int m_SpinSFXIndex = 0;
+
+        // The sound fade time the calls below pass; declared nowhere, set to the 0.3 s the other slots pass.
+        private float fadeTime = 0.3f;
 
         [SerializeField]
         private bool isPad;
@@ -281,7 +284,7 @@ namespace Caltador.Slot.Slot1
 
         protected override IEnumerator HitSymbolsAndDrawPaylinesCoroutine(SpinResult spinData)
         {
-            if (hitSymbolsAllType == ResultHitSymbolsAllType.NON)
+            if (hitSymbolsAllType == ResultHitSymbolsAllType.NONE)
             {
                 yield break;
             }
@@ -301,9 +304,9 @@ namespace Caltador.Slot.Slot1
             ulong oriWinCoins = 0;
 
             // 심볼 배수가 없을 때,
-            if (multiplyType == ResultMultiplyType.NON)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 // 프리스핀일 경우,
@@ -322,13 +325,13 @@ namespace Caltador.Slot.Slot1
             // 심볼 배수가 있을 때, 
             else
             {
-                winCoins = winCoinsType == ResultWinCoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 // 프리스핀일 경우,
                 if (model.isFreeSpin.Value)
                 {
-                    ulong tempWinCoins = (winCoinsType == ResultWinCoinsType.ALL
+                    ulong tempWinCoins = (winCoinsType == ResultWincoinsType.ALL
                         ? spinData.totalWinCoin
                         : spinData.totalWinCoinExceptNotExistLine);
                     // WinCoins = 토탈프리스핀당첨 - WinCoinType에 따른 당첨PayOut - MulTiplyType에 따른 배수적용된 당첨Payout
@@ -337,7 +340,7 @@ namespace Caltador.Slot.Slot1
                 // Respin일 경우,
                 else if (keepWinCoinWhileRespin && model.isRespin)
                 {
-                    ulong tempWinCoins = (winCoinsType == ResultWinCoinsType.ALL
+                    ulong tempWinCoins = (winCoinsType == ResultWincoinsType.ALL
                         ? spinData.totalWinCoin
                         : spinData.totalWinCoinExceptNotExistLine);
                     // WinCoins = 토탈리스핀당첨 - WinCoinType에 따른 당첨PayOut - MulTiplyType에 따른 배수적용된 당첨Payout
@@ -398,7 +401,7 @@ namespace Caltador.Slot.Slot1
             m_CurrentSpinResult = model.spinResult.Value;
             SpinResult spinData = model.spinResult.Value;
 
-            ulong totalWinCoin = winCoinsType == ResultWinCoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if (IsBigWin(totalWinCoin))
             {
@@ -693,7 +696,7 @@ namespace Caltador.Slot.Slot1
         /// </summary>
         private IEnumerator AlertJackpot(SpinResult spinData)
         {
-            if (hitSymbolsAllType == ResultHitSymbolsAllType.NON)
+            if (hitSymbolsAllType == ResultHitSymbolsAllType.NONE)
             {
                 yield break;
             }

@@ -30,7 +30,7 @@ namespace Caltador.Slot.Slot10
             // The pay table popup is cached on enter and removed on exit, so OnClickPayTable only
             // works between these two calls.
             GameObjectSingleton<JALNEDOR.Popup.PopupManager>.Instance.AddPopupCache<Slot10_PayTable>(
-                        CACHED_SLOT10_PAY_TABLE, JALNEDOR.Popup.PopupOptions.New(model.assetBundleName, "Slot10_PayTable"));
+                        CACHED_SLOT10_PAY_TABLE, JALNEDOR.Popup.PopupOptions.New(model.assetBundleName, "Slot10_PayTable", string.Empty));
 
             base.OnSlotMachineEnter();
             /*
@@ -305,7 +305,7 @@ namespace Caltador.Slot.Slot10
                 RemoveAllStickySymbols();
             }
 
-            ulong totalWinCoin = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             // The big win popup plays before the lines are highlighted, using the same total
             // chosen by winCoinsType.
@@ -382,9 +382,9 @@ namespace Caltador.Slot.Slot10
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == ResultMultiplyType.AccWincoins)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
@@ -400,12 +400,12 @@ namespace Caltador.Slot.Slot10
             }
             else
             {
-                winCoins = winCoinsType == ResultWinCoinsType.All ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
                 {
-                    ulong restWinCoin = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong restWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                     // Example: freespin total 500, rest 120 and original win 80 give 380 + 80 =
                     // 460. Unsigned subtraction wraps if the total is below rest.
@@ -413,7 +413,7 @@ namespace Caltador.Slot.Slot10
                 }
                 else if (keepWinCoinWhileRespin && model.isRespin)
                 {
-                    ulong restWinCoin = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong restWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                     winCoins = (model.totalRespinWinCoin.Value - restWinCoin) + winCoins;
                 }

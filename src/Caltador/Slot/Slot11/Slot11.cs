@@ -137,7 +137,7 @@ namespace Caltador.Slot.Slot11
                 item.SetTrigger("Exit");
             }
 
-            GameObjectSingleton<JALNEDOR.Popup.PopupManager>.Instance.AddPopupCache<Slot11_PayTable>(CACHED_PAYTABLE_11, JALNEDOR.Popup.PopupOptions.New(model.assetBundleName, "Slot11_PayTable"));
+            GameObjectSingleton<JALNEDOR.Popup.PopupManager>.Instance.AddPopupCache<Slot11_PayTable>(CACHED_PAYTABLE_11, JALNEDOR.Popup.PopupOptions.New(model.assetBundleName, "Slot11_PayTable", string.Empty));
 
             base.OnSlotMachineEnter();
 
@@ -278,7 +278,7 @@ namespace Caltador.Slot.Slot11
                 RemoveAllStickySymbols();
             }
 
-            ulong totalWinCoin = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if (IsBigWin(totalWinCoin))
             {
@@ -344,9 +344,9 @@ namespace Caltador.Slot.Slot11
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == ResultMultiplyType.AccWincoins)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
@@ -360,18 +360,18 @@ namespace Caltador.Slot.Slot11
             }
             else
             {
-                winCoins = winCoinsType == ResultWinCoinsType.All ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
                 {
-                    ulong restWinCoin = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong restWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                     winCoins = (model.totalFreespinWinCoin.Value - restWinCoin) + winCoins;
                 }
                 else if (keepWinCoinWhileRespin && model.isRespin)
                 {
-                    ulong restWinCoin = winCoinsType == ResultWinCoinsType.All ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong restWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                     winCoins = (model.totalRespinWinCoin.Value - restWinCoin) + winCoins;
                 }

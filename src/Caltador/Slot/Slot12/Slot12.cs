@@ -4,7 +4,7 @@ using UnityEngine;
 using JALNEDOR;
 using JALNEDOR.Slot;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Popup;
 using Caltador.Util;
 
@@ -37,7 +37,7 @@ namespace Caltador.Slot.Slot12
         [SerializeField]
         private Slot12_GameUIController m_GameUIController;
         [SerializeField]
-        private FreeInfoPopup m_FreeSpinLCD;
+        private FreeSpinLCD m_FreeSpinLCD;
 
         private List<List<int>> m_changeHiSymbol;
 
@@ -108,8 +108,8 @@ namespace Caltador.Slot.Slot12
 
         private void AddPopups()
         {
-            PopupManager.Instance.AddPopupCache<PayTable>(POPUP_PAYTABLE, PopupOptions.New(model.assetBundleName, POPUP_PAYTABLE));
-            PopupManager.Instance.AddPopupCache<Slot12_FreespinPopup>(POPUP_FREESPIN_INTRO, PopupOptions.New(model.assetBundleName, POPUP_FREESPIN_INTRO));
+            PopupManager.Instance.AddPopupCache<PayTable>(POPUP_PAYTABLE, PopupOptions.New(model.assetBundleName, fileName: POPUP_PAYTABLE));
+            PopupManager.Instance.AddPopupCache<Slot12_FreespinPopup>(POPUP_FREESPIN_INTRO, PopupOptions.New(model.assetBundleName, fileName: POPUP_FREESPIN_INTRO));
         }
 
         private void RemovePopups()
@@ -353,7 +353,7 @@ namespace Caltador.Slot.Slot12
                 }
             }
 
-            ulong totalWinCoin = winCoinsType == SlotMachine.ResultWinCoinsType.INCLUDE_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == SlotMachine.ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if (totalWinCoin > 0)
             {
@@ -418,8 +418,8 @@ namespace Caltador.Slot.Slot12
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == ResultMultiplyType.BY_USER) {
-                winCoins = winCoinsType == SlotMachine.ResultWinCoinsType.INCLUDE_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            if (multiplyType == ResultMultiplyAnimationType.NONE) {
+                winCoins = winCoinsType == SlotMachine.ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value) {
@@ -432,16 +432,16 @@ namespace Caltador.Slot.Slot12
                     winCoins = model.totalRespinWinCoin.Value - (spinData.totalWinCoin - winCoins); //~위에 내용과 유사
                 }
             } else {
-                winCoins = winCoinsType == SlotMachine.ResultWinCoinsType.INCLUDE_NOT_EXIST_LINE ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == SlotMachine.ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value) {
-                    var tmpCoin = winCoinsType == SlotMachine.ResultWinCoinsType.INCLUDE_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    var tmpCoin = winCoinsType == SlotMachine.ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     // The spin's counted coins are replaced by the original unmultiplied coins
                     // inside the running free-spin total. For example, 500 - 120 + 60 = 440.
                     winCoins = model.totalFreespinWinCoin.Value - tmpCoin + winCoins;
                 } else if (keepWinCoinWhileRespin && model.isRespin) {
-                    var oriCoin = winCoinsType == SlotMachine.ResultWinCoinsType.INCLUDE_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    var oriCoin = winCoinsType == SlotMachine.ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     // Same replacement as the free-spin case, applied to the running respin total.
                     winCoins = model.totalRespinWinCoin.Value - oriCoin + winCoins;
                 }

@@ -1,5 +1,5 @@
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Slot;
 using System;
 using System.Collections.Generic;

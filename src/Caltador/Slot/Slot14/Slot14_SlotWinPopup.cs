@@ -1,6 +1,6 @@
 using JALNEDOR;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using System;
 using System.Collections;
@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Caltador.Slot.Slot14
 {
-    public class Slot14_SlotWinPopup : Popup
+    public class Slot14_SlotWinPopup : JALNEDOR.Popup.Popup
     {
         [Serializable]
         public class WinTypeDpInfo

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
 using DG.Tweening;
@@ -190,7 +190,7 @@ namespace Caltador.Slot.Slot15
         private IEnumerator ReentryFreeBonusPanelCoroutine()
         {
             ParseBonusData(model.enterExtras);
-            yield return StartCoroutine(freeBonusPanel.UpdatePanel(FreeBonusType.Multiply, m_FreeBonusInfo.multiplier > 0 ? m_FreeBonusInfo.multiplier : 1, 
+            yield return StartCoroutine(freeBonusPanel.UpdatePanel(FreeBonusType.Multiplier, m_FreeBonusInfo.multiplier > 0 ? m_FreeBonusInfo.multiplier : 1, 
                 m_FreeBonusInfo.gaugeMulti, GetSymbolList(8192)));
             
             yield return StartCoroutine(freeBonusPanel.UpdatePanel(FreeBonusType.Freecount, m_FreeBonusInfo.addFreecount, 
@@ -255,7 +255,7 @@ namespace Caltador.Slot.Slot15
             PlaySpinSFX();
             HideInstantWinCoinsText();
             ClearPaylines();
-            OnWinSpin();
+            OnWinSpin(0);
             // Sticky overlays are put back to state 1 at the start of every spin.
             ResetStickySymbols();
 
@@ -372,7 +372,7 @@ namespace Caltador.Slot.Slot15
             yield return StartCoroutine(MultiplySymbolsCoroutine(spinData));
             yield return StartCoroutine(BucksCoroutine(spinData));
 
-            var totalWinCoin = winCoinsType == WinCoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            var totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if(totalWinCoin > 0)
             {
@@ -513,7 +513,7 @@ namespace Caltador.Slot.Slot15
             {
                 // A multiplier of 0 from the server is shown as 1, so the panel never displays a
                 // zero multiplier.
-                yield return StartCoroutine(freeBonusPanel.UpdatePanel(FreeBonusType.Multiply, m_FreeBonusInfo.multiplier > 0 ? m_FreeBonusInfo.multiplier : 1, 
+                yield return StartCoroutine(freeBonusPanel.UpdatePanel(FreeBonusType.Multiplier, m_FreeBonusInfo.multiplier > 0 ? m_FreeBonusInfo.multiplier : 1, 
                     m_FreeBonusInfo.gaugeMulti, GetSymbolList(8192)));
                 
                 yield return StartCoroutine(freeBonusPanel.UpdatePanel(FreeBonusType.Freecount, m_FreeBonusInfo.addFreecount, 
@@ -634,9 +634,9 @@ namespace Caltador.Slot.Slot15
                 ulong winCoins = 0;
                 ulong oriWinCoins = 0;
 
-                if (multiplyType == MultiplyType.SYMBOL_2048)
+                if (multiplyType == ResultMultiplyAnimationType.NONE)
                 {
-                    winCoins = winCoinsType == WinCoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     oriWinCoins = winCoins;
                     
                     if (model.isFreeSpin.Value)
@@ -653,12 +653,12 @@ namespace Caltador.Slot.Slot15
                 }
                 else
                 {
-                    winCoins = winCoinsType == WinCoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                    winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                     oriWinCoins = winCoins;
                     
                     if (model.isFreeSpin.Value)
                     {
-                        var _winCoins = winCoinsType == WinCoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                        var _winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                         // Same running-total adjustment, using the pre-multiplier win. With a
                         // total of 500, spin win 120 and ori win 40, it shows 500 - 120 + 40 =
                         // 420.
@@ -666,7 +666,7 @@ namespace Caltador.Slot.Slot15
                     }
                     else if (keepWinCoinWhileRespin && model.isRespin)
                     {
-                        var _winCoins = winCoinsType == WinCoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                        var _winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                         winCoins = model.totalRespinWinCoin.Value - _winCoins + winCoins;
                     }
                 }
@@ -743,18 +743,18 @@ namespace Caltador.Slot.Slot15
         {
             yield return StartCoroutine(base.OpenBigwinPopup(coins));
 
-            WinType winType = WinType.BigWin;
+            WinType winType = WinType.BIGWIN;
 
             // Tiers are based on the total bet: at least 100x is Epic, at least 30x is Mega, and
             // anything else reaching here is Big. Whether it is a big win at all was already
             // decided by IsBigWin.
             if(coins >= (ulong)(model.totalBet.Value * 100))
             {
-                winType = WinType.EpicWin;
+                winType = WinType.EPIKWIN;
             }
             else if(coins >= (ulong)(model.totalBet.Value * 30) && coins < (ulong)(model.totalBet.Value * 100)) 
             {
-                winType = WinType.MegaWin;
+                winType = WinType.MEGAWIN;
             }
 
             GameObjectSingleton<SoundManager>.Instance.PauseBGM();
@@ -897,7 +897,7 @@ namespace Caltador.Slot.Slot15
 
             GameObjectSingleton<PopupManager>.Instance.OpenCachedPopup<Slot15_FreespinsPopup>("Slot15_FreespinsPopup", (a) =>
             {
-                a.Init(FreePopupType.Intro, () => { isDone = true; });
+                a.Init(FreePopupType.INTRO, () => { isDone = true; });
             });
 
             while (isDone == false)
@@ -914,14 +914,14 @@ namespace Caltador.Slot.Slot15
             {
                 GameObjectSingleton<PopupManager>.Instance.OpenCachedPopup<Slot15_FreespinsPopup>("Slot15_FreespinsPopup", (a) =>
                 {
-                    a.Init(FreePopupType.Congrat, () => { isDone = true; }, model.totalFreespinWinCoin.Value);
+                    a.Init(FreePopupType.CONGRATULATION, () => { isDone = true; }, model.totalFreespinWinCoin.Value);
                 });
             }
             else
             {
                 GameObjectSingleton<PopupManager>.Instance.OpenCachedPopup<Slot15_FreespinsPopup>("Slot15_FreespinsPopup", (a) =>
                 {
-                    a.Init(FreePopupType.Complete, () => { isDone = true; });
+                    a.Init(FreePopupType.COMPLETED, () => { isDone = true; });
                 });
             }
 

@@ -4,7 +4,7 @@ using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Popup;
 
 namespace Caltador.Slot.Slot15

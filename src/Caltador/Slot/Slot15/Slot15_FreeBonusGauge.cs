@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Slot.Slot15
 {

@@ -3,7 +3,7 @@ using Spine.Unity;
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Slot;
 
 namespace Caltador.Slot.Slot15

@@ -9,7 +9,7 @@ using Caltador.Scene;
 using JALNEDOR;
 using JALNEDOR.UI;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Slot.Slot15 {
 	/// <summary>

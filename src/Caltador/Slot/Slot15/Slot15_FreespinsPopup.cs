@@ -4,13 +4,13 @@ using UnityEngine.UI;
 using Spine.Unity;
 using DG.Tweening;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.UI;
 using JALNEDOR.Popup;
 
 namespace Caltador.Slot.Slot15
 {
-    public class Slot15_FreespinsPopup : Popup
+    public class Slot15_FreespinsPopup : JALNEDOR.Popup.Popup
     {
         [SerializeField]
         GameObject m_Body;
@@ -79,19 +79,19 @@ namespace Caltador.Slot.Slot15
             m_PopupType = freePopupType;
             m_OnCloseCallback = onCloseCallback;
 
-            if (m_PopupType == FreePopupType.Intro)
+            if (m_PopupType == FreePopupType.INTRO)
             {
                 runIntro = true;
                 StopAllCoroutines();
                 StartCoroutine(FreespinIntro());
             }
-            else if (m_PopupType == FreePopupType.Congrat)
+            else if (m_PopupType == FreePopupType.CONGRATULATION)
             {
                 runCongrat = true;
                 StopAllCoroutines();
                 StartCoroutine(FreespinCongratulation(totalFreeWinCoin));
             }
-            else if (m_PopupType == FreePopupType.Complete)
+            else if (m_PopupType == FreePopupType.COMPLETED)
             {
                 runComplete = true;
                 StopAllCoroutines();

@@ -5,13 +5,13 @@ using Spine.Unity;
 using DG.Tweening;
 using System.Collections;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Popup;
 using Caltador.Util;
 
 namespace Caltador.Slot.Slot15
 {
-    public class Slot15_Minigame : Popup
+    public class Slot15_Minigame : JALNEDOR.Popup.Popup
     {
         public AudioClip minigameBGM;
         public SFXAudioClipInfo bonusPickSFX;
@@ -155,7 +155,7 @@ namespace Caltador.Slot.Slot15
                 missingBox.Remove(index);
             }
 
-            missingBox.ShuffleList();
+            Utils.ShuffleList(missingBox);
 
             for (int i = 0; i < missingBox.Count; i++)
                 m_BoxSequence.Enqueue(missingBox[i]);

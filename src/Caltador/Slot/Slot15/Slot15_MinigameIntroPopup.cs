@@ -2,14 +2,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using System.Collections;
 using JALNEDOR.Popup;
 using Spine.Unity;
 
 namespace Caltador.Slot.Slot15
 {
-    public class Slot15_MinigameIntroPopup : Popup
+    public class Slot15_MinigameIntroPopup : JALNEDOR.Popup.Popup
     {
         [SerializeField]
         GameObject m_Body;

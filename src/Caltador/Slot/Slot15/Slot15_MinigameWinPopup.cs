@@ -2,13 +2,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Popup;
 using DG.Tweening;
 
 namespace Caltador.Slot.Slot15
 {
-    public class Slot15_MinigameWinPopup : Popup
+    public class Slot15_MinigameWinPopup : JALNEDOR.Popup.Popup
     {
         [SerializeField]
         SkeletonAnimation m_Skel;

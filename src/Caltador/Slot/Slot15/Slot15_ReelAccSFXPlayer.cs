@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Caltador.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Slot.Slot15 {
 	[RequireComponent(typeof(Slot15_ReelAccEffect))]

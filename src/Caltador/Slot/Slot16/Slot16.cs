@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Popup;
 using Spine.Unity;
 
@@ -411,7 +411,7 @@ namespace Caltador.Slot.Slot16
         protected override IEnumerator HitSymbolsAndDrawPaylinesCoroutine(SpinResult spinData)
         {
             // Symbol, payLine
-            if (hitSymbolsAllType == ResultHitSymbolsAllType.NO_HIT)
+            if (hitSymbolsAllType == ResultHitSymbolsAllType.NONE)
             {
                 yield break;
             }
@@ -502,16 +502,16 @@ namespace Caltador.Slot.Slot16
         {
             yield return StartCoroutine(base.OpenBigwinPopup(coins));
 
-            WinType winType = WinType.BigWin;
+            WinType winType = WinType.BIGWIN;
             // Thresholds against total bet: 100x or more is Epic, 30x up to 100x is Mega,
             // otherwise Big. Example: bet 10 and win 500 gives Mega.
             if (coins >= (model.totalBet.Value * 100))
             {
-                winType = WinType.EpicWin;
+                winType = WinType.EPIKWIN;
             }
             else if (coins >= (model.totalBet.Value * 30) && coins < (model.totalBet.Value * 100))
             {
-                winType = WinType.MegaWin;
+                winType = WinType.MEGAWIN;
             }
 
             // Background music is paused while the win popup is up and resumed after its close
@@ -535,7 +535,7 @@ namespace Caltador.Slot.Slot16
             bool isDone = false;
             GameObjectSingleton<PopupManager>.Instance.OpenCachedPopup<Slot16_FreespinsPopup>("Slot16_FreespinsPopup", (Slot16_FreespinsPopup a) =>
             {
-                a.Init(model.freeSpins.Value, FreePopupType.Intro, Constants.SLOT_FREEGAME_POPUP_AUTOCLOSE_TIME, (closeType) => { isDone = true; });
+                a.Init(model.freeSpins.Value, FreePopupType.INTRO, Constants.SLOT_FREEGAME_POPUP_AUTOCLOSE_TIME, (closeType) => { isDone = true; });
             });
             while (!isDone)
             {
@@ -557,14 +557,14 @@ namespace Caltador.Slot.Slot16
             {
                 GameObjectSingleton<PopupManager>.Instance.OpenCachedPopup<Slot16_FreespinsPopup>("Slot16_FreespinsPopup", (Slot16_FreespinsPopup a) =>
                 {
-                    a.Init(model.totalFreespinWinCoin.Value, FreePopupType.Congratulation, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, (closeType) => { isDone = true; });
+                    a.Init(model.totalFreespinWinCoin.Value, FreePopupType.CONGRATULATION, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, (closeType) => { isDone = true; });
                 });
             }
             else
             {
                 GameObjectSingleton<PopupManager>.Instance.OpenCachedPopup<Slot16_FreespinsPopup>("Slot16_FreespinsPopup", (Slot16_FreespinsPopup a) =>
                 {
-                    a.Init(FreePopupType.Complete, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, (closeType) => { isDone = true; });
+                    a.Init(FreePopupType.COMPLETED, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, (closeType) => { isDone = true; });
                 });
             }
             while (!isDone)

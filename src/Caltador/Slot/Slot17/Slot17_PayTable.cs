@@ -1,7 +1,7 @@
 using UnityEngine;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Popup;
 
 namespace Caltador.Slot.Slot17

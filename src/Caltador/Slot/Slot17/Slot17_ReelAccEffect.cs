@@ -4,7 +4,7 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using UniRx.Triggers;
 using DG.Tweening;
 using UnityEngine.Events;

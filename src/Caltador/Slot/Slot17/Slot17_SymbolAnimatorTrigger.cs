@@ -1,5 +1,4 @@
 using UnityEngine;
-using Debug = CF.Debug;
 
 namespace Caltador.Slot.Slot17
 {

@@ -1,6 +1,7 @@
 using JALNEDOR.Slot;
 using System.Collections.Generic;
 using UnityEngine;
+using Spine.Unity;
 
 namespace Caltador.Slot.Slot17
 {

@@ -92,7 +92,7 @@ namespace Caltador.Slot.Slot17
         protected override System.Collections.IEnumerator IdleState()
         {
             if (onIdle != null)
-                onIdle();
+                onIdle.Invoke();
 
             m_IsStop = false;
 
@@ -109,7 +109,7 @@ namespace Caltador.Slot.Slot17
             m_TargetSelected = false;
 
             if (onReady != null)
-                onReady();
+                onReady.Invoke();
 
             // The ready wind-up moves against the spin direction.
             var distY = (m_GlobalDir == -1) ?
@@ -123,7 +123,7 @@ namespace Caltador.Slot.Slot17
         protected override System.Collections.IEnumerator StartState()
         {
             if (onSpin != null)
-                onSpin();
+                onSpin.Invoke();
 
             float spinSpeed = CalcSpinSpeed(m_GlobalDir);
 
@@ -224,7 +224,7 @@ namespace Caltador.Slot.Slot17
                         }
 
                         if (onSlowdownStart != null)
-                            onSlowdownStart();
+                            onSlowdownStart.Invoke();
                     }
 
                     findTargetSymbolTime += smoothDeltaTime;
@@ -262,7 +262,7 @@ namespace Caltador.Slot.Slot17
             }
 
             if (onSlowdownEnd != null)
-                onSlowdownEnd();
+                onSlowdownEnd.Invoke();
 
             //v2.17.2
             //wild shift 정보 체크해서 wild가 있다면, not appear로 보이도록
@@ -292,7 +292,7 @@ namespace Caltador.Slot.Slot17
             }
 
             if (onEnd != null)
-                onEnd();
+                onEnd.Invoke();
         }
 
         protected override System.Collections.IEnumerator NudgeState()

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using CF.Sound;
+using JALNEDOR.Sound;
 using LitJson;
 
 namespace Caltador.Slot.Slot18

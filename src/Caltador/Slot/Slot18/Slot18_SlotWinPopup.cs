@@ -2,7 +2,7 @@ namespace Caltador.Slot.Slot18
 {
 	using JALNEDOR;
 	using JALNEDOR.Popup;
-	using CF.Sound;
+	using JALNEDOR.Sound;
 	using DG.Tweening;
 	using Spine.Unity;
 	using System;

@@ -1,4 +1,4 @@
-using CF.Sound;
+using JALNEDOR.Sound;
 using UnityEngine;
 using DG.Tweening;
 namespace Caltador.Slot.Slot18

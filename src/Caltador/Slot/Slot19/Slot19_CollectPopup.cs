@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using JALNEDOR;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using UnityEngine;
 
 namespace Caltador.Slot.Slot19

@@ -5,7 +5,7 @@ using Spine.Unity;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Scene;
 using Spine;
 

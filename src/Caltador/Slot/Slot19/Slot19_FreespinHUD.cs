@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Scene;
 using Animation = Spine.Animation;
 using Caltador.Slot.Slot19;

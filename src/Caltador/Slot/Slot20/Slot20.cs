@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using JALNEDOR;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Popup;
 using Caltador.Util;
 using LitJson;

@@ -1,5 +1,5 @@
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Spine.Unity;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using UnityEngine;
 using UnityEngine.UI;
 

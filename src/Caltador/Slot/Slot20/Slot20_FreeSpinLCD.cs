@@ -1,5 +1,5 @@
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using System;
 using DG.Tweening;
 using JALNEDOR.Popup;

@@ -1,6 +1,6 @@
 using JALNEDOR;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using Spine.Unity;
 using System.Collections;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using Spine.Unity;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using CF.Sound;
+using JALNEDOR.Sound;
 using UnityEngine;
 
 namespace Caltador.Slot.Slot21

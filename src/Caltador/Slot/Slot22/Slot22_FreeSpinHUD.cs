@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Slot.Slot22
 {

@@ -3,7 +3,7 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Slot.Slot22
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Slot;
 
 namespace Caltador.Slot.Slot22

@@ -4,7 +4,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Slot;
 
 namespace Caltador.Slot.Slot22

@@ -1,4 +1,4 @@
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using UnityEngine;
 

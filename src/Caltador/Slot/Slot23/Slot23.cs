@@ -3,7 +3,7 @@ using LitJson;
 using JALNEDOR;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

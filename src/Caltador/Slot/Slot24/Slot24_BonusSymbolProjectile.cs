@@ -8,7 +8,7 @@ namespace Caltador.Slot.Slot24
 	// xx: 콤파스 심볼이 표시창으로 날아가는 용도
 	public class Slot24_BonusSymbolProjectile : SymbolTrigger
 	{
-		[SerializeField] JALNEDOR.CurveMotion m_Projectile = null;
+		[SerializeField] Caltador.UI.UICurveMotion m_Projectile = null;
 
 		public Vector2 targetPos;
 		public AnimationCurve scaleUpCurve;

@@ -1,7 +1,7 @@
 using JALNEDOR;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using Caltador.Popup;
 using LitJson;

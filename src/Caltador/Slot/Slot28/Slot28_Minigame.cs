@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using Spine.Unity;
 using UniRx;

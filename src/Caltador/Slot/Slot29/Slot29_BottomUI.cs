@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.UI;
 using JALNEDOR.Popup;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Popup;
 using System;
 using System.Collections;

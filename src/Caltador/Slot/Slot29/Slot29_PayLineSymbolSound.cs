@@ -1,5 +1,5 @@
 using UnityEngine;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Slot.Slot29{
 	/// <summary>

@@ -3,7 +3,7 @@ using DG.Tweening;
 using System;
 using System.Collections;
 using UnityEngine.UI;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.UI;
 using Spine.Unity;
 using JALNEDOR.Popup;

@@ -7,7 +7,7 @@ using UniRx;
 using JALNEDOR;
 using JALNEDOR.Slot;
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using Caltador.Scene;
 using Caltador.Model;
 using Caltador.Popup;
@@ -393,7 +393,7 @@ namespace Caltador.Slot.Slot4
                 RemoveAllStickySymbols();
             }
 
-            ulong totalWinCoin = winCoinsType == ResultWinCoinsType.DEFAULT ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if (IsBigWin(totalWinCoin))
             {
@@ -459,7 +459,7 @@ namespace Caltador.Slot.Slot4
                         m_CurrentSpinResult = model.spinResult.Value;
                         var spinData2 = model.spinResult.Value;
 
-                        ulong totalWinCoin2 = winCoinsType == ResultWinCoinsType.DEFAULT ? spinData2.totalWinCoin : spinData2.totalWinCoinExceptNotExistLine;
+                        ulong totalWinCoin2 = winCoinsType == ResultWincoinsType.ALL ? spinData2.totalWinCoin : spinData2.totalWinCoinExceptNotExistLine;
 
                         if (IsBigWin(totalWinCoin2))
                         {
@@ -527,7 +527,7 @@ namespace Caltador.Slot.Slot4
 
         protected override IEnumerator HitSymbolsAndDrawPaylinesCoroutine(SpinResult spinData)
         {
-            if (hitSymbolsAllType == ResultHitSymbolsAllType.DISABLED)
+            if (hitSymbolsAllType == ResultHitSymbolsAllType.NONE)
             {
                 yield break;
             }
@@ -543,9 +543,9 @@ namespace Caltador.Slot.Slot4
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == ResultMultiplyType.DEFAULT)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinsType.DEFAULT ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                 oriWinCoins = winCoins;
 
@@ -562,13 +562,13 @@ namespace Caltador.Slot.Slot4
             }
             else
             {
-                winCoins = winCoinsType == ResultWinCoinsType.DEFAULT ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
 
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
                 {
-                    ulong totalWinCoins = winCoinsType == ResultWinCoinsType.DEFAULT ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong totalWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                     // This uses the same running-total idea as above, but swaps in the win before
                     // multipliers. The result is the free-spin total minus this spin's multiplied
@@ -577,7 +577,7 @@ namespace Caltador.Slot.Slot4
                 }
                 else if (keepWinCoinWhileRespin && model.isRespin)
                 {
-                    ulong totalWinCoins = winCoinsType == ResultWinCoinsType.DEFAULT ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong totalWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                     winCoins = (model.totalRespinWinCoin.Value - totalWinCoins) + winCoins;
                 }
@@ -702,7 +702,7 @@ namespace Caltador.Slot.Slot4
         protected override IEnumerator ShowScatterSymbols()
         {
            // Symbols are reset without fading, so the scatter highlight appears at once.
-           ResetSymbols(isFade: false);
+           ResetSymbols(hideHighlightSymbols: false);
 
             List<List<int>> indexList = new List<List<int>>();
             for (int i = 0; i < reelController.GetCount(); ++i)
@@ -920,7 +920,7 @@ namespace Caltador.Slot.Slot4
 
         private IEnumerator AlertJackpot(SpinResult spinData)
         {
-            if (hitSymbolsAllType == ResultHitSymbolsAllType.DISABLED)
+            if (hitSymbolsAllType == ResultHitSymbolsAllType.NONE)
             {
                 yield break;
             }

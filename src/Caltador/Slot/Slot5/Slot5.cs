@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using JALNEDOR;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using JALNEDOR.Popup;
 using JALNEDOR.UI;
 using DG.Tweening;
@@ -46,7 +46,7 @@ namespace Caltador.Slot.Slot5
         public GameObject game_Title;
         public GameObject lcd_Title;
         [SerializeField]
-        private FreeInfoPopup m_FreeInfo;
+        private FreeSpinLCD m_FreeInfo;
 
         [SerializeField]
         private SymbolPosition_Setting symbolPositionSetting;
@@ -125,11 +125,11 @@ namespace Caltador.Slot.Slot5
 
             GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot5_BonusPopup>(
                 "BonusGamePopup",
-                PopupOptions.New(model.assetBundleName, "BonusGamePopup")
+                PopupOptions.New(model.assetBundleName, "BonusGamePopup", string.Empty)
             );
             GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot5_PayTable>(
                "Slot5_PayTable",
-               PopupOptions.New(model.assetBundleName, "Slot5_PayTable")
+               PopupOptions.New(model.assetBundleName, "Slot5_PayTable", string.Empty)
            );
             
             symbolPositionSetting.SetSymbolPositionSetting();
@@ -275,7 +275,7 @@ namespace Caltador.Slot.Slot5
                 yield return StartCoroutine(BonusGameCoroutine(spinData));
             }
 
-            ulong totalWinCoin = winCoinsType == ResultWinCoinsType.WITH_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             ClearPaylines();
 
@@ -707,9 +707,9 @@ namespace Caltador.Slot.Slot5
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == ResultMultiplyType.APPLIED)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinsType.WITH_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 
@@ -738,12 +738,12 @@ namespace Caltador.Slot.Slot5
             }
             else
             {
-                winCoins = winCoinsType == ResultWinCoinsType.WITH_NOT_EXIST_LINE ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
                 {
-                    ulong multipliedWinCoins = winCoinsType == ResultWinCoinsType.WITH_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong multipliedWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                     // Shows the running free-spin total with this spin's multiplied win swapped
                     // for its unmultiplied value. For example, a total of 500 with a multiplied
@@ -752,7 +752,7 @@ namespace Caltador.Slot.Slot5
                 }
                 else if (keepWinCoinWhileRespin && model.isRespin)
                 {
-                    ulong multipliedWinCoins = winCoinsType == ResultWinCoinsType.WITH_NOT_EXIST_LINE ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong multipliedWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     winCoins = (model.totalRespinWinCoin.Value - multipliedWinCoins) + winCoins;
                 }
             }

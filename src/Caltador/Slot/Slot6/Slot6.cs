@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 
 namespace Caltador.Slot.Slot6
 {
@@ -77,7 +77,7 @@ namespace Caltador.Slot.Slot6
             if (removeAllStickySymbolsNoRespin == true && ContainsStickySymbols() && model.isRespinTrigger == false)
                 RemoveAllStickySymbols();
 
-            ulong totalWinCoin = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if (IsBigWin(totalWinCoin))
                 yield return StartCoroutine(OpenBigwinPopup(totalWinCoin));
@@ -135,9 +135,9 @@ namespace Caltador.Slot.Slot6
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == MultiplyType.APPLY_PREVIOUS_WIN)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value == true)
@@ -147,19 +147,19 @@ namespace Caltador.Slot.Slot6
             }
             else
             {
-                winCoins = winCoinsType == WinCoinsType.BASIC ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value == true)
                 {
-                    ulong totalWin = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong totalWin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     // Swaps this spin's final win for its pre-multiply win inside the running
                     // total. Example: total 500, totalWin 120, ori 40 gives 420.
                     winCoins = model.totalFreespinWinCoin.Value - totalWin + winCoins;
                 }
                 else if (keepWinCoinWhileRespin == true && model.isRespin == true)
                 {
-                    ulong totalWin = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong totalWin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     winCoins = model.totalRespinWinCoin.Value - totalWin + winCoins;
                 }
             }

@@ -1,14 +1,13 @@
 using JALNEDOR;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using CF.Sound;
+using JALNEDOR.Sound;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using GameData = Caltador.Model.GameData;
 
 #pragma warning disable 0414
 
@@ -64,7 +63,7 @@ namespace Caltador.Slot.Slot7
             if (removeAllStickySymbolsNoRespin == true && ContainsStickySymbols() && model.isRespinTrigger == false)
                 RemoveAllStickySymbols();
 
-            ulong totalWinCoin = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if (IsBigWin(totalWinCoin))
                 yield return StartCoroutine(OpenBigwinPopup(totalWinCoin));
@@ -238,9 +237,9 @@ namespace Caltador.Slot.Slot7
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == MultiplyType.APPLY_PREVIOUS_WIN)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value == true)
@@ -250,17 +249,17 @@ namespace Caltador.Slot.Slot7
             }
             else
             {
-                winCoins = winCoinsType == WinCoinsType.BASIC ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value == true)
                 {
-                    ulong totalWin = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong totalWin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     winCoins = model.totalFreespinWinCoin.Value - totalWin + winCoins;
                 }
                 else if (keepWinCoinWhileRespin == true && model.isRespin == true)
                 {
-                    ulong totalWin = winCoinsType == WinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong totalWin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     winCoins = model.totalRespinWinCoin.Value - totalWin + winCoins;
                 }
             }

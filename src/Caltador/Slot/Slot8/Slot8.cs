@@ -1,5 +1,5 @@
 using JALNEDOR.Popup;
-using CF.Sound;
+using JALNEDOR.Sound;
 using DG.Tweening;
 using Caltador.Popup;
 using System;
@@ -265,7 +265,7 @@ namespace Caltador.Slot.Slot8
 
             // Only this local total decides the light, popup and hit effects; EarnCoin below is
             // always credited spinData.totalWinCoin.
-            ulong totalWinCoin = winCoinsType == ResultWinCoinsType.Exist ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             if (totalWinCoin > 0)
                 decoAni.CongLightAni();
@@ -318,9 +318,9 @@ namespace Caltador.Slot.Slot8
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == ResultWinCoinsMultiplyType.Multiply)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinsType.Exist ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
@@ -340,12 +340,12 @@ namespace Caltador.Slot.Slot8
             }
             else
             {
-                winCoins = winCoinsType == ResultWinCoinsType.Exist ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
                 {
-                    ulong tempWinCoins = winCoinsType == ResultWinCoinsType.Exist ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong tempWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     // Swaps this spin's multiplied win in the running total for its unmultiplied
                     // win; for example, a total of 500, a multiplied win of 100 and an
                     // unmultiplied win of 50 show 450.
@@ -355,7 +355,7 @@ namespace Caltador.Slot.Slot8
                 {
                     if (keepWinCoinWhileRespin && model.isRespin)
                     {
-                        ulong tempWinCoins = winCoinsType == ResultWinCoinsType.Exist ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                        ulong tempWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                         winCoins = (model.totalRespinWinCoin.Value - tempWinCoins + winCoins);
                     }
                 }

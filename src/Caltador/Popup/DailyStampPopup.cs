@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using Caltador.Lobby;
+using Caltador.Model;
+using Caltador.Net;
+using UnityEngine;
+
+namespace Caltador.Popup
+{
+    /// <summary>
+    /// The daily attendance card: opening reads the stamps (daily_stamp, kind "query"); Collect
+    /// claims today's stamp (kind "claim") and sets the coins the server gives.
+    /// </summary>
+    public class DailyStampPopup : JALNEDOR.Popup.Popup
+    {
+        [SerializeField]
+        DailyStampItem[] m_Items;
+
+        DailyStampInfo m_Info;
+        Action m_OnClose;
+
+        public void Init(Action onClose)
+        {
+            m_OnClose = onClose;
+            m_Info = null;
+            Request("query", (info) =>
+            {
+                for (int i = 0; i < m_Items.Length && i < info.datas.Count; i++)
+                {
+                    m_Items[i].Init(info.days, info.datas[i], info.claimOK == 1);
+                }
+            });
+        }
+
+        public void OnClickCollect()
+        {
+            if (m_Info == null || m_Info.claimOK == 1)
+            {
+                Close();
+                return;
+            }
+
+            Request("claim", (info) =>
+            {
+                if (info.claimOK == 1)
+                {
+                    if (info.days > 0 && info.days <= m_Items.Length)
+                    {
+                        m_Items[info.days - 1].Collect();
+                    }
+                    Singleton<User>.Instance.coin.Value = info.userCoin;
+                }
+            });
+        }
+
+        void Request(string kind, Action<DailyStampInfo> onInfo)
+        {
+            CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeDailyStampApi(new List<string> { "daily_stamp" }, kind), (resp) =>
+            {
+                if (resp.isSuccess && resp.json != null)
+                {
+                    m_Info = DailyStampInfo.ParseData(resp.json["daily_stamp"]);
+                    onInfo(m_Info);
+                }
+            });
+        }
+
+        public override void Close()
+        {
+            base.Close();
+            if (m_OnClose != null)
+            {
+                Action onClose = m_OnClose;
+                m_OnClose = null;
+                onClose();
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using Caltador.Lobby;
+using DG.Tweening;
+using UnityEngine;
+
+namespace Caltador.UI
+{
+    /// <summary>
+    /// Coins flying from a reward to the coin counter; the stream removes itself when it lands
+    /// and then calls onComplete. It only shows the flight: the coins are granted elsewhere.
+    /// </summary>
+    public class CoinStreamController : MonoBehaviour
+    {
+        [SerializeField]
+        float m_Duration = 1f;
+
+        public void CoinStreamPlay(Action onComplete, Vector3 from, Vector3 to, ulong coin)
+        {
+            if (CaltadorLobbySound.Instance != null)
+            {
+                CaltadorLobbySound.Instance.PlayCoinStreamStartSFX();
+            }
+
+            transform.position = from;
+            DOTween.To(() => 0f, (t) => transform.position = Vector3.Lerp(from, to, t), 1f, m_Duration).OnComplete(() =>
+            {
+                if (CaltadorLobbySound.Instance != null)
+                {
+                    CaltadorLobbySound.Instance.PlayCoinGetSFX();
+                }
+                if (onComplete != null)
+                {
+                    onComplete();
+                }
+                Destroy(gameObject);
+            });
+        }
+    }
+}

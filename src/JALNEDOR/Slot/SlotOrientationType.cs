@@ -1,0 +1,8 @@
+namespace JALNEDOR.Slot
+{
+    public enum SlotOrientationType
+    {
+        LANDSCAPE,
+        PORTRAIT,
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using Caltador;
+using Caltador.Scene;
+using JALNEDOR.Sound;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MenuTests : IDisposable
+{
+    public void Dispose()
+    {
+        Settings.LastLogin = 0;
+        Settings.IsFacebookUser = 0;
+        Settings.sound = true;
+        Settings.music = true;
+    }
+
+    static void EnterLobby(string button)
+    {
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = "menu-test-device";
+        User.Instance.userID.Value = "0";
+        Engine.LoadScene("LoginScene");
+        Engine.Step();
+        Assert.True(Engine.Click(button));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.topUI != null, 20));
+        // The welcome bonus and the launch notices come first.
+        Engine.Run(1);
+        Engine.Click("CollectButton");
+        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
+    }
+
+    [Fact]
+    public void SoundAndMusicSwitchesPersistAndApply()
+    {
+        EnterLobby("m_btnGuest");
+        Assert.True(Engine.Click("m_MenuButton"));
+        Assert.True(Engine.RunUntil(() => Engine.Click("m_SoundButton"), 2));
+        Assert.True(Engine.Click("m_MusicButton"));
+        Assert.False(Settings.sound);
+        Assert.False(Settings.music);
+        Assert.Equal(0f, SoundManager.Instance.FxVolume);
+        Assert.Equal(0f, SoundManager.Instance.BgmVolume);
+
+        // A restart reads the switches back and applies them.
+        EnterLobby("m_btnGuest");
+        Assert.Equal(0f, SoundManager.Instance.FxVolume);
+        Assert.Equal(0f, SoundManager.Instance.BgmVolume);
+        Assert.True(Engine.Click("m_MenuButton"));
+        Assert.True(Engine.RunUntil(() => Engine.Click("m_SoundButton"), 2));
+        Assert.True(Settings.sound);
+        Assert.Equal(1f, SoundManager.Instance.FxVolume);
+    }
+
+    [Fact]
+    public void SignOutClearsTheSavedLogin()
+    {
+        EnterLobby("m_btnFacebook");
+        Assert.Equal(1, Settings.IsFacebookUser);
+        Assert.NotEqual(0, Settings.LastLogin);
+        Assert.True(Engine.Click("m_MenuButton"));
+        Assert.True(Engine.RunUntil(() => Engine.Click("SettingsButton"), 2));
+        Assert.True(Engine.RunUntil(() => Engine.Click("goSignout"), 5));
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "LoginScene", 5));
+        Assert.Equal(0, Settings.LastLogin);
+        Assert.Equal(0, Settings.IsFacebookUser);
+        Assert.Equal("0", User.Instance.userID.Value);
+    }
+}

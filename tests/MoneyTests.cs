@@ -1,0 +1,69 @@
+using System;
+using Caltador;
+using Caltador.InApp;
+using Caltador.Lobby;
+using Caltador.Model;
+using Caltador.Popup;
+using Caltador.Scene;
+using JALNEDOR.Popup;
+using UnityEngine;
+using Xunit;
+
+public class MoneyTests : IDisposable
+{
+    public void Dispose()
+    {
+        Settings.LastLogin = 0;
+    }
+
+    // A new guest in the lobby, the popups the lobby queues dropped.
+    static void EnterLobby()
+    {
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = "money-test-" + Guid.NewGuid().ToString("N");
+        User.Instance.userID.Value = "0";
+        Engine.LoadScene("LoginScene");
+        Engine.Step();
+        Assert.True(Engine.Click("m_btnGuest"));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
+        PopupManager.Instance.ClearSequence();
+    }
+
+    [Fact]
+    public void AnUnpaidPurchaseGrantsNothing()
+    {
+        EnterLobby();
+        PopupManager.Instance.OpenCachedPopup<CoinShopPopup>(DEF.CACHED_COINSHOP_POPUP_ID, x => x.Init(ShopType.NORMAL, CouponType.NONE, 0));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("CoinShopCell(Clone)") != null, 10));
+        ulong coin = User.Instance.coin.Value;
+
+        Assert.True(Engine.Click("CoinShopBuyButton"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("NoticeErrorPopup") != null, 5));
+        Engine.Run(1);
+        Assert.Equal(coin, User.Instance.coin.Value);
+    }
+
+    [Fact]
+    public void APaidPurchaseAppliesTheServersAnswer()
+    {
+        EnterLobby();
+        ulong coin = User.Instance.coin.Value;
+        ResponseBuyProduct answer = null;
+
+        Billing.Store.PayNextPurchase = true;
+        InAppManager.Instance.BuyShopItem(new InAppProductInfo { product_id = InAppHelper.MEGA_PACK, order_place = 1 }, (resp, success) => answer = resp);
+        Assert.True(Engine.RunUntil(() => answer != null, 5));
+        Assert.True(answer.addBalance > 0);
+        Assert.Equal(coin + answer.addBalance, answer.balance);
+
+        // The pack raises the class: the class-up bonus in the balance is added by the class-up popup's Collect.
+        Assert.True(answer.membershipGrade > answer.membershipInfo.oldMembershipGrade);
+        Assert.Equal(answer.balance - answer.membershipInfo.membershipUpBonusCoin, User.Instance.coin.Value);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_btnCollect") != null, 10));
+        Assert.True(Engine.Click("m_btnCollect"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("ThanksPurchasePopup") != null, 10));
+        Assert.Equal(answer.balance, User.Instance.coin.Value);
+        Assert.Equal(answer.membershipGrade, User.Instance.membershipGrade.Value);
+    }
+}
