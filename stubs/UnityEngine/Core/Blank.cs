@@ -13,6 +13,7 @@ namespace UnityEngine
         static readonly List<Component> chain = new List<Component>();
         static int made;
         internal static int Filling => chain.Count;
+        internal static JsonObject Skip;
 
         // Null references of a new component's own (not engine) fields get a child named after the field, or a blank asset;
         // arrays and lists get "counts" blank elements. A child already named after the field is used.
@@ -25,6 +26,7 @@ namespace UnityEngine
                 foreach (var f in Ser.Fields(c.GetType()))
                 {
                     if (f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
+                    if (chain.Count == 1 && Skip != null && Skip.ContainsKey(f.Name)) continue;
                     var ft = f.FieldType;
                     var et = Ser.Elem(ft);
                     if (et != null)

@@ -113,7 +113,9 @@ namespace UnityEngine
             {
                 var t = Engine.FindType(n);
                 if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogWarning($"Prefab {g.m_Name}: no component class {n}"); continue; }
+                Blank.Skip = j["fields"] as JsonObject;
                 var c = g.GetComponent(t) ?? Life.Add(g, t, j["counts"] as JsonObject);
+                Blank.Skip = null;
                 if (c != null && j["fields"] is JsonObject f) Ser.Into(c, f);
             }
             if (j["onClick"] != null || j["onValueChanged"] != null || j["events"] is JsonObject)

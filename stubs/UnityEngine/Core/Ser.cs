@@ -32,6 +32,8 @@ namespace UnityEngine
         static readonly Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
         static readonly JsonDocumentOptions docOptions = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 
+        internal static GameObject PrefabRoot;
+        static GameObject FindIn(GameObject g, string n) { if (g.m_Name == n) return g; foreach (var k in g.tr.kids) { var r = FindIn(k.go, n); if (r != null) return r; } return null; }
         internal static JsonNode Parse(string json) => JsonNode.Parse(json, null, docOptions);
 
         // Serialized instance fields, base classes first: public or [SerializeField], not readonly or [NonSerialized].
@@ -73,6 +75,8 @@ namespace UnityEngine
                 if (t == typeof(bool)) return bool.Parse(s);
                 if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(double.Parse(s, CultureInfo.InvariantCulture), t);
                 if (t.IsPrimitive) return Convert.ChangeType(decimal.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture), t, CultureInfo.InvariantCulture);
+                if ((typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject)) && e.ValueKind == JsonValueKind.String && Life.building > 0 && PrefabRoot != null)
+                { var hit = FindIn(PrefabRoot, s); if (hit != null) return t == typeof(GameObject) ? hit : (object)hit.GetComponent(t); }
                 if (typeof(Object).IsAssignableFrom(t) && e.ValueKind == JsonValueKind.String) return Resources.Load(s, t);
                 return existing;
             }
