@@ -18,7 +18,8 @@ public class HttpTest : MonoBehaviour
     /// Overwritten by the dropdown text whenever the selection changes, so this default is only the
     /// target until the first change.
     /// </summary>
-    public string url = "https://app.game-server.example/monster/blank.php";
+    // The game server this build talks to (GAME_SERVER_URL), not a fixed address.
+    public string url = Caltador.Constants.HTTP_API_INITSTUB;
     public Toggle toggle;
 
     /// <summary>

@@ -20,7 +20,7 @@ public class LcdMsg_Image : MonoBehaviour
     public Sprite[] freeloopSpriteArray;
     public Sprite CongSprite;
 
-    public Slot18 slot;
+    public Caltador.Slot.Slot18.Slot18 slot;
     bool bIdle;
     public bool bBigwin;
     public bool bIsFreeSpin;

@@ -69,6 +69,8 @@ public class LobbyTests : IDisposable
     public void ASlotItemOpensTheGameLoadingSceneWithItsKind()
     {
         LobbyScene lobby = EnterLobby();
+        lobby.lobbyViewController.GoTo("main"); // an earlier run may have left the lobby on another view
+        Engine.Step();
         LobbySlotItem item = lobby.lobbyViewController.GetLobbyView("main").GetComponentsInChildren<LobbySlotItem>().First(i => i.info.id < 1000);
         LobbySlotInfo info = (LobbySlotInfo)item.info;
 

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using JALNEDOR.Popup;
+using Caltador.InApp;
 using Caltador.Lobby;
 using Caltador.Model;
 using Caltador.Net;
@@ -42,30 +44,79 @@ namespace Caltador.Popup
             }
             m_Wheel.OnInteractable(false);
 
-            string type = (m_Info.type == DailySpinType.NORMAL) ? "normal" : "special";
-            CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeDailySpinApi(new List<string> { "daily_spin" }, "claim", type), (resp) =>
+            if (m_Info.type == DailySpinType.SPECIAL)
             {
-                if (!resp.isSuccess || resp.json == null)
+                BuySpecialSpin();
+                return;
+            }
+
+            CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeDailySpinApi(new List<string> { "daily_spin" }, "claim", "normal"), (resp) =>
+            {
+                if (!resp.isSuccess || resp.json == null || !resp.json.ContainsKey("daily_spin"))
                 {
-                    m_Wheel.OnInteractable(true);
+                    OpenNotice(NoticeType.CONNECTION);
                     return;
                 }
 
-                m_Info.dailySpinClaimInfo = DailySpinClaimInfo.ParseData(resp.json["daily_spin"]);
-                // Each wheel calls back when it stops; the result is shown once.
-                bool shown = false;
-                m_Wheel.Spin(m_Info, () =>
-                {
-                    if (shown)
-                    {
-                        return;
-                    }
-                    shown = true;
-                    m_UserInfoView.gameObject.SetActive(false);
-                    m_ResultInfoView.gameObject.SetActive(true);
-                    m_ResultInfoView.UpdateContents(m_Info);
-                });
+                SpinTo(DailySpinClaimInfo.ParseData(resp.json["daily_spin"]));
             });
+        }
+
+        /// <summary>
+        /// The special spin is a purchase: the server grants it with the spin's result, which the
+        /// wheel then shows; a refused purchase shows the payment notice.
+        /// </summary>
+        void BuySpecialSpin()
+        {
+            InAppProductInfo product = new InAppProductInfo();
+            product.product_id = m_Info.specialSpinInfo.productId;
+            product.order_place = 1;
+            product.os = "Android";
+            InAppManager.Instance.BuyShopItem(product, (resp, success) =>
+            {
+                if (!success)
+                {
+                    OpenNotice(NoticeType.PAYMENT);
+                    return;
+                }
+                if (resp.dailySpinInfo != null && resp.dailySpinInfo.dailySpinClaimInfo != null)
+                {
+                    SpinTo(resp.dailySpinInfo.dailySpinClaimInfo);
+                }
+                else
+                {
+                    Close();
+                }
+            });
+        }
+
+        void SpinTo(DailySpinClaimInfo claimInfo)
+        {
+            m_Info.dailySpinClaimInfo = claimInfo;
+            // Each wheel calls back when it stops; the result is shown once.
+            bool shown = false;
+            m_Wheel.Spin(m_Info, () =>
+            {
+                if (shown)
+                {
+                    return;
+                }
+                shown = true;
+                m_UserInfoView.gameObject.SetActive(false);
+                m_ResultInfoView.gameObject.SetActive(true);
+                m_ResultInfoView.UpdateContents(m_Info);
+            });
+        }
+
+        /// <summary>
+        /// After a failed answer the spin button is offered again once the notice is closed.
+        /// </summary>
+        void OpenNotice(NoticeType type)
+        {
+            PopupManager.Instance.OpenCachedPopup<NoticeErrorPopup>(DEF.CACHED_NOTICE_POPUP_ID, x => x.Init(type, (closeType) =>
+            {
+                m_Wheel.OnInteractable(true);
+            }));
         }
 
         public void OnClickCollect()

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using JALNEDOR.Popup;
 using Caltador.Lobby;
 using Caltador.Model;
 using Caltador.Net;
+using Caltador.Scene;
+using LitJson;
 using UnityEngine;
 
 namespace Caltador.Popup
@@ -49,18 +52,50 @@ namespace Caltador.Popup
                         m_Items[info.days - 1].Collect();
                     }
                     Singleton<User>.Instance.coin.Value = info.userCoin;
+                    ClaimDailyBonus();
                 }
             });
+        }
+
+        /// <summary>
+        /// The day's bonus the lobby offers (model.dailyBonusActive) is claimed with the stamp.
+        /// </summary>
+        void ClaimDailyBonus()
+        {
+            LobbyScene lobbyScene = Scene.Scene.runningScene.GetComponent<LobbyScene>();
+            if (lobbyScene == null || !lobbyScene.model.dailyBonusActive.Value)
+            {
+                return;
+            }
+            CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeClaimDailyBonus(), (resp) =>
+            {
+                if (!resp.isSuccess || resp.json == null)
+                {
+                    OpenNotice();
+                    return;
+                }
+                lobbyScene.model.ParseAndUpdateWithDailyBonus(resp.json);
+                Singleton<User>.Instance.coin.Value = JsonWrapper.GetULong(resp.json, "usercoin", 0);
+            });
+        }
+
+        void OpenNotice()
+        {
+            PopupManager.Instance.OpenCachedPopup<NoticeErrorPopup>(DEF.CACHED_NOTICE_POPUP_ID, x => x.Init(NoticeType.CONNECTION, (closeType) => { }));
         }
 
         void Request(string kind, Action<DailyStampInfo> onInfo)
         {
             CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeDailyStampApi(new List<string> { "daily_stamp" }, kind), (resp) =>
             {
-                if (resp.isSuccess && resp.json != null)
+                if (resp.isSuccess && resp.json != null && resp.json.ContainsKey("daily_stamp"))
                 {
                     m_Info = DailyStampInfo.ParseData(resp.json["daily_stamp"]);
                     onInfo(m_Info);
+                }
+                else
+                {
+                    OpenNotice();
                 }
             });
         }

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using LitJson;
 
 using JALNEDOR.Slot;
+using JALNEDOR.CFDebug;
 
 using Caltador.Gacha;
 using Caltador.Slot;
@@ -15,12 +18,38 @@ namespace Caltador.Scene
     /// Test scene that opens a slot machine by kind without going through the login scene,
     /// reloading the user profile first.
     /// </summary>
-    public class DevGameScene : GameScene
+    public class DevGameScene : GameScene, ISlotHandler
     {
         [SerializeField] private int m_Kind = -1;
         [SerializeField] private int m_AssetBundleName;
 
         private SlotMachine m_TempSlot;
+
+        // The grid laid out in the debug reel editor, sent as debug_syms with the next spin only.
+        private int[] m_UserDefinedSymbols;
+
+        /// <summary>
+        /// Opens the debug reel editor (Prefabs/Debug/UserDefinedPopup) for this slot; its spin button
+        /// keeps the grid for the next spin and closes it.
+        /// </summary>
+        public void OpenUserDefinedPopup()
+        {
+            var go = Instantiate(Resources.Load<GameObject>(Constants.RESOURCES_PATH_PREFABS_DEBUG + "UserDefinedPopup"), transform);
+            go.SetActive(true);
+            go.GetComponent<UserDefinedPopup>().Init(slotModel.kind, slotModel.reelColumn, slotModel.reelRow,
+                (presetIndex, symbols) => m_UserDefinedSymbols = symbols, () => Destroy(go));
+        }
+
+        public new void RequestSlotSpin(int kind, int betChansIndex, ulong lineBet, int lines, bool autoSpin, int lob, object debug, int[] userDefinedArr, Action<JsonData> callback)
+        {
+            if (m_UserDefinedSymbols != null)
+            {
+                debug = SlotDataCheatKeyType.USER_DEFINED.ToString();
+                userDefinedArr = m_UserDefinedSymbols;
+                m_UserDefinedSymbols = null;
+            }
+            base.RequestSlotSpin(kind, betChansIndex, lineBet, lines, autoSpin, lob, debug, userDefinedArr, callback);
+        }
 
         protected override void Awake()
         {
@@ -79,6 +108,20 @@ namespace Caltador.Scene
                                 }
 
                                 string tag = SlotUtil.GetAssetBundleName(m_AssetBundleName);
+                                // The tag was left unused: the slot opens here as GameLoadingScene opens it.
+                                int version = SlotDataManager.Instance.GetSlotVersion(m_AssetBundleName);
+                                JALNEDOR.AssetBundleManager.Instance.Load(SlotDataManager.Instance.GetSlotPath(m_AssetBundleName, version), tag, version, Constants.ASSETBUNDLE_DEFAULT_VARIANT, (success) =>
+                                {
+                                    var model = new CaltadorSlotModel();
+                                    model.Init(JALNEDOR.AssetBundleManager.Instance.GetAsset<SlotDataInfo>(tag, Constants.ASSETBUNDLE_SLOTDATA_NAME), User.Instance.coin.Value, 100);
+                                    model.ParseEnterData(resp.json);
+                                    CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeSlotBetChange(model.kind, model.paylineCount, model.lineBet.Value, model.betChansIndex.Value, model.lineBetIndex.Value), (betResp) =>
+                                    {
+                                        model.ParseBetData(betResp.json);
+                                        m_Parameters = new object[] { model, resp.json, betResp.json, null };
+                                        base.OnEnterScene();
+                                    });
+                                });
                             });
                         }
                         else

@@ -60,6 +60,9 @@ namespace JALNEDOR.CFDebug
             m_SavedObject.color = new Color(1f, 1f, 1f, 0f);
             m_OnSpinCallback = onSpinCallback;
             m_OnCloseCallback = onCloseCallback;
+            // The list views' item events (a delegate, not wired in the editor) reach the menu and preset handlers.
+            m_SymbolListView.onTriggerEvent = OnSymbolMenuClicked;
+            m_PresetListView.onTriggerEvent = OnPresetButtonClicked;
             m_ReelRow = reelRow;
             m_ReelColumn = reelColumn;
 

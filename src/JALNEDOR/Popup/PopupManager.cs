@@ -885,12 +885,12 @@ namespace JALNEDOR.Popup
             }
 
             // Entries waiting to load are discarded without firing their close callbacks. Only the
-            // popups already in the list get them.
+            // popups already in the list get them, unless ignoreCloseAction.
             m_popupQueue.Clear();
 
             foreach (PopupInfo info in m_popupList)
             {
-                if (info.closeAction != null)
+                if (!ignoreCloseAction && info.closeAction != null)
                 {
                     info.closeAction();
                 }

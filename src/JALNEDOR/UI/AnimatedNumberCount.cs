@@ -16,7 +16,7 @@ namespace JALNEDOR.UI
         private long m_number;
         private Tween m_tween;
 
-        public void SetNumber(long number, bool animate)
+        public void SetNumber(long number, bool animate = true)
         {
             if (m_tween != null)
             {

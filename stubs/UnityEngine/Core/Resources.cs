@@ -90,10 +90,10 @@ namespace UnityEngine
         internal static GameObject Prefab(JsonObject j, string name)
         {
             Life.building++;
-            var outer = declared;
+            var outer = declared; var outerRoot = Ser.PrefabRoot;
             declared = new HashSet<GameObject>();
             try { var g = Node(j, name, null); Blank.LinkOwners(g, declared); return g; }
-            finally { Life.building--; declared = outer; }
+            finally { Life.building--; declared = outer; Ser.PrefabRoot = outerRoot; }
         }
 
         static HashSet<GameObject> declared;
@@ -101,6 +101,7 @@ namespace UnityEngine
         static GameObject Node(JsonObject j, string name, Transform parent)
         {
             var g = new GameObject((string)j["name"] ?? name);
+            if (parent == null) Ser.PrefabRoot = g;
             declared.Add(g);
             if (parent != null) { g.tr.p = parent; parent.kids.Add(g.tr); }
             if (j["active"] is JsonValue a) g.self = (bool)a;

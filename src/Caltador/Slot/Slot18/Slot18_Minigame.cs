@@ -68,7 +68,7 @@ namespace Caltador.Slot.Slot18
         bool m_IsInit;
 
         public Transform bonusUI;
-        public SFXAudioClipInfo[] thunderSFX;
+        public JALNEDOR.SFXAudioClipInfo[] thunderSFX;
 
         [SerializeField]
         Slot18 m_Slot;

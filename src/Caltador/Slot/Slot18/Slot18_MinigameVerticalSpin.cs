@@ -64,7 +64,7 @@ namespace Caltador.Slot.Slot18
 		#region State
 		protected override IEnumerator IdleState() {
 			if (onIdle != null) {
-				onIdle();
+				onIdle.Invoke();
 			}
 
 			m_IsStop = false;
@@ -79,7 +79,7 @@ namespace Caltador.Slot.Slot18
 
 		protected override IEnumerator ReadyState() {
 			if (onReady != null) {
-				onReady();
+				onReady.Invoke();
 			}
 
 			yield return StartCoroutine(
@@ -94,7 +94,7 @@ namespace Caltador.Slot.Slot18
 
 		protected override IEnumerator StartState() {
 			if (onSpin != null) {
-				onSpin();
+				onSpin.Invoke();
 			}
 
 			int spinSubIndex = GetSubIndex(SymbolState.SPIN);
@@ -184,7 +184,7 @@ namespace Caltador.Slot.Slot18
 						symbol.SendMessage("SetSortingOrder", m_Reel.index, SendMessageOptions.DontRequireReceiver);
 
 						if (onSlowdownStart != null)
-							onSlowdownStart();
+							onSlowdownStart.Invoke();
 					}
 
 					findTargetSymbolTime += dt;
@@ -224,7 +224,7 @@ namespace Caltador.Slot.Slot18
 			}
 
 			if (onSlowdownEnd != null)
-				onSlowdownEnd();
+				onSlowdownEnd.Invoke();
 		}
 
 		protected override IEnumerator EndState()
@@ -251,7 +251,7 @@ namespace Caltador.Slot.Slot18
 			}
 
 			if (onEnd != null)
-				onEnd();
+				onEnd.Invoke();
 		}
 
 		protected override IEnumerator NudgeState()

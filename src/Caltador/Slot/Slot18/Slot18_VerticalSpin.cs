@@ -205,7 +205,7 @@ namespace Caltador.Slot.Slot18
                                             int ballRnd = UnityEngine.Random.Range(0, 11);
                                             if (ballRnd < 10)
                                             {
-                                                long bonusPay = m_Slot.model.totalBet.Value * m_Slot.BONUS_MULTIPLY_VALUES[ballRnd];
+                                                long bonusPay = (long)m_Slot.model.totalBet.Value * m_Slot.BONUS_MULTIPLY_VALUES[ballRnd];
                                                 targetSymbol.SendMessage("OnBonusText", bonusPay, SendMessageOptions.DontRequireReceiver);
                                             }
                                             else
@@ -448,7 +448,7 @@ namespace Caltador.Slot.Slot18
                                     int ballRnd = UnityEngine.Random.Range(0, 11);
                                     if (ballRnd < 10)
                                     {
-                                        long bonusPay = m_Slot.model.totalBet.Value * m_Slot.BONUS_MULTIPLY_VALUES[ballRnd];
+                                        long bonusPay = (long)m_Slot.model.totalBet.Value * m_Slot.BONUS_MULTIPLY_VALUES[ballRnd];
                                         temp.SendMessage("OnBonusText", bonusPay, SendMessageOptions.DontRequireReceiver);
                                     }
                                     else
@@ -490,7 +490,7 @@ namespace Caltador.Slot.Slot18
                             int ballRnd = UnityEngine.Random.Range(0, 11);
                             if (ballRnd < 10)
                             {
-                                long bonusPay = m_Slot.model.totalBet.Value * m_Slot.BONUS_MULTIPLY_VALUES[ballRnd];
+                                long bonusPay = (long)m_Slot.model.totalBet.Value * m_Slot.BONUS_MULTIPLY_VALUES[ballRnd];
                                 temp.SendMessage("OnBonusText", bonusPay, SendMessageOptions.DontRequireReceiver);
                             }
                             else

@@ -11,7 +11,7 @@ namespace Caltador.Slot.Slot19
     /// Reward popup shown when a wanted poster fills; the index chooses which of the four poster
     /// popups to show.
     /// </summary>
-    public class Slot19_CollectPopup : Popup
+    public class Slot19_CollectPopup : JALNEDOR.Popup.Popup
     {
         [SerializeField] private GameObject m_GoBody;
         [SerializeField] private GameObject[] m_CollectPopups;

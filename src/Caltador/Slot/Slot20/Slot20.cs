@@ -136,10 +136,10 @@ namespace Caltador.Slot.Slot20
 
 		void AddPopups()
 		{
-			PopupManager.Instance.AddPopupCache<Slot20_IntroPopup>(POPUP_INTRO, PopupOptions.New(model.assetBundleName, POPUP_INTRO), true);
-			PopupManager.Instance.AddPopupCache<Slot20_SlotWinPopup>(POPUP_SLOTWIN, PopupOptions.New(model.assetBundleName, POPUP_SLOTWIN), true);
-			PopupManager.Instance.AddPopupCache<Slot20_FreespinPopup>(POPUP_FREESPIN, PopupOptions.New(model.assetBundleName, POPUP_FREESPIN), true);
-			PopupManager.Instance.AddPopupCache<PayTable>(POPUP_PAYTABLE, PopupOptions.New(model.assetBundleName, POPUP_PAYTABLE), true);
+			PopupManager.Instance.AddPopupCache<Slot20_IntroPopup>(POPUP_INTRO, PopupOptions.New(model.assetBundleName, fileName: POPUP_INTRO), true);
+			PopupManager.Instance.AddPopupCache<Slot20_SlotWinPopup>(POPUP_SLOTWIN, PopupOptions.New(model.assetBundleName, fileName: POPUP_SLOTWIN), true);
+			PopupManager.Instance.AddPopupCache<Slot20_FreespinPopup>(POPUP_FREESPIN, PopupOptions.New(model.assetBundleName, fileName: POPUP_FREESPIN), true);
+			PopupManager.Instance.AddPopupCache<PayTable>(POPUP_PAYTABLE, PopupOptions.New(model.assetBundleName, fileName: POPUP_PAYTABLE), true);
 		}
 
 		void RemovePopups()
@@ -367,7 +367,7 @@ namespace Caltador.Slot.Slot20
 				}
 			}
 			
-			var totalWinCoin = winCoinsType == WinCoinsType.TOTAL ?
+			var totalWinCoin = winCoinsType == ResultWincoinsType.ALL ?
 				spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 			
 			
@@ -729,9 +729,9 @@ namespace Caltador.Slot.Slot20
 				
 				ulong winCoins = 0;
 				ulong oriWinCoins = 0;
-				if (multiplyType == MultiplyType.REWARD_VALUE)
+				if (multiplyType == ResultMultiplyAnimationType.NONE)
 				{
-					winCoins = winCoinsType == WinCoinsType.TOTAL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+					winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 					oriWinCoins = winCoins;
 
 					if (model.isFreeSpin.Value)
@@ -745,16 +745,16 @@ namespace Caltador.Slot.Slot20
 				}
 				else
 				{
-					winCoins = winCoinsType == WinCoinsType.TOTAL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+					winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
 					oriWinCoins = winCoins;
 					if (model.isFreeSpin.Value)
 					{
-						var spinWinCoins = winCoinsType == WinCoinsType.TOTAL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+						var spinWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 						winCoins = model.totalFreespinWinCoin.Value - spinWinCoins + winCoins;
 					}
 					else if (keepWinCoinWhileRespin && model.isRespin)
 					{
-						var spinWinCoins = winCoinsType == WinCoinsType.TOTAL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+						var spinWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 						winCoins = model.totalRespinWinCoin.Value - spinWinCoins + winCoins;
 					}
 				}
@@ -980,7 +980,7 @@ namespace Caltador.Slot.Slot20
 		{
 			// Converts a flat cell index into per-reel row lists. The list returned must have one
 			// entry per reel.
-			var list = pos.ConvertPosition(model.reelColumn, model.reelRow);
+			var list = Utils.ConvertPosition(pos, model.reelColumn, model.reelRow);
 			for (var i = 0; i < reelController.GetCount(); ++i)
 			{
 				var reel = reelController.GetReel(i);
@@ -996,7 +996,7 @@ namespace Caltador.Slot.Slot20
 		
 		void SetSymbolInPos(int pos, int symbolID)
 		{
-			var list = pos.ConvertPosition(model.reelColumn, model.reelRow);
+			var list = Utils.ConvertPosition(pos, model.reelColumn, model.reelRow);
 			for (var i = 0; i < reelController.GetCount(); ++i)
 			{
 				var reel = reelController.GetReel(i);
@@ -1013,7 +1013,7 @@ namespace Caltador.Slot.Slot20
 		List<int> GetSymbolInPos(int pos)
 		{
 			var symbolInPos = new List<int>();
-			var list = pos.ConvertPosition(model.reelColumn, model.reelRow);
+			var list = Utils.ConvertPosition(pos, model.reelColumn, model.reelRow);
 			for (var i = 0; i < reelController.GetCount(); ++i)
 			{
 				var reel = reelController.GetReel(i);

@@ -71,7 +71,7 @@ namespace Caltador.Slot.Slot20
         {
             if (onSpin != null)
             {
-                onSpin();
+                onSpin.Invoke();
             }
 
             // Only a full spin drops the old symbols out and destroys them; a cascade keeps them
@@ -114,7 +114,7 @@ namespace Caltador.Slot.Slot20
 
             if (onSlowdownEnd != null)
             {
-                onSlowdownEnd();
+                onSlowdownEnd.Invoke();
             }
 
             m_SpinState = SpinState.EndState;
@@ -126,7 +126,7 @@ namespace Caltador.Slot.Slot20
             
             if (onEnd != null)
             {
-                onEnd();
+                onEnd.Invoke();
             }
 
             m_SpinState = SpinState.IdleState;

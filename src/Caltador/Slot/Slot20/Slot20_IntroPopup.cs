@@ -9,7 +9,7 @@ namespace Caltador.Slot.Slot20
     /// Plays the intro animation on open and closes itself after three seconds, then runs the
     /// optional callback.
     /// </summary>
-    public class Slot20_IntroPopup : Popup
+    public class Slot20_IntroPopup : JALNEDOR.Popup.Popup
     {
         [SerializeField]
         private Animator      m_Anim;

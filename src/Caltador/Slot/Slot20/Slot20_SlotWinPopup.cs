@@ -13,7 +13,7 @@ namespace Caltador.Slot.Slot20
     /// Big-win popup: steps through win-type animations up to the given type while the coin text
     /// counts up to the total; skip jumps to the final amount.
     /// </summary>
-    public class Slot20_SlotWinPopup : Popup
+    public class Slot20_SlotWinPopup : JALNEDOR.Popup.Popup
     {
         /// <summary>
         /// Per-win-type timings and sound; winTypeDpInfo is indexed by (int)winType - 1, so entries

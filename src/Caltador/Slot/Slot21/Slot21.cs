@@ -436,7 +436,7 @@ namespace Caltador.Slot.Slot21
                 yield return StartCoroutine(CreateStickySymbol());
             }
 
-            ulong totalWinCoin = winCoinsType == ResultWinCoinType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+            ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
             yield return StartCoroutine(HitSymbolsAndDrawPaylinesCoroutine(spinData));
 
@@ -520,9 +520,9 @@ namespace Caltador.Slot.Slot21
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
 
-            if (multiplyType == ResultMultiplyType.OFF)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
                 oriWinCoins = winCoins;
 
@@ -540,13 +540,13 @@ namespace Caltador.Slot.Slot21
             }
             else
             {
-                winCoins = winCoinsType == ResultWinCoinType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+                winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
 
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value == true)
                 {
-                    ulong temp = winCoinsType == ResultWinCoinType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong temp = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     // With multipliers on, the multiplied amount for this spin is swapped for the
                     // unmultiplied one inside the running total; e.g. a running total of 500, a
                     // multiplied 120 and an unmultiplied 40 gives 420.
@@ -554,7 +554,7 @@ namespace Caltador.Slot.Slot21
                 }
                 else if (keepWinCoinWhileRespin == true && model.isRespin == true)
                 {
-                    ulong temp = winCoinsType == ResultWinCoinType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+                    ulong temp = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     winCoins = (model.totalRespinWinCoin.Value - temp) + winCoins;
                 }
             }

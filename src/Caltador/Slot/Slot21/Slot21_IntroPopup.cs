@@ -11,7 +11,7 @@ namespace Caltador.Slot.Slot21
     /// <summary>
     /// Plays the title animation for a fixed 4 seconds, then closes on its own.
     /// </summary>
-    public class Slot21_IntroPopup : Popup
+    public class Slot21_IntroPopup : JALNEDOR.Popup.Popup
     {
         [SerializeField]
         private SkeletonAnimation m_Anim;

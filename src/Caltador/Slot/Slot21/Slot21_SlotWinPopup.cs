@@ -15,7 +15,7 @@ namespace Caltador.Slot.Slot21
     /// Big-win celebration that steps up through every win tier up to the one won, while the payout
     /// counts up.
     /// </summary>
-    public class Slot21_SlotWinPopup : Popup
+    public class Slot21_SlotWinPopup : JALNEDOR.Popup.Popup
     {
         [Serializable]
         public class WinTypeDpInfo

@@ -8,7 +8,7 @@ namespace Caltador.Slot.Slot22
     /// <summary>
     /// Short opening animation that closes itself after 2.5 s.
     /// </summary>
-    public class Slot22_IntroPopup : Popup
+    public class Slot22_IntroPopup : JALNEDOR.Popup.Popup
     {
         private const string POPUP_END = "End";
 

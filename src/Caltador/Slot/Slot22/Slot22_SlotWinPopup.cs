@@ -12,7 +12,7 @@ namespace Caltador.Slot.Slot22
     /// Big-win popup that counts the coins up and steps through every win tier up to the current
     /// one. Skip jumps straight to the final tier and amount.
     /// </summary>
-    public class Slot22_SlotWinPopup : Popup
+    public class Slot22_SlotWinPopup : JALNEDOR.Popup.Popup
     {
         [Serializable]
         public class WinTypeDpInfo

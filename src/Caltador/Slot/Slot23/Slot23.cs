@@ -159,10 +159,10 @@ namespace Caltador.Slot.Slot23 {
 
 		private void AddPopup ()
 		{
-			PopupManager.Instance.AddPopupCache<Slot23_IntroPopup> (POPUP_INTRO, PopupOptions.New (model.assetBundleName, POPUP_INTRO), true);
-			PopupManager.Instance.AddPopupCache<Slot23_SlotWinPopup> (POPUP_SLOTWIN, PopupOptions.New (model.assetBundleName, POPUP_SLOTWIN), true);
-			PopupManager.Instance.AddPopupCache<PayTable> (POPUP_PAYTABLE, PopupOptions.New (model.assetBundleName, POPUP_PAYTABLE), true);
-			PopupManager.Instance.AddPopupCache<Slot23_FreeSpinPopup> (POPUP_FREESPIN, PopupOptions.New (model.assetBundleName, POPUP_FREESPIN), true);
+			PopupManager.Instance.AddPopupCache<Slot23_IntroPopup> (POPUP_INTRO, PopupOptions.New (model.assetBundleName, fileName: POPUP_INTRO), true);
+			PopupManager.Instance.AddPopupCache<Slot23_SlotWinPopup> (POPUP_SLOTWIN, PopupOptions.New (model.assetBundleName, fileName: POPUP_SLOTWIN), true);
+			PopupManager.Instance.AddPopupCache<PayTable> (POPUP_PAYTABLE, PopupOptions.New (model.assetBundleName, fileName: POPUP_PAYTABLE), true);
+			PopupManager.Instance.AddPopupCache<Slot23_FreeSpinPopup> (POPUP_FREESPIN, PopupOptions.New (model.assetBundleName, fileName: POPUP_FREESPIN), true);
 			PopupManager.Instance.AddPopupCache<Slot23_ChoicePopup> (POPUP_CHOICE, PopupOptions.New (model.assetBundleName, POPUP_CHOICE, string.Empty, 0.9f), true);
 		}
 
@@ -307,7 +307,7 @@ namespace Caltador.Slot.Slot23 {
 			}
 
 			List<List<int>> data = hitSymbolsAllType == ResultHitSymbolsAllType.PAYLINES ? spinData.hitReelIndexListExceptNotExistLine : spinData.hitReelIndexList;
-			ulong totalWinCoin = winCoinsType == WinCoinsType.NOT_MODIFIED ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+			ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 
 			if(bClone && data != null)
 			{
@@ -417,7 +417,7 @@ namespace Caltador.Slot.Slot23 {
 					yield return StartCoroutine(SpinState());
 					m_CurrentSpinResult = model.spinResult.Value;
 					SpinResult spinData2 = model.spinResult.Value;
-					ulong totalWinCoin2 = winCoinsType == WinCoinsType.NOT_MODIFIED ? spinData2.totalWinCoin : spinData2.totalWinCoinExceptNotExistLine;
+					ulong totalWinCoin2 = winCoinsType == ResultWincoinsType.ALL ? spinData2.totalWinCoin : spinData2.totalWinCoinExceptNotExistLine;
 					if( IsBigWin ( totalWinCoin2) ) {
 						yield return StartCoroutine ( OpenBigwinPopup ( totalWinCoin2 ) ); // 빅윈 팝업
 
@@ -470,7 +470,7 @@ namespace Caltador.Slot.Slot23 {
 
 		protected override IEnumerator HitSymbolsAndDrawPaylinesCoroutine ( SpinResult spinData )
 		{
-			if ( hitSymbolsAllType == ResultHitSymbolsAllType.NOT ) {
+			if ( hitSymbolsAllType == ResultHitSymbolsAllType.NONE ) {
 				yield break;
 			}
 
@@ -482,8 +482,8 @@ namespace Caltador.Slot.Slot23 {
 
 			ulong winCoins = 0;
 			ulong oriWinCoins = 0;
-			if ( multiplyType == MultiplyType.ADD_WIN ) {
-				winCoins = winCoinsType == WinCoinsType.NOT_MODIFIED ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+			if ( multiplyType == ResultMultiplyAnimationType.NONE ) {
+				winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 				oriWinCoins = winCoins;
 
 				if ( model.isFreeSpin.Value ) {
@@ -498,16 +498,16 @@ namespace Caltador.Slot.Slot23 {
 				}
 			}
 			else {
-				winCoins = winCoinsType == WinCoinsType.NOT_MODIFIED ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+				winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
 				oriWinCoins = winCoins;
 
 				if ( model.isFreeSpin.Value ) {
-					ulong temp = winCoinsType == WinCoinsType.NOT_MODIFIED ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+					ulong temp = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 					winCoins = model.totalFreespinWinCoin.Value - temp + winCoins;
 				}
 				else {
 					if (keepWinCoinWhileRespin && model.isRespin) {
-						ulong temp = winCoinsType == WinCoinsType.NOT_MODIFIED ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+						ulong temp = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 						winCoins = model.totalRespinWinCoin.Value - temp + winCoins;
 					}
 				}

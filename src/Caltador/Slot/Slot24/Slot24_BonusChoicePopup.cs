@@ -10,7 +10,7 @@ using Caltador.Lobby;
 namespace Caltador.Slot.Slot24
 {
 	// xx: 2차 보너스 - 1차 메인 보너스 끝난 후 뜨는 팝업
-	public class Slot24_BonusChoicePopup : Popup
+	public class Slot24_BonusChoicePopup : JALNEDOR.Popup.Popup
 	{
 		[SerializeField] CanvasGroup[] m_Bg = null;
 		[SerializeField] GameObject m_IntroPanel = null;

@@ -10,7 +10,7 @@ using Caltador.Lobby;
 namespace Caltador.Slot.Slot24
 {
 	// xx: 2차 보너스 진행 상황이 표시되는 Info 팝업
-	public class Slot24_BonusMapPopup : Popup
+	public class Slot24_BonusMapPopup : JALNEDOR.Popup.Popup
 	{
 		[SerializeField] GameObject m_Body = null;
 		[SerializeField] Slot24_BonusMapMarker[] m_Markers = null;

@@ -9,7 +9,7 @@ using DG.Tweening;
 
 namespace Caltador.Slot.Slot26
 {
-    public class Slot26_SlotWinPopup : Popup
+    public class Slot26_SlotWinPopup : JALNEDOR.Popup.Popup
     {
 		/// <summary>
 		/// Timings and sound for one win tier. The array is indexed by (int)WinType - 1.

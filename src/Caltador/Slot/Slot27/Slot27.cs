@@ -129,11 +129,11 @@ namespace Caltador.Slot.Slot27
 		/// </summary>
 		private void AddPopups()
 		{
-			PopupManager.Instance.AddPopupCache<Slot27_FreespinsPopup>(SLOT_FREESPINS_POPUP_ID, PopupOptions.New(model.assetBundleName, SLOT_FREESPINS_POPUP_ID));
-			PopupManager.Instance.AddPopupCache<Slot27_FreeSpinsResultPopup>(SLOT_FREESPINSRESULT_POPUP_ID, PopupOptions.New(model.assetBundleName, SLOT_FREESPINSRESULT_POPUP_ID));
-			PopupManager.Instance.AddPopupCache<Slot27_JackpotPopup>(SLOT_JACKPOT_POPUP_ID, PopupOptions.New(model.assetBundleName, SLOT_JACKPOT_POPUP_ID));
-			PopupManager.Instance.AddPopupCache<Slot27_IntroPopup>(SLOT_INTRO_POPUP_ID, PopupOptions.New(model.assetBundleName, SLOT_INTRO_POPUP_ID));
-			PopupManager.Instance.AddPopupCache<PayTable>(SLOT_PAYTABLE_ID, PopupOptions.New(model.assetBundleName, SLOT_PAYTABLE_ID));
+			PopupManager.Instance.AddPopupCache<Slot27_FreespinsPopup>(SLOT_FREESPINS_POPUP_ID, PopupOptions.New(model.assetBundleName, fileName: SLOT_FREESPINS_POPUP_ID));
+			PopupManager.Instance.AddPopupCache<Slot27_FreeSpinsResultPopup>(SLOT_FREESPINSRESULT_POPUP_ID, PopupOptions.New(model.assetBundleName, fileName: SLOT_FREESPINSRESULT_POPUP_ID));
+			PopupManager.Instance.AddPopupCache<Slot27_JackpotPopup>(SLOT_JACKPOT_POPUP_ID, PopupOptions.New(model.assetBundleName, fileName: SLOT_JACKPOT_POPUP_ID));
+			PopupManager.Instance.AddPopupCache<Slot27_IntroPopup>(SLOT_INTRO_POPUP_ID, PopupOptions.New(model.assetBundleName, fileName: SLOT_INTRO_POPUP_ID));
+			PopupManager.Instance.AddPopupCache<PayTable>(SLOT_PAYTABLE_ID, PopupOptions.New(model.assetBundleName, fileName: SLOT_PAYTABLE_ID));
 		}
 
 		/// <summary>
@@ -630,7 +630,7 @@ namespace Caltador.Slot.Slot27
 				}
 			}
 
-			ulong totalWinCoin = winCoinsType == ResultWinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+			ulong totalWinCoin = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 			totalWinCoin += scatterWinPay;
 
 			_isBigwin = IsBigWin(totalWinCoin);
@@ -821,9 +821,9 @@ namespace Caltador.Slot.Slot27
 			ulong winCoins = 0;
 			ulong oriWinCoins = 0;
 
-			if(multiplyType == ResultMultiplyType.BEFORE)
+			if(multiplyType == ResultMultiplyAnimationType.NONE)
 			{
-				winCoins = winCoinsType == ResultWinCoinsType.BASIC ? spinData.totalEarnCoin : spinData.totalWinCoinExceptNotExistLine;
+				winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalEarnCoin : spinData.totalWinCoinExceptNotExistLine;
 				oriWinCoins = winCoins;
 
 				if(model.isFreeSpin.Value)
@@ -839,17 +839,17 @@ namespace Caltador.Slot.Slot27
 			}
 			else
 			{
-				winCoins = winCoinsType == ResultWinCoinsType.BASIC ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
+				winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
 				oriWinCoins = winCoins;
 
 				if(model.isFreeSpin.Value)
 				{
-					ulong totalWinCoins = winCoinsType == ResultWinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+					ulong totalWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 					winCoins = model.totalFreespinWinCoin.Value - totalWinCoins + winCoins;
 				}
 				else if(keepWinCoinWhileRespin && model.isRespin)
 				{
-					ulong totalWinCoins = winCoinsType == ResultWinCoinsType.BASIC ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
+					ulong totalWinCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
 					winCoins = model.totalRespinWinCoin.Value - totalWinCoins + winCoins;
 				}
 			}
@@ -2036,7 +2036,7 @@ namespace Caltador.Slot.Slot27
 			SpinResult spinData = model.spinResult.Value;
 
 			ulong winCoins = 0;
-			winCoins = winCoinsType == ResultWinCoinsType.BASIC ? spinData.totalEarnCoin : spinData.totalWinCoinExceptNotExistLine;
+			winCoins = winCoinsType == ResultWincoinsType.ALL ? spinData.totalEarnCoin : spinData.totalWinCoinExceptNotExistLine;
 
 			// In free spins, the line win is taken from the running free-spin total less this
 			// spin's non-line earnings, so the counter continues from the session total.

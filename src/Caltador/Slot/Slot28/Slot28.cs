@@ -746,12 +746,12 @@ namespace Caltador.Slot.Slot28
         {
             PrepareSkipHitAllSymbols();
 
-            if (hitSymbolsAllType == ResultHitSymbolsAllType.DI_NOT)
+            if (hitSymbolsAllType == ResultHitSymbolsAllType.NONE)
             {
                 yield break;
             }
 
-            bool bBigWin = IsBigWin(winCoinsType == ResultWinCoinsType.DI ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine);
+            bool bBigWin = IsBigWin(winCoinsType == ResultWincoinsType.ALL ? spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine);
 
             SetWinDuration();
 
@@ -770,9 +770,9 @@ namespace Caltador.Slot.Slot28
 
             ulong winCoins = 0;
             ulong oriWinCoins = 0;
-            if (multiplyType == ResultCoinMultiplyType.MULT_TOTAL)
+            if (multiplyType == ResultMultiplyAnimationType.NONE)
             {
-                winCoins = winCoinsType == ResultWinCoinsType.DI ?
+                winCoins = winCoinsType == ResultWincoinsType.ALL ?
                     spinData.totalEarnCoin : spinData.totalWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
@@ -790,13 +790,13 @@ namespace Caltador.Slot.Slot28
             }
             else 
             {
-                winCoins = winCoinsType == ResultWinCoinsType.DI ?
+                winCoins = winCoinsType == ResultWincoinsType.ALL ?
                     spinData.totalOriWinCoin : spinData.totalOriWinCoinExceptNotExistLine;
                 oriWinCoins = winCoins;
 
                 if (model.isFreeSpin.Value)
                 {
-                    var oriEarnCoins = winCoinsType == ResultWinCoinsType.DI ?
+                    var oriEarnCoins = winCoinsType == ResultWincoinsType.ALL ?
                         spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     // Same idea without the multiplier: the free-spin total minus this spin's
                     // multiplied win, plus the unmultiplied win.
@@ -804,7 +804,7 @@ namespace Caltador.Slot.Slot28
                 }
                 else if (keepWinCoinWhileRespin && model.isRespin)
                 {
-                    var oriEarnCoins = winCoinsType == ResultWinCoinsType.DI ?
+                    var oriEarnCoins = winCoinsType == ResultWincoinsType.ALL ?
                         spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                     winCoins = model.totalRespinWinCoin.Value - oriEarnCoins + winCoins;
                 }
@@ -933,7 +933,7 @@ namespace Caltador.Slot.Slot28
             {
                 yield return StartCoroutine(HitSymbolsAndDrawPaylinesCoroutine(spinData));
 
-                var totalWinCoin = winCoinsType == ResultWinCoinsType.DI ?
+                var totalWinCoin = winCoinsType == ResultWincoinsType.ALL ?
                     spinData.totalWinCoin : spinData.totalWinCoinExceptNotExistLine;
                 
                 if (IsBigWin(totalWinCoin))

@@ -176,7 +176,7 @@ namespace Caltador.Slot.Slot28
 			{
 				0, 0, 1, 1, 2, 2, 3, 3
 			};
-			list.Shuffle();
+			Caltador.Util.Utils.ShuffleList(list);
 			int num = UnityEngine.Random.Range(1, 6);
 			for (int i = 0; i < num; i++)
 			{
@@ -188,7 +188,7 @@ namespace Caltador.Slot.Slot28
 				}
 				list.RemoveAt(0);
 			}
-			list.Shuffle();
+			Caltador.Util.Utils.ShuffleList(list);
 			// Appended after the shuffle so the last pick always completes the winning set.
 			list.Add(jackpotType);
 			for (int j = 0; j < list.Count; j++)

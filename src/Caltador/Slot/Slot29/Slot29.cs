@@ -218,10 +218,10 @@ namespace Caltador.Slot.Slot29
         {
             base.OnSlotMachineEnter();
             this.activeFreespinHudAfterPopup = true;
-            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_FreespinsPopup>("FreespinsPopup", PopupOptions.New(model.assetBundleName, "FreespinsPopup"));
-            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_ExtraFreespinsPopup>("ExtraFreespinsPopup", PopupOptions.New(model.assetBundleName, "ExtraFreespinsPopup"));
-            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_FreespinsResultPopup>("FreespinsResultPopup", PopupOptions.New(model.assetBundleName, "FreespinsResultPopup"));
-            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_SlotWinPopup>("Slot29_SlotWinPopup", PopupOptions.New(model.assetBundleName, "Slot29_SlotWinPopup"));
+            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_FreespinsPopup>("FreespinsPopup", PopupOptions.New(model.assetBundleName, fileName: "FreespinsPopup"));
+            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_ExtraFreespinsPopup>("ExtraFreespinsPopup", PopupOptions.New(model.assetBundleName, fileName: "ExtraFreespinsPopup"));
+            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_FreespinsResultPopup>("FreespinsResultPopup", PopupOptions.New(model.assetBundleName, fileName: "FreespinsResultPopup"));
+            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot29_SlotWinPopup>("Slot29_SlotWinPopup", PopupOptions.New(model.assetBundleName, fileName: "Slot29_SlotWinPopup"));
 
             bExistsLastFreeSpin = false;
              
@@ -955,7 +955,7 @@ namespace Caltador.Slot.Slot29
                 RemoveAllStickySymbols();
             }
 
-            UInt64 totalWinCoin = winCoinsType == SlotMachine.WinCoinsType.WIN_COINS_ADD_NOT_ACTIVATED_LINES
+            UInt64 totalWinCoin = winCoinsType == SlotMachine.ResultWincoinsType.ALL
                 ? spinData.totalWinCoin
                 : spinData.totalWinCoinExceptNotExistLine;
 
@@ -1061,14 +1061,14 @@ namespace Caltador.Slot.Slot29
         {
             yield return StartCoroutine(base.OpenBigwinPopup(coins));
 
-            WinType winType = WinType.BigWin;
+            WinType winType = WinType.BIGWIN;
             if (coins >= model.totalBet.Value * 100)
             {
-                winType = WinType.EpicWin;
+                winType = WinType.EPIKWIN;
             }
             else if (coins >= model.totalBet.Value * 30 && coins < model.totalBet.Value * 100)
             {
-                winType = WinType.MegaWin;
+                winType = WinType.MEGAWIN;
             }
 
             // BGM is paused for the popup and resumed only after its callback fires.
@@ -1100,7 +1100,7 @@ namespace Caltador.Slot.Slot29
                 return;
             }
 
-            if (loopHitSymbolsAndPaylines == LoopHitSymbolsAndPaylinesType.ON)
+            if (loopHitSymbolsAndPaylines != ResultHitSymbolsLoopType.NONE)
             {
                 if ((model.isRespinTrigger == false && (model.spinResult.Value.hitReelIndexList != null &&
                                                         (model.isFreeSpinStart.Value == false &&

@@ -3,6 +3,7 @@ using DG.Tweening;
 using System;
 using System.Collections;
 using UnityEngine.UI;
+using JALNEDOR;
 using JALNEDOR.Sound;
 using JALNEDOR.UI;
 using Spine.Unity;
@@ -151,9 +152,9 @@ namespace Caltador.Slot.Slot29{
             // The final body scale depends on the tier: 1.1 by default, 1.2 for MegaWin, 1.3 for
             // EpicWin. OnClickSkip uses the same values.
             float scaleValue = 1.1f;
-            if(m_WinType == WinType.MegaWin) {
+            if(m_WinType == WinType.MEGAWIN) {
                 scaleValue = 1.2f;
-            }else if(m_WinType == WinType.EpicWin) {
+            }else if(m_WinType == WinType.EPIKWIN) {
                 scaleValue = 1.3f;
             }
 
@@ -209,9 +210,9 @@ namespace Caltador.Slot.Slot29{
             m_PopupScaleTween.Kill(false);
 
             float scale = 1.1f;
-            if(m_WinType == WinType.MegaWin) {
+            if(m_WinType == WinType.MEGAWIN) {
                 scale = 1.2f;
-            }else if(m_WinType == WinType.EpicWin) {
+            }else if(m_WinType == WinType.EPIKWIN) {
                 scale = 1.3f;
             }
 

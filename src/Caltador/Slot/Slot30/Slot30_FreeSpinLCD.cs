@@ -7,7 +7,6 @@ using JALNEDOR;
 using JALNEDOR.Sound;
 using JALNEDOR.UI;
 
-using Debug = GameDebug;
 using UnityEngine.UI;
 using Caltador.Scene;
 using UnityEngine.Events;

@@ -60,7 +60,7 @@ namespace Caltador.Slot.Slot30
 
         protected override IEnumerator IdleState()
         {
-            if (this.onIdle != null) this.onIdle();
+            if (this.onIdle != null) this.onIdle.Invoke();
             m_IsStop = false;
 
             while (m_SpinState == SpinState.IdleState)
@@ -75,7 +75,7 @@ namespace Caltador.Slot.Slot30
 
         protected override IEnumerator ReadyState()
         {
-            if (this.onReady != null) this.onReady();
+            if (this.onReady != null) this.onReady.Invoke();
             yield return StartCoroutine(MoveSymbolsRelativeCoroutine(m_GlobalDir == -1 ? m_ReadySpinRelativePosY : m_ReadySpinRelativePosY * -1f, m_ReadySpinDuration, m_ReadySpinCurve));
 
             m_SpinState = SpinState.StartState;
@@ -83,7 +83,7 @@ namespace Caltador.Slot.Slot30
 
         protected override IEnumerator StartState()
         {
-            if (this.onSpin != null) this.onSpin();
+            if (this.onSpin != null) this.onSpin.Invoke();
             // Bonus reels always use sub index 1.
             int spinSubIndex = m_IsBonusReel ? 1 : GetSubIndex(SymbolState.SPIN);
             float spinSpeed = CalcSpinSpeed(m_GlobalDir);
@@ -156,7 +156,7 @@ namespace Caltador.Slot.Slot30
                         targetSymbol = m_Reel.SetSymbolIncludeExtraSymbolsWithReelStripsIndex(toBelowId, m_Reel.GetReelStripsCurrentIndex());
                         targetSymbolOriginDist = CalcDist(targetSymbol.transform.localPosition);
 
-                        if (this.onSlowdownStart != null) this.onSlowdownStart();
+                        if (this.onSlowdownStart != null) this.onSlowdownStart.Invoke();
                     }
 
                     findTargetSymbolTime += dt;
@@ -191,7 +191,7 @@ namespace Caltador.Slot.Slot30
                 yield return null;
             }
 
-            if (this.onSlowdownEnd != null) this.onSlowdownEnd();
+            if (this.onSlowdownEnd != null) this.onSlowdownEnd.Invoke();
 
             for (int i = 0; i < m_Reel.SymbolListCount; i++)
             {
@@ -225,7 +225,7 @@ namespace Caltador.Slot.Slot30
 
             // Called after the next state is set, so listeners already see NudgeState or
             // IdleState.
-            if (this.onEnd != null) this.onEnd();
+            if (this.onEnd != null) this.onEnd.Invoke();
 
             int endSubIndex = m_IsBonusReel ? 1 : GetSubIndex(SymbolState.SPIN_STOP);
             for (int i = 0; i < m_Reel.activeSymbolCount; i++)

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Caltador;
+using Caltador.Gacha;
+using Caltador.Net;
+using Caltador.Scene;
+using JALNEDOR;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class DevTests
+{
+    // DevGameScene (its view gives it slot 1000) logs a new guest in and enters its slot, ready to spin.
+    internal static DevGameScene EnterSlot(string deviceId)
+    {
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = deviceId;
+        Engine.LoadScene("DevGameScene");
+        Assert.True(Engine.RunUntil(() => Scene.runningScene is DevGameScene s && s.slot != null, 20));
+        return (DevGameScene)Scene.runningScene;
+    }
+
+    // Presses spin once the slot takes it and gives the spin answer.
+    internal static JsonData Spin()
+    {
+        JsonData answer = null;
+        var owner = new object();
+        CFHTTPManager.Instance.AddListener(owner, "spin", r => answer = r.json);
+        // The button takes a press once the slot has settled after entering.
+        Assert.True(Engine.RunUntil(() => Engine.Click("SpinButton") && Engine.RunUntil(() => answer != null, 2), 30));
+        CFHTTPManager.Instance.RemoveListener(owner, "spin");
+        return answer;
+    }
+
+    // The debug reel editor's preset 0 for slot 1000, taken into the next spin by its spin button.
+    internal static void ForceNextGrid(int[] grid)
+    {
+        FileIO.WriteStringToFile(Serializer.ObjectToStringSerialize(new Dictionary<int, int[]> { { 0, grid } }), "UserDefineDebug_1000.sav");
+        Assert.True(Engine.Click("UserDefinedButton"));
+        Engine.Step();
+        Assert.True(Engine.Click("m_SpinButton"));
+    }
+
+    [Fact]
+    public void DevGameSceneEntersItsSlotAndSpins()
+    {
+        Assert.Equal(1000, EnterSlot("dev-game").slotModel.kind);
+        Assert.Equal(1000, (int)Spin()["kind"]);
+    }
+
+    [Fact]
+    public void DevGachaSceneOpensItsGacha()
+    {
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = "dev-gacha";
+        Engine.LoadScene("DevGachaScene");
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<BaseGacha>() != null, 20));
+        Assert.Equal(1, ((GachaScene)Scene.runningScene).gachaModel.kind);
+    }
+
+    [Fact]
+    public void TheEditorsPresetForcesTheNextSpinsGrid()
+    {
+        EnterSlot("dev-editor");
+        var grid = new[] { 1, 2, 3, 4, 5, 6, 7, 8, 1, 2, 3, 4, 5, 6, 7 };
+        ForceNextGrid(grid);
+        Assert.Equal(grid, JsonMapper.ToObject<int[]>(Spin()["syms"].ToJson()));
+    }
+
+    [Fact]
+    public void HttpTestReportsItsThreeFigures()
+    {
+        Engine.Reset();
+        Engine.LoadScene("HttpTest");
+        Engine.Step();
+        var log = GameObject.Find("logText").GetComponent<UnityEngine.UI.Text>();
+        foreach (bool bestHttp in new[] { false, true })
+        {
+            GameObject.Find("toggle").GetComponent<UnityEngine.UI.Toggle>().isOn = bestHttp;
+            log.text = "";
+            Assert.True(Engine.Click("startButton"));
+            Assert.True(Engine.RunUntil(() => log.text.Contains("average"), 20));
+            Assert.Matches(new Regex(@"count : 10\s+min ms : \d+\s+max ms : \d+\s+average ms : [\d.]+"), log.text);
+        }
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using System.Linq;
+using Caltador;
+using Caltador.Lobby;
+using Caltador.Platform;
+using Caltador.Popup;
+using Caltador.Scene;
+using JALNEDOR.Popup;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RewardsTests : IDisposable
+{
+    public void Dispose()
+    {
+        Settings.LastLogin = 0;
+    }
+
+    // A new guest each test (a device of its own), in the lobby with the welcome and launch popups closed.
+    static LobbyScene EnterLobby()
+    {
+        if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Server.Start().Url);
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = "rewards-" + Guid.NewGuid().ToString("N");
+        User.Instance.userID.Value = "0";
+        User.Instance.fbUser.Value = null;
+        Engine.LoadScene("LoginScene");
+        Engine.Step();
+        Assert.True(Engine.Click("m_btnGuest"));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
+        Engine.Run(2);
+        Assert.True(Engine.Click("CollectButton"));
+        for (int i = 0; i < 6; i++)
+        {
+            Engine.Run(1);
+            Engine.Click("m_btnClose");
+        }
+        return (LobbyScene)Caltador.Scene.Scene.runningScene;
+    }
+
+    static ulong Coins => User.Instance.coin.Value;
+
+    static bool Open<T>() where T : JALNEDOR.Popup.Popup => PopupManager.Instance.GetPopup<T>() != null;
+
+    // The text of a Text named child under the first active object named parent.
+    static string Text(string parent, string child) =>
+        GameObject.Find(parent).GetComponentsInChildren<Text>(true).First(t => t.name == child).text;
+
+    [Fact]
+    public void TheTimeBonusClaimsItsCoinsAndCountsDownAgain()
+    {
+        LobbyScene lobby = EnterLobby();
+        ulong before = Coins;
+        Assert.Equal("COLLECT", Text("TimeBonusButton", "m_txtTime"));
+
+        Assert.True(Engine.Click("TimeBonusButton"));
+        Assert.True(Engine.RunUntil(() => Coins > before, 5));
+        Assert.Equal(before + lobby.model.timeBonusCoin.Value, Coins);
+        Assert.False(lobby.model.timeBonusActive.Value);
+        Engine.Run(2);
+        Assert.StartsWith("14:", Text("TimeBonusButton", "m_txtTime"));
+
+        // Not ready again: a click asks nothing.
+        Assert.True(Engine.Click("TimeBonusButton"));
+        Engine.Run(1);
+        Assert.Equal(before + lobby.model.timeBonusCoin.Value, Coins);
+    }
+
+    [Fact]
+    public void TheDailyWheelSpinsToThePrizeAndTheSpecialSpinIsAnUnpaidPurchase()
+    {
+        EnterLobby();
+        ulong before = Coins;
+        Assert.True(Engine.Click("DailySpinButton"));
+        Assert.True(Engine.RunUntil(() => Open<DailySpinPopup>(), 5));
+        Assert.True(Engine.Click("m_btnSpin"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_ResultInfoView") != null, 10));
+        Assert.True(Engine.Click("m_btnCollect"));
+        Engine.Run(1);
+        Assert.True(Coins > before);
+        Assert.False(Open<DailySpinPopup>());
+
+        // The day's spin is used: the wheel now offers the special spin, which the store does not sell.
+        ulong after = Coins;
+        Assert.True(Engine.Click("DailySpinButton"));
+        Assert.True(Engine.RunUntil(() => Open<DailySpinPopup>(), 5));
+        Assert.True(Engine.Click("m_btnSpin"));
+        Assert.True(Engine.RunUntil(() => Open<NoticeErrorPopup>(), 5));
+        Assert.True(Engine.Click("NoticeErrorPopupButton"));
+        Engine.Run(1);
+        Assert.Equal(after, Coins);
+        Assert.True(Engine.Click("CloseButton"));
+    }
+
+    [Fact]
+    public void TheDailyStampClaimsTodaysStampWithTheDailyBonusOnce()
+    {
+        LobbyScene lobby = EnterLobby();
+        ulong before = Coins;
+        Assert.True(lobby.model.dailyBonusActive.Value);
+        Assert.True(Engine.Click("DailyStampButton"));
+        Assert.True(Engine.RunUntil(() => Open<DailyStampPopup>(), 5));
+        Engine.Run(1);
+        Assert.Equal("50,000", Text("m_Items0", "m_txtDailyCoin"));
+
+        Assert.True(Engine.Click("CollectButton"));
+        Assert.True(Engine.RunUntil(() => !lobby.model.dailyBonusActive.Value, 5));
+        Assert.Equal(before + 50000 + lobby.model.dailyBonusPayCoin.Value, Coins);
+
+        // Claimed today: Collect only closes.
+        Assert.True(Engine.Click("CollectButton"));
+        Engine.Run(1);
+        Assert.False(Open<DailyStampPopup>());
+        Assert.True(Engine.Click("DailyStampButton"));
+        Engine.Run(2);
+        Assert.True(Engine.Click("CollectButton"));
+        Engine.Run(1);
+        Assert.Equal(before + 50000 + lobby.model.dailyBonusPayCoin.Value, Coins);
+    }
+
+    [Fact]
+    public void TheDailyQuestsListTheServersQuests()
+    {
+        EnterLobby();
+        Assert.True(Engine.Click("QuestButton"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("QuestCell(Clone)") != null, 5));
+        Assert.False(Open<NoticeErrorPopup>());
+        Assert.Equal("SPIN 50 TIMES", Text("QuestCell(Clone)", "m_txtTitle"));
+        Assert.True(Engine.Click("CloseButton"));
+        Engine.Run(1);
+        Assert.False(Open<DailyQuestPopup>());
+    }
+
+    [Fact]
+    public void TheInboxClaimsOneGiftThenAllAndItsCouponOpensTheCoinShop()
+    {
+        EnterLobby();
+        ulong before = Coins;
+        Assert.True(Engine.Click("InboxButton"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("InboxCell(Clone)") != null, 5));
+        Assert.Equal("Sent you 100,000 coins", Text("InboxCell(Clone)", "m_txtInfo"));
+
+        Assert.True(Engine.Click("m_goCollect"));
+        Assert.True(Engine.RunUntil(() => Coins == before + 100000, 5));
+        Assert.True(Engine.Click("CollectAllButton"));
+        Assert.True(Engine.RunUntil(() => Coins == before + 150000, 5));
+        Assert.Null(GameObject.Find("m_goCollect"));
+
+        // The coupon is left; it is used in the coin shop.
+        Assert.True(Engine.Click("CouponButton"));
+        Assert.True(Engine.RunUntil(() => Open<CoinShopPopup>(), 5));
+        Assert.False(Open<InboxPopup>());
+    }
+
+    [Fact]
+    public void ASentGiftTakesTheFriendOffTheList()
+    {
+        EnterLobby();
+        User.Instance.fbUser.Value = new FBUser { uid = "me", name = "ME" };
+        User.Instance.fbAppFriends.Clear();
+        User.Instance.fbAppFriends.Add(new FBAppFriend { id = "friend-" + Guid.NewGuid().ToString("N"), name = "FRIEND" });
+
+        Assert.True(Engine.Click("SendGiftButton"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("GiftCell(Clone)") != null, 5));
+        Assert.True(Engine.Click("m_btnSendGift"));
+        Assert.True(Engine.RunUntil(() => User.Instance.fbAppFriends.Count == 0, 5));
+        Assert.Null(GameObject.Find("GiftCell(Clone)"));
+        Assert.True(Engine.Click("CloseButton"));
+    }
+}

@@ -1,0 +1,57 @@
+using Caltador;
+using Caltador.Popup;
+using Caltador.Net;
+using Caltador.Slot;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+// Slot 1000 entered through DevGameScene, played against the server stand-in.
+public class SlotTests
+{
+    [Fact]
+    public void ASpinAnswerPaysTheWinIntoTheCoins()
+    {
+        var scene = DevTests.EnterSlot("slot-win");
+        // Fifteen equal symbols pay on every line.
+        DevTests.ForceNextGrid(new[] { 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2 });
+        ulong before = User.Instance.coin.Value, bet = scene.slotModel.totalBet.Value;
+        JsonData answer = DevTests.Spin();
+        ulong win = (ulong)(long)answer["win"];
+        Assert.True(win > 0);
+        Engine.Run(20);
+        Assert.Equal(before - bet + win, User.Instance.coin.Value);
+    }
+
+    [Fact]
+    public void AFailedSpinIsRetriedThenOffersRetryOrExit()
+    {
+        var scene = DevTests.EnterSlot("slot-fail");
+        int failures = 0;
+        CFHTTPManager.Instance.AddListener(this, "spin", r => { if (!r.isSuccess) failures++; });
+        // Left on the server's side, the slot refuses spins until it is entered again.
+        CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeSlotLeave(), null);
+        Engine.Run(1);
+        Assert.True(Engine.RunUntil(() => Engine.Click("SpinButton"), 30));
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<NoticeErrorPopup>() != null, 20));
+        Assert.Equal(Caltador.Constants.SLOT_REQUEST_SPIN_COUNT, failures);
+        // Entered again, the popup's retry spins.
+        bool answered = false;
+        CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeSlotEnter(1000), null);
+        CFHTTPManager.Instance.AddListener(this, "spin", r => answered = r.isSuccess);
+        Engine.Run(1);
+        Assert.True(Engine.Click("NoticeErrorPopupButton"));
+        Assert.True(Engine.RunUntil(() => answered, 10));
+        CFHTTPManager.Instance.RemoveListener(this, "spin");
+    }
+
+    [Fact]
+    public void FreeSpinsEndInTheResultPopup()
+    {
+        DevTests.EnterSlot("slot-free");
+        // Three scatters (9) start free spins.
+        DevTests.ForceNextGrid(new[] { 9, 3, 9, 4, 9, 5, 6, 7, 8, 1, 2, 4, 6, 8, 3 });
+        Assert.True((int)DevTests.Spin()["freegame"] > 0);
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<FreeResultPopup>() != null, 300));
+    }
+}
