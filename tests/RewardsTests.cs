@@ -5,7 +5,6 @@ using Caltador.Lobby;
 using Caltador.Platform;
 using Caltador.Popup;
 using Caltador.Scene;
-using JALNEDOR.Popup;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -33,7 +32,7 @@ public class RewardsTests : IDisposable
         Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
         Engine.Run(2);
         Assert.True(Engine.Click("CollectButton"));
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < 10; i++)
         {
             Engine.Run(1);
             Engine.Click("m_btnClose");
@@ -43,7 +42,8 @@ public class RewardsTests : IDisposable
 
     static ulong Coins => User.Instance.coin.Value;
 
-    static bool Open<T>() where T : JALNEDOR.Popup.Popup => PopupManager.Instance.GetPopup<T>() != null;
+    // A popup on screen carries its class's name.
+    static bool Open<T>() where T : JALNEDOR.Popup.Popup => GameObject.Find(typeof(T).Name) != null;
 
     // The text of a Text named child under the first active object named parent.
     static string Text(string parent, string child) =>

@@ -19,14 +19,13 @@ public class SlotTests
         JsonData answer = DevTests.Spin();
         ulong win = (ulong)(long)answer["win"];
         Assert.True(win > 0);
-        Engine.Run(20);
-        Assert.Equal(before - bet + win, User.Instance.coin.Value);
+        Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == before - bet + win, 30));
     }
 
     [Fact]
     public void AFailedSpinIsRetriedThenOffersRetryOrExit()
     {
-        var scene = DevTests.EnterSlot("slot-fail");
+        DevTests.EnterSlot("slot-fail");
         int failures = 0;
         CFHTTPManager.Instance.AddListener(this, "spin", r => { if (!r.isSuccess) failures++; });
         // Left on the server's side, the slot refuses spins until it is entered again.
