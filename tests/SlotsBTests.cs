@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using Caltador;
+using Caltador.Lobby;
+using Caltador.Slot;
+using JALNEDOR;
+using JALNEDOR.Slot;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+// The game scene as it joins a slot, with the spin and next requests answered by the test.
+public class SlotsBScene : Caltador.Scene.GameScene, ISlotHandler
+{
+    public static readonly Queue<string> answers = new Queue<string>();
+    public static readonly List<string> log = new List<string>();
+
+    static void Answer(string what, Action<JsonData> callback)
+    {
+        log.Add(what);
+        if (answers.Count > 0) callback(JsonMapper.ToObject(answers.Dequeue()));
+    }
+
+    public new void RequestSlotSpin(int kind, int betChansIndex, ulong lineBet, int lines, bool autoSpin, int lob, object debug, int[] userDefinedArr, Action<JsonData> callback) => Answer("spin", callback);
+    public new void RequestSlotNext(int kind, int betChansIndex, ulong lineBet, int lines, int respin, int nRespinCnt, int freeSpinCount, bool autoSpin, int lob, object debug, int[] userDefinedArr, Action<JsonData> callback) => Answer("next", callback);
+    public new void RequestSlotLeave() { }
+    public new void RequestSlotGiveUp(int kind, int betChansIndex, ulong lineBet, int lob) { }
+}
+
+// Slots 12 and 14 to 17: each is entered the way GameScene joins it and fed spin answers.
+public class SlotsBTests
+{
+    const ulong Coin = 1000000;
+
+    // The enter answer: one payline, the middle row.
+    static string Enter(int kind, string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0,\"extras\":[]") =>
+        "{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0," + free + "}";
+
+    // A spin answer: the grid row by row from the top, the middle-row pay, and any further fields.
+    static string Spin(int kind, int[] syms, long pay = 0, string more = "", string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0") =>
+        "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + "," +
+        "\"pays\":[" + (pay > 0 ? "{\"line\":0,\"pos\":" + (31L << 5) + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":0,\"bucks\":-1,\"prog\":0,\"jackpot\":-1}" : "") + "]" + more + "}";
+    static int s_Ts;
+
+    static SlotMachine Join(int kind, string enter = null)
+    {
+        Engine.Reset();
+        Engine.LoadScene("Lobby");
+        SlotsBScene.answers.Clear();
+        SlotsBScene.log.Clear();
+        User.Instance.coin.Value = Coin;
+        Main.Init(null);
+        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
+        Engine.Step();
+        var model = new CaltadorSlotModel();
+        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), Coin, 100);
+        JsonData enterJson = JsonMapper.ToObject(enter ?? Enter(kind));
+        model.ParseEnterData(enterJson);
+        Caltador.Scene.Scene.Load("SlotsBScene", model, enterJson, JsonMapper.ToObject("{\"kind\":" + kind + ",\"bet\":10}"), new LobbySlotInfo());
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsBScene scene && scene.slot != null && scene.slot.GetCurrentState() == SlotState.IdleState, 30));
+        return ((SlotsBScene)Caltador.Scene.Scene.runningScene).slot;
+    }
+
+    static Symbol Cell(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).GetSymbol(row, true);
+    static bool Sticky(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).IsStickySymbol(row);
+    static string Free(int total, int index) => "\"freegame\":1,\"freespin\":" + total + ",\"freeindx\":" + index;
+    // Server cells count row by row from the top: the middle row of a 5 x 3 grid is cells 5 to 9.
+    static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
+
+    [Fact]
+    public void Slot12FreeSpinsTurnTheChangedCellsWild()
+    {
+        var slot = Join(12);
+        SlotsBScene.answers.Enqueue(Spin(12, new[] { 2048, 1, 2048, 4, 2048, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, 0, "", Free(3, 0)));
+        SlotsBScene.answers.Enqueue(Spin(12, Plain, 0, ",\"caltador_extras\":{\"changepos\":" + (1 << 7) + "}", Free(3, 1)));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.model.freeSpinCount.Value == 1 && slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.True(Cell(slot, 2, 1).GetComponent<Caltador.Slot.Slot12.Slot12_SymbolStateDisplay>().HitWild);
+        Assert.False(Cell(slot, 1, 1).GetComponent<Caltador.Slot.Slot12.Slot12_SymbolStateDisplay>().HitWild);
+    }
+
+    [Fact]
+    public void Slot14ClonedReelsAndTheBigWinPopupWithSkip()
+    {
+        var slot = (Caltador.Slot.Slot14.Slot14)Join(14);
+        SlotsBScene.answers.Enqueue(Spin(14, new[] { 1, 1, 4, 8, 16, 2, 2, 2, 1, 4, 4, 4, 16, 32, 64 }, 200));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_SkipButton") != null, 30));
+        Assert.True(slot.reelCloneInfo.ContainsIndex(1));
+        Assert.False(slot.reelCloneInfo.ContainsIndex(2));
+        Assert.Equal(2, slot.hitEffectNum);
+        Assert.True(Engine.Click("m_SkipButton"));
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 30));
+        Assert.Equal(Coin - slot.model.totalBet.Value + 200, User.Instance.coin.Value);
+    }
+
+    [Fact]
+    public void Slot15StickyWildsInFreeSpinsOnReentry()
+    {
+        var extras = new int[22];
+        extras[7] = 1;
+        var slot = Join(15, Enter(15, Free(5, 2) + ",\"extras\":[" + string.Join(",", extras) + "]"));
+        SlotsBScene.answers.Enqueue(Spin(15, Plain, 0, ",\"extras\":[" + string.Join(",", extras) + "]", Free(5, 3)));
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.True(Sticky(slot, 2, 1));
+        Assert.Equal(16384, Cell(slot, 2, 1).ID);
+        Assert.False(Sticky(slot, 1, 1));
+    }
+
+    [Fact]
+    public void Slot16LockedCellsStayStickyThroughTheRespin()
+    {
+        var slot = Join(16);
+        SlotsBScene.answers.Enqueue(Spin(16, Plain, 0, ",\"respin\":1,\"lock_pos\":" + ((1 << 6) | (1 << 7))));
+        SlotsBScene.answers.Enqueue(Spin(16, Plain, 0, ",\"respin\":0"));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => Sticky(slot, 1, 1) && Sticky(slot, 2, 1), 30));
+        Assert.False(Sticky(slot, 3, 1));
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.False(Sticky(slot, 1, 1));
+    }
+
+    [Fact]
+    public void Slot17ExpandsABlockAndShiftsStickyWildsInFreeSpins()
+    {
+        var slot = (Caltador.Slot.Slot17.Slot17)Join(17, Enter(17, Free(5, 1) + ",\"extras\":[]"));
+        SlotsBScene.answers.Enqueue(Spin(17, new[] { 1, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 64 }, 0, "", Free(5, 2)));
+        SlotsBScene.answers.Enqueue(Spin(17, new[] { 1, 2, 4, 4, 4, 32, 64, 4, 4, 4, 4, 8, 4, 4, 4 }, 0, "", Free(5, 3)));
+        Assert.True(slot.isFreeSpin);
+        Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 2 && slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.True(Sticky(slot, 2, 1));
+        Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 3 && slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.True(Sticky(slot, 1, 1));
+        Assert.False(Sticky(slot, 2, 1));
+        var exp = slot.reelController.GetReel(2).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>();
+        Assert.True(exp.m_Expanding);
+        Assert.Equal(3, exp.m_Swap_scale);
+        Assert.False(slot.reelController.GetReel(1).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>().m_Expanding);
+    }
+}
