@@ -235,7 +235,7 @@ namespace GameServer
             if (ss.choicePending) throw No("pick a choice first");
             if (!next)
             {
-                if (ss.InFreeSpins) throw No("free spins in progress: send next");
+                if (ss.InFreeSpins || ss.respinLeft > 0) throw No("free spins or respins in progress: send next");
                 long bet = L(q, "bet");
                 if (!s_BetChans.Any(r => r.Contains(bet))) throw No("bet " + bet + " is not offered");
                 ss.lineBet = bet;
@@ -243,6 +243,7 @@ namespace GameServer
                 ss.choiceMul = 1;
                 ss.totWin = 0;
             }
+            else if (ss.respinLeft > 0) ss.respinLeft--;
             else
             {
                 if (!ss.InFreeSpins) throw No("no free spins to play");
@@ -291,8 +292,17 @@ namespace GameServer
             AddXp(u, next ? 0 : Math.Max(1, total / 10), s, res, done);
             res["fivekind"] = five ? 1 : 0;
             res["win_type"] = winType;
-            return SpinReply(res, u, s, ss, grid, pays, freegame, win, done);
+            res = SpinReply(res, u, s, ss, grid, pays, freegame, win, done);
+            SlotFeature feature;
+            if (s_Features != null && s_Features.TryGetValue(kind, out feature)) feature(u, ss, grid, res, next);
+            return res;
         }
+
+        // A slot's own rule (Features/SlotN.cs) adds its fields to the spin answer: respins, extras, jackpots, gauges.
+        // It may change the user's coins (then it sets res["coin"]) and ss.respinLeft (the next `next` plays a respin).
+        delegate void SlotFeature(User u, SlotSession ss, int[] grid, JsonObject res, bool next);
+        static Dictionary<int, SlotFeature> s_Features;
+        static bool Feature(int kind, SlotFeature f) { (s_Features = s_Features ?? new Dictionary<int, SlotFeature>())[kind] = f; return true; }
 
         JsonObject SpinReply(JsonObject res, User u, SlotInfo s, SlotSession ss, int[] grid, JsonArray pays, int freegame, long win, List<string> done)
         {

@@ -20,6 +20,8 @@ namespace GameServer
         public bool choicePending;
         public long totWin;
         public int[] lastGrid;
+        public int respinLeft;                                   // respins a slot's own rule has granted
+        public Dictionary<string, long> state = new Dictionary<string, long>(); // a slot's own counters (gauges, pots...)
         public bool InFreeSpins { get { return freeTotal > 0 && freeIndex < freeTotal; } }
     }
 
