@@ -28,8 +28,6 @@ public class GachaTests : IDisposable
     // A new guest goes from the login scene through the lobby's gacha tile into the gacha scene.
     static GachaModel OpenGacha(string deviceId)
     {
-        if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Server.Start().Url);
         Engine.Reset();
         Settings.LastLogin = 0;
         Settings.deviceUniqueIdentifier = deviceId;

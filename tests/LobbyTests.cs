@@ -22,8 +22,6 @@ public class LobbyTests : IDisposable
     // Logs in as a guest from the login scene and runs until the lobby is up.
     static LobbyScene EnterLobby()
     {
-        if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Server.Start().Url);
         Engine.Reset();
         Settings.LastLogin = 0;
         Settings.deviceUniqueIdentifier = "lobby-test-device";

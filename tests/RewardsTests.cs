@@ -19,8 +19,6 @@ public class RewardsTests : IDisposable
     // A new guest each test (a device of its own), in the lobby with the welcome and launch popups closed.
     static LobbyScene EnterLobby()
     {
-        if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Server.Start().Url);
         Engine.Reset();
         Settings.LastLogin = 0;
         Settings.deviceUniqueIdentifier = "rewards-" + Guid.NewGuid().ToString("N");
