@@ -144,13 +144,16 @@ namespace GameServer
             var lines = new JsonArray();
             foreach (var l in s.lines) lines.Add(Arr(Enumerable.Range(0, s.cols).Select(r => s.Cell(r, l[r]))));
             bool free = ss.InFreeSpins;
-            return new JsonObject
+            var res = new JsonObject
             {
                 ["kind"] = kind, ["payline"] = s.lines.Count, ["paylines"] = lines, ["betchans"] = new JsonArray(s_BetChans.Select(r => (JsonNode)Arr(r)).ToArray()),
                 ["bet"] = ss.lineBet, ["freegame"] = free ? 1 : 0, ["freekind"] = free ? ss.freeKind : 0, ["freespin"] = free ? ss.freeTotal : 0,
                 ["freeindx"] = free ? ss.freeIndex : 0, ["respin"] = 0, ["respin_main"] = 0, ["respin_freegame"] = 0, ["totwin"] = free ? ss.totWin : 0,
                 ["extras"] = new JsonArray(), ["progn"] = 5, ["progs"] = Progs(ss.lineBet * s.lines.Count),
             };
+            SlotEnter enter;
+            if (s_Enters != null && s_Enters.TryGetValue(kind, out enter)) enter(u, ss, res);
+            return res;
         }
 
         JsonObject Bet(User u, JsonObject q)
@@ -294,6 +297,7 @@ namespace GameServer
             res["win_type"] = winType;
             res = SpinReply(res, u, s, ss, grid, pays, freegame, win, done);
             SlotFeature feature;
+            s_Spun = s;
             if (s_Features != null && s_Features.TryGetValue(kind, out feature)) feature(u, ss, grid, res, next);
             return res;
         }
@@ -303,6 +307,11 @@ namespace GameServer
         delegate void SlotFeature(User u, SlotSession ss, int[] grid, JsonObject res, bool next);
         static Dictionary<int, SlotFeature> s_Features;
         static bool Feature(int kind, SlotFeature f) { (s_Features = s_Features ?? new Dictionary<int, SlotFeature>())[kind] = f; return true; }
+        [ThreadStatic] static SlotInfo s_Spun;   // the slot whose answer a rule is filling (for re-scoring a changed grid)
+        // A slot's own fields of the enter answer (re-entry into its feature): OnEnter(N, (u, ss, res) => ...).
+        delegate void SlotEnter(User u, SlotSession ss, JsonObject res);
+        static Dictionary<int, SlotEnter> s_Enters;
+        static bool OnEnter(int kind, SlotEnter f) { (s_Enters = s_Enters ?? new Dictionary<int, SlotEnter>())[kind] = f; return true; }
 
         JsonObject SpinReply(JsonObject res, User u, SlotInfo s, SlotSession ss, int[] grid, JsonArray pays, int freegame, long win, List<string> done)
         {

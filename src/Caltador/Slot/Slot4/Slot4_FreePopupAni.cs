@@ -15,12 +15,12 @@ namespace Caltador.Slot.Slot4
 
         public void Init()
         {
-            var slot = GetComponentInParent<JALNEDOR.Slot.SlotMachine>();
+            var slot = GetComponentInParent<Slot4>();
             for (int i = 0; i < choiceButtons.Length; i++)
             {
                 int num = i + 1;
                 choiceButtons[i].onClick.RemoveAllListeners();
-                choiceButtons[i].onClick.AddListener(() => slot.SendMessage("ChoiceClick", num));
+                choiceButtons[i].onClick.AddListener(() => slot.ChoiceClick(num));
             }
             Show(false);
             gameObject.SetActive(false);

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Caltador;
+using Caltador.Lobby;
+using Caltador.Scene;
+using Caltador.Slot;
+using JALNEDOR.Popup;
+using JALNEDOR.Slot;
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Slots 1, 3-11: each entered from the lobby list through the loading scene, then spun with an answer fed
+// through the machine the way GameScene hands it over.
+public class SlotsATests : IDisposable
+{
+    public void Dispose() { Settings.LastLogin = 0; }
+
+    static GameScene Scene => (GameScene)Caltador.Scene.Scene.runningScene;
+
+    static SlotMachine EnterSlot(int kind)
+    {
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = "slots-a-test-device";
+        User.Instance.userID.Value = "0";
+        Engine.LoadScene("LoginScene");
+        Engine.Step();
+        Assert.True(Engine.Click("m_btnGuest"));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
+        var lobbyModel = ((LobbyScene)Caltador.Scene.Scene.runningScene).model;
+        var info = lobbyModel.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<LobbySlotInfo>().First(i => i.id == kind);
+        Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, SlotDataManager.Instance.GetSlotVersion(kind), info);
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is GameScene g && g.slot != null
+            && g.slot.GetCurrentState() == SlotState.IdleState, 30));
+        return Scene.slot;
+    }
+
+    // A spin sent to the server with its grid forced (debug, debug_syms row by row), its answer fed to the machine.
+    static void SpinWith(SlotMachine slot, params int[] syms)
+    {
+        var m = slot.model;
+        Scene.RequestSlotSpin(m.kind, m.betChansIndex.Value, m.lineBet.Value, m.paylineCount, false, m.lineBetIndex.Value, 1, syms,
+            json => slot.Spin(true, json));
+    }
+
+    // An answer written here, for what the server stand-in does not deal for this slot.
+    static void SpinWith(SlotMachine slot, int[] syms, string pays)
+    {
+        string json = "{\"kind\":" + slot.model.kind + ",\"ts\":" + DateTime.UtcNow.Ticks + ",\"syms\":[" + string.Join(",", syms)
+            + "],\"bet\":" + slot.model.lineBet.Value + ",\"pays\":" + pays + "}";
+        slot.Spin(true, JsonMapper.ToObject(json));
+    }
+
+    // A grid, row by row, of windows of the reels' normal strips as the server deals them: where a reel is
+    // named, the window that has that symbol at that row, else the window at the strip's start.
+    static int[] Grid(SlotMachine slot, params (int reel, int id, int row)[] wants)
+    {
+        int cols = slot.reelController.GetCount(), rows = slot.model.reelRow;
+        var strips = slot.model.reelStripList.First(s => s.id == "normal").symbolIdList;
+        var grid = new int[rows * cols];
+        for (int c = 0; c < cols; c++)
+        {
+            var st = strips[c].Split(',').Select(int.Parse).ToArray();
+            var w = wants.FirstOrDefault(x => x.reel == c && x.id != 0);
+            int k = w.id == 0 ? 0 : Enumerable.Range(0, st.Length).First(i => st[(i + w.row) % st.Length] == w.id);
+            for (int r = 0; r < rows; r++) grid[r * cols + c] = st[(k + r) % st.Length];
+        }
+        return grid;
+    }
+
+    static GameObject Part(SlotMachine slot, string path) => slot.transform.Find(path).gameObject;
+    static bool Opened<T>() where T : JALNEDOR.Popup.Popup => PopupManager.Instance.GetPopup<T>() != null;
+
+    [Fact]
+    public void Slot1FreeSpinsOpenTheirIntroPopupAndCounter()
+    {
+        var slot = EnterSlot(1);
+        // Three reels of five rows: three scatters (128) on the middle row.
+        SpinWith(slot, Grid(slot, (0, 128, 2), (1, 128, 2), (2, 128, 2)));
+        Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot1.Slot1_FreeSpinPopup>(), 20));
+        Assert.True(Engine.RunUntil(() => slot.GetComponentInChildren<FreeSpinLCD>().IsShow, 20));
+        Assert.True(Engine.RunUntil(() => Opened<FreeResultPopup>(), 300));
+    }
+
+    [Fact]
+    public void Slot3FreeGameRunsOnTheFrameworkMachineToItsResult()
+    {
+        var slot = EnterSlot(3);
+        SpinWith(slot, Grid(slot, (0, 256, 0), (2, 256, 0), (4, 256, 0)));
+        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "freespin", 20));
+        Assert.True(Engine.RunUntil(() => Opened<FreeResultPopup>(), 300));
+    }
+
+    [Fact]
+    public void Slot4ShowsTheProgressivesAndPlaysTheChosenBonus()
+    {
+        var slot = EnterSlot(4);
+        ulong totalBet = slot.model.totalBet.Value;
+        Assert.Equal((100 * totalBet).ToString("n0"), Part(slot, "m_Texts0").GetComponent<Text>().text);
+        SpinWith(slot, Grid(slot, (0, 512, 0), (2, 512, 0), (4, 512, 0)));
+        Assert.True(Engine.RunUntil(() => Part(slot, "freePopup/choiceBody").activeInHierarchy, 20));
+        Assert.True(Engine.Click("choiceButtons1"));
+        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpin.Value && slot.model.freeSpins.Value == 10, 20));
+    }
+
+    [Fact]
+    public void Slot5ThreeBonusWheelsOpenTheBonusPopup()
+    {
+        var slot = EnterSlot(5);
+        // Bonus symbols (1024) on the top row of reels 0-2, paid on line 1 (the top row) with a multiplier.
+        SpinWith(slot, Grid(slot, (0, 1024, 0), (1, 1024, 0), (2, 1024, 0)),
+            "[{\"line\":1,\"pos\":7,\"pay\":30,\"ori\":10,\"mul\":3}]");
+        Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot5.Slot5_BonusPopup>(), 30));
+    }
+
+    [Fact]
+    public void Slot6JackpotSymbolLengthensTheNextReel()
+    {
+        var slot = EnterSlot(6);
+        SpinWith(slot, Grid(slot, (0, 32, 2)));
+        Assert.True(Engine.RunUntil(() => Part(slot, "reelAccelObj0").activeSelf, 10));
+        Assert.True(Engine.RunUntil(() => !Part(slot, "reelAccelObj0").activeSelf, 10));
+    }
+
+    [Fact]
+    public void Slot7JackpotWinOpensTheWinPopup()
+    {
+        var slot = EnterSlot(7);
+        ulong pay = slot.model.lineBet.Value * 1000;
+        SpinWith(slot, Grid(slot, (0, 16, 2), (1, 16, 2), (2, 16, 2)),
+            "[{\"line\":0,\"pos\":" + (1 << 6 | 1 << 7 | 1 << 8) + ",\"pay\":" + pay + ",\"ori\":" + pay + "}]");
+        Assert.True(Engine.RunUntil(() => Opened<SlotWinPopup>(), 30));
+    }
+
+    [Fact]
+    public void Slot8MoonSwapsTheBackgroundAndNudgesASideReel()
+    {
+        var slot = EnterSlot(8);
+        // Moon (64) in the middle of the centre reel, the nudge symbol (32768) in the middle of reel 0.
+        SpinWith(slot, Grid(slot, (0, 32768, 2), (1, 64, 2)));
+        Assert.True(Engine.RunUntil(() => Part(slot, "bgObj1").activeSelf, 20));
+        var moved = slot.reelController.GetReel(0).GetSymbol(1).transform;
+        float y = moved.localPosition.y;
+        Assert.True(Engine.RunUntil(() => moved.localPosition.y > y + 0.8f, 5));
+    }
+
+    [Fact]
+    public void Slot9DecoFollowsTheSlotState()
+    {
+        var slot = EnterSlot(9);
+        var deco = Part(slot, "ReelTopDeco/decoBG1").GetComponent<Animator>();
+        Assert.True(Engine.RunUntil(() => deco.GetFloat("speed") == 1f, 5));
+        SpinWith(slot, Grid(slot));
+        Assert.True(Engine.RunUntil(() => deco.GetFloat("speed") == 2f, 10));
+        Assert.True(Engine.RunUntil(() => deco.GetFloat("speed") == 1f, 20));
+    }
+
+    [Fact]
+    public void Slot10WildsLightUpAsTheirReelStops()
+    {
+        var slot = EnterSlot(10);
+        // The state of each reel's middle symbol as the machine has handled the reel's stop.
+        var states = new List<SymbolState>();
+        slot.reelController.onSlowdownEnd += (i, reel) => states.Add(reel.GetSymbol(2).GetState());
+        // The 2x, 3x and 5x wilds (64, 128, 256) in the middle row.
+        SpinWith(slot, Grid(slot, (0, 64, 2), (1, 128, 2), (2, 256, 2)));
+        Assert.True(Engine.RunUntil(() => states.Count == 3, 10));
+        Assert.All(states, s => Assert.Equal(SymbolState.ETC_1, s));
+    }
+
+    [Fact]
+    public void Slot11IntroThenTheDiscSlowsWithItsReels()
+    {
+        var slot = (Caltador.Slot.Slot11.Slot11)EnterSlot(11);
+        Assert.True(Engine.RunUntil(() => slot.reelLCD.gameObject.activeSelf, 10));
+        Assert.Equal(2f, slot.reelDia.speed);
+        SpinWith(slot, Grid(slot));
+        Assert.True(Engine.RunUntil(() => slot.reelDia.speed == 0.8f, 10));
+    }
+}

@@ -1,0 +1,99 @@
+using System;
+using Caltador;
+using Caltador.Lobby;
+using Caltador.Slot;
+using JALNEDOR;
+using JALNEDOR.Slot;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+// SlotsBScene with the choice request answered by the test too.
+public class SlotsDScene : SlotsBScene, ISlotHandler
+{
+    public new void RequestSlotChoice(int choice, int kind, int betChansIndex, ulong lineBet, int lines, bool autoSpin, int lob, object debug, int[] userDefinedArr, Action<JsonData> callback)
+    {
+        log.Add("choice" + choice);
+        if (answers.Count > 0) callback(JsonMapper.ToObject(answers.Dequeue()));
+    }
+}
+
+// Slots 23, 24, 26 and 27: each is entered the way GameScene joins it and fed spin answers.
+public class SlotsDTests
+{
+    const ulong Coin = 1000000;
+
+    static string Enter(int kind, string more = "") =>
+        "{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0,\"freegame\":0,\"freespin\":0,\"freeindx\":0,\"extras\":[]" + more + "}";
+
+    // A spin answer: the grid row by row from the top, then the pays and any further fields.
+    static string Spin(int kind, int[] syms, string pays = "", string more = "", string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0") =>
+        "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + ",\"pays\":[" + pays + "]" + more + "}";
+    static int s_Ts;
+
+    static string Pay(int line, long pos, long pay, int free = 0) =>
+        "{\"line\":" + line + ",\"pos\":" + pos + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":" + free + ",\"bucks\":-1,\"prog\":0,\"jackpot\":-1}";
+
+    static SlotMachine Join(int kind, string enter = null)
+    {
+        Engine.Reset();
+        Engine.LoadScene("Lobby");
+        SlotsBScene.answers.Clear();
+        SlotsBScene.log.Clear();
+        User.Instance.coin.Value = Coin;
+        Main.Init(null);
+        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
+        Engine.Step();
+        var model = new CaltadorSlotModel();
+        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), Coin, 100);
+        JsonData enterJson = JsonMapper.ToObject(enter ?? Enter(kind));
+        model.ParseEnterData(enterJson);
+        Caltador.Scene.Scene.Load("SlotsDScene", model, enterJson, JsonMapper.ToObject("{\"kind\":" + kind + ",\"bet\":10}"), new LobbySlotInfo());
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsDScene scene && scene.slot != null && scene.slot.GetCurrentState() == SlotState.IdleState, 60));
+        return ((SlotsDScene)Caltador.Scene.Scene.runningScene).slot;
+    }
+
+    static string Free(int freegame, int total, int index) => "\"freegame\":" + freegame + ",\"freespin\":" + total + ",\"freeindx\":" + index;
+    static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
+
+    [Fact]
+    public void Slot23ChoiceOfTwoClonesReelsThenRetriggersAndEnds()
+    {
+        var slot = (Caltador.Slot.Slot23.Slot23)Join(23);
+        // With cloned reels the server gives reels 1 to 3 the same symbols.
+        var scatters = new[] { 1, 2, 2, 2, 16, 32, 1024, 1024, 1024, 128, 1, 4, 4, 4, 64 };
+        long scatterPos = (1L << 6) | (1L << 7) | (1L << 8);
+        SlotsBScene.answers.Enqueue(Spin(23, scatters, Pay(-1, scatterPos, 100, 10), "", Free(2, 10, 0)));
+        SlotsBScene.answers.Enqueue(Spin(23, Plain, "", ",\"caltador_extras\":{\"choice\":2}", Free(1, 10, 1)));
+        SlotsBScene.answers.Enqueue(Spin(23, scatters, Pay(-1, scatterPos, 100, 10), ",\"caltador_extras\":{\"choice\":2}", Free(1, 20, 19)));
+        SlotsBScene.answers.Enqueue(Spin(23, Plain, "", "", Free(1, 20, 20)));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnChoice2") != null, 60));
+        Assert.True(Engine.Click("m_BtnChoice2"));
+        Assert.True(Engine.RunUntil(() => slot.bRetrigger, 60));
+        Assert.Contains("choice2", SlotsBScene.log);
+        Assert.Equal("choice2", slot.model.mode.Value);
+        Assert.True(slot.bClone);
+        Assert.Equal(-0.01f, slot.reelController.GetReelInfo(2).stopDelay);
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot23_FreeSpinPopup"), 60));
+        Assert.True(Engine.RunUntil(() => !slot.bClone && slot.model.mode.Value == "normal" && slot.GetCurrentState() == SlotState.IdleState, 60));
+    }
+
+    [Fact]
+    public void Slot27CoinHoldAndSpinPaysCoinsAndAJackpot()
+    {
+        var slot = (Caltador.Slot.Slot27.Slot27)Join(27);
+        // Six coins: bet x1 (32768) at cells 0, 1 and 9, x2 (65536) at 8, x3 (131072) at 10, the minor jackpot (4096) at 7.
+        var grid = new[] { 32768, 32768, 4, 8, 16, 32, 64, 4096, 65536, 32768, 131072, 2, 4, 8, 16 };
+        // extras: the final coins row by row, then one round: a coin lands on cell 12 at the second spin.
+        var extras = new long[] { 32768, 32768, 0, 0, 0, 0, 0, 4096, 65536, 32768, 131072, 0, 65536, 0, 0, 2, 1 << 12 };
+        long pay = 10 + 10 + 10 + 20 + 30 + 20 + 2000;
+        SlotsBScene.answers.Enqueue(Spin(27, grid, Pay(-3, 0, pay), ",\"progs\":[50000,10000,5000,2000,1000],\"extras\":[" + string.Join(",", extras) + "]"));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => slot.reelController.name == "CoinReelController", 60));
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot27_JackpotPopup"), 120));
+        Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
+        Assert.Equal(65536, slot.reelController.GetReel(2).GetSymbol(2, true).ID);
+        Assert.Equal(Coin - 10 + (ulong)pay, User.Instance.coin.Value);
+    }
+}
