@@ -68,4 +68,23 @@ public class MenuTests : IDisposable
         Assert.Equal(0, Settings.IsFacebookUser);
         Assert.Equal("0", User.Instance.userID.Value);
     }
+
+    [Fact]
+    public void ALevelUpInPlayOpensTheLevelUpPopupWithItsReward()
+    {
+        DevTests.EnterSlot("menu-levelup-" + Guid.NewGuid().ToString("N"));
+        LitJson.JsonData answer;
+        do answer = DevTests.Spin(); while (!answer.Keys.Contains("levelup_bonus"));
+        string reward = ((long)answer["levelup_bonus"]["total_coins"]).ToString("#,#0");
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_goInfosPanel") != null
+            && GameObject.Find("m_txtTotalCoin").GetComponent<UnityEngine.UI.Text>().text == reward, 30));
+    }
+
+    [Fact]
+    public void TheMenuOpensInPlay()
+    {
+        DevTests.EnterSlot("menu-ingame-" + Guid.NewGuid().ToString("N"));
+        Assert.True(Engine.Click("m_MenuButton"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("SettingsButton") != null, 5));
+    }
 }

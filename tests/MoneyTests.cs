@@ -66,4 +66,29 @@ public class MoneyTests : IDisposable
         Assert.Equal(answer.balance, User.Instance.coin.Value);
         Assert.Equal(answer.membershipGrade, User.Instance.membershipGrade.Value);
     }
+
+    [Fact]
+    public void BreakingAPiggyBankSpinsFilledIsRefusedInPlay()
+    {
+        var scene = DevTests.EnterSlot("money-piggy-" + Guid.NewGuid().ToString("N"));
+        DevTests.Spin();
+        Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
+        PopupManager.Instance.OpenCachedPopup<PiggyBankPopup>(DEF.CACHED_PIGGYBANK_POPUP_ID, x => x.Init(PausePopupType.INGAME));
+        Assert.True(Engine.RunUntil(() => User.Instance.piggyBankInfo.Value.piggyCoin > 0, 5));
+        ulong coin = User.Instance.coin.Value;
+        Assert.True(Engine.Click("PiggyBankBreakButton"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("NoticeErrorPopup") != null, 5));
+        Engine.Run(1);
+        Assert.Equal(coin, User.Instance.coin.Value);
+    }
+
+    [Fact]
+    public void TheSurpriseBonusOpensInPlayWhenCoinsRunLow()
+    {
+        var scene = DevTests.EnterSlot("money-surprise-" + Guid.NewGuid().ToString("N"));
+        // At the top bet the coins left fall below five spins' worth.
+        Assert.True(Engine.RunUntil(() => Engine.Click("MaxBetButton") && scene.slot.IsLastBet(), 30));
+        Assert.Equal(1, (int)DevTests.Spin()["surprise_bonus"]);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("SurpriseBonusPopup") != null, 30));
+    }
 }

@@ -90,7 +90,14 @@ public class RewardsTests : IDisposable
         Assert.True(Engine.Click("NoticeErrorPopupButton"));
         Engine.Run(1);
         Assert.Equal(after, Coins);
-        Assert.True(Engine.Click("CloseButton"));
+
+        // Paid, the special spin turns the wheel to the prize the purchase brought.
+        Billing.Store.PayNextPurchase = true;
+        Assert.True(Engine.Click("m_btnSpin"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_ResultInfoView") != null, 10));
+        Assert.True(Engine.Click("m_btnCollect"));
+        Engine.Run(1);
+        Assert.True(Coins > after);
     }
 
     [Fact]
@@ -167,5 +174,35 @@ public class RewardsTests : IDisposable
         Assert.True(Engine.RunUntil(() => User.Instance.fbAppFriends.Count == 0, 5));
         Assert.Null(GameObject.Find("GiftCell(Clone)"));
         Assert.True(Engine.Click("CloseButton"));
+    }
+
+    [Fact]
+    public void ABigWinCompletesAQuestWhoseBannerShowsInPlay()
+    {
+        DevTests.EnterSlot("rewards-quest-" + Guid.NewGuid().ToString("N"));
+        DevTests.ForceNextGrid(Enumerable.Repeat(2, 15).ToArray());
+        Assert.True(DevTests.Spin().Keys.Contains("daily_quest"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_QuestCompletePopup") != null && Text("m_QuestCompletePopup", "m_txtTitle") == "GET A BIG WIN", 30));
+    }
+
+    [Fact]
+    public void ABigWinIsBroadcastItsFeedbackReadAndALikePays()
+    {
+        DevTests.EnterSlot("rewards-broad-" + Guid.NewGuid().ToString("N"));
+        string liked = null, read = null;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(this, "api", r =>
+        {
+            if (r.json != null && r.json.Keys.Contains("broad_like")) liked = r.json["broad_like"]["broad_id"].ToString();
+            if (r.json != null && r.json.Keys.Contains("broad_result_get")) read = r.json["broad_result_get"]["broad_id"].ToString();
+        });
+        DevTests.ForceNextGrid(Enumerable.Repeat(2, 15).ToArray());
+        string broadId = DevTests.Spin()["broad_id"].ToString();
+        // At rest after the win, the slot reads who liked it; the ticker offers the latest wins to like.
+        Assert.True(Engine.RunUntil(() => read == broadId, 30));
+        Engine.Run(5);
+        ulong before = Coins;
+        Assert.True(Engine.RunUntil(() => Engine.Click("m_BtnLike"), 30));
+        Assert.True(Engine.RunUntil(() => liked != null && Coins > before, 10));
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(this, "api");
     }
 }

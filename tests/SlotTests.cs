@@ -53,4 +53,48 @@ public class SlotTests
         Assert.True((int)DevTests.Spin()["freegame"] > 0);
         Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<FreeResultPopup>() != null, 300));
     }
+
+    [Fact]
+    public void TheBetGoesUpDownAndToMax()
+    {
+        var scene = DevTests.EnterSlot("slot-bet");
+        ulong start = scene.slotModel.totalBet.Value;
+        Assert.True(Engine.RunUntil(() => Engine.Click("BetUpButton") && Engine.RunUntil(() => scene.slotModel.totalBet.Value > start, 1), 30));
+        Assert.True(Engine.Click("BetDownButton"));
+        Assert.True(Engine.RunUntil(() => scene.slotModel.totalBet.Value == start, 5));
+        Assert.True(Engine.Click("MaxBetButton"));
+        Assert.True(Engine.RunUntil(() => scene.slot.IsLastBet(), 5));
+    }
+
+    [Fact]
+    public void ThePayTableOpens()
+    {
+        DevTests.EnterSlot("slot-paytable");
+        Assert.True(Engine.RunUntil(() => Engine.Click("PayTableButton") && Engine.RunUntil(() => Object.FindObjectOfType<PayTable>() != null, 1), 30));
+    }
+
+    [Fact]
+    public void AutoSpinRunsUntilStoppedThenUntilTheCoinsRunOut()
+    {
+        var scene = DevTests.EnterSlot("slot-auto-" + System.Guid.NewGuid().ToString("N"));
+        int spins = 0;
+        CFHTTPManager.Instance.AddListener(this, "spin", r => spins++);
+        Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
+        Assert.True(Engine.Click("AutoSpinToggle"));
+        Assert.True(Engine.RunUntil(() => spins >= 3, 60));
+        Assert.True(Engine.Click("AutoSpinToggle"));
+        Engine.Run(10);
+        int stopped = spins;
+        Engine.Run(10);
+        Assert.Equal(stopped, spins);
+
+        // At the top bet auto spin goes on until the coins run out, then the coin shop opens.
+        Assert.True(Engine.Click("MaxBetButton"));
+        Assert.True(Engine.RunUntil(() => scene.slot.IsLastBet(), 5));
+        Assert.True(Engine.Click("AutoSpinToggle"));
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<CoinShopPopup>() != null, 600));
+        Assert.False(scene.slotModel.activateAutoSpin.Value);
+        Assert.True(User.Instance.coin.Value < scene.slotModel.totalBet.Value);
+        CFHTTPManager.Instance.RemoveListener(this, "spin");
+    }
 }

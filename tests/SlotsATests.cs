@@ -7,7 +7,6 @@ using Caltador.Scene;
 using Caltador.Slot;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
-using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -44,14 +43,6 @@ public class SlotsATests : IDisposable
         var m = slot.model;
         Scene.RequestSlotSpin(m.kind, m.betChansIndex.Value, m.lineBet.Value, m.paylineCount, false, m.lineBetIndex.Value, 1, syms,
             json => slot.Spin(true, json));
-    }
-
-    // An answer written here, for what the server stand-in does not deal for this slot.
-    static void SpinWith(SlotMachine slot, int[] syms, string pays)
-    {
-        string json = "{\"kind\":" + slot.model.kind + ",\"ts\":" + DateTime.UtcNow.Ticks + ",\"syms\":[" + string.Join(",", syms)
-            + "],\"bet\":" + slot.model.lineBet.Value + ",\"pays\":" + pays + "}";
-        slot.Spin(true, JsonMapper.ToObject(json));
     }
 
     // A grid, row by row, of windows of the reels' normal strips as the server deals them: where a reel is
@@ -107,12 +98,21 @@ public class SlotsATests : IDisposable
     }
 
     [Fact]
+    public void Slot4ThreeTLettersWinTheTopProgressive()
+    {
+        var slot = EnterSlot(4);
+        // T (4096) at the top of reels 1-3, no letter on reels 0 and 4: 3 + 3 + 3 = 9, the jackpot tier, paid the first progressive.
+        SpinWith(slot, Grid(slot, (0, 64, 0), (1, 4096, 0), (2, 4096, 0), (3, 4096, 0)));
+        Assert.True(Engine.RunUntil(() => Opened<SlotWinPopup>(), 30));
+        Assert.Contains(slot.model.spinResult.Value.paylineHitDataList, p => p.prog > 0 && p.pay == p.prog);
+    }
+
+    [Fact]
     public void Slot5ThreeBonusWheelsOpenTheBonusPopup()
     {
         var slot = EnterSlot(5);
-        // Bonus symbols (1024) on the top row of reels 0-2, paid on line 1 (the top row) with a multiplier.
-        SpinWith(slot, Grid(slot, (0, 1024, 0), (1, 1024, 0), (2, 1024, 0)),
-            "[{\"line\":1,\"pos\":7,\"pay\":30,\"ori\":10,\"mul\":3}]");
+        // Bonus symbols (1024) on the top row of reels 0-2: the server spins a wheel on each.
+        SpinWith(slot, Grid(slot, (0, 1024, 0), (1, 1024, 0), (2, 1024, 0)));
         Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot5.Slot5_BonusPopup>(), 30));
     }
 
@@ -129,9 +129,8 @@ public class SlotsATests : IDisposable
     public void Slot7JackpotWinOpensTheWinPopup()
     {
         var slot = EnterSlot(7);
-        ulong pay = slot.model.lineBet.Value * 1000;
-        SpinWith(slot, Grid(slot, (0, 16, 2), (1, 16, 2), (2, 16, 2)),
-            "[{\"line\":0,\"pos\":" + (1 << 6 | 1 << 7 | 1 << 8) + ",\"pay\":" + pay + ",\"ori\":" + pay + "}]");
+        // Three jackpot symbols (16) on the middle line: the server pays the jackpot.
+        SpinWith(slot, Grid(slot, (0, 16, 2), (1, 16, 2), (2, 16, 2)));
         Assert.True(Engine.RunUntil(() => Opened<SlotWinPopup>(), 30));
     }
 

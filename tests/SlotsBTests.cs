@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Caltador;
 using Caltador.Lobby;
 using Caltador.Slot;
@@ -136,5 +137,61 @@ public class SlotsBTests
         Assert.True(exp.m_Expanding);
         Assert.Equal(3, exp.m_Swap_scale);
         Assert.False(slot.reelController.GetReel(1).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>().m_Expanding);
+    }
+    // Through the real server: entered from the lobby after a guest login, a spin's grid forced with debug_syms.
+    static SlotMachine EnterFromLobby(int kind)
+    {
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = "slots-b-test-device-" + kind;
+        User.Instance.userID.Value = "0";
+        Engine.LoadScene("LoginScene");
+        Engine.Step();
+        Assert.True(Engine.Click("m_btnGuest"));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is Caltador.Scene.LobbyScene lobby && lobby.bottomUI != null, 20));
+        var info = ((Caltador.Scene.LobbyScene)Caltador.Scene.Scene.runningScene).model.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<LobbySlotInfo>().First(i => i.id == kind);
+        Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, SlotDataManager.Instance.GetSlotVersion(kind), info);
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is Caltador.Scene.GameScene g && g.slot != null && g.slot.GetCurrentState() == SlotState.IdleState, 30));
+        return ((Caltador.Scene.GameScene)Caltador.Scene.Scene.runningScene).slot;
+    }
+
+    static void SpinForced(SlotMachine slot, int[] syms)
+    {
+        var m = slot.model;
+        ((Caltador.Scene.GameScene)Caltador.Scene.Scene.runningScene).RequestSlotSpin(m.kind, m.betChansIndex.Value, m.lineBet.Value, m.paylineCount, false, m.lineBetIndex.Value, 1, syms, json => slot.Spin(true, json));
+    }
+
+    [Fact]
+    public void Slot15ServerFillsThePotToTheBoxGame()
+    {
+        var slot = EnterFromLobby(15);
+        // 12 bonus symbols a spin (reels 1 to 4), no line: the fifth spin brings the count to 60.
+        var bonus = new[] { 1, 1024, 1024, 1024, 1024, 2, 1024, 1024, 1024, 1024, 4, 1024, 1024, 1024, 1024 };
+        for (int i = 0; i < 5; i++)
+        {
+            SpinForced(slot, bonus);
+            Assert.True(Engine.RunUntil(() => slot.model.spinResult?.extras?[16] == 12 * (i + 1), 10));
+            Engine.Run(1);
+            Assert.True(Engine.RunUntil(() => i == 4 || slot.GetCurrentState() == SlotState.IdleState, 30));
+        }
+        var extras = slot.model.spinResult.Value.extras;
+        Assert.Equal(30, extras.Count);
+        Assert.Equal(extras[17] * Math.Max(1, Enumerable.Range(23, (int)extras[22]).Sum(i => Math.Max(0L, extras[i]))), extras[28]);
+        Assert.True(Engine.RunUntil(() => JALNEDOR.Popup.PopupManager.Instance.GetPopup<Caltador.Slot.Slot15.Slot15_Minigame>() != null, 30));
+    }
+
+    [Fact]
+    public void Slot16ServerHoldsTheLockedCellsThroughItsRespins()
+    {
+        var slot = EnterFromLobby(16);
+        // Three honey symbols (256) on the top row start the round.
+        SpinForced(slot, new[] { 256, 1, 256, 4, 256, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 });
+        Assert.True(Engine.RunUntil(() => Sticky(slot, 0, 2) && Sticky(slot, 2, 2) && Sticky(slot, 4, 2), 30));
+        ulong ts = slot.model.spinResult.Value.ts;
+        Assert.True(Engine.RunUntil(() => slot.model.spinResult?.ts > ts, 30));
+        Assert.Equal(256, slot.model.spinResult.Value.symbols[2][0]);
+        Assert.True(Engine.RunUntil(() => slot.model.spinResult != null && !slot.model.isRespinTrigger, 300));
+        Assert.Equal(256, slot.model.spinResult.Value.symbols[2][0]);
+        Assert.True(Engine.RunUntil(() => !Sticky(slot, 2, 2), 30));
     }
 }

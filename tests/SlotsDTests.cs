@@ -88,12 +88,26 @@ public class SlotsDTests
         // extras: the final coins row by row, then one round: a coin lands on cell 12 at the second spin.
         var extras = new long[] { 32768, 32768, 0, 0, 0, 0, 0, 4096, 65536, 32768, 131072, 0, 65536, 0, 0, 2, 1 << 12 };
         long pay = 10 + 10 + 10 + 20 + 30 + 20 + 2000;
-        SlotsBScene.answers.Enqueue(Spin(27, grid, Pay(-3, 0, pay), ",\"progs\":[50000,10000,5000,2000,1000],\"extras\":[" + string.Join(",", extras) + "]"));
+        SlotsBScene.answers.Enqueue(Spin(27, grid, Pay(-3, 0, pay), ",\"progn\":5,\"progs\":[50000,10000,5000,2000,1000],\"extras\":[" + string.Join(",", extras) + "]"));
         slot.Spin();
         Assert.True(Engine.RunUntil(() => slot.reelController.name == "CoinReelController", 60));
         Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot27_JackpotPopup"), 120));
         Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
-        Assert.Equal(65536, slot.reelController.GetReel(2).GetSymbol(2, true).ID);
+        Assert.Equal(65536, slot.reelController.GetReel(2).GetSymbol(0, true).ID);
         Assert.Equal(Coin - 10 + (ulong)pay, User.Instance.coin.Value);
+    }
+    [Fact]
+    public void Slot26BigWinLightsTheHitTextAndPays()
+    {
+        var slot = Join(26);
+        // Five alike on the middle row, 100 times the total bet of 10.
+        SlotsBScene.answers.Enqueue(Spin(26, new[] { 1, 2, 4, 8, 16, 4, 4, 4, 4, 4, 1, 2, 4, 8, 16 }, Pay(0, 31L << 5, 1000), ",\"win_type\":3"));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.ResultState, 30));
+        Assert.True(slot.IsBigWin(1000));
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 60));
+        var text = slot.reelController.GetReel(2).GetSymbol(1, true).transform.Find("hitText").GetComponent<MeshRenderer>();
+        Assert.Equal(3005, text.material.renderQueue);
+        Assert.Equal(Coin - 10 + 1000, User.Instance.coin.Value);
     }
 }

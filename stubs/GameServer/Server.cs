@@ -194,8 +194,9 @@ namespace GameServer
         {
             var v = node as JsonValue;
             if (v == null) return def;
-            long x; double d; string s;
+            long x; int i; double d; string s;
             if (v.TryGetValue(out x)) return x;
+            if (v.TryGetValue(out i)) return i;   // a value the server set itself as int (not parsed) answers only to int
             if (v.TryGetValue(out d)) return (long)d;
             if (v.TryGetValue(out s) && long.TryParse(s, out x)) return x;
             return def;

@@ -54,6 +54,10 @@ namespace Caltador.InApp
                 var json = resp.json[cmd];
                 var result = ResponseBuyProduct.ParseData(json);
                 result.membershipInfo = LevelUpMembershipInfo.ParseData(json);
+                if (json.ContainsKey("daily_spin"))
+                {
+                    result.dailySpinInfo = new DailySpinInfo { dailySpinClaimInfo = DailySpinClaimInfo.ParseData(json["daily_spin"]) };
+                }
                 Apply(result);
                 onComplete(result, true);
             });

@@ -164,6 +164,8 @@ namespace Caltador.Scene
         {
             PopupManager.Instance.AddPopupCache<SlotWinPopup>(DEF.CACHED_SLOT_WIN_POPUP_ID, PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_SLOT_WIN_POPUP_ID, id: DEF.CACHED_SLOT_WIN_POPUP_ID));
             PopupManager.Instance.AddPopupCache<FreeResultPopup>(DEF.CACHED_FREERESULT_POPUP_ID, PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_FREERESULT_POPUP_ID, id: DEF.CACHED_FREERESULT_POPUP_ID));
+            // The top bar's menu button opens the menu in play too; the lobby may have cached it already.
+            PopupManager.Instance.AddPopupCache<TopMenuPopup2>(DEF.CACHED_MENU_POPUP_ID, PopupOptions.New(Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_MENU_POPUP_ID, id: DEF.CACHED_MENU_POPUP_ID), false);
         }
 
         public void Exit()

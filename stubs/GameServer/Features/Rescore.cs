@@ -7,7 +7,7 @@ namespace GameServer
     public sealed partial class Server
     {
         // Pays the grid g in place of the drawn one: coins, pays, win and totals follow. With dropFree the free spins the
-        // drawn grid's scatters gave are taken back (the slot's rule gives its own).
+        // drawn grid's scatters gave are taken back (the slot's rule gives its own). A mul of 0 pays nothing.
         static void Rescore(User u, SlotSession ss, int[] g, JsonObject res, bool next, int mul, bool dropFree)
         {
             var s = s_Spun;
@@ -20,8 +20,8 @@ namespace GameServer
             }
             var pays = new JsonArray();
             int free;
-            bool five;
-            long win = Eval(s, g, ss.lineBet, total, mul, pays, out free, out five);
+            bool five = false;
+            long win = mul == 0 ? 0 : Eval(s, g, ss.lineBet, total, mul, pays, out free, out five);
             if (dropFree) foreach (var p in pays) p["freegame"] = 0;
             u.coin += win - old;
             if (next) ss.totWin += win - old;

@@ -10,7 +10,8 @@ namespace GameServer
 
         // Three or more honey symbols (256) lock, with any scatters (512), and start a lock-and-respin round: 3 respins,
         // back to 3 whenever a new honey or scatter locks on a free cell; locked cells keep their symbols ("lock_pos",
-        // bit n = server cell n). At the round's end each locked honey pays the total bet. In the base game the scatters
+        // bit n = server cell n). The round pays once, at its end: the final grid's pays and the total bet for each
+        // locked honey. In the base game the scatters
         // fill the gauge ("freekind", locked scatters during a round): 3 or more start 7 free spins, 2 more for each
         // further scatter; in free spins each scatter landing adds 1 spin. Scatter line pays stay as on any slot.
         static readonly bool s_Slot16 = Feature(16, (u, ss, grid, res, next) =>
@@ -30,7 +31,7 @@ namespace GameServer
             if (!round && g.Count(x => x == 256) >= 3) { locks = fresh; ss.respinLeft = 3; }
             else if (round && fresh != 0) { locks |= fresh; ss.respinLeft = 3; }
             if (locks == all) ss.respinLeft = 0;
-            Rescore(u, ss, g, res, next, 1, true);
+            Rescore(u, ss, g, res, next, ss.respinLeft > 0 ? 0 : 1, true);
             res["syms"] = Arr(g);
             int lockedScatters = Enumerable.Range(0, g.Length).Count(i => (locks >> i & 1) != 0 && g[i] == 512);
             if (ss.respinLeft > 0)

@@ -92,11 +92,19 @@ namespace UnityEngine
             Life.building++;
             var outer = declared; var outerRoot = Ser.PrefabRoot;
             declared = new HashSet<GameObject>();
-            try { var g = Node(j, name, null); Blank.LinkOwners(g, declared); return g; }
-            finally { Life.building--; declared = outer; Ser.PrefabRoot = outerRoot; }
+            var outerLate = late; late = new List<(Component, JsonObject)>();
+            try
+            {
+                var g = Node(j, name, null);
+                Ser.PrefabRoot = g; // names of parts built later (an ancestor) resolve once the whole prefab stands
+                foreach (var (c, f) in late) Ser.Into(c, f);
+                Blank.LinkOwners(g, declared); return g;
+            }
+            finally { Life.building--; declared = outer; Ser.PrefabRoot = outerRoot; late = outerLate; }
         }
 
         static HashSet<GameObject> declared;
+        static List<(Component, JsonObject)> late;
 
         static GameObject Node(JsonObject j, string name, Transform parent)
         {
@@ -117,7 +125,7 @@ namespace UnityEngine
                 Blank.Skip = j["fields"] as JsonObject;
                 var c = g.GetComponent(t) ?? Life.Add(g, t, j["counts"] as JsonObject);
                 Blank.Skip = null;
-                if (c != null && j["fields"] is JsonObject f) Ser.Into(c, f);
+                if (c != null && j["fields"] is JsonObject f) { Ser.Missed = false; Ser.Into(c, f); if (Ser.Missed) late.Add((c, f)); }
             }
             if (j["onClick"] != null || j["onValueChanged"] != null || j["events"] is JsonObject)
             {

@@ -33,6 +33,7 @@ namespace UnityEngine
         static readonly JsonDocumentOptions docOptions = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 
         internal static GameObject PrefabRoot;
+        internal static bool Missed; // a named part has not got that component yet (an ancestor, built after its children)
         static GameObject FindIn(GameObject g, string n) { if (g.m_Name == n) return g; foreach (var k in g.tr.kids) { var r = FindIn(k.go, n); if (r != null) return r; } return null; }
         internal static JsonNode Parse(string json) => JsonNode.Parse(json, null, docOptions);
 
@@ -59,8 +60,16 @@ namespace UnityEngine
 
         internal static void Into(object target, JsonObject j)
         {
-            foreach (var f in Fields(target.GetType()))
+            var t = target.GetType();
+            foreach (var f in Fields(t))
                 if (j.TryGetPropertyValue(f.Name, out var n)) f.SetValue(target, Read(n, f.FieldType, f.GetValue(target)));
+            // Engine components keep state behind properties (SpriteRenderer.color...): a view may set those too.
+            if (t.Assembly == typeof(Object).Assembly)
+                foreach (var kv in j)
+                {
+                    var p = t.GetProperty(kv.Key, BindingFlags.Public | BindingFlags.Instance);
+                    if (p != null && p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0) p.SetValue(target, Read(kv.Value, p.PropertyType, p.GetValue(target)));
+                }
         }
 
         internal static object Read(JsonNode n, Type t, object existing)
@@ -76,7 +85,7 @@ namespace UnityEngine
                 if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(double.Parse(s, CultureInfo.InvariantCulture), t);
                 if (t.IsPrimitive) return Convert.ChangeType(decimal.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture), t, CultureInfo.InvariantCulture);
                 if ((typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject)) && e.ValueKind == JsonValueKind.String && Life.building > 0 && PrefabRoot != null)
-                { var hit = FindIn(PrefabRoot, s); if (hit != null) return t == typeof(GameObject) ? hit : (object)hit.GetComponent(t); }
+                { var hit = FindIn(PrefabRoot, s); if (hit != null) { var c = t == typeof(GameObject) ? hit : (object)hit.GetComponent(t); Missed |= c == null; return c; } }
                 if (typeof(Object).IsAssignableFrom(t) && e.ValueKind == JsonValueKind.String) return Resources.Load(s, t);
                 return existing;
             }

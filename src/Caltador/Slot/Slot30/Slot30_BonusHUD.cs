@@ -84,6 +84,9 @@ namespace Caltador.Slot.Slot30
             m_InfoTab.SetActive(index == 0);
         }
 
+        // The slot's enter broadcast starts the HUD on the machine's model (the folder has no machine class to call Init).
+        private void OnSlotMachineEnter() { Init(GetComponentInParent<BaseSlotMachine>().model); }
+
         public void SetRespinText(int respinCount)
         {
             m_TxtRespinCnt.text = respinCount.ToString();

@@ -1,0 +1,105 @@
+using Caltador;
+using Caltador.Lobby;
+using Caltador.Slot;
+using JALNEDOR;
+using JALNEDOR.Slot;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+// Slots 18 to 22: each is entered the way GameScene joins it (SlotsBScene) and fed spin answers.
+public class SlotsCTests
+{
+    const ulong Coin = 1000000;
+    static int s_Ts;
+    static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
+    static string Free(int total, int index) => "\"freegame\":1,\"freespin\":" + total + ",\"freeindx\":" + index;
+    const string NoFree = "\"freegame\":0,\"freespin\":0,\"freeindx\":0";
+
+    static string Spin(int kind, int[] syms, string more = "", string free = NoFree, long pay = 0) =>
+        "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + ",\"pays\":[" +
+        (pay > 0 ? "{\"line\":0,\"pos\":" + (31L << 5) + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":0,\"bucks\":-1,\"prog\":0,\"jackpot\":-1}" : "") + "]" + more + "}";
+
+    static SlotMachine Join(int kind, string free = NoFree)
+    {
+        Engine.Reset();
+        Engine.LoadScene("Lobby");
+        SlotsBScene.answers.Clear();
+        SlotsBScene.log.Clear();
+        User.Instance.coin.Value = Coin;
+        Main.Init(null);
+        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
+        Engine.Step();
+        var model = new CaltadorSlotModel();
+        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), Coin, 100);
+        var enter = JsonMapper.ToObject("{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0,\"progs\":[5000,1000,500,200,100]," + free + ",\"extras\":[]}");
+        model.ParseEnterData(enter);
+        Caltador.Scene.Scene.Load("SlotsBScene", model, enter, JsonMapper.ToObject("{\"kind\":" + kind + ",\"bet\":10,\"progn\":5,\"progs\":[5000,1000,500,200,100]}"), new LobbySlotInfo());
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsBScene scene && scene.slot != null && scene.slot.GetCurrentState() == SlotState.IdleState, 30));
+        return ((SlotsBScene)Caltador.Scene.Scene.runningScene).slot;
+    }
+
+    static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
+
+    [Fact]
+    public void Slot18BonusSymbolsHoldThroughTheRespinMinigame()
+    {
+        var slot = Join(18);
+        var syms = new[] { 2048, 1, 2048, 4, 2048, 32, 2048, 128, 2048, 2, 4, 8, 16, 2048, 64 };
+        var extras = new long[15];
+        foreach (int i in new[] { 0, 2, 4, 6, 8, 13 }) extras[i] = 20;
+        SlotsBScene.answers.Enqueue(Spin(18, syms, ",\"respin\":3,\"extras\":[" + string.Join(",", extras) + "]"));
+        syms[14] = 2048; extras[14] = 40;
+        SlotsBScene.answers.Enqueue(Spin(18, syms, ",\"respin\":0,\"extras\":[" + string.Join(",", extras) + "]", NoFree, 160));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_Minigame") != null, 30));
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && GameObject.Find("m_Minigame") == null && Idle(slot), 60));
+        Assert.Equal(Coin - slot.model.totalBet.Value + 160, User.Instance.coin.Value);
+    }
+
+    [Fact]
+    public void Slot19ThreeScattersStartFreeSpins()
+    {
+        var slot = Join(19);
+        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", "\"freegame\":1,\"freespin\":10,\"freeindx\":0"));
+        SlotsBScene.answers.Enqueue(Spin(19, Plain, "", Free(10, 1)));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next"), 60));
+        Assert.True(slot.model.isFreeSpin.Value);
+    }
+
+    [Fact]
+    public void Slot20AWinCascadesIntoARespin()
+    {
+        var slot = Join(20);
+        SlotsBScene.answers.Enqueue(Spin(20, new[] { 1, 2, 4, 8, 16, 2, 2, 2, 1, 4, 4, 4, 16, 32, 64 }, ",\"respin\":1,\"caltador_extras\":{\"cascadecount\":1}", NoFree, 200));
+        SlotsBScene.answers.Enqueue(Spin(20, Plain, ",\"respin\":0,\"caltador_extras\":{\"cascadecount\":1}"));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && Idle(slot), 60));
+        Assert.Equal(Coin - slot.model.totalBet.Value + 200, User.Instance.coin.Value);
+    }
+
+    [Fact]
+    public void Slot21FreeSpinWildsStickAndLightGloves()
+    {
+        var slot = Join(21, Free(10, 1));
+        var syms = (int[])Plain.Clone();
+        syms[7] = 512;
+        SlotsBScene.answers.Enqueue(Spin(21, syms, ",\"caltador_extras\":{\"glove_cnt\":2}", Free(10, 2)));
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.model.freeSpinCount.Value == 2 && Idle(slot), 60));
+        Assert.True(slot.reelController.GetReel(2).IsStickySymbol(1));
+        Assert.True(GameObject.Find("gloveArray1").GetComponent<Slot21_GoldenGlove>().isOn);
+        Assert.False(GameObject.Find("gloveArray2").GetComponent<Slot21_GoldenGlove>().isOn);
+    }
+
+    [Fact]
+    public void Slot22ThreeScattersStartFreeSpins()
+    {
+        var slot = Join(22);
+        SlotsBScene.answers.Enqueue(Spin(22, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", "\"freegame\":1,\"freespin\":10,\"freeindx\":0"));
+        SlotsBScene.answers.Enqueue(Spin(22, Plain, "", Free(10, 1)));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next"), 60));
+        Assert.True(slot.model.isFreeSpin.Value);
+    }
+}
