@@ -74,7 +74,7 @@ public class MoneyTests : IDisposable
         DevTests.Spin();
         Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
         PopupManager.Instance.OpenCachedPopup<PiggyBankPopup>(DEF.CACHED_PIGGYBANK_POPUP_ID, x => x.Init(PausePopupType.INGAME));
-        Assert.True(Engine.RunUntil(() => User.Instance.piggyBankInfo.Value.piggyCoin > 0, 5));
+        Assert.True(Engine.RunUntil(() => User.Instance.piggyBankInfo.Value?.piggyCoin > 0, 5));
         ulong coin = User.Instance.coin.Value;
         Assert.True(Engine.Click("PiggyBankBreakButton"));
         Assert.True(Engine.RunUntil(() => GameObject.Find("NoticeErrorPopup") != null, 5));

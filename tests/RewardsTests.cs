@@ -186,23 +186,32 @@ public class RewardsTests : IDisposable
     }
 
     [Fact]
-    public void ABigWinIsBroadcastItsFeedbackReadAndALikePays()
+    public void ABigWinIsBroadcastLikedAndItsFeedbackRead()
     {
-        DevTests.EnterSlot("rewards-broad-" + Guid.NewGuid().ToString("N"));
+        var scene = DevTests.EnterSlot("rewards-broad-" + Guid.NewGuid().ToString("N"));
         string liked = null, read = null;
+        int likers = -1;
         Caltador.Net.CFHTTPManager.Instance.AddListener(this, "api", r =>
         {
             if (r.json != null && r.json.Keys.Contains("broad_like")) liked = r.json["broad_like"]["broad_id"].ToString();
-            if (r.json != null && r.json.Keys.Contains("broad_result_get")) read = r.json["broad_result_get"]["broad_id"].ToString();
+            if (r.json != null && r.json.Keys.Contains("broad_result_get"))
+            {
+                read = r.json["broad_result_get"]["broad_id"].ToString();
+                likers = r.json["broad_result_get"]["likers"].Count;
+            }
         });
         DevTests.ForceNextGrid(Enumerable.Repeat(2, 15).ToArray());
         string broadId = DevTests.Spin()["broad_id"].ToString();
-        // At rest after the win, the slot reads who liked it; the ticker offers the latest wins to like.
-        Assert.True(Engine.RunUntil(() => read == broadId, 30));
+        // At rest after the win, the slot reads who liked it: no one yet.
+        Assert.True(Engine.RunUntil(() => read == broadId && likers == 0, 30));
         Engine.Run(5);
         ulong before = Coins;
+
+        // The ticker offers the latest win; a like pays its coins and shows in the win's feedback.
         Assert.True(Engine.RunUntil(() => Engine.Click("m_BtnLike"), 30));
-        Assert.True(Engine.RunUntil(() => liked != null && Coins > before, 10));
+        Assert.True(Engine.RunUntil(() => liked == broadId && Coins > before, 10));
+        scene.RequestBroadFeedback(false);
+        Assert.True(Engine.RunUntil(() => likers == 1 && UnityEngine.Object.FindObjectsOfType<BroadcastFeedbackItem>().Any(i => i.isPlaying), 10));
         Caltador.Net.CFHTTPManager.Instance.RemoveListener(this, "api");
     }
 }

@@ -86,6 +86,18 @@ public class SlotsATests : IDisposable
     }
 
     [Fact]
+    public void Slot3ReelLightsFollowTheReelsAndThePanelFolds()
+    {
+        var slot = EnterSlot(3);
+        var light = slot.GetComponent<Slot3_UIManager>().reelLight[0];
+        SpinWith(slot, Grid(slot));
+        Assert.True(Engine.RunUntil(() => light.GetCurrentAnimatorStateInfo(0).IsName("03_ReelLight_Spin"), 10));
+        Assert.True(Engine.RunUntil(() => light.GetCurrentAnimatorStateInfo(0).IsName("03_ReelLight_Idle"), 20));
+        Assert.True(Engine.Click("FoldButton"));
+        Assert.False(Part(slot, "unFolderObj").activeSelf);
+    }
+
+    [Fact]
     public void Slot4ShowsTheProgressivesAndPlaysTheChosenBonus()
     {
         var slot = EnterSlot(4);

@@ -61,6 +61,8 @@ public class SlotsD2Tests
         // The player picks tiles until the third MINOR.
         for (int i = 0; i < 12 && game.m_IsMinigameReady; i++) { Engine.Click("m_Buttons" + i); Engine.Run(0.3f); }
         Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot28_JackpotPopup"), 30));
+        Engine.Run(1.5f);
+        Assert.True(Engine.Click("m_Collect") || Engine.Click("m_Share"));
         Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState && !game.gameObject.activeSelf, 60));
         Assert.Equal(Coin - slot.model.totalBet.Value + 2000, User.Instance.coin.Value);
     }

@@ -66,6 +66,8 @@ namespace Caltador.Lobby
 				StartCoroutine(SpawnCastItem(broadFeedbackInfo, () =>
 				{
 					m_IsDummy = false;
+					// The queue loop marks a dummy run as playing; left so, no real feedback was read again.
+					m_IsPlaying = false;
 				}));
 			}
 		}

@@ -7,6 +7,11 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Spine.Unity;
 using Caltador.Lobby;
+using LitJson;
+using JALNEDOR.Popup;
+using JALNEDOR.Slot;
+using UniRx;
+using UniRx.Triggers;
 
 namespace Caltador.Slot.Slot24
 {
@@ -148,6 +153,49 @@ namespace Caltador.Slot.Slot24
 			{
 				m_GaugeBar.DOValue(val > 0.92f && val < 1f? 0.99f : val+0.07f, 0f);
 			}
+		}
+
+		// The folder has no machine class: the slot's enter broadcast starts the HUD on the machine's model. Each result
+		// brings the gauge ("gauge"), the points it added ("bonus_count") and the map ("caltador_extras": map, and on the
+		// spin that fills the gauge the pick game's choice, seed and jackpot): that leg's map, pick game and win play out.
+		void OnSlotMachineEnter()
+		{
+			SlotMachine slot = GetComponentInParent<SlotMachine>();
+			CaltadorSlotModel model = (CaltadorSlotModel)slot.model;
+			PopupManager.Instance.AddPopupCache<Slot24_BonusMapPopup>(POPUP_BONUSMAP, PopupOptions.New(model.assetBundleName, fileName: POPUP_BONUSMAP));
+			Open();
+			UpdateBonusInfo(ReadBonusInfo(model), false);
+			this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged().Where(state => state == SlotState.ResultState).Subscribe(_ =>
+			{
+				BonusInfo info = ReadBonusInfo(model);
+				if (model.bonusCount > 0) PlayCompassFX(model.bonusCount);
+				UpdateBonusInfo(info);
+				if (info.ChoiceResult > 0) StartCoroutine(BonusCoroutine(model.assetBundleName, info));
+			}).AddTo(gameObject);
+		}
+
+		static BonusInfo ReadBonusInfo(CaltadorSlotModel model)
+		{
+			JsonData ex = model.caltadorExtras;
+			return new BonusInfo { GaugeCount = model.gauge.Value, MapCount = JsonWrapper.GetInt(ex, "map"), ChoiceResult = JsonWrapper.GetInt(ex, "choice"), SeedCoin = JsonWrapper.GetLong(ex, "seed"), IsJackpot = JsonWrapper.GetInt(ex, "jackpot") == 1 };
+		}
+
+		IEnumerator BonusCoroutine(string assetBundleName, BonusInfo info)
+		{
+			SetInteractableButton(false);
+			yield return new WaitForSeconds(2f);
+			bool isDone = false;
+			PopupManager.Instance.OpenCachedPopup<Slot24_BonusMapPopup>(POPUP_BONUSMAP, popup => popup.Init(info, () => isDone = true));
+			while (!isDone) yield return null;
+			isDone = false;
+			PopupManager.Instance.Open<Slot24_BonusChoicePopup>(PopupOptions.New(assetBundleName, fileName: "Slot24_BonusChoicePopup"), popup => popup.Init(info, () => isDone = true));
+			while (!isDone) yield return null;
+			isDone = false;
+			// The pick game pays its gauge's multiple of the seed: x2, x3, x5 or x10 (as the panel shows them).
+			long winCoins = info.SeedCoin * new long[] { 2, 3, 5, 10 }[info.ChoiceResult - 1];
+			PopupManager.Instance.Open<Slot24_BonusWinPopup>(PopupOptions.New(assetBundleName, fileName: "Slot24_BonusWinPopup"), popup => popup.Init(winCoins, info.IsJackpot, Constants.SLOT_WIN_POPUP_AUTOCLOSE_TIME, closeType => isDone = true));
+			while (!isDone) yield return null;
+			SetInteractableButton(true);
 		}
 
 		void OnClickInfo()
