@@ -189,11 +189,17 @@ public class RewardsTests : IDisposable
     public void ABigWinIsBroadcastLikedAndItsFeedbackRead()
     {
         var scene = DevTests.EnterSlot("rewards-broad-" + Guid.NewGuid().ToString("N"));
+        new GameObject("CaltadorLobbySound").AddComponent<CaltadorLobbySound>();   // made by the lobby, which this start skips
         string liked = null, read = null;
         int likers = -1;
+        ulong getCoin = 0;
         Caltador.Net.CFHTTPManager.Instance.AddListener(this, "api", r =>
         {
-            if (r.json != null && r.json.Keys.Contains("broad_like")) liked = r.json["broad_like"]["broad_id"].ToString();
+            if (r.json != null && r.json.Keys.Contains("broad_like"))
+            {
+                liked = r.json["broad_like"]["broad_id"].ToString();
+                getCoin = (ulong)(long)r.json["broad_like"]["get_coin"];
+            }
             if (r.json != null && r.json.Keys.Contains("broad_result_get"))
             {
                 read = r.json["broad_result_get"]["broad_id"].ToString();
@@ -204,12 +210,11 @@ public class RewardsTests : IDisposable
         string broadId = DevTests.Spin()["broad_id"].ToString();
         // At rest after the win, the slot reads who liked it: no one yet.
         Assert.True(Engine.RunUntil(() => read == broadId && likers == 0, 30));
-        Engine.Run(5);
         ulong before = Coins;
 
         // The ticker offers the latest win; a like pays its coins and shows in the win's feedback.
-        Assert.True(Engine.RunUntil(() => Engine.Click("m_BtnLike"), 30));
-        Assert.True(Engine.RunUntil(() => liked == broadId && Coins > before, 10));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnLike").GetComponent<Button>().interactable && Engine.Click("m_BtnLike"), 30));
+        Assert.True(Engine.RunUntil(() => liked == broadId && Coins == before + getCoin, 10));
         scene.RequestBroadFeedback(false);
         Assert.True(Engine.RunUntil(() => likers == 1 && UnityEngine.Object.FindObjectsOfType<BroadcastFeedbackItem>().Any(i => i.isPlaying), 10));
         Caltador.Net.CFHTTPManager.Instance.RemoveListener(this, "api");

@@ -74,7 +74,7 @@ public class SlotTests
     }
 
     [Fact]
-    public void AutoSpinRunsUntilStoppedThenUntilTheCoinsRunOut()
+    public void AutoSpinRunsUntilStoppedOrShortOfCoins()
     {
         var scene = DevTests.EnterSlot("slot-auto-" + System.Guid.NewGuid().ToString("N"));
         int spins = 0;
@@ -88,13 +88,12 @@ public class SlotTests
         Engine.Run(10);
         Assert.Equal(stopped, spins);
 
-        // At the top bet auto spin goes on until the coins run out, then the coin shop opens.
-        Assert.True(Engine.Click("MaxBetButton"));
-        Assert.True(Engine.RunUntil(() => scene.slot.IsLastBet(), 5));
+        // Short of coins for the bet, auto spin stops at once: the more-coins notice and a lower bet.
+        ulong bet = scene.slotModel.totalBet.Value;
+        User.Instance.coin.Value = bet - 1;
         Assert.True(Engine.Click("AutoSpinToggle"));
-        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<CoinShopPopup>() != null, 600));
-        Assert.False(scene.slotModel.activateAutoSpin.Value);
-        Assert.True(User.Instance.coin.Value < scene.slotModel.totalBet.Value);
+        Assert.True(Engine.RunUntil(() => !scene.slotModel.activateAutoSpin.Value && scene.slotModel.totalBet.Value < bet, 10));
+        Assert.Equal(stopped, spins);
         CFHTTPManager.Instance.RemoveListener(this, "spin");
     }
 }

@@ -83,10 +83,13 @@ public class SlotsCTests
     public void Slot21FreeSpinWildsStickAndLightGloves()
     {
         var slot = Join(21, Free(10, 1));
-        var syms = (int[])Plain.Clone();
-        syms[7] = 512;
+        // Slot21's strips set a blank (1024) between symbols: a column shows symbol, blank, symbol or blank, symbol, blank.
+        var syms = new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 512, 4, 8, 1024, 1024, 1024, 1024, 1024 };
         SlotsBScene.answers.Enqueue(Spin(21, syms, ",\"caltador_extras\":{\"glove_cnt\":2}", Free(10, 2)));
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.model.freeSpinCount.Value == 2 && Idle(slot), 60));
+        // The answer comes within the spin's own call, while the machine still reads idle: wait for the spin to leave idle first.
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && !Idle(slot), 60));
+        Assert.True(Engine.RunUntil(() => Idle(slot), 60));
+        Assert.Equal(512, slot.reelController.GetReel(2).GetSymbol(1, true).ID);
         Assert.True(slot.reelController.GetReel(2).IsStickySymbol(1));
         Assert.True(GameObject.Find("gloveArray1").GetComponent<Slot21_GoldenGlove>().isOn);
         Assert.False(GameObject.Find("gloveArray2").GetComponent<Slot21_GoldenGlove>().isOn);

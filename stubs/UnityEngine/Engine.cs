@@ -24,6 +24,8 @@ namespace UnityEngine
         public static void Reset()
         {
             SceneManager.Clear();
+            // The scene's objects go first, as when a scene unloads, then the DontDestroyOnLoad ones.
+            Frame(() => { foreach (var g in roots.ToArray()) if (!g.keep) Object.Destroy(g); });
             for (int i = 0; i < 5 && roots.Count > 0; i++) Frame(() => { foreach (var g in roots.ToArray()) Object.Destroy(g); });
             foreach (var g in roots) g.destroyed = true;
             roots.Clear(); live.Clear();

@@ -439,6 +439,9 @@ namespace Caltador.Scene
 
         public void OpenCommonJackpotPopup(ulong winCoin, ulong currnetLineBet, int lines, Action onCloseCallback)
         {
+            // Left empty, a slot waiting for this callback (slot 18's grand jackpot) waited for ever: the cached win popup
+            // shows the jackpot and calls back on close.
+            PopupManager.Instance.OpenCachedPopup<SlotWinPopup>(DEF.CACHED_SLOT_WIN_POPUP_ID, popup => popup.Init(winCoin, WinType.JACKPOT, onCloseCallback));
         }
         public void OpenCommonEpicwinPopup(ulong winCoin, ulong currnetLineBet, int lines, Action onCloseCallback)
         {

@@ -16,6 +16,8 @@ namespace GameServer
                 if (ss.state.ContainsKey("w" + i)) grid[i] = 512;
                 else if (grid[i] == 512) fresh = ss.state.TryAdd("w" + i, 1);
             }
+            // Paid again with the held wilds in place; scatters in free spins give none (the gloves retrigger).
+            Rescore(u, ss, grid, res, true, ss.choiceMul, true);
             long gloves;
             ss.state.TryGetValue("gloves", out gloves);
             if (fresh && gloves < 3) ss.state["gloves"] = ++gloves;
