@@ -71,7 +71,7 @@ namespace GameServer
             u.newUser = false;
             var slots = ShippedSlots();
             var open = slots.Where(s => !s.premium).ToList();
-            var newest = open.LastOrDefault();
+            var newest = open.LastOrDefault(s => s.kind < 1000); // the lobby opens no slot id of 1000 or more (LobbySlotItem.Execute)
             int order = 0;
             Func<ListedSlot, JsonObject> item = s => SlotItem(s, ++order, 1, s == newest ? "New" : "Normal");
             var stage = new JsonArray(open.Where(s => s != newest).Select(item).ToArray());

@@ -148,7 +148,7 @@ namespace UnityEngine
             return false;
         }
 
-        // One line per active object, indented by depth, with the text of its Text or TextMesh.
+        // One line per active object, indented by depth, with the text of its Text or TextMesh and its alpha (CanvasGroup or Graphic) below 1.
         public static string Tree()
         {
             var sb = new StringBuilder();
@@ -159,6 +159,8 @@ namespace UnityEngine
                 sb.Append(' ', 2 * d).Append(g.m_Name);
                 var s = g.GetComponent<UI.Text>()?.text ?? g.GetComponent<TextMesh>()?.text;
                 if (!string.IsNullOrEmpty(s)) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+                float a = g.GetComponent<CanvasGroup>()?.alpha ?? g.GetComponent<UI.Graphic>()?.color.a ?? 1f;
+                if (a < 1f) sb.Append(" (alpha ").Append(a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)).Append(')');
                 sb.Append('\n');
             }
             return sb.ToString();
