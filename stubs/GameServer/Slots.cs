@@ -163,7 +163,7 @@ namespace GameServer
             long bet = L(q, "bet");
             // A bet the table does not offer leaves the bet as it was.
             if (s_BetChans.Any(r => r.Contains(bet)) && !ss.InFreeSpins) ss.lineBet = bet;
-            return new JsonObject { ["kind"] = kind, ["bet"] = ss.lineBet, ["gauge"] = 0, ["progn"] = 5, ["progs"] = Progs(ss.lineBet * Slot(kind).lines.Count) };
+            return new JsonObject { ["kind"] = kind, ["bet"] = ss.lineBet, ["gauge"] = ss.state.GetValueOrDefault("gauge"), ["progn"] = 5, ["progs"] = Progs(ss.lineBet * Slot(kind).lines.Count) };
         }
 
         // The grid, row by row: the client's debug_syms when given, else random stops on the mode's strips.
