@@ -23,7 +23,7 @@ public class SlotsATests : IDisposable
     {
         Engine.Reset();
         Settings.LastLogin = 0;
-        Settings.deviceUniqueIdentifier = "slots-a-test-device";
+        Settings.deviceUniqueIdentifier = "slots-a-" + Guid.NewGuid().ToString("N");   // a new server user: no free spins left by another test
         User.Instance.userID.Value = "0";
         Engine.LoadScene("LoginScene");
         Engine.Step();

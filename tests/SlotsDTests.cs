@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Caltador;
 using Caltador.Lobby;
 using Caltador.Slot;
@@ -95,6 +96,23 @@ public class SlotsDTests
         Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
         Assert.Equal(65536, slot.reelController.GetReel(2).GetSymbol(0, true).ID);
         Assert.Equal(Coin - 10 + (ulong)pay, User.Instance.coin.Value);
+    }
+    [Fact]
+    public void Slot27FreeSpinsPlayOnTheBigBoard()
+    {
+        var slot = (Caltador.Slot.Slot27.Slot27)Join(27);
+        // Three scatters give the free spins; on the big board one 3x3 symbol (32) covers reels 2 to 4, reel 5 shows 4, 32, 8.
+        var scatters = new[] { 1024, 2, 4, 8, 16, 32, 64, 1024, 128, 1, 2, 4, 8, 16, 1024 };
+        var big = new[] { 1, 32, 32, 32, 4, 32, 32, 32, 32, 32, 2, 32, 32, 32, 8 };
+        SlotsBScene.answers.Enqueue(Spin(27, scatters, Pay(-1, (1L << 0) | (1L << 7) | (1L << 14), 20, 6), "", Free(1, 1, 0)));
+        SlotsBScene.answers.Enqueue(Spin(27, big, Pay(0, 31L << 5, 500), "", Free(1, 1, 1)));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.ResultState, 60));
+        Assert.Equal("BigReelController", slot.reelController.name);
+        // Reel 2 of the big board shows the big form (id + 1) and reel 3 takes reel 5's symbols.
+        Assert.Equal(33, slot.reelController.GetReel(1).GetSymbol(1, true).ID);
+        Assert.Equal(new[] { 4, 32, 8 }, new[] { 0, 1, 2 }.Select(r => slot.reelController.GetReel(2).GetSymbol(r, true).ID));
+        Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
     }
     [Fact]
     public void Slot26BigWinLightsTheHitTextAndPays()

@@ -35,10 +35,14 @@ namespace Caltador.Lobby
                 m_Views[name.ToLowerInvariant()] = views[i];
             }
 
+            // Each view is built while inactive, so that its items' OnEnable (the banners' rolling) runs once they
+            // have their data.
             foreach (LobbyBaseView view in m_Views.Values)
             {
                 Show(view, false);
+                view.gameObject.SetActive(false);
                 view.Init(model, this);
+                view.gameObject.SetActive(true);
             }
 
             GoTo(DEF.LOBBY_LIST_MAIN);

@@ -1,4 +1,4 @@
-// Stand-in for the game server: slot 27's coin hold-and-spin (six or more coins start it; jackpot coins and a full board pay the progressives).
+// Stand-in for the game server: slot 27's six free spins on the big board and its coin hold-and-spin (six or more coins start it; jackpot coins and a full board pay the progressives).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -24,6 +24,29 @@ namespace GameServer
         // its new coins landed on. A round of three empty spins ends it; a full board wins the grand (progs[0]).
         static readonly bool s_Slot27 = Feature(27, (u, ss, grid, res, next) =>
         {
+            if (next)
+            {
+                // The big board: one 3x3 symbol from reel 2's strip covers reels 2 to 4. A big scatter counts once (its centre),
+                // so a scatter on reels 1 and 5 with it adds six spins.
+                var s = s_Spun;
+                var strip = s.Strip("freespin")[1];
+                int at = s_Slot27Rand.Next(strip.Length), big;
+                while (s.blank.Contains(big = strip[at++ % strip.Length])) { }
+                var score = (int[])grid.Clone();
+                for (int c = 1; c < 14; c++)
+                    if (c % 5 >= 1 && c % 5 <= 3) { grid[c] = big; score[c] = s.scatter.Contains(big) && c != 6 ? s.blank.First() : big; }
+                res["syms"] = Arr(grid);
+                Rescore(u, ss, score, res, true, 1, true);
+            }
+            // Scatters give six free spins, on the trigger and again on the big board (the popups say six).
+            foreach (var p in (JsonArray)res["pays"])
+                if (L(p, "line") == -1)
+                {
+                    p["freegame"] = 6;
+                    if (next) ss.freeTotal += 6;
+                    else ss.freeTotal = 6;
+                    res["freespin"] = ss.freeTotal;
+                }
             // In free spins (after the start spin) the big coin board's 7 cells: reel 1, the big symbol's top cell, reel 5.
             var cells = next ? new[] { 0, 5, 10, 1, 4, 9, 14 } : Enumerable.Range(0, 15).ToArray();
             if (cells.Count(c => grid[c] >= 4000) < 6) return;

@@ -9,7 +9,8 @@ namespace GameServer
         // The five values are 5000, 1000, 500, 200 and 100 total bets; the first grows by a hundredth of each paid spin
         // until it is won. Letters count as the client counts them, one a reel, the first from the top (a scatter
         // continuing the 0-2-4 chain ends a reel first): J 1, A 2, T 3. A total of 5 to 9 (more shows no tier) pays value 9 - total
-        // (the LCD tier the client shows; 9 is the jackpot), and 9 empties the pot.
+        // (the LCD tier the client shows; 9 is the jackpot), and 9 empties the pot. The pay is a win (jackpot -1): the client
+        // shows its jackpot popup and earns the coins only for win coins.
         static readonly bool s_Slot4 = Feature(4, (u, ss, grid, res, next) =>
         {
             var s = s_Spun;
@@ -27,7 +28,7 @@ namespace GameServer
             if (sum >= 5 && sum <= 9)
             {
                 long value = (long)progs[9 - sum];
-                var p = new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = value, ["ori"] = value, ["mul"] = 0, ["freegame"] = 0, ["bucks"] = -1, ["prog"] = value, ["jackpot"] = sum == 9 ? 1 : -1 };
+                var p = new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = value, ["ori"] = value, ["mul"] = 0, ["freegame"] = 0, ["bucks"] = -1, ["prog"] = value, ["jackpot"] = -1 };
                 ((JsonArray)res["pays"]).Add(p);
                 AddWin(u, ss, res, next, value);
                 if (sum == 9) ss.state["pot"] = 0;
