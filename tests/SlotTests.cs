@@ -83,6 +83,8 @@ public class SlotTests
         Assert.True(Engine.Click("AutoSpinToggle"));
         Assert.True(Engine.RunUntil(() => spins >= 3, 60));
         Assert.True(Engine.Click("AutoSpinToggle"));
+        // A random grid may have started free spins: they play out (to their result popup) before the slot rests.
+        Assert.True(Engine.RunUntil(() => !scene.slotModel.isFreeSpin.Value && scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 300));
         Engine.Run(10);
         int stopped = spins;
         Engine.Run(10);

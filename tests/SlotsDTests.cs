@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Caltador;
 using Caltador.Lobby;
 using Caltador.Slot;
@@ -109,9 +108,10 @@ public class SlotsDTests
         slot.Spin();
         Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.ResultState, 60));
         Assert.Equal("BigReelController", slot.reelController.name);
-        // Reel 2 of the big board shows the big form (id + 1) and reel 3 takes reel 5's symbols.
-        Assert.Equal(33, slot.reelController.GetReel(1).GetSymbol(1, true).ID);
-        Assert.Equal(new[] { 4, 32, 8 }, new[] { 0, 1, 2 }.Select(r => slot.reelController.GetReel(2).GetSymbol(r, true).ID));
+        // The big board's reel 2 stops on the big form (id + 1) and its reel 3 on reel 5's symbols.
+        Assert.Equal(3, slot.reelController.GetCount());
+        Assert.Equal(new[] { 33, 33, 33 }, slot.model.spinResult.Value.symbols[1]);
+        Assert.Equal(new[] { 4, 32, 8 }, slot.model.spinResult.Value.symbols[2]);
         Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
     }
     [Fact]
