@@ -81,10 +81,9 @@ public class SlotTests
         CFHTTPManager.Instance.AddListener(this, "spin", r => spins++);
         Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
         Assert.True(Engine.Click("AutoSpinToggle"));
-        Assert.True(Engine.RunUntil(() => spins >= 3, 60));
+        // Stopped outside free spins, which a random grid may have started (auto spin plays them out first).
+        Assert.True(Engine.RunUntil(() => spins >= 3 && !scene.slotModel.isFreeSpin.Value, 300));
         Assert.True(Engine.Click("AutoSpinToggle"));
-        // A random grid may have started free spins: they play out (to their result popup) before the slot rests.
-        Assert.True(Engine.RunUntil(() => !scene.slotModel.isFreeSpin.Value && scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 300));
         Engine.Run(10);
         int stopped = spins;
         Engine.Run(10);
