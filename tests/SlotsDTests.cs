@@ -100,18 +100,22 @@ public class SlotsDTests
     public void Slot27FreeSpinsPlayOnTheBigBoard()
     {
         var slot = (Caltador.Slot.Slot27.Slot27)Join(27);
-        // Three scatters give the free spins; on the big board one 3x3 symbol (32) covers reels 2 to 4, reel 5 shows 4, 32, 8.
-        var scatters = new[] { 1024, 2, 4, 8, 16, 32, 64, 1024, 128, 1, 2, 4, 8, 16, 1024 };
-        var big = new[] { 1, 32, 32, 32, 4, 32, 32, 32, 32, 32, 2, 32, 32, 32, 8 };
+        // Three scatters give the free spins; on the big board one 3x3 symbol (32) covers reels 2 to 4, reel 5 shows 4, blank, 8.
+        var scatters = new[] { 1024, 2048, 4, 2048, 16, 2048, 64, 1024, 128, 2048, 2, 2048, 8, 2048, 1024 };
+        var big = new[] { 2048, 32, 32, 32, 4, 32, 32, 32, 32, 2048, 2048, 32, 32, 32, 8 };
         SlotsBScene.answers.Enqueue(Spin(27, scatters, Pay(-1, (1L << 0) | (1L << 7) | (1L << 14), 20, 6), "", Free(1, 1, 0)));
-        SlotsBScene.answers.Enqueue(Spin(27, big, Pay(0, 31L << 5, 500), "", Free(1, 1, 1)));
+        SlotsBScene.answers.Enqueue(Spin(27, big, Pay(0, 15L << 5, 500), "", Free(1, 1, 1)));
         slot.Spin();
         Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.ResultState, 60));
         Assert.Equal("BigReelController", slot.reelController.name);
         // The big board's reel 2 stops on the big form (id + 1) and its reel 3 on reel 5's symbols.
         Assert.Equal(3, slot.reelController.GetCount());
         Assert.Equal(new[] { 33, 33, 33 }, slot.model.spinResult.Value.symbols[1]);
-        Assert.Equal(new[] { 4, 32, 8 }, slot.model.spinResult.Value.symbols[2]);
+        Assert.Equal(new[] { 4, 2048, 8 }, slot.model.spinResult.Value.symbols[2]);
+        // The stopped reels show the answer's symbols, top first (the big reel has one cell).
+        Assert.Equal(33, slot.reelController.GetReel(1).GetSymbol(0).ID);
+        for (int r = 0; r < 3; r += 2)
+            Assert.Equal(slot.model.spinResult.Value.symbols[r], Array.ConvertAll(new[] { 2, 1, 0 }, i => slot.reelController.GetReel(r).GetSymbol(i).ID));
         Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
     }
     [Fact]
