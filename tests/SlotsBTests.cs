@@ -67,13 +67,16 @@ public class SlotsBTests
     static string Free(int total, int index) => "\"freegame\":1,\"freespin\":" + total + ",\"freeindx\":" + index;
     // Server cells count row by row from the top: the middle row of a 5 x 3 grid is cells 5 to 9.
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
+    // Slots 12 and 15 strips alternate symbol and blank (32768), so each column deals symbol/blank/symbol or blank/symbol/blank.
+    const int B = 32768;
+    static readonly int[] PlainMid = { B, B, B, B, B, 32, 64, 128, 1, 2, B, B, B, B, B };
 
     [Fact]
     public void Slot12FreeSpinsTurnTheChangedCellsWild()
     {
         var slot = Join(12);
-        SlotsBScene.answers.Enqueue(Spin(12, new[] { 2048, 1, 2048, 4, 2048, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, 0, "", Free(3, 0)));
-        SlotsBScene.answers.Enqueue(Spin(12, Plain, 0, ",\"caltador_extras\":{\"changepos\":" + (1 << 7) + "}", Free(3, 1)));
+        SlotsBScene.answers.Enqueue(Spin(12, new[] { 2048, B, 2048, B, 2048, B, 64, B, 1, B, 4, B, 16, B, 64 }, 0, "", Free(3, 0)));
+        SlotsBScene.answers.Enqueue(Spin(12, PlainMid, 0, ",\"caltador_extras\":{\"changepos\":" + (1 << 7) + "}", Free(3, 1)));
         slot.Spin();
         Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.model.freeSpinCount.Value == 1 && slot.GetCurrentState() == SlotState.IdleState, 60));
         Assert.True(Cell(slot, 2, 1).GetComponent<Caltador.Slot.Slot12.Slot12_SymbolStateDisplay>().HitWild);
@@ -101,7 +104,7 @@ public class SlotsBTests
         var extras = new int[22];
         extras[7] = 1;
         var slot = Join(15, Enter(15, Free(5, 2) + ",\"extras\":[" + string.Join(",", extras) + "]"));
-        SlotsBScene.answers.Enqueue(Spin(15, Plain, 0, ",\"extras\":[" + string.Join(",", extras) + "]", Free(5, 3)));
+        SlotsBScene.answers.Enqueue(Spin(15, PlainMid, 0, ",\"extras\":[" + string.Join(",", extras) + "]", Free(5, 3)));
         Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.IdleState, 60));
         Assert.True(Sticky(slot, 2, 1));
         Assert.Equal(16384, Cell(slot, 2, 1).ID);
@@ -165,14 +168,14 @@ public class SlotsBTests
     public void Slot15ServerFillsThePotToTheBoxGame()
     {
         var slot = EnterFromLobby(15);
-        // 12 bonus symbols a spin (reels 1 to 4), no line: the fifth spin brings the count to 60.
-        var bonus = new[] { 1, 1024, 1024, 1024, 1024, 2, 1024, 1024, 1024, 1024, 4, 1024, 1024, 1024, 1024 };
-        for (int i = 0; i < 5; i++)
+        // 6 bonus symbols a spin (reels 1 to 3, top and bottom; blanks between), no line: the tenth spin brings the count to 60.
+        var bonus = new[] { 1, 1024, 1024, 1024, B, B, B, B, B, 2, 4, 1024, 1024, 1024, B };
+        for (int i = 0; i < 10; i++)
         {
             SpinForced(slot, bonus);
-            Assert.True(Engine.RunUntil(() => slot.model.spinResult?.extras?[16] == 12 * (i + 1), 10));
+            Assert.True(Engine.RunUntil(() => slot.model.spinResult?.extras?[16] == 6 * (i + 1), 10));
             Engine.Run(1);
-            Assert.True(Engine.RunUntil(() => i == 4 || slot.GetCurrentState() == SlotState.IdleState, 30));
+            Assert.True(Engine.RunUntil(() => i == 9 || slot.GetCurrentState() == SlotState.IdleState, 30));
         }
         var extras = slot.model.spinResult.Value.extras;
         Assert.Equal(30, extras.Count);

@@ -69,6 +69,15 @@ public class SlotsCTests
     }
 
     [Fact]
+    public void Slot19FreeSpinH1GFillAWantedPoster()
+    {
+        var slot = Join(19, Free(10, 1));
+        SlotsBScene.answers.Enqueue(Spin(19, Plain, ",\"extras\":[1,1,1,1,0,0,0,0,0,0,0,0,0,0,0]", Free(10, 2)));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("Wanted0").GetComponent<Caltador.Slot.Slot19.Slot19_WantedItem>().isFull && GameObject.Find("Slot19_CollectPopup") != null, 60));
+        Assert.Equal("4", GameObject.Find("m_TxtCollectCount").GetComponent<UnityEngine.UI.Text>().text);
+    }
+
+    [Fact]
     public void Slot20AWinCascadesIntoARespin()
     {
         var slot = Join(20);
@@ -104,5 +113,13 @@ public class SlotsCTests
         slot.Spin();
         Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next"), 60));
         Assert.True(slot.model.isFreeSpin.Value);
+    }
+
+    [Fact]
+    public void Slot22FreeSpinGaugeShowsTheMultiplier()
+    {
+        var slot = Join(22, Free(10, 1));
+        SlotsBScene.answers.Enqueue(Spin(22, Plain, ",\"gauge\":2,\"extras\":[3]", Free(10, 2)));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_txtMultiplier")?.GetComponent<UnityEngine.UI.Text>().text == "3", 60));
     }
 }

@@ -13,6 +13,8 @@ using Caltador.Scene;
 using Animation = Spine.Animation;
 using Caltador.Slot.Slot19;
 using JALNEDOR.Popup;
+using UniRx;
+using UniRx.Triggers;
 
 namespace Caltador.Slot.Slot19
 {
@@ -329,6 +331,41 @@ namespace Caltador.Slot.Slot19
 
             // Lets the next FillGauge discard the stage-up flag set by this restore.
             m_reentry = true;
+        }
+
+        // The folder has no machine class: the slot's enter broadcast joins the posters to the machine. The free-spin mode
+        // shows them (a re-entry refills the count the enter answer's extras carry); each free-spin result sends the H1G
+        // symbols its extras mark, cell by cell, to the posters.
+        private void OnSlotMachineEnter()
+        {
+            SlotMachine slot = GetComponentInParent<SlotMachine>();
+            BaseSlotModel model = slot.model;
+            GameObjectSingleton<PopupManager>.Instance.AddPopupCache<Slot19_CollectPopup>(POPUP_COLLECT, PopupOptions.New(model.assetBundleName, fileName: POPUP_COLLECT));
+            int reentryCount = model.isFreeSpin.Value && model.enterExtras != null && model.enterExtras.Count > 0 ? (int)model.enterExtras[0] : 0;
+            model.mode.DistinctUntilChanged().Subscribe(mode =>
+            {
+                if (mode == slot.freespinMode) StartCoroutine(Open(reentryCount));
+                else if (m_Body.activeSelf) Close();
+                reentryCount = 0;
+            }).AddTo(gameObject);
+            this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
+                .Where(state => state == SlotState.ResultState && model.spinResult.Value.freeIndex > 0 && model.spinResult.Value.extras != null)
+                .Subscribe(_ =>
+                {
+                    List<long> extras = model.spinResult.Value.extras;
+                    Queue<Symbol> h1gSymbols = new Queue<Symbol>();
+                    for (int i = 0; i < extras.Count; i++)
+                    {
+                        if (extras[i] != 0) h1gSymbols.Enqueue(slot.reelController.GetReel(i % model.reelColumn).GetSymbol(i / model.reelColumn));
+                    }
+                    if (h1gSymbols.Count > 0) StartCoroutine(FillGauge(h1gSymbols));
+                }).AddTo(gameObject);
+        }
+
+        private IEnumerator Open(int h1gCount)
+        {
+            yield return StartCoroutine(Init());
+            if (h1gCount > 0) yield return StartCoroutine(ReentryFillGauge(h1gCount));
         }
 
         private void Release()

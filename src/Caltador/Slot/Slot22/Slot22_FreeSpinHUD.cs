@@ -7,6 +7,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Sound;
+using JALNEDOR.Slot;
+using UniRx;
+using UniRx.Triggers;
 
 namespace Caltador.Slot.Slot22
 {
@@ -119,6 +122,31 @@ namespace Caltador.Slot.Slot22
         private void OnDestroy()
         {
             StopAllCoroutines();
+        }
+
+        // The folder has no machine class: the slot's enter broadcast joins the HUD to the machine. The free-spin mode walks
+        // the piper in and out; each free-spin result fills the ghost gauge ("gauge") and shows the multiplier (extras[0]).
+        // A re-entry restores both (the bet answer's gauge, the enter answer's extras).
+        private void OnSlotMachineEnter()
+        {
+            SlotMachine slot = GetComponentInParent<SlotMachine>();
+            BaseSlotModel model = slot.model;
+            int reentryMultiplier = model.isFreeSpin.Value && model.enterExtras != null && model.enterExtras.Count > 0 ? (int)model.enterExtras[0] : 0;
+            model.mode.DistinctUntilChanged().Subscribe(mode =>
+            {
+                if (mode == slot.freespinMode) StartCoroutine(Open(model.gauge.Value, reentryMultiplier));
+                else if (IsPlaying) StartCoroutine(Close());
+                reentryMultiplier = 0;
+            }).AddTo(gameObject);
+            this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
+                .Where(state => state == SlotState.ResultState && IsPlaying && model.spinResult.Value.extras != null)
+                .Subscribe(_ => FillGaugeSequence(model.gauge.Value, (int)model.spinResult.Value.extras[0], () => { })).AddTo(gameObject);
+        }
+
+        private IEnumerator Open(int fillCount, int multiplier)
+        {
+            yield return StartCoroutine(Init());
+            if (multiplier > 0) FillGauge(fillCount, multiplier);
         }
 
         public IEnumerator Init()

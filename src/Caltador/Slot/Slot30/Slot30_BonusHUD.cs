@@ -2,6 +2,7 @@ using JALNEDOR;
 using JALNEDOR.UI;
 using JALNEDOR.Slot;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -84,8 +85,13 @@ namespace Caltador.Slot.Slot30
             m_InfoTab.SetActive(index == 0);
         }
 
-        // The slot's enter broadcast starts the HUD on the machine's model (the folder has no machine class to call Init).
-        private void OnSlotMachineEnter() { Init(GetComponentInParent<BaseSlotMachine>().model); }
+        // The slot's enter broadcast starts the HUD on the machine's model (the folder has no machine class to call Init);
+        // the respin tab counts the respins left that each answer carries ("respin").
+        private void OnSlotMachineEnter()
+        {
+            Init(GetComponentInParent<BaseSlotMachine>().model);
+            this.UpdateAsObservable().Select(_ => m_SlotModel.respin).DistinctUntilChanged().Subscribe(SetRespinText).AddTo(gameObject);
+        }
 
         public void SetRespinText(int respinCount)
         {
