@@ -1,6 +1,13 @@
+using System.Linq;
 using UnityEngine;
 using JALNEDOR;
 using JALNEDOR.Sound;
+using JALNEDOR.Popup;
+using JALNEDOR.Slot;
+using Caltador.Slot;
+using Caltador.Slot.Slot3;
+using UniRx;
+using UniRx.Triggers;
 
 /// <summary>
 /// Drives the fold panel and the reel diamond and light animations; the fold and unfold sounds both
@@ -13,7 +20,39 @@ public class Slot3_UIManager : MonoBehaviour
     public Animator[] reelDia;
     [SerializeField] private SFXAudioClipInfo foldSfx;
 
+    const string POPUP_FREESPIN = "Slot3_FreeSpinPopup";
+    const string POPUP_PAYTABLE = "Slot3_PayTable";
+    const float FREESPIN_POPUP_AUTOCLOSE_TIME = 3.5f;
+
     #region Method
+
+    // The slot has no machine class: the enter broadcast joins the LCD, the free-spin popup and the pay table to the
+    // machine. The LCD shows the progressives ("progs", reversed as Slot4's); a result that starts free spins or adds
+    // more opens the popup with the spins given; the bottom bar's pay-table click reaches the machine's object.
+    void OnSlotMachineEnter()
+    {
+        SlotMachine slot = GetComponent<SlotMachine>();
+        BaseSlotModel model = slot.model;
+        Slot3_TopLcdInfo lcd = GetComponentInChildren<Slot3_TopLcdInfo>();
+        PopupManager.Instance.AddPopupCache<Slot3_FreeSpinPopup>(POPUP_FREESPIN, PopupOptions.New(model.assetBundleName, fileName: POPUP_FREESPIN));
+        PopupManager.Instance.AddPopupCache<Slot3_PayTable>(POPUP_PAYTABLE, PopupOptions.New(model.assetBundleName, fileName: POPUP_PAYTABLE));
+        model.progs.Where(progs => progs != null && progs.Count >= 5).Subscribe(progs => lcd.ChangeEarnCoinArray(progs.Take(5).Reverse().Select(prog => prog.ToString("n0")).ToArray())).AddTo(gameObject);
+        int freeSpins = model.freeSpins.Value;
+        this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
+            .Where(state => state == SlotState.ResultState && (model.isFreeSpinStart.Value || model.isExtraFreeSpinStart.Value))
+            .Subscribe(_ =>
+            {
+                bool retrigger = !model.isFreeSpinStart.Value;
+                ulong given = (ulong)(model.freeSpins.Value - (retrigger ? freeSpins : 0));
+                freeSpins = model.freeSpins.Value;
+                PopupManager.Instance.OpenCachedPopup<Slot3_FreeSpinPopup>(POPUP_FREESPIN, popup => popup.Init(given, retrigger ? FreePopupType.RETRIGGER : FreePopupType.INTRO, FREESPIN_POPUP_AUTOCLOSE_TIME, retrigger));
+            }).AddTo(gameObject);
+    }
+
+    void OnClickPayTable()
+    {
+        PopupManager.Instance.OpenCachedPopup<Slot3_PayTable>(POPUP_PAYTABLE, popup => popup.Init());
+    }
 
     public void Fold()
     {

@@ -86,6 +86,19 @@ public class SlotsATests : IDisposable
     }
 
     [Fact]
+    public void Slot3LcdShowsTheProgressivesFreeSpinsOpenTheirPopupAndThePayTableOpens()
+    {
+        var slot = EnterSlot(3);
+        Assert.Equal(slot.model.progs.Value[0].ToString("n0"), Part(slot, "TopLcdInfo").GetComponentsInChildren<Text>(true).Last().text);
+        SpinWith(slot, Grid(slot, (0, 256, 0), (2, 256, 0), (4, 256, 0)));
+        Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot3.Slot3_FreeSpinPopup>(), 20));
+        Assert.True(Engine.RunUntil(() => Opened<FreeResultPopup>(), 300));
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState && !Opened<FreeResultPopup>(), 60));
+        Assert.True(Engine.Click("PayTableButton"));
+        Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot3.Slot3_PayTable>(), 5));
+    }
+
+    [Fact]
     public void Slot3ReelLightsFollowTheReelsAndThePanelFolds()
     {
         var slot = EnterSlot(3);

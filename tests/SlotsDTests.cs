@@ -133,6 +133,15 @@ public class SlotsDTests
         Assert.Equal(Coin - 10 + 1000, User.Instance.coin.Value);
     }
     [Fact]
+    public void Slot26WinTierOpensItsWinPopup()
+    {
+        var slot = Join(26);
+        SlotsBScene.answers.Enqueue(Spin(26, new[] { 1, 2, 4, 8, 16, 4, 4, 4, 4, 4, 1, 2, 4, 8, 16 }, Pay(0, 31L << 5, 1000), ",\"win_type\":2"));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot26_SlotWinPopup"), 30));
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("1,000"), 10));
+    }
+    [Fact]
     public void Slot24FullGaugeWalksTheMapAndPlaysThePickGame()
     {
         var slot = Join(24);

@@ -1,4 +1,9 @@
 using UnityEngine;
+using Caltador.Slot;
+using Caltador.Slot.Slot26;
+using JALNEDOR.Popup;
+using UniRx;
+using UniRx.Triggers;
  
 namespace JALNEDOR.Slot
 {
@@ -27,6 +32,20 @@ namespace JALNEDOR.Slot
 		}
 		void OnDestroy()
 		{
+		}
+
+		const string POPUP_WIN = "Slot26_SlotWinPopup";
+
+		// Slot26 has no machine class: the slot's enter broadcast joins its win popup to the machine. A result whose
+		// answer carries a win tier ("win_type") shows the popup with the spin's win.
+		void OnSlotMachineEnter()
+		{
+			SlotMachine slot = GetComponentInParent<SlotMachine>();
+			CaltadorSlotModel model = (CaltadorSlotModel)slot.model;
+			PopupManager.Instance.AddPopupCache<Slot26_SlotWinPopup>(POPUP_WIN, PopupOptions.New(model.assetBundleName, fileName: POPUP_WIN));
+			this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
+				.Where(state => state == SlotState.ResultState && model.winType != WinType.NONE)
+				.Subscribe(_ => PopupManager.Instance.OpenCachedPopup<Slot26_SlotWinPopup>(POPUP_WIN, popup => popup.Init(model.spinResult.Value.totalWinCoin, model.winType))).AddTo(gameObject);
 		}
 
 		/// <summary>
