@@ -23,6 +23,18 @@ public class SlotTests
     }
 
     [Fact]
+    public void TheReelsStopOnTheServersGrid()
+    {
+        var reels = DevTests.EnterSlot("slot-grid").slot.reelController;
+        var syms = JsonMapper.ToObject<int[]>(DevTests.Spin()["syms"].ToJson());
+        Assert.True(Engine.RunUntil(() => !reels.IsSpin(), 30));
+        // The answer counts row by row from the top; a reel's rows count from the bottom.
+        int cols = reels.GetCount(), rows = syms.Length / cols;
+        for (int i = 0; i < syms.Length; i++)
+            Assert.Equal(syms[i], reels.GetReel(i % cols).GetSymbol(rows - 1 - i / cols, true).ID);
+    }
+
+    [Fact]
     public void AFailedSpinIsRetriedThenOffersRetryOrExit()
     {
         DevTests.EnterSlot("slot-fail");

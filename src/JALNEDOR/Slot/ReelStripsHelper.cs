@@ -178,8 +178,8 @@ namespace JALNEDOR.Slot
                         }
                         else
                         {
-                            // A mismatch resets the match without rechecking the current element
-                            // against the start of the run, so runs that overlap can be missed.
+                            // A mismatch restarts the match one element after where it began.
+                            i -= tempPatternCnt;
                             targetSymbolEndIndex = -1;
                             tempPatternCnt = 0;
                         }
