@@ -58,6 +58,36 @@ public class SlotsCTests
     }
 
     [Fact]
+    public void Slot18AllFifteenHeldOpenTheGrandJackpot()
+    {
+        var slot = Join(18);
+        var syms = new[] { 2048, 1, 2048, 4, 2048, 32, 2048, 128, 2048, 2, 4, 8, 16, 2048, 64 };
+        var extras = new long[15];
+        foreach (int i in new[] { 0, 2, 4, 6, 8, 13 }) extras[i] = 20;
+        SlotsBScene.answers.Enqueue(Spin(18, syms, ",\"respin\":3,\"extras\":[" + string.Join(",", extras) + "]"));
+        SlotsBScene.answers.Enqueue(Spin(18, new[] { 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048 },
+            ",\"respin\":0,\"extras\":[20,20,20,20,20,20,20,20,20,20,20,20,20,20,20]", NoFree, 5000).Replace("\"line\":0", "\"line\":-2"));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => GameObject.Find(DEF.CACHED_SLOT_WIN_POPUP_ID) != null, 90));
+        Assert.True(Engine.RunUntil(() => Idle(slot) && GameObject.Find("m_Minigame") == null, 60));
+        Assert.Equal(Coin - slot.model.totalBet.Value + 5000, User.Instance.coin.Value);
+    }
+
+    [Fact]
+    public void Slot19FreeSpinPopupsShowIntroAndRetrigger()
+    {
+        var slot = Join(19);
+        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", Free(10, 0)));
+        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", Free(13, 1)));
+        slot.Spin();
+        Assert.True(Engine.RunUntil(() => GameObject.Find("Intro") != null, 30));
+        Assert.Equal("10", GameObject.Find("m_TxtFreeCount").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("Retrigger") != null, 60));
+        Assert.Equal("3", GameObject.Find("m_TxtFreeRetriggerCount").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("12", GameObject.Find("FreeSpinLCD").GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+    }
+
+    [Fact]
     public void Slot19ThreeScattersStartFreeSpins()
     {
         var slot = Join(19);
@@ -121,5 +151,21 @@ public class SlotsCTests
         var slot = Join(22, Free(10, 1));
         SlotsBScene.answers.Enqueue(Spin(22, Plain, ",\"gauge\":2,\"extras\":[3]", Free(10, 2)));
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_txtMultiplier")?.GetComponent<UnityEngine.UI.Text>().text == "3", 60));
+    }
+
+    [Fact]
+    public void Slot22HeldWildSlidesOneReelLeft()
+    {
+        var slot = Join(22, Free(10, 1));
+        // Slot22's strips set a blank (1024) between symbols, as Slot21's: the middle row holds the symbols here.
+        SlotsBScene.answers.Enqueue(Spin(22, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 4, 256, 8, 1024, 1024, 1024, 1024, 1024 }, ",\"gauge\":1,\"extras\":[1],\"lock_pos\":256", Free(10, 2)));
+        SlotsBScene.answers.Enqueue(Spin(22, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 256, 8, 8, 1024, 1024, 1024, 1024, 1024 }, ",\"gauge\":1,\"extras\":[1],\"lock_pos\":128", Free(10, 3)));
+        Assert.True(Engine.RunUntil(() => slot.reelController.GetReel(3).IsStickySymbol(1), 60));
+        var held = slot.reelController.GetReel(3).GetSymbol(1, true).transform;
+        float x = held.localPosition.x;
+        Assert.True(Engine.RunUntil(() => held.localPosition.x <= x - 1.5f, 60));
+        Assert.True(Engine.RunUntil(() => slot.reelController.GetReel(2).IsStickySymbol(1), 60));
+        Assert.Equal(256, slot.reelController.GetReel(2).GetSymbol(1, true).ID);
+        Assert.False(slot.reelController.GetReel(3).IsStickySymbol(1));
     }
 }

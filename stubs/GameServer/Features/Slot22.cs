@@ -28,6 +28,7 @@ namespace GameServer
             res["syms"] = Arr(grid);
             res["gauge"] = fill;
             res["extras"] = Arr(new[] { mult });
+            if (ss.InFreeSpins && walked != 0) res["lock_pos"] = walked;   // the held wilds, which walk on the next free spin
             if (!ss.InFreeSpins) ss.state.Clear();
         });
 

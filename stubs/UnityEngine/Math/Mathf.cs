@@ -79,6 +79,7 @@ namespace UnityEngine
         public Keyframe[] keys;
         // With no keys the curve reads as the straight line from (0,0) to (1,1): a blank part stands for a curve set
         // in the editor, and an ease that goes from start to end is what the callers' moves expect.
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
         public int length => keys.Length;
         // Cubic Hermite between neighbouring keys; flat before the first and after the last key.

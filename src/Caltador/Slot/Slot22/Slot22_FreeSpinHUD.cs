@@ -141,6 +141,22 @@ namespace Caltador.Slot.Slot22
             this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
                 .Where(state => state == SlotState.ResultState && IsPlaying && model.spinResult.Value.extras != null)
                 .Subscribe(_ => FillGaugeSequence(model.gauge.Value, (int)model.spinResult.Value.extras[0], () => { })).AddTo(gameObject);
+            // Held wilds ("lock_pos") stay on the reels as sticky symbols from each free-spin result; as the next free spin
+            // starts each slides one reel left (ETC_1). The machine keeps stickies between results (removeAllStickySymbolsNoRespin off).
+            this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged().Where(_ => IsPlaying).Subscribe(state =>
+            {
+                var locks = (model as CaltadorSlotModel)?.lockPositionList;
+                for (int i = 0; i < slot.reelController.GetCount(); i++)
+                {
+                    Reel reel = slot.reelController.GetReel(i);
+                    if (state == SlotState.ResultState) reel.RemoveAllStickySymbols();
+                    for (int row = 0; row < model.reelRow; row++)
+                    {
+                        if (state == SlotState.SpinState && reel.IsStickySymbol(row)) reel.GetSymbol(row, true).SetState(SymbolState.ETC_1);
+                        else if (state == SlotState.ResultState && locks != null && locks[i].Contains(row)) reel.AddStickySymbol(row);
+                    }
+                }
+            }).AddTo(gameObject);
         }
 
         private IEnumerator Open(int fillCount, int multiplier)
