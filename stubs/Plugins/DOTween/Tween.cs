@@ -40,7 +40,7 @@ namespace DG.Tweening
             if (parent == null) killed = true;
         }
 
-        public void Kill(bool complete = false)
+        internal void Stop(bool complete)
         {
             if (killed) return;
             if (complete) Goto(float.MaxValue);
@@ -58,6 +58,12 @@ namespace DG.Tweening
     }
 
     public abstract class Tweener : Tween { }
+
+    public static class TweenExtensions
+    {
+        // The callers kill tweens they may never have started (a null field), and expect nothing to happen then.
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.Stop(complete); }
+    }
 
     sealed class Core<T> : Tweener
     {
@@ -150,7 +156,7 @@ namespace DG.Tweening
         {
             int n = 0;
             foreach (var t in tweens.ToArray())
-                if (!t.killed && t.parent == null && t.target == target) { t.Kill(complete); n++; }
+                if (!t.killed && t.parent == null && t.target == target) { t.Stop(complete); n++; }
             return n;
         }
 
