@@ -16,6 +16,27 @@ public class SlotsBScene : Caltador.Scene.GameScene, ISlotHandler
     public static readonly Queue<string> answers = new Queue<string>();
     public static readonly List<string> log = new List<string>();
 
+    // Enters a slot the way GameScene joins it (the model built from the slot's data, the enter and bet answers),
+    // with the requests that follow answered by the test; returns the machine once it is idle.
+    public static SlotMachine Join(int kind, ulong coin, string enter, string bet, string scene = "SlotsBScene", float seconds = 30)
+    {
+        Engine.Reset();
+        Engine.LoadScene("Lobby");
+        answers.Clear();
+        log.Clear();
+        User.Instance.coin.Value = coin;
+        Main.Init(null);
+        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
+        Engine.Step();
+        var model = new CaltadorSlotModel();
+        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), coin, 100);
+        JsonData enterJson = JsonMapper.ToObject(enter);
+        model.ParseEnterData(enterJson);
+        Caltador.Scene.Scene.Load(scene, model, enterJson, JsonMapper.ToObject(bet), new LobbySlotInfo());
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsBScene s && s.slot != null && s.slot.GetCurrentState() == SlotState.IdleState, seconds));
+        return ((SlotsBScene)Caltador.Scene.Scene.runningScene).slot;
+    }
+
     static void Answer(string what, Action<JsonData> callback)
     {
         log.Add(what);
@@ -43,24 +64,8 @@ public class SlotsBTests
         "\"pays\":[" + (pay > 0 ? "{\"line\":0,\"pos\":" + (31L << 5) + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":0,\"bucks\":-1,\"prog\":0,\"jackpot\":-1}" : "") + "]" + more + "}";
     static int s_Ts;
 
-    static SlotMachine Join(int kind, string enter = null)
-    {
-        Engine.Reset();
-        Engine.LoadScene("Lobby");
-        SlotsBScene.answers.Clear();
-        SlotsBScene.log.Clear();
-        User.Instance.coin.Value = Coin;
-        Main.Init(null);
-        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
-        Engine.Step();
-        var model = new CaltadorSlotModel();
-        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), Coin, 100);
-        JsonData enterJson = JsonMapper.ToObject(enter ?? Enter(kind));
-        model.ParseEnterData(enterJson);
-        Caltador.Scene.Scene.Load("SlotsBScene", model, enterJson, JsonMapper.ToObject("{\"kind\":" + kind + ",\"bet\":10}"), new LobbySlotInfo());
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsBScene scene && scene.slot != null && scene.slot.GetCurrentState() == SlotState.IdleState, 30));
-        return ((SlotsBScene)Caltador.Scene.Scene.runningScene).slot;
-    }
+    static SlotMachine Join(int kind, string enter = null) =>
+        SlotsBScene.Join(kind, Coin, enter ?? Enter(kind), "{\"kind\":" + kind + ",\"bet\":10}");
 
     static Symbol Cell(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).GetSymbol(row, true);
     static bool Sticky(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).IsStickySymbol(row);

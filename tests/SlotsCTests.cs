@@ -20,24 +20,9 @@ public class SlotsCTests
         "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + ",\"pays\":[" +
         (pay > 0 ? "{\"line\":0,\"pos\":" + (31L << 5) + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":0,\"bucks\":-1,\"prog\":0,\"jackpot\":-1}" : "") + "]" + more + "}";
 
-    static SlotMachine Join(int kind, string free = NoFree)
-    {
-        Engine.Reset();
-        Engine.LoadScene("Lobby");
-        SlotsBScene.answers.Clear();
-        SlotsBScene.log.Clear();
-        User.Instance.coin.Value = Coin;
-        Main.Init(null);
-        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
-        Engine.Step();
-        var model = new CaltadorSlotModel();
-        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), Coin, 100);
-        var enter = JsonMapper.ToObject("{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0,\"progs\":[5000,1000,500,200,100]," + free + ",\"extras\":[]}");
-        model.ParseEnterData(enter);
-        Caltador.Scene.Scene.Load("SlotsBScene", model, enter, JsonMapper.ToObject("{\"kind\":" + kind + ",\"bet\":10,\"progn\":5,\"progs\":[5000,1000,500,200,100]}"), new LobbySlotInfo());
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsBScene scene && scene.slot != null && scene.slot.GetCurrentState() == SlotState.IdleState, 30));
-        return ((SlotsBScene)Caltador.Scene.Scene.runningScene).slot;
-    }
+    static SlotMachine Join(int kind, string free = NoFree) =>
+        SlotsBScene.Join(kind, Coin, "{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0,\"progs\":[5000,1000,500,200,100]," + free + ",\"extras\":[]}",
+            "{\"kind\":" + kind + ",\"bet\":10,\"progn\":5,\"progs\":[5000,1000,500,200,100]}");
 
     static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
 

@@ -24,24 +24,8 @@ public class SlotsD2Tests
     static string Pay(int line, long pos, long pay, int free = 0) =>
         "{\"line\":" + line + ",\"pos\":" + pos + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":" + free + ",\"bucks\":-1,\"prog\":0,\"jackpot\":-1}";
 
-    static SlotMachine Join(int kind, string enter = null)
-    {
-        Engine.Reset();
-        Engine.LoadScene("Lobby");
-        SlotsBScene.answers.Clear();
-        SlotsBScene.log.Clear();
-        User.Instance.coin.Value = Coin;
-        Main.Init(null);
-        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
-        Engine.Step();
-        var model = new CaltadorSlotModel();
-        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), Coin, 100);
-        JsonData enterJson = JsonMapper.ToObject(enter ?? Enter(kind));
-        model.ParseEnterData(enterJson);
-        Caltador.Scene.Scene.Load("SlotsBScene", model, enterJson, JsonMapper.ToObject("{\"kind\":" + kind + ",\"bet\":10" + Progs + "}"), new LobbySlotInfo());
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsBScene scene && scene.slot != null && scene.slot.GetCurrentState() == SlotState.IdleState, 60));
-        return ((SlotsBScene)Caltador.Scene.Scene.runningScene).slot;
-    }
+    static SlotMachine Join(int kind, string enter = null) =>
+        SlotsBScene.Join(kind, Coin, enter ?? Enter(kind), "{\"kind\":" + kind + ",\"bet\":10" + Progs + "}", seconds: 60);
 
     static Symbol Cell(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).GetSymbol(row, true);
     static string Free(int freegame, int total, int index) => "\"freegame\":" + freegame + ",\"freespin\":" + total + ",\"freeindx\":" + index;
