@@ -28,14 +28,7 @@ public class GachaTests : IDisposable
     // A new guest goes from the login scene through the lobby's gacha tile into the gacha scene.
     static GachaModel OpenGacha(string deviceId)
     {
-        Engine.Reset();
-        Settings.LastLogin = 0;
-        Settings.deviceUniqueIdentifier = deviceId;
-        User.Instance.userID.Value = "0";
-        Engine.LoadScene("LoginScene");
-        Engine.Step();
-        Assert.True(Engine.Click("m_btnGuest"));
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
+        TestSetup.GuestInLobby(deviceId);
         // The bottom bar takes clicks once the lobby has settled.
         Assert.True(Engine.RunUntil(() => Engine.Click("GachaButton"), 20));
         Assert.True(Engine.Click(GachaDataManager.Instance.GetItem(1).name));

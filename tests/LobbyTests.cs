@@ -22,15 +22,7 @@ public class LobbyTests : IDisposable
     // Logs in as a guest from the login scene and runs until the lobby is up.
     static LobbyScene EnterLobby()
     {
-        Engine.Reset();
-        Settings.LastLogin = 0;
-        Settings.deviceUniqueIdentifier = "lobby-test-device";
-        User.Instance.userID.Value = "0";
-        Engine.LoadScene("LoginScene");
-        Engine.Step();
-        Assert.True(Engine.Click("m_btnGuest"));
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
-        return (LobbyScene)Caltador.Scene.Scene.runningScene;
+        return TestSetup.GuestInLobby("lobby-test-device");
     }
 
     static List<int> Ids(LobbyListInfo list) => list.itemList.SelectMany(l => l).Select(i => i.id).OrderBy(i => i).ToList();

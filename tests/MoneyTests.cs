@@ -19,14 +19,7 @@ public class MoneyTests : IDisposable
     // A new guest in the lobby, the popups the lobby queues dropped.
     static void EnterLobby()
     {
-        Engine.Reset();
-        Settings.LastLogin = 0;
-        Settings.deviceUniqueIdentifier = "money-test-" + Guid.NewGuid().ToString("N");
-        User.Instance.userID.Value = "0";
-        Engine.LoadScene("LoginScene");
-        Engine.Step();
-        Assert.True(Engine.Click("m_btnGuest"));
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
+        TestSetup.GuestInLobby("money-test-" + Guid.NewGuid().ToString("N"));
         PopupManager.Instance.ClearSequence();
     }
 

@@ -19,15 +19,8 @@ public class RewardsTests : IDisposable
     // A new guest each test (a device of its own), in the lobby with the welcome and launch popups closed.
     static LobbyScene EnterLobby()
     {
-        Engine.Reset();
-        Settings.LastLogin = 0;
-        Settings.deviceUniqueIdentifier = "rewards-" + Guid.NewGuid().ToString("N");
-        User.Instance.userID.Value = "0";
         User.Instance.fbUser.Value = null;
-        Engine.LoadScene("LoginScene");
-        Engine.Step();
-        Assert.True(Engine.Click("m_btnGuest"));
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
+        TestSetup.GuestInLobby("rewards-" + Guid.NewGuid().ToString("N"));
         Engine.Run(2);
         Assert.True(Engine.Click("CollectButton"));
         for (int i = 0; i < 10; i++)

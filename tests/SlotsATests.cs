@@ -21,15 +21,8 @@ public class SlotsATests : IDisposable
 
     static SlotMachine EnterSlot(int kind)
     {
-        Engine.Reset();
-        Settings.LastLogin = 0;
-        Settings.deviceUniqueIdentifier = "slots-a-" + Guid.NewGuid().ToString("N");   // a new server user: no free spins left by another test
-        User.Instance.userID.Value = "0";
-        Engine.LoadScene("LoginScene");
-        Engine.Step();
-        Assert.True(Engine.Click("m_btnGuest"));
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
-        var lobbyModel = ((LobbyScene)Caltador.Scene.Scene.runningScene).model;
+        // A new server user: no free spins left by another test.
+        var lobbyModel = TestSetup.GuestInLobby("slots-a-" + Guid.NewGuid().ToString("N")).model;
         var info = lobbyModel.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<LobbySlotInfo>().First(i => i.id == kind);
         Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, SlotDataManager.Instance.GetSlotVersion(kind), info);
         Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is GameScene g && g.slot != null
