@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Caltador;
 using Caltador.Scene;
 using UnityEngine;
@@ -18,8 +19,11 @@ static class TestSetup
         var dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Server.Start().Url);
+        Server = GameServer.Server.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
     }
+
+    internal static GameServer.Server Server;
 
     // A guest login from the login scene into the lobby, on the given device (a new one is a new server user).
     internal static LobbyScene GuestInLobby(string deviceId)
@@ -33,5 +37,29 @@ static class TestSetup
         Assert.True(Engine.Click("m_btnGuest"));
         Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
         return (LobbyScene)Caltador.Scene.Scene.runningScene;
+    }
+
+    // A new guest enters a slot from the lobby's list, through the loading scene, and waits until it is idle.
+    internal static GameScene EnterSlot(int kind)
+    {
+        var model = GuestInLobby("slot-" + kind + "-" + Guid.NewGuid().ToString("N")).model;
+        var info = model.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<Caltador.Lobby.LobbySlotInfo>().First(i => i.id == kind);
+        Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, Caltador.Slot.SlotDataManager.Instance.GetSlotVersion(kind), info);
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is GameScene g && g.slot != null
+            && g.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
+        return (GameScene)Caltador.Scene.Scene.runningScene;
+    }
+
+    // The server deals these grids (row by row from the top) to the player's next spins, in turn; then the player
+    // presses spin once the slot takes it. Gives the spin answer.
+    internal static LitJson.JsonData Spin(params int[][] grids)
+    {
+        Server.Force(User.Instance.userID.Value, grids);
+        LitJson.JsonData answer = null;
+        var owner = new object();
+        Caltador.Net.CFHTTPManager.Instance.AddListener(owner, "spin", r => answer = r.json);
+        Assert.True(Engine.RunUntil(() => Engine.Click("SpinButton") && Engine.RunUntil(() => answer != null, 2), 30));
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(owner, "spin");
+        return answer;
     }
 }

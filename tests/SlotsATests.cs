@@ -19,16 +19,7 @@ public class SlotsATests : IDisposable
 
     static GameScene Scene => (GameScene)Caltador.Scene.Scene.runningScene;
 
-    static SlotMachine EnterSlot(int kind)
-    {
-        // A new server user: no free spins left by another test.
-        var lobbyModel = TestSetup.GuestInLobby("slots-a-" + Guid.NewGuid().ToString("N")).model;
-        var info = lobbyModel.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<LobbySlotInfo>().First(i => i.id == kind);
-        Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, SlotDataManager.Instance.GetSlotVersion(kind), info);
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is GameScene g && g.slot != null
-            && g.slot.GetCurrentState() == SlotState.IdleState, 30));
-        return Scene.slot;
-    }
+    static SlotMachine EnterSlot(int kind) => TestSetup.EnterSlot(kind).slot;
 
     // A spin sent to the server with its grid forced (debug, debug_syms row by row), its answer fed to the machine.
     static void SpinWith(SlotMachine slot, params int[] syms)

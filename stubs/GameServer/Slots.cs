@@ -166,9 +166,16 @@ namespace GameServer
             return new JsonObject { ["kind"] = kind, ["bet"] = ss.lineBet, ["gauge"] = ss.state.GetValueOrDefault("gauge"), ["progn"] = 5, ["progs"] = Progs(ss.lineBet * Slot(kind).lines.Count) };
         }
 
-        // The grid, row by row: the client's debug_syms when given, else random stops on the mode's strips.
-        int[] Grid(SlotInfo s, string mode, JsonObject q)
+        // For tests only: the next spins of this user deal these grids, row by row, in turn.
+        public void Force(string userId, params int[][] grids)
         {
+            lock (m_Lock) foreach (var g in grids) m_ById[userId].forced.Enqueue(g);
+        }
+
+        // The grid, row by row: a grid a test forced, the client's debug_syms when given, else random stops on the mode's strips.
+        int[] Grid(User u, SlotInfo s, string mode, JsonObject q)
+        {
+            if (u.forced.Count > 0) return u.forced.Dequeue();
             if (q["debug_syms"] is JsonArray dbg && dbg.Count == s.rows * s.cols) return dbg.Select(x => (int)N(x)).ToArray();
             var strip = s.Strip(mode);
             var g = new int[s.rows * s.cols];
@@ -254,7 +261,7 @@ namespace GameServer
             }
             long total = ss.lineBet * s.lines.Count;
             if (!next && u.coin < total) throw No("not enough coins: " + u.coin + " < " + total);
-            var grid = ss.lastGrid = Grid(s, next ? "freespin" : "normal", q);
+            var grid = ss.lastGrid = Grid(u, s, next ? "freespin" : "normal", q);
             var pays = new JsonArray();
             int free;
             bool five;
@@ -364,7 +371,7 @@ namespace GameServer
             int c = (int)L(q, "choice");
             if (c < 1 || c > 3) throw No("choice must be 1, 2 or 3");
             StartChoice(ss, c);
-            return SpinReply(new JsonObject(), u, s, ss, ss.lastGrid ?? Grid(s, "normal", q), new JsonArray(), 1, 0, new List<string>());
+            return SpinReply(new JsonObject(), u, s, ss, ss.lastGrid ?? Grid(u, s, "normal", q), new JsonArray(), 1, 0, new List<string>());
         }
 
         // leave keeps unfinished free spins for the next enter; giveup drops them.

@@ -60,6 +60,7 @@ namespace GameServer
         public readonly Dictionary<int, int> plays = new Dictionary<int, int>();
         public int current;
         public readonly List<string> log = new List<string>();
+        public readonly Queue<int[]> forced = new Queue<int[]>();
 
         // Levels: the xp needed to reach a level, and the reward for reaching it.
         public static long XpFor(int lvl) { return 1000L * (lvl - 1) * lvl; }
