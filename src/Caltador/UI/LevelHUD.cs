@@ -80,8 +80,8 @@ namespace Caltador.UI
                     // Level and next XP are set before xp, because the xp subscription reads them
                     // when xp changes.
                     Singleton<User>.Instance.level.Value = level;
-                    Singleton<User>.Instance.xp.Value = xp;
                     Singleton<User>.Instance.nextXP.Value = nextxp;
+                    Singleton<User>.Instance.xp.Value = xp;
                     // Gems are added to the current balance while level, xp and next XP are
                     // replaced. The coin reward is read but not applied here.
                     Singleton<User>.Instance.gem.Value += grantGems;
