@@ -79,10 +79,19 @@ public class SlotTests
     }
 
     [Fact]
-    public void ThePayTableOpens()
+    public void ThePayTablePagesAndCloses()
     {
-        DevTests.EnterSlot("slot-paytable");
+        TestSetup.EnterSlot(1);
         Assert.True(Engine.RunUntil(() => Engine.Click("PayTableButton") && Engine.RunUntil(() => Object.FindObjectOfType<PayTable>() != null, 1), 30));
+        var pages = Object.FindObjectOfType<PayTableScrollViewController>();
+        float first = pages.grid.anchoredPosition.x;
+        // Two pages: right shows the second, right again wraps round to the first.
+        Assert.True(Engine.Click("RightPageButton"));
+        Assert.True(Engine.RunUntil(() => !pages.isAnimating && pages.grid.anchoredPosition.x == 2 * first, 2));
+        Assert.True(Engine.Click("RightPageButton"));
+        Assert.True(Engine.RunUntil(() => !pages.isAnimating && pages.grid.anchoredPosition.x == first, 2));
+        Assert.True(Engine.Click("BackToGameButton"));
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PayTable>() == null, 5));
     }
 
     [Fact]
