@@ -1,5 +1,6 @@
 using System;
 using Caltador;
+using Caltador.Popup;
 using Caltador.Scene;
 using JALNEDOR.Sound;
 using UnityEngine;
@@ -70,14 +71,15 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
-    public void ALevelUpInPlayOpensTheLevelUpPopupWithItsReward()
+    public void ALevelUpInPlayPaysItsRewardIntoTheCoinCounter()
     {
-        DevTests.EnterSlot("menu-levelup-" + Guid.NewGuid().ToString("N"));
+        TestSetup.EnterSlot(1);
         LitJson.JsonData answer;
-        do answer = DevTests.Spin(); while (!answer.Keys.Contains("levelup_bonus"));
-        string reward = ((long)answer["levelup_bonus"]["total_coins"]).ToString("#,#0");
-        Assert.True(Engine.RunUntil(() => GameObject.Find("m_goInfosPanel") != null
-            && GameObject.Find("m_txtTotalCoin").GetComponent<UnityEngine.UI.Text>().text == reward, 30));
+        do answer = TestSetup.Spin(); while (!answer.Keys.Contains("levelup_bonus"));
+        // The win, the level-up reward and the rewards of quests done on the way reach the counter: the server's coins.
+        var counter = UnityEngine.Object.FindObjectOfType<Caltador.UI.MyCoinHUD>().GetComponentInChildren<UnityEngine.UI.Text>();
+        string coin = ((long)answer["coin"]).ToString("#,#0");
+        Assert.True(Engine.RunUntil(() => counter.text == coin, 30));
     }
 
     [Fact]

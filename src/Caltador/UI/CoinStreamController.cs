@@ -6,8 +6,8 @@ using UnityEngine;
 namespace Caltador.UI
 {
     /// <summary>
-    /// Coins flying from a reward to the coin counter; the stream removes itself when it lands
-    /// and then calls onComplete. It only shows the flight: the coins are granted elsewhere.
+    /// Coins flying from a reward to the coin counter; when they land the reward is added to the
+    /// player's coins, then the stream removes itself and calls onComplete.
     /// </summary>
     public class CoinStreamController : MonoBehaviour
     {
@@ -28,6 +28,7 @@ namespace Caltador.UI
                 {
                     CaltadorLobbySound.Instance.PlayCoinGetSFX();
                 }
+                Singleton<User>.Instance.coin.Value += coin;
                 if (onComplete != null)
                 {
                     onComplete();
