@@ -85,8 +85,23 @@ public class MenuTests : IDisposable
     [Fact]
     public void TheMenuOpensInPlay()
     {
-        DevTests.EnterSlot("menu-ingame-" + Guid.NewGuid().ToString("N"));
-        Assert.True(Engine.Click("m_MenuButton"));
-        Assert.True(Engine.RunUntil(() => GameObject.Find("SettingsButton") != null, 5));
+        // The lobby's popups closed, as a player does before picking a slot.
+        EnterLobby("m_btnGuest");
+        Assert.True(Engine.Click("Slot1"));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is GameScene g && g.slot != null
+            && g.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
+        // In play the menu has the pay table and, for a guest, the Facebook connect besides its popups; each item
+        // closes the menu and opens its own, whose close returns to play.
+        foreach (var (item, popup, close) in new[] {
+            ("m_PaytableButtonObject", typeof(PayTable), "BackToGameButton"), ("m_FBButtonObject", typeof(FBConnectPopup), "CloseButton"),
+            ("RateUsButton", typeof(MenuRateUsPopup), "CloseButton"), ("SettingsButton", typeof(MenuSettingsPopup), "CloseButton"),
+            ("AboutButton", typeof(MenuAboutPopup), "CloseButton") })
+        {
+            Assert.True(Engine.RunUntil(() => Engine.Click("m_MenuButton"), 5));
+            Assert.True(Engine.RunUntil(() => Engine.Click(item), 2));
+            Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(popup) != null && UnityEngine.Object.FindObjectOfType<TopMenuPopup2>() == null, 5));
+            Assert.True(Engine.Click(close));
+            Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType(popup) == null, 5));
+        }
     }
 }

@@ -50,10 +50,14 @@ namespace Caltador.Popup
 
         public void OnPaytableHandler()
         {
+            // The item shows only in a game scene, whose bottom bar opens the slot's pay table.
+            Close();
+            Scene.Scene.runningScene.GetComponent<GameScene>().slotUI.bottomUI.OnClickPayTable();
         }
 
         public void OnFbConnectHandler()
         {
+            OpenMenuPopup<FBConnectPopup>(DEF.CACHED_FB_CONNECT_POPUP_ID);
         }
 
         public void OnRateUsHandler()
