@@ -108,7 +108,7 @@ namespace Caltador.Slot.Slot21
         protected override IEnumerator EnterState()
         {
             // BGM stays muted during the intro and the one-second UI slide-in, then comes back to
-            // full volume.
+            // the volume the player's music setting gives.
             SoundManager.Instance.BgmVolume = 0;
             yield return StartCoroutine(IntroAnimation());
             if (!Constants.IS_PAD)
@@ -117,7 +117,7 @@ namespace Caltador.Slot.Slot21
                 slotUiHandler.OnBottomUiActive(true, 1f);
                 yield return new WaitForSeconds(1f);
             }
-            SoundManager.Instance.BgmVolume = 1;
+            SoundManager.Instance.BgmVolume = Settings.music ? 1 : 0;
             if (!isFree)
             {
                 PlayNormalBGM();

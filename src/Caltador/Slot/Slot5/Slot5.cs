@@ -153,14 +153,14 @@ namespace Caltador.Slot.Slot5
         protected override IEnumerator EnterState()
         {
             // The music is muted for the intro, spin is disabled until the scene receives
-            // OnCompletedIntro, and the volume comes back after the intro coroutine ends.
+            // OnCompletedIntro, and the music setting's volume comes back after the intro coroutine ends.
             GameObjectSingleton<SoundManager>.Instance.BgmVolume = 0.0f;
             GameScene gScene = Caltador.Scene.Scene.runningScene as GameScene;
             gScene.SetReadySpin(false);
             
             yield return StartCoroutine(IntroAction(gScene));
 
-            GameObjectSingleton<SoundManager>.Instance.BgmVolume = 1.0f;
+            GameObjectSingleton<SoundManager>.Instance.BgmVolume = Settings.music ? 1 : 0;
             m_State = SlotState.IdleState;
         }
 

@@ -60,7 +60,7 @@ namespace Caltador.Slot.Slot6
         {
             GameObjectSingleton<SoundManager>.Instance.BgmVolume = 0;
             yield return new WaitForSeconds(2f);
-            GameObjectSingleton<SoundManager>.Instance.BgmVolume = 1;
+            GameObjectSingleton<SoundManager>.Instance.BgmVolume = Settings.music ? 1 : 0;
             m_State = SlotState.IdleState;
         }
 

@@ -45,7 +45,7 @@ namespace Caltador.Slot.Slot7
             GameObjectSingleton<SoundManager>.Instance.BgmVolume = 0;
             // BGM stays muted for 1 s, then idle starts a further second later, 2 s in total.
             yield return new WaitForSeconds(1f); 
-            GameObjectSingleton<SoundManager>.Instance.BgmVolume = 1;
+            GameObjectSingleton<SoundManager>.Instance.BgmVolume = Settings.music ? 1 : 0;
 
             yield return new WaitForSeconds(1f);
             m_State = SlotState.IdleState;
