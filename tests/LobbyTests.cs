@@ -36,7 +36,7 @@ public class LobbyTests : IDisposable
         LobbyScene lobby = EnterLobby();
         CaltadorLobbyModel model = lobby.model;
         List<SlotDataListItem> shipped = Resources.Load<SlotDataList>("Data/SlotDataList").slotList;
-        List<int> all = shipped.Select(s => s.kind).OrderBy(k => k).ToList();
+        List<int> all = shipped.Select(s => s.kind).Where(k => k < 1000).OrderBy(k => k).ToList(); // the lobby opens no id of 1000 or more
         List<int> main = Ids(model.mainLobbyListInfo);
 
         Assert.NotEmpty(main);

@@ -181,7 +181,8 @@ public class RewardsTests : IDisposable
     [Fact]
     public void ABigWinIsBroadcastLikedAndItsFeedbackRead()
     {
-        var scene = DevTests.EnterSlot("rewards-broad-" + Guid.NewGuid().ToString("N"));
+        string winner = "rewards-broad-" + Guid.NewGuid().ToString("N");
+        DevTests.EnterSlot(winner);
         new GameObject("CaltadorLobbySound").AddComponent<CaltadorLobbySound>();   // made by the lobby, which this start skips
         string liked = null, read = null;
         int likers = -1;
@@ -203,12 +204,14 @@ public class RewardsTests : IDisposable
         string broadId = DevTests.Spin()["broad_id"].ToString();
         // At rest after the win, the slot reads who liked it: no one yet.
         Assert.True(Engine.RunUntil(() => read == broadId && likers == 0, 30));
-        ulong before = Coins;
 
-        // The ticker offers the latest win; a like pays its coins and shows in the win's feedback.
+        // Another player's ticker offers the latest win; a like pays its coins and shows in the winner's feedback.
+        DevTests.EnterSlot("rewards-liker-" + Guid.NewGuid().ToString("N"));
+        new GameObject("CaltadorLobbySound").AddComponent<CaltadorLobbySound>();
+        ulong before = Coins;
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnLike").GetComponent<Button>().interactable && Engine.Click("m_BtnLike"), 30));
         Assert.True(Engine.RunUntil(() => liked == broadId && Coins == before + getCoin, 10));
-        scene.RequestBroadFeedback(false);
+        DevTests.EnterSlot(winner).slotUI.topUI.PlayBroadcastFeedbackPopup(broadId);
         Assert.True(Engine.RunUntil(() => likers == 1 && UnityEngine.Object.FindObjectsOfType<BroadcastFeedbackItem>().Any(i => i.isPlaying), 10));
         Caltador.Net.CFHTTPManager.Instance.RemoveListener(this, "api");
     }

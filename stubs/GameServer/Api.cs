@@ -395,11 +395,11 @@ namespace GameServer
             return b.id;
         }
 
-        // The latest big wins the user has not liked yet.
+        // The latest big wins of other players that the user has not liked yet.
         JsonObject BroadList(User u)
         {
             var list = new JsonArray();
-            foreach (var b in m_Broadcasts.Where(b => !b.likers.Contains(u)).Reverse().Take(10)) list.Add(BroadJson(b));
+            foreach (var b in m_Broadcasts.Where(b => !b.likers.Contains(u) && b.userId != u.id).Reverse().Take(10)) list.Add(BroadJson(b));
             return new JsonObject { ["list"] = list };
         }
 
@@ -415,6 +415,7 @@ namespace GameServer
         {
             var b = FindBroad(q);
             if (b.likers.Contains(u)) throw No("already liked");
+            if (b.userId == u.id) throw No("one's own win is not liked");
             b.likers.Add(u);
             u.coin += b.getCoin;
             return new JsonObject { ["broad_id"] = b.id, ["get_coin"] = b.getCoin, ["usercoin"] = u.coin, ["like_count"] = b.likers.Count };

@@ -34,6 +34,7 @@ namespace GameServer
         }
 
         // The slots of the shipped SlotDataList, by kind; one marked "show": false is a premium slot, unlocked through the gacha.
+        // Ids of 1000 and more are left out: the lobby opens none of them (LobbySlotItem.Execute).
         List<ListedSlot> ShippedSlots()
         {
             var list = new List<ListedSlot>();
@@ -41,7 +42,7 @@ namespace GameServer
                 foreach (var item in (f["slotList"] as JsonArray) ?? new JsonArray())
                 {
                     int kind = (int)L(item, "kind");
-                    if (list.Any(s => s.kind == kind)) continue;
+                    if (kind >= 1000 || list.Any(s => s.kind == kind)) continue;
                     var info = Slot(kind);
                     bool hidden = item["show"] is JsonValue v && v.TryGetValue(out bool show) && !show;
                     list.Add(new ListedSlot { kind = kind, name = S(item, "name"), premium = hidden, video = info == null || info.cols > 3 });
@@ -71,7 +72,7 @@ namespace GameServer
             u.newUser = false;
             var slots = ShippedSlots();
             var open = slots.Where(s => !s.premium).ToList();
-            var newest = open.LastOrDefault(s => s.kind < 1000); // the lobby opens no slot id of 1000 or more (LobbySlotItem.Execute)
+            var newest = open.LastOrDefault();
             int order = 0;
             Func<ListedSlot, JsonObject> item = s => SlotItem(s, ++order, 1, s == newest ? "New" : "Normal");
             var stage = new JsonArray(open.Where(s => s != newest).Select(item).ToArray());
