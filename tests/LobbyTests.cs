@@ -9,6 +9,7 @@ using Caltador.Slot;
 using JALNEDOR.Slot;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class LobbyTests : IDisposable
@@ -48,9 +49,9 @@ public class LobbyTests : IDisposable
 
         // Each view shows one tile for each item of the list it reads.
         Assert.Equal(main, Tiles(lobby, "main"));
-        Assert.Equal(Ids(model.newLobbyListInfo), Tiles(lobby, "video"));
+        Assert.Equal(Ids(model.videoLobbyListInfo), Tiles(lobby, "video"));
         Assert.Equal(Ids(model.classicLobbyListInfo), Tiles(lobby, "classic"));
-        Assert.Equal(Ids(model.oldLobbyListInfo), Tiles(lobby, "favorite"));
+        Assert.Equal(Ids(model.favoriteLobbyListInfo), Tiles(lobby, "favorite"));
         Assert.Equal(Ids(model.premiumLobbyListInfo), Tiles(lobby, "premium"));
         Assert.Equal(Ids(model.gachaLobbyListInfo), Tiles(lobby, "gacha"));
     }
@@ -68,5 +69,61 @@ public class LobbyTests : IDisposable
         Assert.True(Engine.Click(SlotDataManager.Instance.GetItem(info.id).name));
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "GameLoadingScene", 20));
         Assert.Equal(new object[] { info.id, info.version, info }, lobby.parameters);
+    }
+
+    // The top bar's back button, pressed until the slot lets the player go, leads to the lobby.
+    static LobbyScene BackToLobby()
+    {
+        Assert.True(Engine.RunUntil(() => Engine.Click("m_BackButton")
+            && Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene l && l.bottomUI != null, 10), 30));
+        return (LobbyScene)Caltador.Scene.Scene.runningScene;
+    }
+
+    [Fact]
+    public void TheFavoriteTabShowsTheSlotPlayed()
+    {
+        TestSetup.EnterSlot(11);
+        TestSetup.Spin();
+        LobbyScene lobby = BackToLobby();
+        Assert.True(Engine.Click("FavoriteSlotButton"));
+        Engine.Run(1);
+        Assert.Equal(1f, lobby.lobbyViewController.GetLobbyView("favorite").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(new List<int> { 11 }, Tiles(lobby, "favorite"));
+    }
+
+    [Fact]
+    public void TheLaunchNoticesShowAfterTheLoginAndNotAfterASlot()
+    {
+        TestSetup.GuestInLobby("lobby-notices-" + Guid.NewGuid().ToString("N"));
+        Engine.Run(1);
+        Assert.True(Engine.Click("CollectButton"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("LobbyLaunchPopup") != null, 5));
+        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
+
+        Assert.True(Engine.Click("Slot11"));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is GameScene g && g.slot != null, 30));
+        BackToLobby();
+        Engine.Run(3);
+        Assert.Null(GameObject.Find("LobbyLaunchPopup"));
+    }
+
+    // A ticker item rolling that broadcast win, with its coins.
+    static bool Rolls(string broadId, string coins) => UnityEngine.Object.FindObjectsOfType<BroadcastItem>().Any(i => i.isMove
+        && i.GetBroadId() == broadId && i.GetComponentsInChildren<Text>().Any(t => t.name == "m_WinCoin" && t.text == coins));
+
+    [Fact]
+    public void TheTickerRollsTheBigWinsOfOtherPlayers()
+    {
+        DevTests.EnterSlot("lobby-winner-" + Guid.NewGuid().ToString("N"));
+        DevTests.ForceNextGrid(Enumerable.Repeat(2, 15).ToArray());
+        LitJson.JsonData win = DevTests.Spin();
+        string broadId = win["broad_id"].ToString(), coins = ((long)win["win"]).ToString("#,#0");
+
+        // The winner's own lobby does not offer the win; another player's does.
+        BackToLobby();
+        Engine.Run(3);
+        Assert.False(Rolls(broadId, coins));
+        TestSetup.GuestInLobby("lobby-ticker-" + Guid.NewGuid().ToString("N"));
+        Assert.True(Engine.RunUntil(() => Rolls(broadId, coins), 10));
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using JALNEDOR;
 using JALNEDOR.Popup;
@@ -5,6 +6,7 @@ using JALNEDOR.Slot;
 using Caltador.Gacha;
 using Caltador.Lobby;
 using Caltador.Model;
+using Caltador.Net;
 using Caltador.Popup;
 using Caltador.Slot;
 using Caltador.UI;
@@ -16,12 +18,18 @@ namespace Caltador.Scene
     /// <summary>
     /// The lobby: takes the model the lobby loading scene made (the first parameter), puts up the
     /// top and bottom bars, fills the views, goes back to the tile the player left from, and shows
-    /// the welcome bonus and the launch notices.
+    /// the welcome bonus, the launch notices after a login and the broadcast ticker.
     /// </summary>
     public class LobbyScene : Scene
     {
+        /// <summary>
+        /// Seconds between two asks for the broadcast list.
+        /// </summary>
+        const float BROADCAST_INTERVAL = 10f;
+
         RectTransform m_Root;
         LobbyViewController m_LobbyViewController;
+        BroadcastPopup m_BroadcastPopup;
 
         public CaltadorLobbyModel model { get; private set; }
         public TopUI topUI { get; private set; }
@@ -38,6 +46,7 @@ namespace Caltador.Scene
 
             m_Root = GetComponent<RectTransform>();
             m_LobbyViewController = GetComponentInChildren<LobbyViewController>(true);
+            m_BroadcastPopup = GetComponentInChildren<BroadcastPopup>(true);
         }
 
         protected override void OnEnterScene()
@@ -69,7 +78,42 @@ namespace Caltador.Scene
                     popup.Init();
                 });
             }
-            OpenLaunchPopup(0);
+            // The launch notices come with the login; a return from a slot or the gacha shows them no more.
+            if (prevSceneName == Constants.SCENE_LOGIN)
+            {
+                OpenLaunchPopup(0);
+            }
+            StartCoroutine(BroadcastCoroutine());
+        }
+
+        /// <summary>
+        /// Asks for the latest big wins on entry and then every BROADCAST_INTERVAL seconds: the first
+        /// list starts the ticker, later lists are added to it.
+        /// </summary>
+        IEnumerator BroadcastCoroutine()
+        {
+            bool started = false;
+            while (true)
+            {
+                CFHTTPManager.Instance.Send(CFHTTPManager.Instance.MakeBroadcastListApi(new List<string> { "broad_list" }, new BroadListReqData()), resp =>
+                {
+                    BroadcastList list = (resp.isSuccess && resp.json != null) ? BroadcastList.ParseData(resp.json) : null;
+                    if (list == null)
+                    {
+                        return;
+                    }
+                    if (started)
+                    {
+                        m_BroadcastPopup.Renewal(list.broadcastItemInfos);
+                    }
+                    else
+                    {
+                        started = true;
+                        m_BroadcastPopup.Init(list.broadcastItemInfos);
+                    }
+                });
+                yield return new WaitForSeconds(BROADCAST_INTERVAL);
+            }
         }
 
         /// <summary>
