@@ -14,6 +14,7 @@ public class RewardsTests : IDisposable
     public void Dispose()
     {
         Settings.LastLogin = 0;
+        Settings.IsFacebookUser = 0;
     }
 
     // A new guest each test (a device of its own), in the lobby with the welcome and launch popups closed.
@@ -153,20 +154,49 @@ public class RewardsTests : IDisposable
         Assert.False(Open<InboxPopup>());
     }
 
-    [Fact]
-    public void ASentGiftTakesTheFriendOffTheList()
+    // A Facebook login from the login scene into the lobby, its popups closed; gives the player's Facebook profile.
+    static FBUser FacebookInLobby()
     {
-        EnterLobby();
-        User.Instance.fbUser.Value = new FBUser { uid = "me", name = "ME" };
-        User.Instance.fbAppFriends.Clear();
-        User.Instance.fbAppFriends.Add(new FBAppFriend { id = "friend-" + Guid.NewGuid().ToString("N"), name = "FRIEND" });
+        Assert.True(Engine.RunUntil(() => Engine.Click("m_btnFacebook"), 10));
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
+        Engine.Run(1);
+        Engine.Click("CollectButton");
+        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
+        return User.Instance.fbUser.Value;
+    }
 
+    static void SignOut()
+    {
+        Assert.True(Engine.Click("m_MenuButton"));
+        Assert.True(Engine.RunUntil(() => Engine.Click("SettingsButton"), 2));
+        Assert.True(Engine.RunUntil(() => Engine.Click("goSignout"), 5));
+    }
+
+    [Fact]
+    public void AGiftSentToAFacebookFriendReachesTheFriendsInbox()
+    {
+        Engine.Reset();
+        Settings.LastLogin = 0;
+        Settings.deviceUniqueIdentifier = "rewards-gift-" + Guid.NewGuid().ToString("N");
+        Engine.LoadScene("LoginScene");
+        FBUser friend = FacebookInLobby();
+        SignOut();
+        FBUser me = FacebookInLobby();
+        Assert.NotEqual(friend.uid, me.uid);
+
+        // The friend who plays is listed; the gift sent takes them off the list.
         Assert.True(Engine.Click("SendGiftButton"));
         Assert.True(Engine.RunUntil(() => GameObject.Find("GiftCell(Clone)") != null, 5));
+        Assert.Equal(friend.name, Text("GiftCell(Clone)", "m_txtName"));
         Assert.True(Engine.Click("m_btnSendGift"));
-        Assert.True(Engine.RunUntil(() => User.Instance.fbAppFriends.Count == 0, 5));
-        Assert.Null(GameObject.Find("GiftCell(Clone)"));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("GiftCell(Clone)") == null, 5));
         Assert.True(Engine.Click("CloseButton"));
+
+        SignOut();
+        Assert.Equal(friend.uid, FacebookInLobby().uid);
+        Assert.True(Engine.Click("InboxButton"));
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<InBoxUnitUser>().Any(u =>
+            u.GetComponentsInChildren<Text>().Any(t => t.name == "m_txtUserName" && t.text == me.name)), 5));
     }
 
     [Fact]

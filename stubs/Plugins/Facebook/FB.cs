@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): a local sign-in service with one test user and no friends.
+// Stand-in for the Facebook SDK (Facebook.Unity): a local sign-in service whose two test users are friends.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,13 +57,24 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        // The one local test user of this stand-in, made once per process.
-        static readonly string userId = new System.Random().NextInt64(100000000000000, 999999999999999).ToString();
-        static readonly Dictionary<string, object> me = new Dictionary<string, object>
+        // The local test users of this stand-in, made once per process, friends of each other. A log-in signs in the
+        // phone's user; after a log-out the next log-in is the other user's (someone else signs in on the phone).
+        static readonly Dictionary<string, object>[] users = { NewUser("Test", "User"), NewUser("Test", "Friend") };
+        static int current;
+        static Dictionary<string, object> me => users[current];
+        static string userId => (string)me["id"];
+        // The users who have signed in to the app: the friends "me/friends" gives, as Graph gives only those.
+        static readonly HashSet<string> installed = new HashSet<string>();
+
+        static Dictionary<string, object> NewUser(string first, string last)
         {
-            ["id"] = userId, ["name"] = "Test User", ["first_name"] = "Test", ["last_name"] = "User",
-            ["email"] = "test.user." + userId + "@example.com",
-        };
+            string id = new System.Random().NextInt64(100000000000000, 999999999999999).ToString();
+            return new Dictionary<string, object>
+            {
+                ["id"] = id, ["name"] = first + " " + last, ["first_name"] = first, ["last_name"] = last,
+                ["email"] = (first + "." + last + "." + id).ToLowerInvariant() + "@example.com",
+            };
+        }
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
@@ -87,15 +98,20 @@ namespace Facebook.Unity
         {
             var perms = permissions?.ToList() ?? new List<string> { "public_profile" };
             AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), userId, perms);
+            installed.Add(userId);
             callback?.Invoke(new Result(new Dictionary<string, object>
             {
                 ["user_id"] = userId, ["access_token"] = AccessToken.CurrentAccessToken.TokenString, ["granted_permissions"] = perms,
             }) { AccessToken = AccessToken.CurrentAccessToken });
         }
 
-        public static void LogOut() => AccessToken.CurrentAccessToken = null;
+        public static void LogOut()
+        {
+            if (IsLoggedIn) current = (current + 1) % users.Length;
+            AccessToken.CurrentAccessToken = null;
+        }
 
-        // Graph queries of the signed-in user: "me" (the fields asked for, or id and name) and "me/friends" (none).
+        // Graph queries of the signed-in user: "me" (the fields asked for, or id and name) and "me/friends" (the friends who use the app).
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             var parts = (query ?? "").Split('?');
@@ -105,12 +121,14 @@ namespace Facebook.Unity
             if (!IsLoggedIn) r = new Result(null, "An active access token must be used to query information about the current user.");
             else if (path == "me")
                 r = new Result((fields.Count > 0 ? fields : new List<string> { "id", "name" }).Where(me.ContainsKey).ToDictionary(f => f, f => me[f]));
-            else if (path == "me/friends") r = new Result(new Dictionary<string, object> { ["data"] = new List<object>() });
+            else if (path == "me/friends")
+                r = new Result(new Dictionary<string, object> { ["data"] = users.Where(u => u != me && installed.Contains((string)u["id"]))
+                    .Select(u => (object)new Dictionary<string, object> { ["id"] = u["id"], ["name"] = u["name"], ["installed"] = true }).ToList() });
             else r = new Result(null, "Unsupported get request: " + query);
             callback?.Invoke(r);
         }
 
-        // The test user has no friends to ask, so the dialog is closed without sending.
+        // The dialog is closed without sending: the test users have no one else to ask.
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {

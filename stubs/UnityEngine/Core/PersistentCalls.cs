@@ -51,7 +51,7 @@ namespace UnityEngine
                     for (var ty = c.GetType(); ty != null; ty = ty.BaseType)
                         foreach (var m in ty.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                             if (m.Name == name && m.GetParameters().Length <= 1)
-                            { m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg ?? Near(m.GetParameters()[0].ParameterType) }); return; }
+                            { var p = m.GetParameters(); m.Invoke(c, p.Length == 0 ? null : new[] { p[0].ParameterType.IsInstanceOfType(arg) ? arg : Near(p[0].ParameterType) }); return; }
                 }
             Debug.LogWarning("No method " + name + " for " + gameObject.name);
         }
