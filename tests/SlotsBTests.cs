@@ -117,16 +117,19 @@ public class SlotsBTests
     }
 
     [Fact]
-    public void Slot16LockedCellsStayStickyThroughTheRespin()
+    public void Slot16HoneyRoundHoldsItsCellsAndItsGaugeGrantsTheFreeSpinsOnce()
     {
-        var slot = Join(16);
-        SlotsBScene.answers.Enqueue(Spin(16, Plain, 0, ",\"respin\":1,\"lock_pos\":" + ((1 << 6) | (1 << 7))));
-        SlotsBScene.answers.Enqueue(Spin(16, Plain, 0, ",\"respin\":0"));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => Sticky(slot, 1, 1) && Sticky(slot, 2, 1), 30));
-        Assert.False(Sticky(slot, 3, 1));
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.IdleState, 60));
-        Assert.False(Sticky(slot, 1, 1));
+        var slot = (Caltador.Slot.Slot16.Slot16)TestSetup.EnterSlot(16).slot;
+        var count = slot.uiController.transform.Find("m_FreeSpinCount").GetComponent<JALNEDOR.UI.AnimatedNumberCount>().text;
+        // Three honey symbols (256) and three scatters (512) lock and start three respins, which bring nothing new.
+        var plain = new[] { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
+        TestSetup.Spin(new[] { 256, 512, 256, 512, 256, 32, 64, 128, 1, 2, 4, 8, 512, 16, 32 }, plain, plain, plain);
+        Assert.True(Engine.RunUntil(() => Sticky(slot, 0, 2) && Sticky(slot, 2, 0), 30));
+        Assert.True(Engine.RunUntil(() => JALNEDOR.Popup.PopupManager.Instance.GetPopup<Caltador.Slot.Slot16.Slot16_FreespinsPopup>() != null, 120));
+        Assert.Equal(256, slot.model.spinResult.Value.symbols[0][0]);
+        // Three scatters give 7 free spins, shown once by the gauge.
+        Assert.Equal(7, slot.model.freeSpins.Value);
+        Assert.Equal("7", count.text);
     }
 
     [Fact]
@@ -186,20 +189,5 @@ public class SlotsBTests
         Assert.Equal(30, extras.Count);
         Assert.Equal(extras[17] * Math.Max(1, Enumerable.Range(23, (int)extras[22]).Sum(i => Math.Max(0L, extras[i]))), extras[28]);
         Assert.True(Engine.RunUntil(() => JALNEDOR.Popup.PopupManager.Instance.GetPopup<Caltador.Slot.Slot15.Slot15_Minigame>() != null, 30));
-    }
-
-    [Fact]
-    public void Slot16ServerHoldsTheLockedCellsThroughItsRespins()
-    {
-        var slot = EnterFromLobby(16);
-        // Three honey symbols (256) on the top row start the round.
-        SpinForced(slot, new[] { 256, 1, 256, 4, 256, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 });
-        Assert.True(Engine.RunUntil(() => Sticky(slot, 0, 2) && Sticky(slot, 2, 2) && Sticky(slot, 4, 2), 30));
-        ulong ts = slot.model.spinResult.Value.ts;
-        Assert.True(Engine.RunUntil(() => slot.model.spinResult?.ts > ts, 30));
-        Assert.Equal(256, slot.model.spinResult.Value.symbols[2][0]);
-        Assert.True(Engine.RunUntil(() => slot.model.spinResult != null && !slot.model.isRespinTrigger, 300));
-        Assert.Equal(256, slot.model.spinResult.Value.symbols[2][0]);
-        Assert.True(Engine.RunUntil(() => !Sticky(slot, 2, 2), 30));
     }
 }

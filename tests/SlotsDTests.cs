@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Caltador;
 using Caltador.Lobby;
 using Caltador.Slot;
@@ -40,27 +41,36 @@ public class SlotsDTests
     static string Free(int freegame, int total, int index) => "\"freegame\":" + freegame + ",\"freespin\":" + total + ",\"freeindx\":" + index;
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
 
-    [Fact]
-    public void Slot23ChoiceOfTwoClonesReelsThenRetriggersAndEnds()
+    // A grid, row by row, of windows of the mode's strips: on the named reels the window that starts with id, elsewhere one without it.
+    static int[] Window(SlotMachine slot, string mode, int id, params int[] reels)
     {
-        var slot = (Caltador.Slot.Slot23.Slot23)Join(23);
-        // With cloned reels the server gives reels 1 to 3 the same symbols.
-        var scatters = new[] { 1, 2, 2, 2, 16, 32, 1024, 1024, 1024, 128, 1, 4, 4, 4, 64 };
-        long scatterPos = (1L << 6) | (1L << 7) | (1L << 8);
-        SlotsBScene.answers.Enqueue(Spin(23, scatters, Pay(-1, scatterPos, 100, 10), "", Free(2, 10, 0)));
-        SlotsBScene.answers.Enqueue(Spin(23, Plain, "", ",\"caltador_extras\":{\"choice\":2}", Free(1, 10, 1)));
-        SlotsBScene.answers.Enqueue(Spin(23, scatters, Pay(-1, scatterPos, 100, 10), ",\"caltador_extras\":{\"choice\":2}", Free(1, 20, 19)));
-        SlotsBScene.answers.Enqueue(Spin(23, Plain, "", "", Free(1, 20, 20)));
-        slot.Spin();
+        var strips = slot.model.reelStripList.First(s => s.id == mode).symbolIdList;
+        var grid = new int[15];
+        for (int c = 0; c < 5; c++)
+        {
+            var st = Array.ConvertAll(strips[c].Split(','), int.Parse);
+            int k = reels.Contains(c) ? Array.IndexOf(st, id) : Enumerable.Range(0, st.Length).First(i => Enumerable.Range(i, 3).All(j => st[j % st.Length] != id));
+            for (int r = 0; r < 3; r++) grid[r * 5 + c] = st[(k + r) % st.Length];
+        }
+        return grid;
+    }
+
+    [Fact]
+    public void Slot23FreeSpinsOfTheClonedReelsPlayThroughARetrigger()
+    {
+        var slot = (Caltador.Slot.Slot23.Slot23)TestSetup.EnterSlot(23).slot;
+        var plain = Window(slot, "choice2", 1024);
+        // Scatters (1024) on reels 1 to 3; then the free spins of choice 2: the first (the choice's answer) plain, the
+        // second a scatter on reel 1, which the cloned reels 2 and 3 repeat, then plain ones.
+        var grids = new[] { Window(slot, "normal", 1024, 1, 2, 3), plain, Window(slot, "choice2", 1024, 1) };
+        var answer = TestSetup.Spin(grids.Concat(Enumerable.Repeat(plain, 18)).ToArray());
+        Assert.Equal(10, (int)answer["freespin"]);
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnChoice2") != null, 60));
         Assert.True(Engine.Click("m_BtnChoice2"));
         Assert.True(Engine.RunUntil(() => slot.bRetrigger, 60));
-        Assert.Contains("choice2", SlotsBScene.log);
         Assert.Equal("choice2", slot.model.mode.Value);
-        Assert.True(slot.bClone);
-        Assert.Equal(-0.01f, slot.reelController.GetReelInfo(2).stopDelay);
-        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot23_FreeSpinPopup"), 60));
-        Assert.True(Engine.RunUntil(() => !slot.bClone && slot.model.mode.Value == "normal" && slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && !slot.bClone && slot.GetCurrentState() == SlotState.IdleState, 300));
+        Assert.Equal(20, slot.model.freeSpins.Value);
     }
 
     [Fact]

@@ -120,7 +120,7 @@ namespace GameServer
         {
             ss.choicePending = false;
             ss.choiceMul = ss.freeKind = c;
-            ss.freeTotal = 20 - 5 * c;
+            if (ss.freeTotal == 0) ss.freeTotal = 20 - 5 * c;   // unless the trigger's answer already told the total
             ss.freeIndex = 0;
             ss.totWin = 0;
         }
@@ -161,8 +161,8 @@ namespace GameServer
             int kind = (int)L(q, "kind");
             var ss = Session(u, kind);
             long bet = L(q, "bet");
-            // A bet the table does not offer leaves the bet as it was.
-            if (s_BetChans.Any(r => r.Contains(bet)) && !ss.InFreeSpins) ss.lineBet = bet;
+            // A bet the table does not offer leaves the bet as it was, and so does a round in play (free spins or respins).
+            if (s_BetChans.Any(r => r.Contains(bet)) && !ss.InFreeSpins && ss.respinLeft == 0) ss.lineBet = bet;
             return new JsonObject { ["kind"] = kind, ["bet"] = ss.lineBet, ["gauge"] = ss.state.GetValueOrDefault("gauge"), ["progn"] = 5, ["progs"] = Progs(ss.lineBet * Slot(kind).lines.Count) };
         }
 
@@ -261,7 +261,8 @@ namespace GameServer
             }
             long total = ss.lineBet * s.lines.Count;
             if (!next && u.coin < total) throw No("not enough coins: " + u.coin + " < " + total);
-            var grid = ss.lastGrid = Grid(u, s, next ? "freespin" : "normal", q);
+            // Free spins play on the chosen bonus's own strips where the slot has them ("choiceN").
+            var grid = ss.lastGrid = Grid(u, s, !next ? "normal" : s.strips.ContainsKey("choice" + ss.freeKind) ? "choice" + ss.freeKind : "freespin", q);
             var pays = new JsonArray();
             int free;
             bool five;
@@ -371,6 +372,13 @@ namespace GameServer
             int c = (int)L(q, "choice");
             if (c < 1 || c > 3) throw No("choice must be 1, 2 or 3");
             StartChoice(ss, c);
+            // Where the chosen bonus has its own strips, the answer is the first free spin, played on them.
+            if (s.strips.ContainsKey("choice" + c))
+            {
+                var first = Spin(u, q, true);
+                first["freegame"] = 1;
+                return first;
+            }
             return SpinReply(new JsonObject(), u, s, ss, ss.lastGrid ?? Grid(u, s, "normal", q), new JsonArray(), 1, 0, new List<string>());
         }
 

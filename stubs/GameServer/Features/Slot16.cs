@@ -1,4 +1,5 @@
 // Stand-in for the game server: slot 16's own rule, lock and respin with the scatter gauge into free spins.
+using System;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -14,6 +15,8 @@ namespace GameServer
         // locked honey. In the base game the scatters
         // fill the gauge ("freekind", locked scatters during a round): 3 or more start 7 free spins, 2 more for each
         // further scatter; in free spins each scatter landing adds 1 spin. Scatter line pays stay as on any slot.
+        // The client grants the gauge's spins whenever a respin's freekind reaches 3 (and adds more on each one after),
+        // so a round's respins show at most 2 and the answer that starts the free spins carries the count.
         static readonly bool s_Slot16 = Feature(16, (u, ss, grid, res, next) =>
         {
             var s = s_Spun;
@@ -40,7 +43,7 @@ namespace GameServer
                 for (int i = 0; i < g.Length; i++) if ((locks >> i & 1) != 0) ss.state["c" + i] = g[i];
                 res["respin"] = ss.respinLeft;
                 res["lock_pos"] = locks;
-                if (!inFree) res["freekind"] = lockedScatters;
+                if (!inFree) res["freekind"] = Math.Min(lockedScatters, 2);
             }
             else if (round || locks != 0)
             {
@@ -72,7 +75,7 @@ namespace GameServer
             long locks = S16(ss, "locks");
             res["respin"] = ss.respinLeft;
             res["lock_pos"] = locks;
-            if (ss.freeTotal == 0) res["freekind"] = Enumerable.Range(0, 15).Count(i => (locks >> i & 1) != 0 && S16(ss, "c" + i) == 512);
+            if (ss.freeTotal == 0) res["freekind"] = Math.Min(Enumerable.Range(0, 15).Count(i => (locks >> i & 1) != 0 && S16(ss, "c" + i) == 512), 2);
         });
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game server: slot 23's free game: the cloned reels of choice 2 and the retriggers (caltador_extras.choice counts them).
-using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -7,24 +7,23 @@ namespace GameServer
 {
     public sealed partial class Server
     {
+        // Three scatters (1024) give free spins and the choice of a bonus. The client takes the free-spin total from that
+        // answer, before the choice, so it carries the total; the choice answer is the first free spin, played on the
+        // chosen "choiceN" strips (the client switches to that mode).
         static readonly bool s_Slot23 = Feature(23, (u, ss, grid, res, next) =>
         {
+            if (!next && L(res, "freegame") == 2) res["freespin"] = ss.freeTotal = res["pays"].AsArray().Sum(p => (int)L(p, "freegame"));
             if (next && ss.freeKind > 0)
             {
-                // The free game plays on the chosen "choiceN" strips (the client switches to that mode). Choice 2: reels 2
-                // and 3 show reel 1's symbols. The drawn grid is paid instead, its scatters giving the retrigger.
-                var strip = s_Spun.Strip("choice" + ss.freeKind);
-                var g = new int[grid.Length];
-                for (int reel = 0; reel < 5; reel++)
-                {
-                    int stop = Random.Shared.Next(strip[reel].Length);
-                    for (int i = reel; i < g.Length; i += 5) g[i] = strip[reel][(stop + i / 5) % strip[reel].Length];
-                }
+                // Choice 2: reels 2 and 3 show reel 1's symbols (the client gives them reel 1's strips); that grid is paid.
+                // Three scatters retrigger 10 more spins, three times a round at most (the cloned reels would retrigger
+                // without end).
+                var g = (int[])grid.Clone();
                 if (ss.freeKind == 2) for (int i = 0; i < g.Length; i += 5) g[i + 2] = g[i + 3] = g[i + 1];
                 Rescore(u, ss, g, res, true, ss.choiceMul, true);
                 res["syms"] = Arr(g);
                 var scatter = res["pays"].AsArray().FirstOrDefault(p => (int)p["line"] == -1);
-                if (scatter != null)
+                if (scatter != null && ss.state.GetValueOrDefault("retrigger") < 3)
                 {
                     scatter["freegame"] = 10;
                     ss.freeTotal += 10;
