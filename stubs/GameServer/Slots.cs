@@ -285,6 +285,7 @@ namespace GameServer
                 QuestAdd(u, "spin", 1, done);
                 QuestAdd(u, "bet", total, done);
             }
+            long before = u.coin, totBefore = ss.totWin;
             u.coin += win;
             if (next) ss.totWin += win;
             int winType = win >= total * 50 ? 3 : win >= total * 25 ? 2 : win >= total * 10 ? 1 : 0;
@@ -307,8 +308,20 @@ namespace GameServer
             SlotFeature feature;
             s_Spun = s;
             if (s_Features != null && s_Features.TryGetValue(kind, out feature)) feature(u, ss, grid, res, next);
+            if (ss.freeTotal > 0 && !s_FreeWinsAtOnce.Contains(kind))
+            {
+                // The client credits a free-spin round's wins (the trigger's too: its pays) as one total when the round
+                // ends, and on a resumed round the enter answer's totwin: the coins wait for the end the same way.
+                u.coin = before + L(res["levelup_bonus"], "total_coins");
+                ss.totWin = totBefore + res["pays"].AsArray().Where(p => L(p, "jackpot", -1) < 0).Sum(p => L(p, "pay"));
+                if (next && ss.freeIndex >= ss.freeTotal && ss.respinLeft == 0) u.coin += ss.totWin;
+                res["coin"] = u.coin; res["totwin"] = ss.totWin;
+            }
             return res;
         }
+
+        // Slots whose own client credits each free-spin win as it comes (their result handling), not the round's total.
+        static readonly HashSet<int> s_FreeWinsAtOnce = new HashSet<int> { 1, 4, 5, 8, 12, 15, 16, 20, 21, 23 };
 
         // A slot's own rule (Features/SlotN.cs) adds its fields to the spin answer: respins, extras, jackpots, gauges.
         // It may change the user's coins (then it sets res["coin"]) and ss.respinLeft (the next `next` plays a respin).

@@ -1,0 +1,39 @@
+using System.Linq;
+using Caltador;
+using Caltador.Lobby;
+using Caltador.Slot;
+using JALNEDOR.Slot;
+using UnityEngine;
+using Xunit;
+
+// A round left unfinished (the game closed) and resumed after a new login, through the lobby, the loading scene and the server.
+public class ResumeTests
+{
+    // The same player logs in again and enters the slot from the lobby's list; gives the machine.
+    static SlotMachine Resume(string device, int kind)
+    {
+        var info = TestSetup.GuestInLobby(device).model.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<LobbySlotInfo>().First(i => i.id == kind);
+        Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, SlotDataManager.Instance.GetSlotVersion(kind), info);
+        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is Caltador.Scene.GameScene g && g.slot != null, 30));
+        return ((Caltador.Scene.GameScene)Caltador.Scene.Scene.runningScene).slot;
+    }
+
+    [Fact]
+    public void ResumedFreeSpinsCreditEachWinOnce()
+    {
+        var slot = TestSetup.EnterSlot(3).slot;
+        string device = Settings.deviceUniqueIdentifier;
+        // Slot 3 (blank 1): scatters (256) on reels 0, 2 and 4 give 10 free spins; the first two pay three 2s on the middle line.
+        var win = new[] { 1, 1, 1, 1, 1, 2, 2, 2, 4, 8, 1, 1, 1, 1, 1 };
+        var plain = new[] { 1, 1, 1, 1, 1, 2, 4, 8, 16, 32, 1, 1, 1, 1, 1 };
+        TestSetup.Spin(new[] { new[] { 256, 32, 256, 1, 256, 1, 1, 1, 128, 1, 2, 2, 32, 1, 16 }, win, win }.Concat(Enumerable.Repeat(plain, 8)).ToArray());
+        Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 2, 60));
+        // The game closes and starts again: the free spins go on where they were, and the client credits their total at the end.
+        slot = Resume(device, 3);
+        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && slot.GetCurrentState() == SlotState.IdleState, 200));
+        ulong shown = User.Instance.coin.Value;
+        // The server's balance, read by one more login, is the one the player saw.
+        TestSetup.GuestInLobby(device);
+        Assert.Equal(shown, User.Instance.coin.Value);
+    }
+}
