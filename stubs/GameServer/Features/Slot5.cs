@@ -10,8 +10,8 @@ namespace GameServer
 
         // Bonus symbols (1024) on three or more reels in a row from reel 0: each of them spins a wheel, one pay a symbol
         // (its cell, total bet times the wheel's multiplier, "mul"), in the client's order (by reel, bottom row first).
-        // Fifteen wheels (a full screen) win the jackpot, 2500 line bets: credited to the coins; the client adds it to
-        // the win it shows itself.
+        // Fifteen wheels (a full screen) win the jackpot, 2500 line bets: a pay of its own, as the client credits the pays
+        // and adds the jackpot itself to the win it shows (their ori), so its ori is 0.
         static readonly bool s_Slot5 = Feature(5, (u, ss, grid, res, next) =>
         {
             var s = s_Spun;
@@ -21,18 +21,20 @@ namespace GameServer
             if (chain < 3) return;
             var pays = (JsonArray)res["pays"];
             int wheels = 0;
+            long pos = 0;
             for (int reel = 0; reel < chain; reel++)
                 for (int row = s.rows - 1; row >= 0; row--)
                 {
                     if (grid[s.Cell(reel, row)] != 1024) continue;
                     int mul = s_Slot5Wheel[Random.Shared.Next(s_Slot5Wheel.Length)];
                     AddWin(u, ss, res, next, Pay(pays, -1, 1L << s.Cell(reel, row), total, mul, 0));
+                    pos |= 1L << s.Cell(reel, row);
                     wheels++;
                 }
             if (wheels >= 15)
             {
-                u.coin += ss.lineBet * 2500;
-                res["coin"] = u.coin;
+                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = ss.lineBet * 2500, ["ori"] = 0, ["mul"] = 0, ["freegame"] = 0, ["bucks"] = -1, ["prog"] = 0, ["jackpot"] = -1 });
+                AddWin(u, ss, res, next, ss.lineBet * 2500);
             }
         });
 

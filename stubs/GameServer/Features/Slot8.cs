@@ -4,7 +4,7 @@ namespace GameServer
     public sealed partial class Server
     {
         // Moon (64) or sun (512) on the centre of reel 1 nudges each side reel whose centre holds the jackpot symbol
-        // (32768) by one row: the moon brings the row above onto the centre, the sun the row below (the client moves the
+        // (32768) by one row: the moon brings the row below onto the centre, the sun the row above (the client moves the
         // reels the same way and lights the symbols moved in). The nudged grid is paid; three jackpot symbols on a line
         // pay the jackpot (1000 line bets, what the client calls a jackpot).
         static readonly bool s_Slot8 = Feature(8, (u, ss, grid, res, next) =>
@@ -17,12 +17,13 @@ namespace GameServer
                 foreach (int reel in new[] { 0, s.cols - 1 })
                 {
                     if (grid[s.Cell(reel, mid)] != 32768) continue;
-                    int d = centre == 64 ? -1 : 1;
+                    int d = centre == 64 ? 1 : -1;
                     for (int row = 0; row < s.rows; row++)
                     {
                         int from = (row + d + s.rows) % s.rows, sym = grid[s.Cell(reel, from)];
-                        // A jackpot symbol does not scroll in again at the far end.
-                        g[s.Cell(reel, row)] = sym == 32768 && from != row + d ? grid[s.Cell(reel, mid + d)] : sym;
+                        // A jackpot symbol does not scroll in again at the far end: the client shows the one that was
+                        // next to the centre on the other side there.
+                        g[s.Cell(reel, row)] = sym == 32768 && from != row + d ? grid[s.Cell(reel, mid - d)] : sym;
                     }
                     moved = true;
                 }
