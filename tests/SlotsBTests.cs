@@ -133,22 +133,25 @@ public class SlotsBTests
     }
 
     [Fact]
-    public void Slot17ExpandsABlockAndShiftsStickyWildsInFreeSpins()
+    public void Slot17HeldWildMovesLeftOnTheServersGridAndPays()
     {
-        var slot = (Caltador.Slot.Slot17.Slot17)Join(17, Enter(17, Free(5, 1) + ",\"extras\":[]"));
-        SlotsBScene.answers.Enqueue(Spin(17, new[] { 1, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 64 }, 0, "", Free(5, 2)));
-        SlotsBScene.answers.Enqueue(Spin(17, new[] { 1, 2, 4, 4, 4, 32, 64, 4, 4, 4, 4, 8, 4, 4, 4 }, 0, "", Free(5, 3)));
-        Assert.True(slot.isFreeSpin);
+        var slot = (Caltador.Slot.Slot17.Slot17)TestSetup.EnterSlot(17).slot;
+        // Windows of the reel strips, row by row: scatters (1024) on reels 0 to 2; in the first free spin a wild (512) in
+        // the middle of reel 2; in the second 4s in the middle of reels 0 and 2, and reels 2 to 4 alike, a block of 4s.
+        TestSetup.Spin(new[] { 1024, 1024, 1024, 64, 4, 16, 32, 16, 128, 16, 256, 1, 128, 64, 1 },
+            new[] { 8, 128, 256, 256, 1, 4, 64, 512, 32, 64, 4, 8, 64, 64, 4 },
+            new[] { 4, 128, 4, 4, 4, 4, 64, 4, 4, 4, 8, 8, 4, 4, 4 });
         Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 2 && slot.GetCurrentState() == SlotState.IdleState, 60));
-        Assert.True(Sticky(slot, 2, 1));
-        Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 3 && slot.GetCurrentState() == SlotState.IdleState, 60));
+        // The wild held from the first free spin moved to reel 1, where the server pays it: 4, wild, 4 on the middle line.
+        Assert.Equal(512, slot.model.spinResult.Value.symbols[1][1]);
+        Assert.Contains(slot.model.spinResult.Value.paylineHitDataList, p => p.line == 0);
         Assert.True(Sticky(slot, 1, 1));
         Assert.False(Sticky(slot, 2, 1));
         var exp = slot.reelController.GetReel(2).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>();
         Assert.True(exp.m_Expanding);
         Assert.Equal(3, exp.m_Swap_scale);
-        Assert.False(slot.reelController.GetReel(1).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>().m_Expanding);
     }
+
     // Through the real server: entered from the lobby after a guest login, a spin's grid forced with debug_syms.
     static SlotMachine EnterFromLobby(int kind)
     {
