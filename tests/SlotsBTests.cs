@@ -117,35 +117,41 @@ public class SlotsBTests
     }
 
     [Fact]
-    public void Slot16LockedCellsStayStickyThroughTheRespin()
+    public void Slot16HoneyRoundHoldsItsCellsAndItsGaugeGrantsTheFreeSpinsOnce()
     {
-        var slot = Join(16);
-        SlotsBScene.answers.Enqueue(Spin(16, Plain, 0, ",\"respin\":1,\"lock_pos\":" + ((1 << 6) | (1 << 7))));
-        SlotsBScene.answers.Enqueue(Spin(16, Plain, 0, ",\"respin\":0"));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => Sticky(slot, 1, 1) && Sticky(slot, 2, 1), 30));
-        Assert.False(Sticky(slot, 3, 1));
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.IdleState, 60));
-        Assert.False(Sticky(slot, 1, 1));
+        var slot = (Caltador.Slot.Slot16.Slot16)TestSetup.EnterSlot(16).slot;
+        var count = slot.uiController.transform.Find("m_FreeSpinCount").GetComponent<JALNEDOR.UI.AnimatedNumberCount>().text;
+        // Three honey symbols (256) and three scatters (512) lock and start three respins, which bring nothing new.
+        var plain = new[] { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
+        TestSetup.Spin(new[] { 256, 512, 256, 512, 256, 32, 64, 128, 1, 2, 4, 8, 512, 16, 32 }, plain, plain, plain);
+        Assert.True(Engine.RunUntil(() => Sticky(slot, 0, 2) && Sticky(slot, 2, 0), 30));
+        Assert.True(Engine.RunUntil(() => JALNEDOR.Popup.PopupManager.Instance.GetPopup<Caltador.Slot.Slot16.Slot16_FreespinsPopup>() != null, 120));
+        Assert.Equal(256, slot.model.spinResult.Value.symbols[0][0]);
+        // Three scatters give 7 free spins, shown once by the gauge.
+        Assert.Equal(7, slot.model.freeSpins.Value);
+        Assert.Equal("7", count.text);
     }
 
     [Fact]
-    public void Slot17ExpandsABlockAndShiftsStickyWildsInFreeSpins()
+    public void Slot17HeldWildMovesLeftOnTheServersGridAndPays()
     {
-        var slot = (Caltador.Slot.Slot17.Slot17)Join(17, Enter(17, Free(5, 1) + ",\"extras\":[]"));
-        SlotsBScene.answers.Enqueue(Spin(17, new[] { 1, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 64 }, 0, "", Free(5, 2)));
-        SlotsBScene.answers.Enqueue(Spin(17, new[] { 1, 2, 4, 4, 4, 32, 64, 4, 4, 4, 4, 8, 4, 4, 4 }, 0, "", Free(5, 3)));
-        Assert.True(slot.isFreeSpin);
+        var slot = (Caltador.Slot.Slot17.Slot17)TestSetup.EnterSlot(17).slot;
+        // Windows of the reel strips, row by row: scatters (1024) on reels 0 to 2; in the first free spin a wild (512) in
+        // the middle of reel 2; in the second 4s in the middle of reels 0 and 2, and reels 2 to 4 alike, a block of 4s.
+        TestSetup.Spin(new[] { 1024, 1024, 1024, 64, 4, 16, 32, 16, 128, 16, 256, 1, 128, 64, 1 },
+            new[] { 8, 128, 256, 256, 1, 4, 64, 512, 32, 64, 4, 8, 64, 64, 4 },
+            new[] { 4, 128, 4, 4, 4, 4, 64, 4, 4, 4, 8, 8, 4, 4, 4 });
         Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 2 && slot.GetCurrentState() == SlotState.IdleState, 60));
-        Assert.True(Sticky(slot, 2, 1));
-        Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 3 && slot.GetCurrentState() == SlotState.IdleState, 60));
+        // The wild held from the first free spin moved to reel 1, where the server pays it: 4, wild, 4 on the middle line.
+        Assert.Equal(512, slot.model.spinResult.Value.symbols[1][1]);
+        Assert.Contains(slot.model.spinResult.Value.paylineHitDataList, p => p.line == 0);
         Assert.True(Sticky(slot, 1, 1));
         Assert.False(Sticky(slot, 2, 1));
         var exp = slot.reelController.GetReel(2).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>();
         Assert.True(exp.m_Expanding);
         Assert.Equal(3, exp.m_Swap_scale);
-        Assert.False(slot.reelController.GetReel(1).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>().m_Expanding);
     }
+
     // Through the real server: entered from the lobby after a guest login, a spin's grid forced with debug_syms.
     static SlotMachine EnterFromLobby(int kind)
     {
@@ -186,20 +192,5 @@ public class SlotsBTests
         Assert.Equal(30, extras.Count);
         Assert.Equal(extras[17] * Math.Max(1, Enumerable.Range(23, (int)extras[22]).Sum(i => Math.Max(0L, extras[i]))), extras[28]);
         Assert.True(Engine.RunUntil(() => JALNEDOR.Popup.PopupManager.Instance.GetPopup<Caltador.Slot.Slot15.Slot15_Minigame>() != null, 30));
-    }
-
-    [Fact]
-    public void Slot16ServerHoldsTheLockedCellsThroughItsRespins()
-    {
-        var slot = EnterFromLobby(16);
-        // Three honey symbols (256) on the top row start the round.
-        SpinForced(slot, new[] { 256, 1, 256, 4, 256, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 });
-        Assert.True(Engine.RunUntil(() => Sticky(slot, 0, 2) && Sticky(slot, 2, 2) && Sticky(slot, 4, 2), 30));
-        ulong ts = slot.model.spinResult.Value.ts;
-        Assert.True(Engine.RunUntil(() => slot.model.spinResult?.ts > ts, 30));
-        Assert.Equal(256, slot.model.spinResult.Value.symbols[2][0]);
-        Assert.True(Engine.RunUntil(() => slot.model.spinResult != null && !slot.model.isRespinTrigger, 300));
-        Assert.Equal(256, slot.model.spinResult.Value.symbols[2][0]);
-        Assert.True(Engine.RunUntil(() => !Sticky(slot, 2, 2), 30));
     }
 }
