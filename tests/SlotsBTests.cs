@@ -79,39 +79,43 @@ public class SlotsBTests
     [Fact]
     public void Slot12FreeSpinsTurnTheChangedCellsWild()
     {
-        var slot = Join(12);
-        SlotsBScene.answers.Enqueue(Spin(12, new[] { 2048, B, 2048, B, 2048, B, 64, B, 1, B, 4, B, 16, B, 64 }, 0, "", Free(3, 0)));
-        SlotsBScene.answers.Enqueue(Spin(12, PlainMid, 0, ",\"caltador_extras\":{\"changepos\":" + (1 << 7) + "}", Free(3, 1)));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.model.freeSpinCount.Value == 1 && slot.GetCurrentState() == SlotState.IdleState, 60));
-        Assert.True(Cell(slot, 2, 1).GetComponent<Caltador.Slot.Slot12.Slot12_SymbolStateDisplay>().HitWild);
-        Assert.False(Cell(slot, 1, 1).GetComponent<Caltador.Slot.Slot12.Slot12_SymbolStateDisplay>().HitWild);
+        var slot = TestSetup.EnterSlot(12).slot;
+        // Three scatters (2048) start free spins; on the first, the high 128 beside a wild (1024) turns wild, the 256 apart does not.
+        TestSetup.Spin(new[] { 2048, B, 2048, B, 2048, B, 64, B, 1, B, 4, B, 16, B, 64 }, new[] { B, B, B, B, B, 16, 1024, 128, 1, 256, 2, B, 4, B, 8 });
+        Assert.True(Engine.RunUntil(() => Cell(slot, 2, 1).GetComponent<Caltador.Slot.Slot12.Slot12_SymbolStateDisplay>().HitWild, 60));
+        Assert.Equal(1, slot.model.freeSpinCount.Value);
+        Assert.False(Cell(slot, 4, 1).GetComponent<Caltador.Slot.Slot12.Slot12_SymbolStateDisplay>().HitWild);
     }
 
     [Fact]
     public void Slot14ClonedReelsAndTheBigWinPopupWithSkip()
     {
-        var slot = (Caltador.Slot.Slot14.Slot14)Join(14);
-        SlotsBScene.answers.Enqueue(Spin(14, new[] { 1, 1, 4, 8, 16, 2, 2, 2, 1, 4, 4, 4, 16, 32, 64 }, 200));
-        slot.Spin();
+        var slot = (Caltador.Slot.Slot14.Slot14)TestSetup.EnterSlot(14).slot;
+        ulong before = User.Instance.coin.Value;
+        // Reel 1 repeats reel 0; reel 2 differs by a wild (1024): 2s pay on every line.
+        var win = (ulong)(long)TestSetup.Spin(new[] { 2, 2, 2, 8, 16, 2, 2, 1024, 1, 4, 2, 2, 2, 32, 64 })["win"];
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_SkipButton") != null, 30));
         Assert.True(slot.reelCloneInfo.ContainsIndex(1));
         Assert.False(slot.reelCloneInfo.ContainsIndex(2));
         Assert.Equal(2, slot.hitEffectNum);
         Assert.True(Engine.Click("m_SkipButton"));
         Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 30));
-        Assert.Equal(Coin - slot.model.totalBet.Value + 200, User.Instance.coin.Value);
+        Assert.Equal(before - slot.model.totalBet.Value + win, User.Instance.coin.Value);
     }
 
     [Fact]
     public void Slot15StickyWildsInFreeSpinsOnReentry()
     {
-        var extras = new int[22];
-        extras[7] = 1;
-        var slot = Join(15, Enter(15, Free(5, 2) + ",\"extras\":[" + string.Join(",", extras) + "]"));
-        SlotsBScene.answers.Enqueue(Spin(15, PlainMid, 0, ",\"extras\":[" + string.Join(",", extras) + "]", Free(5, 3)));
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.IdleState, 60));
-        Assert.True(Sticky(slot, 2, 1));
+        string device = "slot-15-" + Guid.NewGuid().ToString("N");
+        var slot = TestSetup.EnterSlot(15, device).slot;
+        // Three scatters (2048) start free spins; the first lands one on the middle of reel 2, the second none.
+        TestSetup.Spin(new[] { 2048, B, 2048, B, 2048, B, B, B, B, B, 1, B, 2, B, 4 },
+            new[] { B, B, B, B, B, 32, 64, 2048, 1, 2, B, B, B, B, B }, new[] { B, B, B, B, B, 32, 64, 128, 1, 2, B, B, B, B, B });
+        Assert.True(Engine.RunUntil(() => Sticky(slot, 2, 1), 60));
+        // The game is closed and started again: back in the slot, the next free spin keeps the wild.
+        slot = TestSetup.EnterSlot(15, device).slot;
+        Assert.True(slot.model.isFreeSpin.Value);
+        Assert.True(Engine.RunUntil(() => Sticky(slot, 2, 1), 60));
         Assert.Equal(16384, Cell(slot, 2, 1).ID);
         Assert.False(Sticky(slot, 1, 1));
     }
@@ -170,22 +174,22 @@ public class SlotsBTests
     }
 
     [Fact]
-    public void Slot15ServerFillsThePotToTheBoxGame()
+    public void Slot15AFullPotPlaysTheBoxGameAndPaysIt()
     {
-        var slot = EnterFromLobby(15);
-        // 6 bonus symbols a spin (reels 1 to 3, top and bottom; blanks between), no line: the tenth spin brings the count to 60.
-        var bonus = new[] { 1, 1024, 1024, 1024, B, B, B, B, B, 2, 4, 1024, 1024, 1024, B };
-        for (int i = 0; i < 10; i++)
-        {
-            SpinForced(slot, bonus);
-            Assert.True(Engine.RunUntil(() => slot.model.spinResult?.extras?[16] == 6 * (i + 1), 10));
-            Engine.Run(1);
-            Assert.True(Engine.RunUntil(() => i == 9 || slot.GetCurrentState() == SlotState.IdleState, 30));
-        }
-        var extras = slot.model.spinResult.Value.extras;
-        Assert.Equal(30, extras.Count);
-        Assert.Equal(extras[17] * Math.Max(1, Enumerable.Range(23, (int)extras[22]).Sum(i => Math.Max(0L, extras[i]))), extras[28]);
-        Assert.True(Engine.RunUntil(() => JALNEDOR.Popup.PopupManager.Instance.GetPopup<Caltador.Slot.Slot15.Slot15_Minigame>() != null, 30));
+        var slot = TestSetup.EnterSlot(15).slot;
+        // Twelve bonus symbols (1024) on reels 1 to 4 and none on reel 0, so no line pays: the fifth such spin makes 60.
+        var bonus = new[] { 1, 1024, 1024, 1024, 1024, 2, 1024, 1024, 1024, 1024, 4, 1024, 1024, 1024, 1024 };
+        for (int i = 0; i < 4; i++) TestSetup.Spin(bonus);
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 30));
+        ulong before = User.Instance.coin.Value;
+        long pay = (long)TestSetup.Spin(bonus)["extras"][28];
+        Assert.True(Engine.RunUntil(() => Engine.Click("m_BtnStart"), 30));
+        // The player opens boxes until the picks run out; the win popup shows the pot's pay, which the coins then take.
+        int box = 0;
+        Assert.True(Engine.RunUntil(() => Engine.Click("Box" + box++ % 10) && false || 
+            GameObject.Find("Slot15_MinigameWinPopup")?.transform.Find("m_WinCoinText").GetComponent<UnityEngine.UI.Text>().text == pay.ToString("#,#0"), 90));
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.Equal(before - slot.model.totalBet.Value + (ulong)pay, User.Instance.coin.Value);
     }
 
     [Fact]
