@@ -1,3 +1,4 @@
+using System.Linq;
 using Caltador;
 using Caltador.Lobby;
 using Caltador.Slot;
@@ -26,36 +27,48 @@ public class SlotsCTests
 
     static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
 
+    // Six bonus symbols (2048) on reels 0 and 2, none on reel 1 so no line pays: a respin round on the minigame.
+    static readonly int[] Six18 = { 2048, 1, 2048, 8, 16, 2048, 2, 2048, 32, 64, 2048, 4, 2048, 128, 1 };
+    static int[] Respin18(params int[] bonusCells) { var g = Enumerable.Repeat(32768, 15).ToArray(); foreach (int i in bonusCells) g[i] = 2048; return g; }
+    static int Held18(SlotMachine slot) => slot.GetComponentInChildren<Caltador.Slot.Slot18.Slot18_Minigame>(true).GetComponentsInChildren<Reel>().Count(r => r.IsStickySymbol(0));
+
+    // Runs the round to its end; gives the most the bonus panel counted up to.
+    static ulong Round18(SlotMachine slot)
+    {
+        ulong shown = 0, v;
+        Assert.True(Engine.RunUntil(() =>
+        {
+            if (ulong.TryParse(GameObject.Find("m_BonusCoinText")?.GetComponent<UnityEngine.UI.Text>().text, System.Globalization.NumberStyles.AllowThousands, null, out v)) shown = System.Math.Max(shown, v);
+            return GameObject.Find("m_Minigame") == null && Idle(slot);
+        }, 90));
+        return shown;
+    }
+
     [Fact]
     public void Slot18BonusSymbolsHoldThroughTheRespinMinigame()
     {
-        var slot = Join(18);
-        var syms = new[] { 2048, 1, 2048, 4, 2048, 32, 2048, 128, 2048, 2, 4, 8, 16, 2048, 64 };
-        var extras = new long[15];
-        foreach (int i in new[] { 0, 2, 4, 6, 8, 13 }) extras[i] = 20;
-        SlotsBScene.answers.Enqueue(Spin(18, syms, ",\"respin\":3,\"extras\":[" + string.Join(",", extras) + "]"));
-        syms[14] = 2048; extras[14] = 40;
-        SlotsBScene.answers.Enqueue(Spin(18, syms, ",\"respin\":0,\"extras\":[" + string.Join(",", extras) + "]", NoFree, 160));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => GameObject.Find("m_Minigame") != null, 30));
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && GameObject.Find("m_Minigame") == null && Idle(slot), 60));
-        Assert.Equal(Coin - slot.model.totalBet.Value + 160, User.Instance.coin.Value);
+        var slot = TestSetup.EnterSlot(18).slot;
+        ulong before = User.Instance.coin.Value;
+        // The first respin lands a seventh bonus symbol (three respins again), three more land none: the round ends.
+        TestSetup.Spin(Six18, Respin18(1), Respin18(), Respin18(), Respin18());
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_Minigame") != null && Held18(slot) == 6, 30));
+        Assert.True(Engine.RunUntil(() => Held18(slot) == 7, 30));
+        // The seven awards the panel counts up (a total bet or more each) are paid.
+        ulong won = Round18(slot);
+        Assert.True(won >= 7 * slot.model.totalBet.Value);
+        Assert.Equal(before - slot.model.totalBet.Value + won, User.Instance.coin.Value);
     }
 
     [Fact]
     public void Slot18AllFifteenHeldOpenTheGrandJackpot()
     {
-        var slot = Join(18);
-        var syms = new[] { 2048, 1, 2048, 4, 2048, 32, 2048, 128, 2048, 2, 4, 8, 16, 2048, 64 };
-        var extras = new long[15];
-        foreach (int i in new[] { 0, 2, 4, 6, 8, 13 }) extras[i] = 20;
-        SlotsBScene.answers.Enqueue(Spin(18, syms, ",\"respin\":3,\"extras\":[" + string.Join(",", extras) + "]"));
-        SlotsBScene.answers.Enqueue(Spin(18, new[] { 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048, 2048 },
-            ",\"respin\":0,\"extras\":[20,20,20,20,20,20,20,20,20,20,20,20,20,20,20]", NoFree, 5000).Replace("\"line\":0", "\"line\":-2"));
-        slot.Spin();
+        var slot = TestSetup.EnterSlot(18).slot;
+        ulong before = User.Instance.coin.Value, grand = (ulong)slot.model.progs.Value[0];
+        TestSetup.Spin(Six18, Respin18(1, 3, 4, 6, 8, 9, 11, 13, 14));
         Assert.True(Engine.RunUntil(() => GameObject.Find(DEF.CACHED_SLOT_WIN_POPUP_ID) != null, 90));
-        Assert.True(Engine.RunUntil(() => Idle(slot) && GameObject.Find("m_Minigame") == null, 60));
-        Assert.Equal(Coin - slot.model.totalBet.Value + 5000, User.Instance.coin.Value);
+        ulong won = Round18(slot);
+        Assert.True(won >= grand + 15 * slot.model.totalBet.Value);
+        Assert.Equal(before - slot.model.totalBet.Value + won, User.Instance.coin.Value);
     }
 
     [Fact]

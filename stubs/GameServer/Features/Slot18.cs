@@ -16,15 +16,21 @@ namespace GameServer
             bool round = ss.state.ContainsKey("s0");
             if (!round && grid.Count(Bonus18) < 6) return;
             bool fresh = false;
+            if (round)
+            {
+                long lines = N(res["win"]);   // respins pay no lines: the held awards are paid at the round's end
+                u.coin -= lines;
+                ss.totWin -= lines;
+                res["pays"] = new JsonArray();
+                res["win"] = 0L;
+                res["earn"] = "0";
+                res["coin"] = u.coin;
+            }
             for (int i = 0; i < 15; i++)
             {
                 long held;
                 if (round && ss.state.TryGetValue("s" + i, out held) && held > 0) grid[i] = (int)held;
-                else if (round)
-                {
-                    grid[i] = s_Slot18Strip[s_Rand18.Next(s_Slot18Strip.Length)];
-                    fresh |= Bonus18(grid[i]);
-                }
+                else if (round) fresh |= Bonus18(grid[i]);   // a free cell shows the respin's dealt symbol
                 if (Bonus18(grid[i]) && !(ss.state.TryGetValue("s" + i, out held) && held > 0))
                 {
                     ss.state["s" + i] = grid[i];
@@ -48,8 +54,6 @@ namespace GameServer
             res["earn"] = ((long)res["win"]).ToString();
             res["coin"] = u.coin;
         });
-        // A free cell of a respin: mostly the blank 32768, now and then a bonus symbol.
-        static readonly int[] s_Slot18Strip = { 2048, 32768, 32768, 32768, 4096, 32768, 32768, 32768, 2048, 32768, 8192, 32768, 32768, 32768, 16384, 32768 };
         static readonly System.Random s_Rand18 = new System.Random();
     }
 }
