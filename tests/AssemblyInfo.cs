@@ -39,12 +39,14 @@ static class TestSetup
         return (LobbyScene)Caltador.Scene.Scene.runningScene;
     }
 
-    // A new guest (or the guest of the given device) enters a slot from the lobby's list, through the loading scene,
-    // and waits until it is idle.
+    // A new guest (or the guest of the given device) enters a slot from the lobby's list (a premium slot unlocked first,
+    // as the gacha would), through the loading scene, and waits until it is idle.
     internal static GameScene EnterSlot(int kind, string deviceId = null)
     {
         var model = GuestInLobby(deviceId ?? "slot-" + kind + "-" + Guid.NewGuid().ToString("N")).model;
-        var info = model.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<Caltador.Lobby.LobbySlotInfo>().First(i => i.id == kind);
+        var info = model.mainLobbyListInfo.itemList.Concat(model.premiumLobbyListInfo.itemList).SelectMany(l => l)
+            .OfType<Caltador.Lobby.LobbySlotInfo>().First(i => i.id == kind);
+        if (info is Caltador.Lobby.LobbyPremiumSlotInfo) Server.Unlock(User.Instance.userID.Value, kind);
         Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, Caltador.Slot.SlotDataManager.Instance.GetSlotVersion(kind), info);
         Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is GameScene g && g.slot != null
             && g.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));

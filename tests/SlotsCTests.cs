@@ -119,16 +119,15 @@ public class SlotsCTests
     [Fact]
     public void Slot21FreeSpinWildsStickAndLightGloves()
     {
-        var slot = Join(21, Free(10, 1));
-        // Slot21's strips set a blank (1024) between symbols: a column shows symbol, blank, symbol or blank, symbol, blank.
-        var syms = new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 512, 4, 8, 1024, 1024, 1024, 1024, 1024 };
-        SlotsBScene.answers.Enqueue(Spin(21, syms, ",\"caltador_extras\":{\"glove_cnt\":2}", Free(10, 2)));
-        // The answer comes within the spin's own call, while the machine still reads idle: wait for the spin to leave idle first.
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && !Idle(slot), 60));
-        Assert.True(Engine.RunUntil(() => Idle(slot), 60));
-        Assert.Equal(512, slot.reelController.GetReel(2).GetSymbol(1, true).ID);
+        var slot = TestSetup.EnterSlot(21).slot;
+        const int B = 1024;   // the blank between symbols on the strips
+        // Three scatters (256) start free spins; the first lands a wild (512) mid reel 2, the second one mid reel 3.
+        TestSetup.Spin(new[] { 256, B, 256, B, 256, B, 1, B, 2, B, 4, B, 8, B, 16 },
+            new[] { B, B, B, B, B, 1, 2, 512, 4, 8, B, B, B, B, B }, new[] { B, B, B, B, B, 1, 2, 4, 512, 8, B, B, B, B, B });
+        Assert.True(Engine.RunUntil(() => slot.reelController.GetReel(3).IsStickySymbol(1), 90));
         Assert.True(slot.reelController.GetReel(2).IsStickySymbol(1));
-        Assert.True(GameObject.Find("gloveArray1").GetComponent<Slot21_GoldenGlove>().isOn);
+        Assert.Equal(512, slot.reelController.GetReel(2).GetSymbol(1, true).ID);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("gloveArray1").GetComponent<Slot21_GoldenGlove>().isOn, 10));
         Assert.False(GameObject.Find("gloveArray2").GetComponent<Slot21_GoldenGlove>().isOn);
     }
 

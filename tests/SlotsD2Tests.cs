@@ -1,89 +1,73 @@
 using System.Linq;
 using Caltador;
-using Caltador.Lobby;
-using Caltador.Slot;
-using JALNEDOR;
 using JALNEDOR.Slot;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
-// Slots 28, 29 and 30: each is entered the way GameScene joins it (SlotsBScene answers its spins) and fed spin answers.
+// Slots 28, 29 and 30: each entered from the lobby, its grids dealt by the server stand-in.
 public class SlotsD2Tests
 {
-    const ulong Coin = 1000000;
-    const string Progs = ",\"progn\":5,\"progs\":[50000,10000,5000,2000,1000]";
-
-    static string Enter(int kind, string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0,\"extras\":[]") =>
-        "{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0," + free + Progs + "}";
-
-    static string Spin(int kind, int[] syms, string pays = "", string more = "", string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0") =>
-        "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + ",\"pays\":[" + pays + "]" + Progs + more + "}";
-    static int s_Ts;
-
-    static string Pay(int line, long pos, long pay, int free = 0) =>
-        "{\"line\":" + line + ",\"pos\":" + pos + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":" + free + ",\"bucks\":-1,\"prog\":0,\"jackpot\":-1}";
-
-    static SlotMachine Join(int kind, string enter = null) =>
-        SlotsBScene.Join(kind, Coin, enter ?? Enter(kind), "{\"kind\":" + kind + ",\"bet\":10" + Progs + "}", seconds: 60);
-
-    static Symbol Cell(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).GetSymbol(row, true);
-    static string Free(int freegame, int total, int index) => "\"freegame\":" + freegame + ",\"freespin\":" + total + ",\"freeindx\":" + index;
+    static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
 
     [Fact]
     public void Slot28FullGaugeOpensTheTilePickThenTheJackpotPopup()
     {
-        var slot = (Caltador.Slot.Slot28.Slot28)Join(28);
-        var boxes = new[] { 1024, 1, 2, 4, 1024, 8, 1024, 16, 1024, 32, 1, 2, 1024, 4, 8 };
-        long pos = 0;
-        for (int i = 0; i < boxes.Length; i++) if (boxes[i] == 1024) pos |= 1L << i;
-        // A line -2 pay equal to progs[3] is the MINOR jackpot.
-        SlotsBScene.answers.Enqueue(Spin(28, boxes, Pay(-2, pos, 2000), ",\"gauge\":0"));
-        slot.Spin();
+        var slot = (Caltador.Slot.Slot28.Slot28)TestSetup.EnterSlot(28).slot;
+        // Ten fortune boxes (1024) on reels 1 to 4, no line from reel 0: they fill the gauge, which pays a jackpot.
+        var boxes = new[] { 1, 1024, 1024, 1024, 1024, 2, 1024, 1024, 1024, 1024, 4, 1024, 1024, 8, 16 };
+        ulong before = User.Instance.coin.Value;
+        long win = (long)TestSetup.Spin(boxes)["win"];
         var game = slot.GetComponentInChildren<Caltador.Slot.Slot28.Slot28_Minigame>(true);
         Assert.True(Engine.RunUntil(() => game.m_IsMinigameReady, 30));
-        // The player picks tiles until the third MINOR.
+        // The player picks tiles until three alike.
         for (int i = 0; i < 12 && game.m_IsMinigameReady; i++) { Engine.Click("m_Buttons" + i); Engine.Run(0.3f); }
         Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot28_JackpotPopup"), 30));
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains(win.ToString("n0")), 10));
         Engine.Run(1.5f);
         Assert.True(Engine.Click("m_Collect") || Engine.Click("m_Share"));
-        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState && !game.gameObject.activeSelf, 60));
-        Assert.Equal(Coin - slot.model.totalBet.Value + 2000, User.Instance.coin.Value);
+        Assert.True(Engine.RunUntil(() => Idle(slot) && !game.gameObject.activeSelf, 60));
+        Assert.Equal(before - slot.model.totalBet.Value + (ulong)win, User.Instance.coin.Value);
     }
 
     [Fact]
     public void Slot29TheFourthGoldPigFillsItsPanelAndTurnsThePigsWild()
     {
-        // Re-entry in free spins with three of the first gold pigs (66048) already collected.
-        var slot = Join(29, Enter(29, Free(1, 5, 2) + ",\"extras\":[3,0,0,0]"));
+        var slot = TestSetup.EnterSlot(29).slot;
         const int B = 60000;   // the blank between symbols on the reels
-        var grid = new[] { B, B, B, B, B, 32, 64, 66048, 1, 2, B, B, B, B, B };
-        SlotsBScene.answers.Enqueue(Spin(29, grid, "", ",\"extras\":[4,0,0,0]", Free(1, 5, 3)));
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.model.freeSpinCount.Value == 3 && slot.GetCurrentState() == SlotState.IdleState, 60));
-        Assert.Equal(1024, slot.reelController.GetReel(2).GetSymbol(1, false).ID);
+        // Three scatters (4096) start free spins; the first lands three gold pigs (66048), the second the fourth, mid reel 2.
+        TestSetup.Spin(new[] { 4096, B, 4096, B, 4096, B, 1, B, 2, B, 4, B, 8, B, 16 },
+            new[] { 66048, B, 66048, B, 66048, B, 2, B, 4, B, 8, B, 16, B, 32 }, new[] { B, B, B, B, B, 32, 64, 66048, 1, 2, B, B, B, B, B });
+        // The fourth completes the pig's panel, then the pig turns wild (1024); the symbol beside it stays.
+        Assert.True(Engine.RunUntil(() => GameObject.Find("b1_face")?.GetComponent<Spine.Unity.SkeletonAnimation>().AnimationState.GetCurrent(0)?.Animation.Name == "complit", 90));
+        Assert.True(Engine.RunUntil(() => slot.reelController.GetReel(2).GetSymbol(1, false).ID == 1024, 10));
         Assert.Equal(64, slot.reelController.GetReel(1).GetSymbol(1, false).ID);
-        Assert.Equal(4, slot.model.spinResult.Value.extras[0]);
     }
 
     [Fact]
     public void Slot30CoinsLockForTheBonusRespinsAndTheHudCountsThem()
     {
-        var slot = Join(30);
+        var slot = TestSetup.EnterSlot(30).slot;
         var hud = slot.GetComponentInChildren<Caltador.Slot.Slot30.Slot30_BonusHUD>(true);
-        Assert.Contains("50,000", Engine.Tree());
-        int C = 4096;
-        var six = new[] { C, 1, 2, C, 4, 8, C, C, 16, 32, 1, C, 2, C, 4 };
-        string locked = ",\"extras\":[" + string.Join(",", six.Select(x => x == C ? C : 0)) + "]";
-        SlotsBScene.answers.Enqueue(Spin(30, six, "", ",\"respin\":3" + locked));
-        SlotsBScene.answers.Enqueue(Spin(30, six, "", ",\"respin\":2" + locked));
-        SlotsBScene.answers.Enqueue(Spin(30, six, "", ",\"respin\":1" + locked));
-        SlotsBScene.answers.Enqueue(Spin(30, six, Pay(-2, 0, 60), ",\"respin\":0,\"extras\":[]"));
-        slot.Spin();
+        var tab = hud.transform.Find("m_RespinTab").gameObject;
+        const int C = 4096, B = 2048;
+        // Six coins, none on reel 1 so no line pays: three respins that land none end the round.
+        var six = new[] { C, 1, C, C, 4, 8, 2, C, 16, 32, C, 4, 2, C, 16 };
+        var none = Enumerable.Repeat(B, 15).ToArray();
+        ulong before = User.Instance.coin.Value;
+        TestSetup.Spin(six, none, none, none);
         Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "bonus" && slot.reelController.GetReel(0).IsStickySymbol(2), 30));
-        Assert.True(hud.transform.Find("m_RespinTab").gameObject.activeSelf);
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Count(x => x == "next") == 3 && slot.GetCurrentState() == SlotState.IdleState, 90));
-        Assert.Equal("normal", slot.model.mode.Value);
-        Assert.False(hud.transform.Find("m_RespinTab").gameObject.activeSelf);
-        Assert.Equal(Coin - slot.model.totalBet.Value + 60, User.Instance.coin.Value);
+        Assert.True(tab.activeSelf);
+        var counted = new System.Collections.Generic.List<string>();
+        var text = hud.transform.Find("m_TxtRespinCnt").GetComponent<UnityEngine.UI.Text>();
+        Assert.True(Engine.RunUntil(() =>
+        {
+            if (counted.LastOrDefault() != text.text) counted.Add(text.text);
+            return slot.model.mode.Value == "normal" && Idle(slot);
+        }, 90));
+        Assert.Equal(new[] { "3", "2", "1" }, counted.Take(3));
+        Assert.False(tab.activeSelf);
+        ulong won = slot.model.spinResult.Value.totalWinCoin;
+        Assert.True(won > 0);
+        Assert.Equal(before - slot.model.totalBet.Value + won, User.Instance.coin.Value);
     }
 }

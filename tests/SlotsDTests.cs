@@ -128,18 +128,19 @@ public class SlotsDTests
     [Fact]
     public void Slot24FullGaugeWalksTheMapAndPlaysThePickGame()
     {
-        var slot = Join(24);
-        // Three compasses (4096) fill the gauge's last 12 points: the map's first leg, then the pick game on gauge 2 (x3 of a seed of 50).
-        var grid = new[] { 4096, 2, 4, 8, 16, 32, 4096, 128, 1, 2, 4, 8, 4096, 32, 64 };
-        long pos = (1L << 0) | (1L << 6) | (1L << 12);
-        SlotsBScene.answers.Enqueue(Spin(24, grid, Pay(-2, pos, 150), ",\"gauge\":0,\"bonus_count\":12,\"caltador_extras\":{\"map\":1,\"choice\":2,\"seed\":50,\"jackpot\":0}"));
-        slot.Spin();
+        var slot = TestSetup.EnterSlot(24).slot;
+        // Twelve compasses (4096, 4 points each) on reels 1 to 4 and no line from reel 0: the third such spin fills the gauge's 120.
+        var compasses = new[] { 1, 4096, 4096, 4096, 4096, 2, 4096, 4096, 4096, 4096, 8, 4096, 4096, 4096, 4096 };
+        TestSetup.Spin(compasses);
+        TestSetup.Spin(compasses);
+        ulong before = User.Instance.coin.Value;
+        long win = (long)TestSetup.Spin(compasses)["win"];
         Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot24_BonusMapPopup"), 60));
-        // The player picks until gauge 2 has three (the panel takes a pick only while its buttons are open).
+        // The player picks until one gauge has three (the panel takes a pick only while its buttons are open); the win shows and is paid.
         int pick = 0;
         Assert.True(Engine.RunUntil(() => Engine.Click("Pick" + (pick++ % 12) + "Button") && false || Engine.Tree().Contains("Slot24_BonusWinPopup"), 90));
-        Assert.Contains("150", Engine.Tree());
-        Assert.True(Engine.RunUntil(() => !Engine.Tree().Contains("Slot24_BonusWinPopup"), 30));
-        Assert.Equal(Coin - 10 + 150, User.Instance.coin.Value);
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains(win.ToString("n0")), 10));
+        Assert.True(Engine.RunUntil(() => !Engine.Tree().Contains("Slot24_BonusWinPopup") && slot.GetCurrentState() == SlotState.IdleState, 30));
+        Assert.Equal(before - slot.model.totalBet.Value + (ulong)win, User.Instance.coin.Value);
     }
 }

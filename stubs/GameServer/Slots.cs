@@ -172,6 +172,12 @@ namespace GameServer
             lock (m_Lock) foreach (var g in grids) m_ById[userId].forced.Enqueue(g);
         }
 
+        // For tests only: this user has the premium slot unlocked, as a full gacha gauge would.
+        public void Unlock(string userId, int kind)
+        {
+            lock (m_Lock) m_ById[userId].unlocked.Add(kind);
+        }
+
         // The grid, row by row: a grid a test forced, the client's debug_syms when given, else random stops on the mode's strips.
         int[] Grid(User u, SlotInfo s, string mode, JsonObject q)
         {
