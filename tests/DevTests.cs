@@ -46,8 +46,16 @@ public class DevTests
     [Fact]
     public void DevGameSceneEntersItsSlotAndSpins()
     {
-        Assert.Equal(1000, EnterSlot("dev-game").slotModel.kind);
-        Assert.Equal(1000, (int)Spin()["kind"]);
+        var scene = EnterSlot("dev-game-" + System.Guid.NewGuid().ToString("N"));
+        Assert.Equal(1000, scene.slotModel.kind);
+        // The spin takes the bet and pays its win (and any free spins it starts theirs).
+        ulong before = User.Instance.coin.Value;
+        long won = 0;
+        CFHTTPManager.Instance.AddListener(this, "next", r => won += (long)r.json["win"]);
+        won += (long)Spin()["win"];
+        Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState && !scene.slotModel.isFreeSpin.Value, 300));
+        CFHTTPManager.Instance.RemoveListener(this, "next");
+        Assert.Equal(before - scene.slotModel.totalBet.Value + (ulong)won, User.Instance.coin.Value);
     }
 
     [Fact]

@@ -30,13 +30,20 @@ public class LoadingTests
     }
 
     [Fact]
-    public void AFailedAnswerShowsTheConnectionNotice()
+    public void AFailedAnswerShowsTheConnectionNoticeWhoseRetryLoadsTheLobby()
     {
-        Engine.Reset();
-        User.Instance.Release(); // no session: the server refuses the request
-        Engine.LoadScene("LobbyLoadingScene");
-        NoticeErrorPopup notice = null;
-        Assert.True(Engine.RunUntil(() => (notice = PopupManager.Instance.GetPopup<NoticeErrorPopup>()) != null && notice.gameObject.activeInHierarchy, 20));
+        TestSetup.GuestInLobby("loading-retry-" + System.Guid.NewGuid().ToString("N"));
+        // The session lost, the server refuses the lobby's data: the loading scene shows the connection notice.
+        string session = User.Instance.sessID.Value;
+        User.Instance.sessID.Value = "";
+        Caltador.Scene.Scene.Load(Constants.SCENE_LOBBY_LOADING);
+        Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetPopup<NoticeErrorPopup>()?.gameObject.activeInHierarchy == true, 20));
         Assert.Equal("LobbyLoadingScene", SceneManager.GetActiveScene().name);
+        Assert.Equal("RECONNECT", GameObject.Find("m_txtBtn").GetComponent<UnityEngine.UI.Text>().text);
+        // Back online, its button asks again and the lobby opens.
+        User.Instance.sessID.Value = session;
+        Assert.True(Engine.Click("NoticeErrorPopupButton"));
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "LobbyScene", 20));
+        Settings.LastLogin = 0;
     }
 }

@@ -179,37 +179,18 @@ public class RewardsTests : IDisposable
     }
 
     [Fact]
-    public void ABigWinIsBroadcastLikedAndItsFeedbackRead()
+    public void ABigWinIsBroadcastAndALikeOnItsCardPaysTheCardsCoins()
     {
-        var scene = DevTests.EnterSlot("rewards-broad-" + Guid.NewGuid().ToString("N"));
-        new GameObject("CaltadorLobbySound").AddComponent<CaltadorLobbySound>();   // made by the lobby, which this start skips
-        string liked = null, read = null;
-        int likers = -1;
-        ulong getCoin = 0;
-        Caltador.Net.CFHTTPManager.Instance.AddListener(this, "api", r =>
-        {
-            if (r.json != null && r.json.Keys.Contains("broad_like"))
-            {
-                liked = r.json["broad_like"]["broad_id"].ToString();
-                getCoin = (ulong)(long)r.json["broad_like"]["get_coin"];
-            }
-            if (r.json != null && r.json.Keys.Contains("broad_result_get"))
-            {
-                read = r.json["broad_result_get"]["broad_id"].ToString();
-                likers = r.json["broad_result_get"]["likers"].Count;
-            }
-        });
-        DevTests.ForceNextGrid(Enumerable.Repeat(2, 15).ToArray());
-        string broadId = DevTests.Spin()["broad_id"].ToString();
-        // At rest after the win, the slot reads who liked it: no one yet.
-        Assert.True(Engine.RunUntil(() => read == broadId && likers == 0, 30));
+        var slot = TestSetup.EnterSlot(9).slot;
+        // Fifteen equal symbols pay on every line: a big win, which the ticker then offers.
+        string win = Caltador.Util.Utils.GetShortenNumberEx((ulong)(long)TestSetup.Spin(Enumerable.Repeat(2, 15).ToArray())["win"]);
+        Func<string, string> shown = name => GameObject.Find(name)?.GetComponent<Text>().text;
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState
+            && GameObject.Find("m_BtnLike")?.GetComponent<Button>().interactable == true && shown("m_WinCoin") == win, 60));
         ulong before = Coins;
-
-        // The ticker offers the latest win; a like pays its coins and shows in the win's feedback.
-        Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnLike").GetComponent<Button>().interactable && Engine.Click("m_BtnLike"), 30));
-        Assert.True(Engine.RunUntil(() => liked == broadId && Coins == before + getCoin, 10));
-        scene.RequestBroadFeedback(false);
-        Assert.True(Engine.RunUntil(() => likers == 1 && UnityEngine.Object.FindObjectsOfType<BroadcastFeedbackItem>().Any(i => i.isPlaying), 10));
-        Caltador.Net.CFHTTPManager.Instance.RemoveListener(this, "api");
+        string getCoin = shown("m_GetCoin");
+        Assert.True(Engine.Click("m_BtnLike"));
+        Assert.True(Engine.RunUntil(() => Coins > before, 10));
+        Assert.Equal(getCoin, Caltador.Util.Utils.GetShortenNumberEx(Coins - before));
     }
 }

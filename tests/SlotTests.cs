@@ -90,23 +90,33 @@ public class SlotTests
     {
         var scene = DevTests.EnterSlot("slot-auto-" + System.Guid.NewGuid().ToString("N"));
         int spins = 0;
-        CFHTTPManager.Instance.AddListener(this, "spin", r => spins++);
-        Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
+        long won = 0;
+        CFHTTPManager.Instance.AddListener(this, "spin", r => { if (r.isSuccess) { spins++; won += (long)r.json["win"]; } });
+        CFHTTPManager.Instance.AddListener(this, "next", r => { if (r.isSuccess) won += (long)r.json["win"]; });
+        System.Func<bool> atRest = () => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState && !scene.slotModel.isFreeSpin.Value;
+        Assert.True(Engine.RunUntil(atRest, 30));
+        ulong start = User.Instance.coin.Value, bet = scene.slotModel.totalBet.Value;
+        // Paid spins follow one another until the player stops them (free spins a random grid starts are played out first).
         Assert.True(Engine.Click("AutoSpinToggle"));
-        // Stopped outside free spins, which a random grid may have started (auto spin plays them out first).
-        Assert.True(Engine.RunUntil(() => spins >= 3 && !scene.slotModel.isFreeSpin.Value, 300));
+        Assert.True(Engine.RunUntil(() => spins >= 3, 300));
         Assert.True(Engine.Click("AutoSpinToggle"));
-        Engine.Run(10);
+        Assert.True(Engine.RunUntil(() => !scene.slotModel.activateAutoSpin.Value && atRest(), 300));
         int stopped = spins;
         Engine.Run(10);
         Assert.Equal(stopped, spins);
+        // Each spin took the bet and paid its win.
+        Assert.Equal(start - (ulong)spins * bet + (ulong)won, User.Instance.coin.Value);
 
         // Short of coins for the bet, auto spin stops at once: the more-coins notice and a lower bet.
-        ulong bet = scene.slotModel.totalBet.Value;
         User.Instance.coin.Value = bet - 1;
+        var notice = scene.slotUI.bottomUI.MoreCoinPopup.gameObject;
         Assert.True(Engine.Click("AutoSpinToggle"));
         Assert.True(Engine.RunUntil(() => !scene.slotModel.activateAutoSpin.Value && scene.slotModel.totalBet.Value < bet, 10));
+        // The notice shows for its few seconds, then closes by itself.
+        Assert.True(notice.activeSelf);
+        Assert.True(Engine.RunUntil(() => !notice.activeSelf, 5));
         Assert.Equal(stopped, spins);
         CFHTTPManager.Instance.RemoveListener(this, "spin");
+        CFHTTPManager.Instance.RemoveListener(this, "next");
     }
 }

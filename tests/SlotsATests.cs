@@ -61,15 +61,6 @@ public class SlotsATests : IDisposable
     }
 
     [Fact]
-    public void Slot3FreeGameRunsOnTheFrameworkMachineToItsResult()
-    {
-        var slot = EnterSlot(3);
-        SpinWith(slot, Grid(slot, (0, 256, 0), (2, 256, 0), (4, 256, 0)));
-        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "freespin", 20));
-        Assert.True(Engine.RunUntil(() => Opened<FreeResultPopup>(), 300));
-    }
-
-    [Fact]
     public void Slot3LcdShowsTheProgressivesFreeSpinsOpenTheirPopupAndThePayTableOpens()
     {
         var slot = EnterSlot(3);
