@@ -74,7 +74,6 @@ public class SlotsBTests
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
     // Slots 12 and 15 strips alternate symbol and blank (32768), so each column deals symbol/blank/symbol or blank/symbol/blank.
     const int B = 32768;
-    static readonly int[] PlainMid = { B, B, B, B, B, 32, 64, 128, 1, 2, B, B, B, B, B };
 
     [Fact]
     public void Slot12FreeSpinsTurnTheChangedCellsWild()
