@@ -10,19 +10,6 @@ using Xunit;
 public class SlotTests
 {
     [Fact]
-    public void ASpinAnswerPaysTheWinIntoTheCoins()
-    {
-        var scene = DevTests.EnterSlot("slot-win");
-        // Fifteen equal symbols pay on every line.
-        DevTests.ForceNextGrid(new[] { 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2 });
-        ulong before = User.Instance.coin.Value, bet = scene.slotModel.totalBet.Value;
-        JsonData answer = DevTests.Spin();
-        ulong win = (ulong)(long)answer["win"];
-        Assert.True(win > 0);
-        Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == before - bet + win, 30));
-    }
-
-    [Fact]
     public void TheReelsStopOnTheServersGrid()
     {
         var reels = DevTests.EnterSlot("slot-grid").slot.reelController;
@@ -99,23 +86,33 @@ public class SlotTests
     {
         var scene = DevTests.EnterSlot("slot-auto-" + System.Guid.NewGuid().ToString("N"));
         int spins = 0;
-        CFHTTPManager.Instance.AddListener(this, "spin", r => spins++);
-        Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
+        long coin = 0;
+        CFHTTPManager.Instance.AddListener(this, "spin", r => { if (r.isSuccess) { spins++; coin = (long)r.json["coin"]; } });
+        CFHTTPManager.Instance.AddListener(this, "next", r => { if (r.isSuccess) coin = (long)r.json["coin"]; });
+        System.Func<bool> atRest = () => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState && !scene.slotModel.isFreeSpin.Value;
+        Assert.True(Engine.RunUntil(atRest, 30));
+        ulong bet = scene.slotModel.totalBet.Value;
+        // Paid spins follow one another until the player stops them (free spins a random grid starts are played out first).
         Assert.True(Engine.Click("AutoSpinToggle"));
-        // Stopped outside free spins, which a random grid may have started (auto spin plays them out first).
-        Assert.True(Engine.RunUntil(() => spins >= 3 && !scene.slotModel.isFreeSpin.Value, 300));
+        Assert.True(Engine.RunUntil(() => spins >= 3, 300));
         Assert.True(Engine.Click("AutoSpinToggle"));
-        Engine.Run(10);
+        Assert.True(Engine.RunUntil(() => !scene.slotModel.activateAutoSpin.Value && atRest(), 300));
         int stopped = spins;
         Engine.Run(10);
         Assert.Equal(stopped, spins);
+        // Each spin took the bet and paid its win (and any reward on the way): the coins are the server's.
+        Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == (ulong)coin, 10));
 
         // Short of coins for the bet, auto spin stops at once: the more-coins notice and a lower bet.
-        ulong bet = scene.slotModel.totalBet.Value;
         User.Instance.coin.Value = bet - 1;
+        var notice = scene.slotUI.bottomUI.MoreCoinPopup.gameObject;
         Assert.True(Engine.Click("AutoSpinToggle"));
         Assert.True(Engine.RunUntil(() => !scene.slotModel.activateAutoSpin.Value && scene.slotModel.totalBet.Value < bet, 10));
+        // The notice shows for its few seconds, then closes by itself.
+        Assert.True(notice.activeSelf);
+        Assert.True(Engine.RunUntil(() => !notice.activeSelf, 5));
         Assert.Equal(stopped, spins);
         CFHTTPManager.Instance.RemoveListener(this, "spin");
+        CFHTTPManager.Instance.RemoveListener(this, "next");
     }
 }
