@@ -44,6 +44,10 @@ static class TestSetup
     internal static GameScene EnterSlot(int kind, string deviceId = null)
     {
         var model = GuestInLobby(deviceId ?? "slot-" + kind + "-" + Guid.NewGuid().ToString("N")).model;
+        // The welcome bonus and the launch notices closed, as a player does before picking a slot.
+        Engine.Run(1);
+        Engine.Click("CollectButton");
+        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
         var info = model.mainLobbyListInfo.itemList.Concat(model.premiumLobbyListInfo.itemList).SelectMany(l => l)
             .OfType<Caltador.Lobby.LobbySlotInfo>().First(i => i.id == kind);
         if (info is Caltador.Lobby.LobbyPremiumSlotInfo) Server.Unlock(User.Instance.userID.Value, kind);

@@ -120,6 +120,8 @@ public class SlotsCTests
     public void Slot21FreeSpinWildsStickAndLightGloves()
     {
         var slot = TestSetup.EnterSlot(21).slot;
+        long coin = 0;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(this, "next", r => coin = (long)r.json["coin"]);
         const int B = 1024;   // the blank between symbols on the strips
         // Three scatters (256) start free spins; the first lands a wild (512) mid reel 2, the second one mid reel 3.
         TestSetup.Spin(new[] { 256, B, 256, B, 256, B, 1, B, 2, B, 4, B, 8, B, 16 },
@@ -129,6 +131,10 @@ public class SlotsCTests
         Assert.Equal(512, slot.reelController.GetReel(2).GetSymbol(1, true).ID);
         Assert.True(Engine.RunUntil(() => GameObject.Find("gloveArray1").GetComponent<Slot21_GoldenGlove>().isOn, 10));
         Assert.False(GameObject.Find("gloveArray2").GetComponent<Slot21_GoldenGlove>().isOn);
+        // Played out, the round's wins are credited once: the coins are the server's.
+        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && slot.GetCurrentState() == SlotState.IdleState, 600));
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(this, "next");
+        Assert.Equal((ulong)coin, User.Instance.coin.Value);
     }
 
     [Fact]

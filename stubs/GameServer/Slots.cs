@@ -327,7 +327,7 @@ namespace GameServer
         }
 
         // Slots whose own client credits each free-spin win as it comes (their result handling), not the round's total.
-        static readonly HashSet<int> s_FreeWinsAtOnce = new HashSet<int> { 1, 4, 5, 8, 12, 15, 16, 20, 21, 23 };
+        static readonly HashSet<int> s_FreeWinsAtOnce = new HashSet<int> { 1, 4, 5, 8, 12, 15, 16, 20, 23 };
 
         // A slot's own rule (Features/SlotN.cs) adds its fields to the spin answer: respins, extras, jackpots, gauges.
         // It may change the user's coins (then it sets res["coin"]) and ss.respinLeft (the next `next` plays a respin).

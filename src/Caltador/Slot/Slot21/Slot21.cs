@@ -446,7 +446,8 @@ namespace Caltador.Slot.Slot21
 
             ClearPaylines();
 
-            if (totalWinCoin > 0L)
+            // Free-spin wins are credited together when the free spins end.
+            if (totalWinCoin > 0L && model.isFreeSpin.Value == false)
             {
                 EarnCoin(model.spinResult.Value.totalEarnCoin);
                 yield return new WaitForSeconds(1f);
