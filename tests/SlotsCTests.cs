@@ -1,3 +1,4 @@
+using System.Linq;
 using Caltador;
 using Caltador.Lobby;
 using Caltador.Slot;
@@ -92,15 +93,34 @@ public class SlotsCTests
         Assert.Equal("4", GameObject.Find("m_TxtCollectCount").GetComponent<UnityEngine.UI.Text>().text);
     }
 
+    // The fourth cascade of a win hatches the egg; the first dragon of a session is fire, which doubles the chain's win for
+    // the player and the server alike.
     [Fact]
-    public void Slot20AWinCascadesIntoARespin()
+    public void Slot20FourCascadesHatchTheFireDragonThatDoublesTheChain()
     {
-        var slot = Join(20);
-        SlotsBScene.answers.Enqueue(Spin(20, new[] { 1, 2, 4, 8, 16, 2, 2, 2, 1, 4, 4, 4, 16, 32, 64 }, ",\"respin\":1,\"caltador_extras\":{\"cascadecount\":1}", NoFree, 200));
-        SlotsBScene.answers.Enqueue(Spin(20, Plain, ",\"respin\":0,\"caltador_extras\":{\"cascadecount\":1}"));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && Idle(slot), 60));
-        Assert.Equal(Coin - slot.model.totalBet.Value + 200, User.Instance.coin.Value);
+        var slot = TestSetup.EnterSlot(20).slot;
+        ulong coin = User.Instance.coin.Value;
+        JsonData last = null;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", r => last = r.json);
+        var all = Enumerable.Repeat(1, 15).ToArray();
+        var first = TestSetup.Spin(all, all, all, all, Plain);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_Dragon0") != null, 60));
+        Assert.True(Engine.RunUntil(() => last != null && (int)last["respin"] == 0 && Idle(slot), 60));
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
+        long win = (long)first["win"];
+        Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(8 * win), User.Instance.coin.Value);
+        Assert.Equal((long)first["coin"] + 7 * win, (long)last["coin"]);
+    }
+
+    [Fact]
+    public void Slot20ThreeScattersPlayTheFreeSpinsToTheirEnd()
+    {
+        var slot = TestSetup.EnterSlot(20).slot;
+        TestSetup.Spin(new[] { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 }, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_FreePopups0") != null, 60));
+        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "freespin", 30));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_FreePopups1") != null, 200));
+        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "normal" && Idle(slot), 60));
     }
 
     [Fact]
