@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Caltador;
 using Caltador.Gacha;
@@ -61,13 +62,16 @@ public class DevTests
         Assert.Equal(1, ((GachaScene)Scene.runningScene).gachaModel.kind);
     }
 
+    // The README's example: the server deals it and the stopped reels show it, row by row from the top.
     [Fact]
-    public void TheEditorsPresetForcesTheNextSpinsGrid()
+    public void TheEditorsPresetForcesTheNextSpinsGridOntoTheReels()
     {
-        EnterSlot("dev-editor");
+        var slot = EnterSlot("dev-editor").slot;
         var grid = new[] { 1, 2, 3, 4, 5, 6, 7, 8, 1, 2, 3, 4, 5, 6, 7 };
         ForceNextGrid(grid);
         Assert.Equal(grid, JsonMapper.ToObject<int[]>(Spin()["syms"].ToJson()));
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
+        Assert.Equal(grid, Enumerable.Range(0, 15).Select(i => slot.reelController.GetReel(i % 5).GetSymbol(2 - i / 5).ID));
     }
 
     [Fact]

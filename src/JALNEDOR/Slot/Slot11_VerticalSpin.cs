@@ -506,17 +506,18 @@ namespace JALNEDOR.Slot
 
             m_Reel.DestroySymbol(removeTargetSymbol);
 
-            // 비런일 경우 릴 스트립스를 하나 더 넘김
+            // 비런일 경우 릴 스트립스를 하나 더 넘김 (while spinning: the cells laid from the stop on, in NORMAL, keep the
+            // strip's order, so a result that does not alternate symbol and blank shows as dealt)
             if (otherSideSymbol.blank)
             {
-                if (SymbolManager.Instance.IsBlank(m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id))
+                if (state == SymbolState.SPIN && SymbolManager.Instance.IsBlank(m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id))
                 {
                     m_Reel.NextReelStrips();
                 }
             }
             else
             {
-                if (!SymbolManager.Instance.IsBlank(m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id))
+                if (state == SymbolState.SPIN && !SymbolManager.Instance.IsBlank(m_Reel.GetReelStrips().GetInfo(m_Reel.GetReelStripsCurrentIndex()).id))
                 {
                     m_Reel.NextReelStrips();
                 }
