@@ -59,37 +59,32 @@ public class SlotsCTests
         Assert.Equal(Coin - slot.model.totalBet.Value + 5000, User.Instance.coin.Value);
     }
 
+    // Three scatters open the intro, three more in a free spin the retrigger; the round ends with the slot's own result
+    // popup alone.
     [Fact]
-    public void Slot19FreeSpinPopupsShowIntroAndRetrigger()
+    public void Slot19FreeSpinsOpenTheIntroAndRetriggerAndEndWithOneResult()
     {
-        var slot = Join(19);
-        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", Free(10, 0)));
-        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", Free(13, 1)));
-        slot.Spin();
+        var slot = TestSetup.EnterSlot(19).slot;
+        var scatters = new[] { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 };
+        var grids = new int[21][];
+        for (int i = 0; i < grids.Length; i++) grids[i] = i < 2 ? scatters : Plain;
+        TestSetup.Spin(grids);
         Assert.True(Engine.RunUntil(() => GameObject.Find("Intro") != null, 30));
         Assert.Equal("10", GameObject.Find("m_TxtFreeCount").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Engine.RunUntil(() => GameObject.Find("Retrigger") != null, 60));
-        Assert.Equal("3", GameObject.Find("m_TxtFreeRetriggerCount").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal("12", GameObject.Find("FreeSpinLCD").GetComponentInChildren<UnityEngine.UI.Text>(true).text);
-    }
-
-    [Fact]
-    public void Slot19ThreeScattersStartFreeSpins()
-    {
-        var slot = Join(19);
-        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", "\"freegame\":1,\"freespin\":10,\"freeindx\":0"));
-        SlotsBScene.answers.Enqueue(Spin(19, Plain, "", Free(10, 1)));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next"), 60));
-        Assert.True(slot.model.isFreeSpin.Value);
+        Assert.Equal("10", GameObject.Find("m_TxtFreeRetriggerCount").GetComponent<UnityEngine.UI.Text>().text);
+        bool common = false;
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, 300));
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
+        Assert.False(common);
     }
 
     [Fact]
     public void Slot19FreeSpinH1GFillAWantedPoster()
     {
-        var slot = Join(19, Free(10, 1));
-        SlotsBScene.answers.Enqueue(Spin(19, Plain, ",\"extras\":[1,1,1,1,0,0,0,0,0,0,0,0,0,0,0]", Free(10, 2)));
-        Assert.True(Engine.RunUntil(() => GameObject.Find("Wanted0").GetComponent<Caltador.Slot.Slot19.Slot19_WantedItem>().isFull && GameObject.Find("Slot19_CollectPopup") != null, 60));
+        TestSetup.EnterSlot(19);
+        TestSetup.Spin(new[] { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 }, new[] { 1, 1, 1, 1, 2, 32, 64, 128, 2, 4, 4, 8, 16, 32, 64 });
+        Assert.True(Engine.RunUntil(() => GameObject.Find("Wanted0")?.GetComponent<Caltador.Slot.Slot19.Slot19_WantedItem>().isFull == true && GameObject.Find("Slot19_CollectPopup") != null, 60));
         Assert.Equal("4", GameObject.Find("m_TxtCollectCount").GetComponent<UnityEngine.UI.Text>().text);
     }
 

@@ -34,9 +34,9 @@ namespace Caltador.Slot.Slot19
         private const string POPUP_FREESPIN = "Slot19_FreespinPopup";
         private const float FREESPIN_POPUP_AUTOCLOSE_TIME = 3.5f;
 
-        // The folder has no machine class: the slot's enter broadcast joins the LCD and the free-spin popup to the machine.
-        // The LCD shows the spins left in the free-spin mode; a result that starts free spins, ends them or adds more opens
-        // the popup as intro, congratulation (completed when they won nothing) or retrigger, in the machine's order.
+        // The slot's enter broadcast joins the LCD and the free-spin popup to the machine. The LCD shows the spins left in
+        // the free-spin mode; a result that starts free spins or adds more opens the popup as intro or retrigger (the
+        // machine's own result popup ends them).
         private void OnSlotMachineEnter()
         {
             SlotMachine slot = GetComponentInParent<SlotMachine>();
@@ -48,12 +48,11 @@ namespace Caltador.Slot.Slot19
             model.freeSpinCount.Subscribe(_ => SetValue(model.remainFreeSpins)).AddTo(gameObject);
             int freeSpins = model.freeSpins.Value;
             this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
-                .Where(state => state == SlotState.ResultState && (model.isFreeSpinStart.Value || model.isFreeSpinEnd.Value || model.isExtraFreeSpinStart.Value))
+                .Where(state => state == SlotState.ResultState && (model.isFreeSpinStart.Value || model.isExtraFreeSpinStart.Value))
                 .Subscribe(_ =>
                 {
-                    Slot19_FreePopupType type = model.isFreeSpinStart.Value ? Slot19_FreePopupType.INTRO : model.isFreeSpinEnd.Value
-                        ? (model.totalFreespinWinCoin.Value > 0 ? Slot19_FreePopupType.CONGRATULATION : Slot19_FreePopupType.COMPLETED) : Slot19_FreePopupType.RETRIGGER;
-                    ulong value = model.isFreeSpinEnd.Value ? model.totalFreespinWinCoin.Value : (ulong)(model.freeSpins.Value - (type == Slot19_FreePopupType.RETRIGGER ? freeSpins : 0));
+                    Slot19_FreePopupType type = model.isFreeSpinStart.Value ? Slot19_FreePopupType.INTRO : Slot19_FreePopupType.RETRIGGER;
+                    ulong value = (ulong)(model.freeSpins.Value - (type == Slot19_FreePopupType.RETRIGGER ? freeSpins : 0));
                     freeSpins = model.freeSpins.Value;
                     GameObjectSingleton<PopupManager>.Instance.OpenCachedPopup<Slot19_FreespinPopup>(POPUP_FREESPIN, popup => popup.Init(value, type, FREESPIN_POPUP_AUTOCLOSE_TIME));
                 }).AddTo(gameObject);
