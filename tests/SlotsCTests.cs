@@ -134,32 +134,40 @@ public class SlotsCTests
         Assert.False(GameObject.Find("gloveArray2").GetComponent<Slot21_GoldenGlove>().isOn);
     }
 
+    static readonly int[] Slot22Scatters = { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 };
+
+    // The slot's intro plays on entering; three scatters open the free-spin intro, and the round ends with the slot's own
+    // result popup alone.
     [Fact]
-    public void Slot22ThreeScattersStartFreeSpins()
+    public void Slot22FreeSpinsOpenTheirIntroAndEndWithTheSlotsOwnPopup()
     {
-        var slot = Join(22);
-        SlotsBScene.answers.Enqueue(Spin(22, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", "\"freegame\":1,\"freespin\":10,\"freeindx\":0"));
-        SlotsBScene.answers.Enqueue(Spin(22, Plain, "", Free(10, 1)));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next"), 60));
-        Assert.True(slot.model.isFreeSpin.Value);
+        var slot = TestSetup.EnterSlot(22).slot;
+        Assert.Contains("Slot22_IntroPopup", Engine.Tree());
+        TestSetup.Spin(Enumerable.Range(0, 11).Select(i => i == 0 ? Slot22Scatters : Plain).ToArray());
+        Assert.True(Engine.RunUntil(() => GameObject.Find("Intro") != null, 30));
+        bool common = false;
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, 200));
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
+        Assert.False(common);
     }
 
+    // Five wilds in a free spin fill the ghost gauge: the multiplier rises to 2, and the spin's win shows "x2" as paid.
     [Fact]
-    public void Slot22FreeSpinGaugeShowsTheMultiplier()
+    public void Slot22FreeSpinGaugeRaisesTheMultiplierOfTheWin()
     {
-        var slot = Join(22, Free(10, 1));
-        SlotsBScene.answers.Enqueue(Spin(22, Plain, ",\"gauge\":2,\"extras\":[3]", Free(10, 2)));
-        Assert.True(Engine.RunUntil(() => GameObject.Find("m_txtMultiplier")?.GetComponent<UnityEngine.UI.Text>().text == "3", 60));
+        TestSetup.EnterSlot(22);
+        TestSetup.Spin(Slot22Scatters, new[] { 1, 1, 1, 2, 4, 256, 256, 256, 256, 256, 2, 4, 8, 16, 32 });
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_MultiplyTextItem") != null, 60));
+        Assert.Equal("x2", GameObject.Find("m_MultiplyTextItem").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_txtMultiplier").GetComponent<UnityEngine.UI.Text>().text == "2", 10));
     }
 
     [Fact]
     public void Slot22HeldWildSlidesOneReelLeft()
     {
-        var slot = Join(22, Free(10, 1));
-        // Slot22's strips set a blank (1024) between symbols, as Slot21's: the middle row holds the symbols here.
-        SlotsBScene.answers.Enqueue(Spin(22, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 4, 256, 8, 1024, 1024, 1024, 1024, 1024 }, ",\"gauge\":1,\"extras\":[1],\"lock_pos\":256", Free(10, 2)));
-        SlotsBScene.answers.Enqueue(Spin(22, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 256, 8, 8, 1024, 1024, 1024, 1024, 1024 }, ",\"gauge\":1,\"extras\":[1],\"lock_pos\":128", Free(10, 3)));
+        var slot = TestSetup.EnterSlot(22).slot;
+        // The middle row holds the symbols, blanks (1024) above and below; the server holds the wild and walks it left.
+        TestSetup.Spin(Slot22Scatters, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 4, 256, 8, 1024, 1024, 1024, 1024, 1024 }, Plain);
         Assert.True(Engine.RunUntil(() => slot.reelController.GetReel(3).IsStickySymbol(1), 60));
         var held = slot.reelController.GetReel(3).GetSymbol(1, true).transform;
         float x = held.localPosition.x;

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Sound;
 using JALNEDOR.Slot;
+using JALNEDOR.Popup;
 using UniRx;
 using UniRx.Triggers;
 
@@ -124,13 +125,32 @@ namespace Caltador.Slot.Slot22
             StopAllCoroutines();
         }
 
-        // The folder has no machine class: the slot's enter broadcast joins the HUD to the machine. The free-spin mode walks
-        // the piper in and out; each free-spin result fills the ghost gauge ("gauge") and shows the multiplier (extras[0]).
-        // A re-entry restores both (the bet answer's gauge, the enter answer's extras).
+        private const string POPUP_INTRO = "Slot22_IntroPopup";
+        private const string POPUP_SLOTWIN = "Slot22_SlotWinPopup";
+
+        // The slot's enter broadcast joins the HUD and the slot's popups to the machine: the intro plays on entering, a result
+        // that starts free spins opens the free-spin intro with the spins given, and one with a win tier ("win_type") the win
+        // popup with the spin's win and multiplier. The free-spin mode walks the piper in and out; each free-spin result
+        // fills the ghost gauge ("gauge") and shows the multiplier (extras[0]). A re-entry restores both (the bet answer's
+        // gauge, the enter answer's extras).
         private void OnSlotMachineEnter()
         {
             SlotMachine slot = GetComponentInParent<SlotMachine>();
             BaseSlotModel model = slot.model;
+            PopupManager popups = PopupManager.Instance;
+            popups.AddPopupCache<Slot22_IntroPopup>(POPUP_INTRO, PopupOptions.New(model.assetBundleName, fileName: POPUP_INTRO));
+            popups.AddPopupCache<Slot22_FreespinPopup>(Slot22.POPUP_FREESPIN, PopupOptions.New(model.assetBundleName, fileName: Slot22.POPUP_FREESPIN));
+            popups.AddPopupCache<Slot22_SlotWinPopup>(POPUP_SLOTWIN, PopupOptions.New(model.assetBundleName, fileName: POPUP_SLOTWIN));
+            popups.OpenCachedPopup<Slot22_IntroPopup>(POPUP_INTRO, popup => popup.Init());
+            this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged().Where(state => state == SlotState.ResultState).Subscribe(_ =>
+            {
+                SpinResult result = model.spinResult.Value;
+                WinType winType = (model as CaltadorSlotModel).winType;
+                if (model.isFreeSpinStart.Value)
+                    popups.OpenCachedPopup<Slot22_FreespinPopup>(Slot22.POPUP_FREESPIN, popup => popup.Init((ulong)model.freeSpins.Value, FreePopupType.INTRO, Slot22.FREESPIN_POPUP_AUTOCLOSE_TIME));
+                if (winType != WinType.NONE)
+                    popups.OpenCachedPopup<Slot22_SlotWinPopup>(POPUP_SLOTWIN, popup => popup.Init(result.totalWinCoin, winType, result.extras != null && result.extras.Count > 0 ? (int)result.extras[0] : 1));
+            }).AddTo(gameObject);
             int reentryMultiplier = model.isFreeSpin.Value && model.enterExtras != null && model.enterExtras.Count > 0 ? (int)model.enterExtras[0] : 0;
             model.mode.DistinctUntilChanged().Subscribe(mode =>
             {

@@ -6,6 +6,9 @@ using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Sound;
 using Caltador.Slot;
+using JALNEDOR.Slot;
+using UniRx;
+using UniRx.Triggers;
 
 namespace Caltador.Slot.Slot22
 {
@@ -65,6 +68,24 @@ namespace Caltador.Slot.Slot22
             m_FadeTween.Kill();
 
             StartCoroutine(MultipleWinTextCoroutine(coins, multiply));
+        }
+
+        // The slot's enter broadcast joins the HUD to the machine: a free-spin win paid times the multiplier (extras[0]) is
+        // counted as won, then shown "xN" and multiplied, once the machine has shown it.
+        private void OnSlotMachineEnter()
+        {
+            SlotMachine slot = GetComponentInParent<SlotMachine>();
+            BaseSlotModel model = slot.model;
+            this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
+                .Where(state => state == SlotState.ResultState && model.isFreeSpin.Value && model.spinResult.Value.totalWinCoin > model.spinResult.Value.totalOriWinCoin)
+                .Subscribe(_ => StartCoroutine(MultipliedWinCoroutine(model.spinResult.Value))).AddTo(gameObject);
+        }
+
+        private IEnumerator MultipliedWinCoroutine(SpinResult result)
+        {
+            yield return null;
+            ShowInstantWinCoins(result.totalOriWinCoin);
+            ShowMultipleWinText(result.totalWinCoin, (int)result.extras[0]);
         }
 
         private IEnumerator MultipleWinTextCoroutine(ulong coins, int multiply)
