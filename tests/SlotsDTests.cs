@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Caltador;
 using Caltador.Lobby;
 using Caltador.Slot;
@@ -63,68 +64,71 @@ public class SlotsDTests
         Assert.True(Engine.RunUntil(() => !slot.bClone && slot.model.mode.Value == "normal" && slot.GetCurrentState() == SlotState.IdleState, 60));
     }
 
+    // The top win tier (all alike) opens the slot's win popup counting up to the win, lights the hit texts and pays.
     [Fact]
-    public void Slot27CoinHoldAndSpinPaysCoinsAndAJackpot()
+    public void Slot26WinTierOpensItsWinPopupLightsTheHitTextAndPays()
     {
-        var slot = (Caltador.Slot.Slot27.Slot27)Join(27);
-        // Six coins: bet x1 (32768) at cells 0, 1 and 9, x2 (65536) at 8, x3 (131072) at 10, the minor jackpot (4096) at 7.
-        var grid = new[] { 32768, 32768, 4, 8, 16, 32, 64, 4096, 65536, 32768, 131072, 2, 4, 8, 16 };
-        // extras: the final coins row by row, then one round: a coin lands on cell 12 at the second spin.
-        var extras = new long[] { 32768, 32768, 0, 0, 0, 0, 0, 4096, 65536, 32768, 131072, 0, 65536, 0, 0, 2, 1 << 12 };
-        long pay = 10 + 10 + 10 + 20 + 30 + 20 + 2000;
-        SlotsBScene.answers.Enqueue(Spin(27, grid, Pay(-3, 0, pay), ",\"progn\":5,\"progs\":[50000,10000,5000,2000,1000],\"extras\":[" + string.Join(",", extras) + "]"));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => slot.reelController.name == "CoinReelController", 60));
-        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot27_JackpotPopup"), 120));
-        Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
-        Assert.Equal(65536, slot.reelController.GetReel(2).GetSymbol(0, true).ID);
-        Assert.Equal(Coin - 10 + (ulong)pay, User.Instance.coin.Value);
+        var slot = TestSetup.EnterSlot(26).slot;
+        ulong coin = User.Instance.coin.Value;
+        var answer = TestSetup.Spin(Enumerable.Repeat(1, 15).ToArray());
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot26_SlotWinPopup"), 10));
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains(((long)answer["win"]).ToString("#,#0")), 10));
+        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 30));
+        Assert.Equal(3005, slot.reelController.GetReel(2).GetSymbol(1, true).transform.Find("hitText").GetComponent<MeshRenderer>().material.renderQueue);
+        Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(long)answer["win"], User.Instance.coin.Value);
     }
+
+    // Six coins start the coin hold-and-spin: the coin reels play the server's rounds out, the main reels take the final
+    // coins, and the player gets what the server paid.
+    [Fact]
+    public void Slot27SixCoinsPlayTheCoinBonusOutPayAndReturnToTheReels()
+    {
+        var slot = TestSetup.EnterSlot(27).slot;
+        ulong coin = User.Instance.coin.Value;
+        var answer = TestSetup.Spin(new[] { 32768, 32768, 4, 8, 16, 32, 64, 4096, 65536, 32768, 131072, 2, 4, 8, 16 });
+        Assert.True(Engine.RunUntil(() => slot.reelController.name == "CoinReelController", 30));
+        Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 300));
+        for (int c = 0; c < 15; c++)
+            if ((long)answer["extras"][c] >= 32768) Assert.Equal((int)answer["extras"][c], slot.reelController.GetReel(c % 5).GetSymbol(2 - c / 5, true).ID);
+        Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(long)answer["win"], User.Instance.coin.Value);
+    }
+
+    // A spin that fills the board with coins wins the grand jackpot at once: its popup opens, it pays what the server paid
+    // and the slot returns to the reels.
+    [Fact]
+    public void Slot27FullBoardOfCoinsPaysTheGrandAndReturnsToTheReels()
+    {
+        var slot = TestSetup.EnterSlot(27).slot;
+        ulong coin = User.Instance.coin.Value;
+        var answer = TestSetup.Spin(Enumerable.Repeat(32768, 15).ToArray());
+        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot27_JackpotPopup"), 60));
+        Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 60));
+        Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(long)answer["win"], User.Instance.coin.Value);
+    }
+
+    // Three scatters give six free spins on the big board: one 3x3 reel between reels 1 and 5, which stop on the server's grid.
     [Fact]
     public void Slot27FreeSpinsPlayOnTheBigBoard()
     {
-        var slot = (Caltador.Slot.Slot27.Slot27)Join(27);
-        // Three scatters give the free spins; on the big board one 3x3 symbol (32) covers reels 2 to 4, reel 5 shows 4, blank, 8.
+        var slot = TestSetup.EnterSlot(27).slot;
+        JsonData first = null;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", r => first = first ?? r.json);
         var scatters = new[] { 1024, 2048, 4, 2048, 16, 2048, 64, 1024, 128, 2048, 2, 2048, 8, 2048, 1024 };
-        var big = new[] { 2048, 32, 32, 32, 4, 32, 32, 32, 32, 2048, 2048, 32, 32, 32, 8 };
-        SlotsBScene.answers.Enqueue(Spin(27, scatters, Pay(-1, (1L << 0) | (1L << 7) | (1L << 14), 20, 6), "", Free(1, 1, 0)));
-        SlotsBScene.answers.Enqueue(Spin(27, big, Pay(0, 15L << 5, 500), "", Free(1, 1, 1)));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && slot.GetCurrentState() == SlotState.ResultState, 60));
+        TestSetup.Spin(scatters, Plain, Plain, Plain, Plain, Plain, Plain);
+        Assert.True(Engine.RunUntil(() => first != null && slot.GetCurrentState() == SlotState.ResultState, 60));
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
         Assert.Equal("BigReelController", slot.reelController.name);
-        // The big board's reel 2 stops on the big form (id + 1) and its reel 3 on reel 5's symbols.
         Assert.Equal(3, slot.reelController.GetCount());
-        Assert.Equal(new[] { 33, 33, 33 }, slot.model.spinResult.Value.symbols[1]);
-        Assert.Equal(new[] { 4, 2048, 8 }, slot.model.spinResult.Value.symbols[2]);
-        // The stopped reels show the answer's symbols, top first (the big reel has one cell).
-        Assert.Equal(33, slot.reelController.GetReel(1).GetSymbol(0).ID);
-        for (int r = 0; r < 3; r += 2)
-            Assert.Equal(slot.model.spinResult.Value.symbols[r], Array.ConvertAll(new[] { 2, 1, 0 }, i => slot.reelController.GetReel(r).GetSymbol(i).ID));
-        Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 120));
+        int big = (int)first["syms"][1];
+        Assert.Equal(big == 1 ? 10 : big + 1, slot.reelController.GetReel(1).GetSymbol(0).ID);
+        for (int r = 0; r < 3; r++)
+        {
+            Assert.Equal((int)first["syms"][r * 5], slot.reelController.GetReel(0).GetSymbol(2 - r).ID);
+            Assert.Equal((int)first["syms"][r * 5 + 4], slot.reelController.GetReel(2).GetSymbol(2 - r).ID);
+        }
+        Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.model.mode.Value == "normal" && slot.GetCurrentState() == SlotState.IdleState, 200));
     }
-    [Fact]
-    public void Slot26BigWinLightsTheHitTextAndPays()
-    {
-        var slot = Join(26);
-        // Five alike on the middle row, 100 times the total bet of 10.
-        SlotsBScene.answers.Enqueue(Spin(26, new[] { 1, 2, 4, 8, 16, 4, 4, 4, 4, 4, 1, 2, 4, 8, 16 }, Pay(0, 31L << 5, 1000), ",\"win_type\":3"));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.ResultState, 30));
-        Assert.True(slot.IsBigWin(1000));
-        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 60));
-        var text = slot.reelController.GetReel(2).GetSymbol(1, true).transform.Find("hitText").GetComponent<MeshRenderer>();
-        Assert.Equal(3005, text.material.renderQueue);
-        Assert.Equal(Coin - 10 + 1000, User.Instance.coin.Value);
-    }
-    [Fact]
-    public void Slot26WinTierOpensItsWinPopup()
-    {
-        var slot = Join(26);
-        SlotsBScene.answers.Enqueue(Spin(26, new[] { 1, 2, 4, 8, 16, 4, 4, 4, 4, 4, 1, 2, 4, 8, 16 }, Pay(0, 31L << 5, 1000), ",\"win_type\":2"));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot26_SlotWinPopup"), 30));
-        Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("1,000"), 10));
-    }
+
     [Fact]
     public void Slot24FullGaugeWalksTheMapAndPlaysThePickGame()
     {

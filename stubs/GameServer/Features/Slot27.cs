@@ -21,7 +21,7 @@ namespace GameServer
         }
 
         // extras: the 15 cells' final coins row by row, then for each round the spins it took (1 to 3) and the cells
-        // its new coins landed on. A round of three empty spins ends it; a full board wins the grand (progs[0]).
+        // its new coins landed on. A round of three empty spins ends it; a full board wins the grand (progs[0]) (none when the spin filled it).
         static readonly bool s_Slot27 = Feature(27, (u, ss, grid, res, next) =>
         {
             if (next)
@@ -78,7 +78,8 @@ namespace GameServer
             if (cells.All(c => board[c] != 0)) pay += (long)progs[0];
             foreach (long v in board) extras.Add(v);
             foreach (int n in rounds) extras.Add(n);
-            res["extras"] = extras;
+            // A board the spin itself filled is the client's direct grand jackpot, which it reads from no extras.
+            if (!cells.All(c => grid[c] >= 4000)) res["extras"] = extras;
             ((JsonArray)res["pays"]).Add(new JsonObject
             {
                 ["line"] = -3, ["pos"] = 0, ["pay"] = pay, ["ori"] = pay, ["mul"] = 0, ["freegame"] = 0, ["bucks"] = -1, ["prog"] = 0, ["jackpot"] = -1,
