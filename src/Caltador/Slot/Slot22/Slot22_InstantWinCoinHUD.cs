@@ -70,22 +70,20 @@ namespace Caltador.Slot.Slot22
             StartCoroutine(MultipleWinTextCoroutine(coins, multiply));
         }
 
-        // The slot's enter broadcast joins the HUD to the machine: a free-spin win paid times the multiplier (extras[0]) is
-        // counted as won, then shown "xN" and multiplied, once the machine has shown it.
+        // The slot's enter broadcast joins the HUD to the machine: once the machine shows a free-spin win paid times the
+        // multiplier (extras[0]), the win is counted as won, then shown "xN" and multiplied.
         private void OnSlotMachineEnter()
         {
             SlotMachine slot = GetComponentInParent<SlotMachine>();
             BaseSlotModel model = slot.model;
-            this.UpdateAsObservable().Select(_ => slot.GetCurrentState()).DistinctUntilChanged()
-                .Where(state => state == SlotState.ResultState && model.isFreeSpin.Value && model.spinResult.Value.totalWinCoin > model.spinResult.Value.totalOriWinCoin)
-                .Subscribe(_ => StartCoroutine(MultipliedWinCoroutine(model.spinResult.Value))).AddTo(gameObject);
-        }
-
-        private IEnumerator MultipliedWinCoroutine(SpinResult result)
-        {
-            yield return null;
-            ShowInstantWinCoins(result.totalOriWinCoin);
-            ShowMultipleWinText(result.totalWinCoin, (int)result.extras[0]);
+            this.UpdateAsObservable().Where(_ => slot.GetCurrentState() == SlotState.ResultState && model.isFreeSpin.Value
+                    && model.spinResult.Value.totalWinCoin > model.spinResult.Value.totalOriWinCoin && oriWinCoins == model.spinResult.Value.totalWinCoin)
+                .Subscribe(_ =>
+                {
+                    SpinResult result = model.spinResult.Value;
+                    ShowInstantWinCoins(result.totalOriWinCoin);
+                    ShowMultipleWinText(result.totalWinCoin, (int)result.extras[0]);
+                }).AddTo(gameObject);
         }
 
         private IEnumerator MultipleWinTextCoroutine(ulong coins, int multiply)
