@@ -45,7 +45,7 @@ namespace GameServer
                 ex["dragonpos1"] = cells.Aggregate(0, (m, i) => m | 1 << i);
                 if (type == 1)
                 {
-                    // Fire doubles the chain's win with this result's (which the client has drawn), then draws this result again.
+                    // As the client counts it: fire doubles the chain's win with this result's, which it then draws and adds once more.
                     long w = L(res, "win"), extra = st["chainwin"] + 2 * w;
                     u.coin += extra;
                     if (next) ss.totWin += extra;

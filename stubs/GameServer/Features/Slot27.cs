@@ -21,7 +21,7 @@ namespace GameServer
         }
 
         // extras: the 15 cells' final coins row by row, then for each round the spins it took (1 to 3) and the cells
-        // its new coins landed on. A round of three empty spins ends it; a full board wins the grand (progs[0]) (none when the spin filled it).
+        // its new coins landed on. A round of three empty spins ends it; a full board wins the grand (progs[0]).
         static readonly bool s_Slot27 = Feature(27, (u, ss, grid, res, next) =>
         {
             if (next)
