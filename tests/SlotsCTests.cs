@@ -71,49 +71,63 @@ public class SlotsCTests
         Assert.Equal(before - slot.model.totalBet.Value + won, User.Instance.coin.Value);
     }
 
+    // Three scatters open the intro, three more in a free spin the retrigger; the round ends with the slot's own result
+    // popup alone.
     [Fact]
-    public void Slot19FreeSpinPopupsShowIntroAndRetrigger()
+    public void Slot19FreeSpinsOpenTheIntroAndRetriggerAndEndWithOneResult()
     {
-        var slot = Join(19);
-        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", Free(10, 0)));
-        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", Free(13, 1)));
-        slot.Spin();
+        var slot = TestSetup.EnterSlot(19).slot;
+        var scatters = new[] { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 };
+        var grids = new int[21][];
+        for (int i = 0; i < grids.Length; i++) grids[i] = i < 2 ? scatters : Plain;
+        TestSetup.Spin(grids);
         Assert.True(Engine.RunUntil(() => GameObject.Find("Intro") != null, 30));
         Assert.Equal("10", GameObject.Find("m_TxtFreeCount").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Engine.RunUntil(() => GameObject.Find("Retrigger") != null, 60));
-        Assert.Equal("3", GameObject.Find("m_TxtFreeRetriggerCount").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal("12", GameObject.Find("FreeSpinLCD").GetComponentInChildren<UnityEngine.UI.Text>(true).text);
-    }
-
-    [Fact]
-    public void Slot19ThreeScattersStartFreeSpins()
-    {
-        var slot = Join(19);
-        SlotsBScene.answers.Enqueue(Spin(19, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", "\"freegame\":1,\"freespin\":10,\"freeindx\":0"));
-        SlotsBScene.answers.Enqueue(Spin(19, Plain, "", Free(10, 1)));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next"), 60));
-        Assert.True(slot.model.isFreeSpin.Value);
+        Assert.Equal("10", GameObject.Find("m_TxtFreeRetriggerCount").GetComponent<UnityEngine.UI.Text>().text);
+        bool common = false;
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, 300));
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
+        Assert.False(common);
     }
 
     [Fact]
     public void Slot19FreeSpinH1GFillAWantedPoster()
     {
-        var slot = Join(19, Free(10, 1));
-        SlotsBScene.answers.Enqueue(Spin(19, Plain, ",\"extras\":[1,1,1,1,0,0,0,0,0,0,0,0,0,0,0]", Free(10, 2)));
-        Assert.True(Engine.RunUntil(() => GameObject.Find("Wanted0").GetComponent<Caltador.Slot.Slot19.Slot19_WantedItem>().isFull && GameObject.Find("Slot19_CollectPopup") != null, 60));
+        TestSetup.EnterSlot(19);
+        TestSetup.Spin(new[] { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 }, new[] { 1, 1, 1, 1, 2, 32, 64, 128, 2, 4, 4, 8, 16, 32, 64 });
+        Assert.True(Engine.RunUntil(() => GameObject.Find("Wanted0")?.GetComponent<Caltador.Slot.Slot19.Slot19_WantedItem>().isFull == true && GameObject.Find("Slot19_CollectPopup") != null, 60));
         Assert.Equal("4", GameObject.Find("m_TxtCollectCount").GetComponent<UnityEngine.UI.Text>().text);
     }
 
+    // The fourth cascade of a win hatches the egg; the first dragon of a session is fire, which doubles the chain's win for
+    // the player and the server alike.
     [Fact]
-    public void Slot20AWinCascadesIntoARespin()
+    public void Slot20FourCascadesHatchTheFireDragonThatDoublesTheChain()
     {
-        var slot = Join(20);
-        SlotsBScene.answers.Enqueue(Spin(20, new[] { 1, 2, 4, 8, 16, 2, 2, 2, 1, 4, 4, 4, 16, 32, 64 }, ",\"respin\":1,\"caltador_extras\":{\"cascadecount\":1}", NoFree, 200));
-        SlotsBScene.answers.Enqueue(Spin(20, Plain, ",\"respin\":0,\"caltador_extras\":{\"cascadecount\":1}"));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next") && Idle(slot), 60));
-        Assert.Equal(Coin - slot.model.totalBet.Value + 200, User.Instance.coin.Value);
+        var slot = TestSetup.EnterSlot(20).slot;
+        ulong coin = User.Instance.coin.Value;
+        JsonData last = null;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", r => last = r.json);
+        var all = Enumerable.Repeat(1, 15).ToArray();
+        var first = TestSetup.Spin(all, all, all, all, Plain);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_Dragon0") != null, 60));
+        Assert.True(Engine.RunUntil(() => last != null && (int)last["respin"] == 0 && Idle(slot), 60));
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
+        long win = (long)first["win"];
+        Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(8 * win), User.Instance.coin.Value);
+        Assert.Equal((long)first["coin"] + 7 * win, (long)last["coin"]);
+    }
+
+    [Fact]
+    public void Slot20ThreeScattersPlayTheFreeSpinsToTheirEnd()
+    {
+        var slot = TestSetup.EnterSlot(20).slot;
+        TestSetup.Spin(new[] { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 }, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain, Plain);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_FreePopups0") != null, 60));
+        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "freespin", 30));
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_FreePopups1") != null, 200));
+        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "normal" && Idle(slot), 60));
     }
 
     [Fact]
@@ -137,32 +151,40 @@ public class SlotsCTests
         Assert.Equal((ulong)coin, User.Instance.coin.Value);
     }
 
+    static readonly int[] Slot22Scatters = { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 };
+
+    // The slot's intro plays on entering; three scatters open the free-spin intro, and the round ends with the slot's own
+    // result popup alone.
     [Fact]
-    public void Slot22ThreeScattersStartFreeSpins()
+    public void Slot22FreeSpinsOpenTheirIntroAndEndWithTheSlotsOwnPopup()
     {
-        var slot = Join(22);
-        SlotsBScene.answers.Enqueue(Spin(22, new[] { 512, 1, 512, 4, 512, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 }, "", "\"freegame\":1,\"freespin\":10,\"freeindx\":0"));
-        SlotsBScene.answers.Enqueue(Spin(22, Plain, "", Free(10, 1)));
-        slot.Spin();
-        Assert.True(Engine.RunUntil(() => SlotsBScene.log.Contains("next"), 60));
-        Assert.True(slot.model.isFreeSpin.Value);
+        var slot = TestSetup.EnterSlot(22).slot;
+        Assert.Contains("Slot22_IntroPopup", Engine.Tree());
+        TestSetup.Spin(Enumerable.Range(0, 11).Select(i => i == 0 ? Slot22Scatters : Plain).ToArray());
+        Assert.True(Engine.RunUntil(() => GameObject.Find("Intro") != null, 30));
+        bool common = false;
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, 200));
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
+        Assert.False(common);
     }
 
+    // Five wilds in a free spin fill the ghost gauge: the multiplier rises to 2, and the spin's win shows "x2" as paid.
     [Fact]
-    public void Slot22FreeSpinGaugeShowsTheMultiplier()
+    public void Slot22FreeSpinGaugeRaisesTheMultiplierOfTheWin()
     {
-        var slot = Join(22, Free(10, 1));
-        SlotsBScene.answers.Enqueue(Spin(22, Plain, ",\"gauge\":2,\"extras\":[3]", Free(10, 2)));
-        Assert.True(Engine.RunUntil(() => GameObject.Find("m_txtMultiplier")?.GetComponent<UnityEngine.UI.Text>().text == "3", 60));
+        TestSetup.EnterSlot(22);
+        TestSetup.Spin(Slot22Scatters, new[] { 1, 1, 1, 2, 4, 256, 256, 256, 256, 256, 2, 4, 8, 16, 32 });
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_MultiplyTextItem") != null, 60));
+        Assert.Equal("x2", GameObject.Find("m_MultiplyTextItem").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_txtMultiplier").GetComponent<UnityEngine.UI.Text>().text == "2", 10));
     }
 
     [Fact]
     public void Slot22HeldWildSlidesOneReelLeft()
     {
-        var slot = Join(22, Free(10, 1));
-        // Slot22's strips set a blank (1024) between symbols, as Slot21's: the middle row holds the symbols here.
-        SlotsBScene.answers.Enqueue(Spin(22, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 4, 256, 8, 1024, 1024, 1024, 1024, 1024 }, ",\"gauge\":1,\"extras\":[1],\"lock_pos\":256", Free(10, 2)));
-        SlotsBScene.answers.Enqueue(Spin(22, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 256, 8, 8, 1024, 1024, 1024, 1024, 1024 }, ",\"gauge\":1,\"extras\":[1],\"lock_pos\":128", Free(10, 3)));
+        var slot = TestSetup.EnterSlot(22).slot;
+        // The middle row holds the symbols, blanks (1024) above and below; the server holds the wild and walks it left.
+        TestSetup.Spin(Slot22Scatters, new[] { 1024, 1024, 1024, 1024, 1024, 1, 2, 4, 256, 8, 1024, 1024, 1024, 1024, 1024 }, Plain);
         Assert.True(Engine.RunUntil(() => slot.reelController.GetReel(3).IsStickySymbol(1), 60));
         var held = slot.reelController.GetReel(3).GetSymbol(1, true).transform;
         float x = held.localPosition.x;

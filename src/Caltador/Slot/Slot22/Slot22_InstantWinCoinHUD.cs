@@ -6,6 +6,9 @@ using UnityEngine.UI;
 using JALNEDOR;
 using JALNEDOR.Sound;
 using Caltador.Slot;
+using JALNEDOR.Slot;
+using UniRx;
+using UniRx.Triggers;
 
 namespace Caltador.Slot.Slot22
 {
@@ -65,6 +68,22 @@ namespace Caltador.Slot.Slot22
             m_FadeTween.Kill();
 
             StartCoroutine(MultipleWinTextCoroutine(coins, multiply));
+        }
+
+        // The slot's enter broadcast joins the HUD to the machine: once the machine shows a free-spin win paid times the
+        // multiplier (extras[0]), the win is counted as won, then shown "xN" and multiplied.
+        private void OnSlotMachineEnter()
+        {
+            SlotMachine slot = GetComponentInParent<SlotMachine>();
+            BaseSlotModel model = slot.model;
+            this.UpdateAsObservable().Where(_ => slot.GetCurrentState() == SlotState.ResultState && model.isFreeSpin.Value
+                    && model.spinResult.Value.totalWinCoin > model.spinResult.Value.totalOriWinCoin && oriWinCoins == model.spinResult.Value.totalWinCoin)
+                .Subscribe(_ =>
+                {
+                    SpinResult result = model.spinResult.Value;
+                    ShowInstantWinCoins(result.totalOriWinCoin);
+                    ShowMultipleWinText(result.totalWinCoin, (int)result.extras[0]);
+                }).AddTo(gameObject);
         }
 
         private IEnumerator MultipleWinTextCoroutine(ulong coins, int multiply)
