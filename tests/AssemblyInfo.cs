@@ -19,6 +19,8 @@ static class TestSetup
         var dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+        // Each test's player starts afresh: nothing queued for the last one (quest rewards...) reaches the next.
+        Engine.OnReset += () => User.Instance.Release();
         Server = GameServer.Server.Start();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
     }

@@ -106,7 +106,6 @@ public class SlotsCTests
     public void Slot20FourCascadesHatchTheFireDragonThatDoublesTheChain()
     {
         var slot = TestSetup.EnterSlot(20).slot;
-        ulong coin = User.Instance.coin.Value;
         JsonData last = null;
         Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", r => last = r.json);
         var all = Enumerable.Repeat(1, 15).ToArray();
@@ -115,8 +114,8 @@ public class SlotsCTests
         Assert.True(Engine.RunUntil(() => last != null && (int)last["respin"] == 0 && Idle(slot), 60));
         Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
         long win = (long)first["win"];
-        Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(8 * win), User.Instance.coin.Value);
         Assert.Equal((long)first["coin"] + 7 * win, (long)last["coin"]);
+        Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == (ulong)(long)last["coin"], 10));
     }
 
     [Fact]
