@@ -10,68 +10,11 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// The game scene as it joins a slot, with the spin and next requests answered by the test.
-public class SlotsBScene : Caltador.Scene.GameScene, ISlotHandler
-{
-    public static readonly Queue<string> answers = new Queue<string>();
-    public static readonly List<string> log = new List<string>();
-
-    // Enters a slot the way GameScene joins it (the model built from the slot's data, the enter and bet answers),
-    // with the requests that follow answered by the test; returns the machine once it is idle.
-    public static SlotMachine Join(int kind, ulong coin, string enter, string bet, string scene = "SlotsBScene", float seconds = 30)
-    {
-        Engine.Reset();
-        Engine.LoadScene("Lobby");
-        answers.Clear();
-        log.Clear();
-        User.Instance.coin.Value = coin;
-        Main.Init(null);
-        AssetBundleManager.Instance.Load("", SlotUtil.GetAssetBundleName(kind), 1, "", ok => { });
-        Engine.Step();
-        var model = new CaltadorSlotModel();
-        model.Init(Resources.Load<SlotDataInfo>("AssetBundles/slot_" + kind + "/SlotDataInfo"), coin, 100);
-        JsonData enterJson = JsonMapper.ToObject(enter);
-        model.ParseEnterData(enterJson);
-        Caltador.Scene.Scene.Load(scene, model, enterJson, JsonMapper.ToObject(bet), new LobbySlotInfo());
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is SlotsBScene s && s.slot != null && s.slot.GetCurrentState() == SlotState.IdleState, seconds));
-        return ((SlotsBScene)Caltador.Scene.Scene.runningScene).slot;
-    }
-
-    static void Answer(string what, Action<JsonData> callback)
-    {
-        log.Add(what);
-        if (answers.Count > 0) callback(JsonMapper.ToObject(answers.Dequeue()));
-    }
-
-    public new void RequestSlotSpin(int kind, int betChansIndex, ulong lineBet, int lines, bool autoSpin, int lob, object debug, int[] userDefinedArr, Action<JsonData> callback) => Answer("spin", callback);
-    public new void RequestSlotNext(int kind, int betChansIndex, ulong lineBet, int lines, int respin, int nRespinCnt, int freeSpinCount, bool autoSpin, int lob, object debug, int[] userDefinedArr, Action<JsonData> callback) => Answer("next", callback);
-    public new void RequestSlotLeave() { }
-    public new void RequestSlotGiveUp(int kind, int betChansIndex, ulong lineBet, int lob) { }
-}
-
-// Slots 12 and 14 to 17: each is entered the way GameScene joins it and fed spin answers.
+// Slots 12 and 14 to 17: each entered from the lobby, its grids dealt by the server stand-in.
 public class SlotsBTests
 {
-    const ulong Coin = 1000000;
-
-    // The enter answer: one payline, the middle row.
-    static string Enter(int kind, string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0,\"extras\":[]") =>
-        "{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0," + free + "}";
-
-    // A spin answer: the grid row by row from the top, the middle-row pay, and any further fields.
-    static string Spin(int kind, int[] syms, long pay = 0, string more = "", string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0") =>
-        "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + "," +
-        "\"pays\":[" + (pay > 0 ? "{\"line\":0,\"pos\":" + (31L << 5) + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":0,\"bucks\":-1,\"prog\":0,\"jackpot\":-1}" : "") + "]" + more + "}";
-    static int s_Ts;
-
-    static SlotMachine Join(int kind, string enter = null) =>
-        SlotsBScene.Join(kind, Coin, enter ?? Enter(kind), "{\"kind\":" + kind + ",\"bet\":10}");
-
     static Symbol Cell(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).GetSymbol(row, true);
     static bool Sticky(SlotMachine slot, int reel, int row) => slot.reelController.GetReel(reel).IsStickySymbol(row);
-    static string Free(int total, int index) => "\"freegame\":1,\"freespin\":" + total + ",\"freeindx\":" + index;
-    // Server cells count row by row from the top: the middle row of a 5 x 3 grid is cells 5 to 9.
-    static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
     // Slots 12 and 15 strips alternate symbol and blank (32768), so each column deals symbol/blank/symbol or blank/symbol/blank.
     const int B = 32768;
 
@@ -153,29 +96,6 @@ public class SlotsBTests
         var exp = slot.reelController.GetReel(2).GetComponent<Caltador.Slot.Slot17.Slot17_SymbolExpDisplay>();
         Assert.True(exp.m_Expanding);
         Assert.Equal(3, exp.m_Swap_scale);
-    }
-
-    // Through the real server: entered from the lobby after a guest login, a spin's grid forced with debug_syms.
-    static SlotMachine EnterFromLobby(int kind)
-    {
-        Engine.Reset();
-        Settings.LastLogin = 0;
-        Settings.deviceUniqueIdentifier = "slots-b-test-device-" + kind;
-        User.Instance.userID.Value = "0";
-        Engine.LoadScene("LoginScene");
-        Engine.Step();
-        Assert.True(Engine.Click("m_btnGuest"));
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is Caltador.Scene.LobbyScene lobby && lobby.bottomUI != null, 20));
-        var info = ((Caltador.Scene.LobbyScene)Caltador.Scene.Scene.runningScene).model.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<LobbySlotInfo>().First(i => i.id == kind);
-        Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, SlotDataManager.Instance.GetSlotVersion(kind), info);
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is Caltador.Scene.GameScene g && g.slot != null && g.slot.GetCurrentState() == SlotState.IdleState, 30));
-        return ((Caltador.Scene.GameScene)Caltador.Scene.Scene.runningScene).slot;
-    }
-
-    static void SpinForced(SlotMachine slot, int[] syms)
-    {
-        var m = slot.model;
-        ((Caltador.Scene.GameScene)Caltador.Scene.Scene.runningScene).RequestSlotSpin(m.kind, m.betChansIndex.Value, m.lineBet.Value, m.paylineCount, false, m.lineBetIndex.Value, 1, syms, json => slot.Spin(true, json));
     }
 
     [Fact]

@@ -8,23 +8,10 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// Slots 18 to 22: each is entered the way GameScene joins it (SlotsBScene) and fed spin answers.
+// Slots 18 to 22: each entered from the lobby, its grids dealt by the server stand-in.
 public class SlotsCTests
 {
-    const ulong Coin = 1000000;
-    static int s_Ts;
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
-    static string Free(int total, int index) => "\"freegame\":1,\"freespin\":" + total + ",\"freeindx\":" + index;
-    const string NoFree = "\"freegame\":0,\"freespin\":0,\"freeindx\":0";
-
-    static string Spin(int kind, int[] syms, string more = "", string free = NoFree, long pay = 0) =>
-        "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + ",\"pays\":[" +
-        (pay > 0 ? "{\"line\":0,\"pos\":" + (31L << 5) + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":0,\"bucks\":-1,\"prog\":0,\"jackpot\":-1}" : "") + "]" + more + "}";
-
-    static SlotMachine Join(int kind, string free = NoFree) =>
-        SlotsBScene.Join(kind, Coin, "{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0,\"progs\":[5000,1000,500,200,100]," + free + ",\"extras\":[]}",
-            "{\"kind\":" + kind + ",\"bet\":10,\"progn\":5,\"progs\":[5000,1000,500,200,100]}");
-
     static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
 
     // Six bonus symbols (2048) on reels 0 and 2, none on reel 1 so no line pays: a respin round on the minigame.

@@ -9,36 +9,9 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-// SlotsBScene with the choice request answered by the test too.
-public class SlotsDScene : SlotsBScene, ISlotHandler
-{
-    public new void RequestSlotChoice(int choice, int kind, int betChansIndex, ulong lineBet, int lines, bool autoSpin, int lob, object debug, int[] userDefinedArr, Action<JsonData> callback)
-    {
-        log.Add("choice" + choice);
-        if (answers.Count > 0) callback(JsonMapper.ToObject(answers.Dequeue()));
-    }
-}
-
-// Slots 23, 24, 26 and 27: each is entered the way GameScene joins it and fed spin answers.
+// Slots 23, 24, 26 and 27: each entered from the lobby, its grids dealt by the server stand-in.
 public class SlotsDTests
 {
-    const ulong Coin = 1000000;
-
-    static string Enter(int kind, string more = "") =>
-        "{\"kind\":" + kind + ",\"payline\":1,\"paylines\":[[5,6,7,8,9]],\"betchans\":[[1,2,5,10]],\"bet\":10,\"totwin\":0,\"freegame\":0,\"freespin\":0,\"freeindx\":0,\"extras\":[]" + more + "}";
-
-    // A spin answer: the grid row by row from the top, then the pays and any further fields.
-    static string Spin(int kind, int[] syms, string pays = "", string more = "", string free = "\"freegame\":0,\"freespin\":0,\"freeindx\":0") =>
-        "{\"kind\":" + kind + ",\"ts\":" + (++s_Ts) + ",\"syms\":[" + string.Join(",", syms) + "],\"bet\":10,\"totwin\":0," + free + ",\"pays\":[" + pays + "]" + more + "}";
-    static int s_Ts;
-
-    static string Pay(int line, long pos, long pay, int free = 0) =>
-        "{\"line\":" + line + ",\"pos\":" + pos + ",\"pay\":" + pay + ",\"ori\":" + pay + ",\"mul\":0,\"freegame\":" + free + ",\"bucks\":-1,\"prog\":0,\"jackpot\":-1}";
-
-    static SlotMachine Join(int kind, string enter = null) =>
-        SlotsBScene.Join(kind, Coin, enter ?? Enter(kind), "{\"kind\":" + kind + ",\"bet\":10}", "SlotsDScene", 60);
-
-    static string Free(int freegame, int total, int index) => "\"freegame\":" + freegame + ",\"freespin\":" + total + ",\"freeindx\":" + index;
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
 
     // A grid, row by row, of windows of the mode's strips: on the named reels the window that starts with id, elsewhere one without it.
