@@ -29,7 +29,7 @@ namespace UnityEngine
             for (int i = 0; i < 5 && roots.Count > 0; i++) Frame(() => { foreach (var g in roots.ToArray()) Object.Destroy(g); });
             foreach (var g in roots) g.destroyed = true;
             roots.Clear(); live.Clear();
-            Scheduler.Clear(); Life.Clear(); Resources.Clear(); AssetBundle.Clear(); SceneManager.Clear(); Time.Reset();
+            Scheduler.Clear(); Life.Clear(); Resources.Clear(); SceneManager.Clear(); Time.Reset();
             lock (pending) pending.Clear();
             OnReset?.Invoke();
         }

@@ -19,13 +19,11 @@ namespace UnityEngine
             comps.Add(tr);
             if (!template) Engine.roots.Add(this);
         }
-        public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
 
         public GameObject gameObject => this;
         public Transform transform => tr;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string tag) => this.tag == tag;
         public bool activeSelf => self;
         public bool activeInHierarchy => self && (tr.p != null ? tr.p.go.activeInHierarchy : !template);
         public bool active { get => activeInHierarchy; set => SetActive(value); }
@@ -42,21 +40,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (var c in comps) if (!c.destroyed && c is T t) return t; return default; }
         public Component GetComponent(Type type) { foreach (var c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c; return null; }
-        public Component GetComponent(string type) { foreach (var c in comps) if (!c.destroyed && c.GetType().Name == type) return c; return null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in comps) if (!c.destroyed && c is T t) l.Add(t); return l.ToArray(); }
-        public Component[] GetComponents(Type type) { var l = new List<Component>(); foreach (var c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) l.Add(c); return l.ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Life.Collect(this, includeInactive, l, true); return l.Count > 0 ? l[0] : default; }
         public Component GetComponentInChildren(Type type, bool includeInactive = false) { var l = new List<Component>(); Life.Collect(this, includeInactive, l, true, type); return l.Count > 0 ? l[0] : null; }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Life.Collect(this, includeInactive, l, false); return l.ToArray(); }
         public T GetComponentInParent<T>() { for (var t = tr; t != null; t = t.p) { var c = t.go.GetComponent<T>(); if (c != null) return c; } return default; }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { var l = new List<T>(); for (var t = tr; t != null; t = t.p) l.AddRange(t.go.GetComponents<T>()); return l.ToArray(); }
 
-        public void SendMessage(string methodName) => Life.Send(this, methodName, null, SendMessageOptions.RequireReceiver, false);
         public void SendMessage(string methodName, object value) => Life.Send(this, methodName, value, SendMessageOptions.RequireReceiver, false);
         public void SendMessage(string methodName, SendMessageOptions options) => Life.Send(this, methodName, null, options, false);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => Life.Send(this, methodName, value, options, false);
-        public void BroadcastMessage(string methodName) => Life.Send(this, methodName, null, SendMessageOptions.RequireReceiver, true);
-        public void BroadcastMessage(string methodName, object parameter) => Life.Send(this, methodName, parameter, SendMessageOptions.RequireReceiver, true);
         public void BroadcastMessage(string methodName, SendMessageOptions options) => Life.Send(this, methodName, null, options, true);
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => Life.Send(this, methodName, parameter, options, true);
 
@@ -75,6 +67,5 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindWithTag(string tag) { foreach (var g in Engine.Walk(true)) if (g.tag == tag) return g; return null; }
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 }

@@ -131,13 +131,11 @@ namespace UnityEngine
             return o;
         }
 
-        static readonly List<(Object o, double at)> later = new List<(Object, double)>();
         static readonly List<Object> doomed = new List<Object>();
 
-        internal static void Destroy(Object o, float t)
+        internal static void Destroy(Object o)
         {
             if (ReferenceEquals(o, null) || o.destroyed) return;
-            if (t > 0) { later.Add((o, Time.t + t)); return; }
             if (o is Transform) { Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead."); return; }
             Mark(o);
             doomed.Add(o);
@@ -191,12 +189,10 @@ namespace UnityEngine
 
         internal static void Flush()
         {
-            for (int i = later.Count - 1; i >= 0; i--)
-                if (Time.t + 1e-5 >= later[i].at) { var o = later[i].o; later.RemoveAt(i); if (!o.destroyed && !(o is Transform)) { Mark(o); doomed.Add(o); } }
             while (doomed.Count > 0) { var a = doomed.ToArray(); doomed.Clear(); foreach (var o in a) Teardown(o); }
         }
 
-        internal static void Clear() { later.Clear(); doomed.Clear(); }
+        internal static void Clear() => doomed.Clear();
 
         // Depth-first components of a type on an object and its children (active ones unless inactive is asked).
         internal static void Collect<T>(GameObject g, bool inactive, List<T> into, bool first, Type type = null)

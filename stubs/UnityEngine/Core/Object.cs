@@ -18,7 +18,6 @@ namespace UnityEngine
             get => this is Component c ? c.go?.m_Name : m_Name;
             set { if (this is Component c) { if (c.go != null) c.go.m_Name = value; } else m_Name = value; }
         }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -28,16 +27,10 @@ namespace UnityEngine
 
         internal Object CloneAsset() { var a = (Object)MemberwiseClone(); a.id = ++lastId; a.destroyed = false; return a; }
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays);
 
-        public static void Destroy(Object obj) => Life.Destroy(obj, 0);
-        public static void Destroy(Object obj, float t) => Life.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Life.DestroyNow(obj);
+        public static void Destroy(Object obj) => Life.Destroy(obj);
         public static void DontDestroyOnLoad(Object target) { var g = target as GameObject ?? (target as Component)?.go; if (g != null) g.keep = true; }
 
         public static Object FindObjectOfType(Type type)
@@ -57,7 +50,6 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Life.NewAsset(type, null);
-        public static ScriptableObject CreateInstance(string className) => CreateInstance(Engine.FindType(className));
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
     }
 }

@@ -1,4 +1,4 @@
-// Unity engine stand-in: Resources, TextAsset and AssetBundle, reading the plain JSON views and data in Resources/.
+// Unity engine stand-in: Resources and TextAsset, reading the plain JSON views and data in Resources/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,10 +16,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Get(path, typeof(T), true) as T;
         public static Object Load(string path, Type systemTypeInstance) => Get(path, systemTypeInstance, true);
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest { result = Load(path, type) }; r.Finish(); return r; }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         internal static void Clear() { foreach (var o in cache.Values) o.destroyed = true; cache.Clear(); }
 
@@ -144,55 +141,6 @@ namespace UnityEngine
         public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public byte[] bytes => data;
         public override string ToString() => text;
-    }
-
-    // A bundle's assets come from Resources/: "<bundle>/<asset>", then "<asset>", then the asset path without extension.
-    public class AssetBundle : Object
-    {
-        static readonly List<AssetBundle> loaded = new List<AssetBundle>();
-        internal AssetBundle(string name) { m_Name = name; loaded.Add(this); }
-        public static AssetBundle LoadFromFile(string path) => new AssetBundle(Path.GetFileNameWithoutExtension(path));
-        // A bundle's body names it: {"name": "slot11"} or the bare name as text.
-        public static AssetBundle LoadFromMemory(byte[] binary)
-        {
-            var s = Encoding.UTF8.GetString(binary ?? new byte[0]).Trim().TrimStart('\uFEFF');
-            try { if (Ser.Parse(s) is JsonObject j && j["name"] is JsonValue n) return new AssetBundle((string)n); } catch (Exception) { }
-            return new AssetBundle(s.Length < 200 && s.IndexOf('\n') < 0 ? s : "");
-        }
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => loaded.ToArray();
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (var b in loaded.ToArray()) b.Unload(unloadAllObjects); }
-        internal static void Clear() => loaded.Clear();
-
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-        public Object LoadAsset(string name, Type type)
-        {
-            var o = Find(name, type);
-            if (o == null) Debug.LogWarning($"AssetBundle {m_Name}: no asset '{name}' as {type?.Name}");
-            return o;
-        }
-        Object Find(string name, Type type)
-        {
-            var n = name.Replace('\\', '/');
-            var stem = Path.GetFileNameWithoutExtension(n);
-            foreach (var p in new[] { m_Name + "/" + stem, stem, Path.ChangeExtension(n, null) })
-            {
-                var o = Resources.Get(p, type, false);
-                if (o != null) return o;
-            }
-            return null;
-        }
-        public bool Contains(string name) => Find(name, typeof(Object)) != null;
-        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name, typeof(T));
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest { result = LoadAsset(name, type) }; r.Finish(); return r; }
-        public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); destroyed = true; }
-    }
-
-    public class AssetBundleRequest : ResourceRequest
-    {
-        public Object[] allAssets => asset == null ? new Object[0] : new[] { asset };
     }
 }

@@ -7,30 +7,19 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => name != null;
-        public bool IsValid() => name != null;
     }
-
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
 
     public static class SceneManager
     {
         static readonly List<string> names = new List<string>();
         static Scene active;
         static string pending;
-        static AsyncOperation pendingOp;
-        internal static double loadedAt;
 
         public static Scene GetActiveScene() => active;
-        public static int sceneCount => active.name == null ? 0 : 1;
 
         // Loads at the end of the current frame (or click), or at the start of the next frame when called between frames.
-        public static void LoadScene(string sceneName) { pending = sceneName; pendingOp = null; }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(sceneName);
+        public static void LoadScene(string sceneName) => pending = sceneName;
         public static void LoadScene(int sceneBuildIndex) => LoadScene(NameOf(sceneBuildIndex));
-        public static AsyncOperation LoadSceneAsync(string sceneName) { LoadScene(sceneName); return pendingOp = new AsyncOperation(); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex));
 
         static string NameOf(int index)
         {
@@ -41,11 +30,10 @@ namespace UnityEngine.SceneManagement
 
         internal static void RunPending()
         {
-            if (pending == null || pendingOp != null && !pendingOp.allowSceneActivation) return;
-            var n = pending; var op = pendingOp;
-            pending = null; pendingOp = null;
+            if (pending == null) return;
+            var n = pending;
+            pending = null;
             Load(n);
-            op?.Finish();
         }
 
         internal static void Load(string name)
@@ -55,7 +43,6 @@ namespace UnityEngine.SceneManagement
             Life.Flush();
             if (!names.Contains(name)) names.Add(name);
             active = new Scene { name = name, buildIndex = names.IndexOf(name) };
-            loadedAt = Time.t;
             var t = Engine.FindType(name);
             if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
             {
@@ -70,6 +57,6 @@ namespace UnityEngine.SceneManagement
             if (go.GetComponent(t) == null) go.AddComponent(t);
         }
 
-        internal static void Clear() { names.Clear(); active = default; pending = null; pendingOp = null; loadedAt = 0; }
+        internal static void Clear() { names.Clear(); active = default; pending = null; }
     }
 }

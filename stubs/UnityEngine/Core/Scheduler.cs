@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         const double Eps = 1e-5;
         static readonly List<Coroutine> all = new List<Coroutine>();
-        sealed class Call { public MonoBehaviour m; public string name; public double at; public float every; }
+        sealed class Call { public MonoBehaviour m; public string name; public double at; }
         static readonly List<Call> calls = new List<Call>();
 
         internal static void Clear() { foreach (var c in all) c.done = true; all.Clear(); calls.Clear(); }
@@ -22,7 +22,7 @@ namespace UnityEngine
                 Debug.LogWarning($"Coroutine couldn't be started because the game object '{m.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = m, root = e, name = name };
+            var co = new Coroutine { owner = m, name = name };
             co.stack.Push(e);
             all.Add(co);
             Run(co);
@@ -75,7 +75,7 @@ namespace UnityEngine
             {
                 if (!calls.Contains(c) || Time.t + Eps < c.at) continue;
                 if (c.m.destroyed) { calls.Remove(c); continue; }
-                if (c.every > 0) c.at += c.every; else calls.Remove(c);
+                calls.Remove(c);
                 var mi = Life.Find(c.m.GetType(), c.name, 0);
                 if (mi == null) Debug.LogError($"Trying to Invoke method: {c.m.GetType().Name}.{c.name} couldn't be called.");
                 else Life.Invoke(c.m, mi, null);
@@ -87,9 +87,8 @@ namespace UnityEngine
             foreach (var co in all.ToArray()) if (ReferenceEquals(co.owner, m) && which(co)) End(co);
         }
 
-        internal static void Invoke(MonoBehaviour m, string name, float delay, float every) =>
-            calls.Add(new Call { m = m, name = name, at = Time.t + delay, every = every });
+        internal static void Invoke(MonoBehaviour m, string name, float delay) =>
+            calls.Add(new Call { m = m, name = name, at = Time.t + delay });
         internal static void Cancel(MonoBehaviour m, string name) => calls.RemoveAll(c => ReferenceEquals(c.m, m) && (name == null || c.name == name));
-        internal static bool IsInvoking(MonoBehaviour m, string name) => calls.Exists(c => ReferenceEquals(c.m, m) && (name == null || c.name == name));
     }
 }

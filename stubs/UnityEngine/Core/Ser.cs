@@ -23,7 +23,6 @@ namespace UnityEngine
         }
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) => Ser.Read(string.IsNullOrEmpty(json) ? null : Ser.Parse(json), type, null);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { if (Ser.Parse(json) is JsonObject j) Ser.Into(objectToOverwrite, j); }
     }
 
     internal static class Ser

@@ -25,12 +25,6 @@ namespace UnityEngine
         public Vector3 position { get => p == null ? lp : p.TransformPoint(lp); set => lp = p == null ? value : p.InverseTransformPoint(value); }
         public Vector3 TransformPoint(Vector3 v) => position + rotation * Mul(lossyScale, v);
         public Vector3 InverseTransformPoint(Vector3 w) => Div(Inv(rotation) * (w - position), lossyScale);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
-        public void Translate(Vector3 v) => lp += v;
-        public void Rotate(Vector3 eulers) => le += eulers;
-        public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 worldPosition)
         {
             var d = worldPosition - position;
@@ -63,7 +57,6 @@ namespace UnityEngine
             if (worldPositionStays) { position = wp; rotation = wr; ls = p == null ? wsc : Div(wsc, p.lossyScale); }
             Life.Changed(go, was);
         }
-        public void DetachChildren() { foreach (var k in kids.ToArray()) k.SetParent(null); }
 
         IList Siblings => p != null ? (IList)p.kids : Engine.roots;
         object Me => p != null ? (object)this : go;
@@ -96,13 +89,11 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal = 0, Vertical = 1 }
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 anchoredPosition { get => new Vector2(lp.x, lp.y); set => lp = new Vector3(value.x, value.y, lp.z); }
-        public Vector3 anchoredPosition3D { get => lp; set => lp = value; }
         Vector2 ParentSize => p is RectTransform r ? r.rect.size : new Vector2(Screen.width, Screen.height);
         public Rect rect
         {
@@ -122,12 +113,5 @@ namespace UnityEngine
         {
             get => anchoredPosition + sizeDelta * (Vector2.one - pivot);
             set { var mn = offsetMin; sizeDelta = value - mn; anchoredPosition = mn + sizeDelta * pivot; }
-        }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var ps = ParentSize; var s = sizeDelta;
-            if (axis == Axis.Horizontal) s.x = size - ps.x * (anchorMax.x - anchorMin.x); else s.y = size - ps.y * (anchorMax.y - anchorMin.y);
-            sizeDelta = s;
-        }
-    }
+        }    }
 }

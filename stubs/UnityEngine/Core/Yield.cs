@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string name;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
@@ -39,9 +38,6 @@ namespace UnityEngine
         internal bool done;
         Action<AsyncOperation> onDone;
         public virtual bool isDone => done;
-        public virtual float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed { add { if (isDone) value(this); else onDone += value; } remove { onDone -= value; } }
         // Marks the operation done and raises completed.
         internal void Finish() { done = true; var d = onDone; onDone = null; d?.Invoke(this); }
@@ -62,11 +58,8 @@ namespace UnityEngine
         public static float deltaTime => (float)(Frame * timeScale);
         public static float smoothDeltaTime => deltaTime;
         public static float unscaledDeltaTime => (float)Frame;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time => (float)t;
         public static float unscaledTime => (float)ut;
-        public static float realtimeSinceStartup => (float)ut;
-        public static float timeSinceLevelLoad => (float)(t - SceneManagement.SceneManager.loadedAt);
         public static int frameCount => frames;
         internal static void Advance() { frames++; ut += Frame; t += Frame * timeScale; }
         internal static void Reset() { t = ut = 0; frames = 0; timeScale = 1f; }

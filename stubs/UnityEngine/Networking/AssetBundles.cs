@@ -16,12 +16,6 @@ namespace UnityEngine
             return Path.Combine(Application.persistentDataPath, "UnityCache", key, version.ToString());
         }
         public static bool IsVersionCached(string url, int version) => File.Exists(PathOf(url, version));
-        public static bool ClearCache()
-        {
-            var dir = Path.Combine(Application.persistentDataPath, "UnityCache");
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
-            return true;
-        }
     }
 }
 
@@ -31,8 +25,6 @@ namespace UnityEngine.Networking
     {
         readonly string url;
         readonly long version;
-        AssetBundle bundle;
-        public DownloadHandlerAssetBundle(string url, uint crc) : this(url, 0, crc) { }
         public DownloadHandlerAssetBundle(string url, uint version, uint crc) { this.url = url; this.version = version; }
 
         // A versioned bundle already on disk is read from there instead of the network.
@@ -51,22 +43,10 @@ namespace UnityEngine.Networking
             Directory.CreateDirectory(Path.GetDirectoryName(p));
             File.WriteAllBytes(p, body);
         }
-        // Made on first read, on the main thread.
-        public AssetBundle assetBundle
-        {
-            get
-            {
-                if (bundle == null && isDone && data != null) bundle = AssetBundle.LoadFromMemory(data);
-                return bundle;
-            }
-        }
-        public static AssetBundle GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAssetBundle)?.assetBundle;
     }
 
     public static class UnityWebRequestAssetBundle
     {
-        public static UnityWebRequest GetAssetBundle(string uri) => GetAssetBundle(uri, 0, 0);
-        public static UnityWebRequest GetAssetBundle(string uri, uint crc) => GetAssetBundle(uri, 0, crc);
         public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc)
             => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, version, crc), null);
     }

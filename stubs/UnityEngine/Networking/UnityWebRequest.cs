@@ -1,7 +1,6 @@
 // Unity engine stand-in: UnityWebRequest and its handlers, doing real HTTP through one HttpClient.
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -13,7 +12,7 @@ namespace UnityEngine.Networking
     // on the main thread from the frame after it was sent, so what the game sees does not depend on network speed.
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT";
+        public const string kHttpVerbGET = "GET", kHttpVerbPOST = "POST";
         internal static readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseCookies = false }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
         static readonly List<UnityWebRequest> running = new List<UnityWebRequest>();
         static UnityWebRequest()
@@ -23,7 +22,6 @@ namespace UnityEngine.Networking
         }
 
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        Dictionary<string, string> responseHeaders;
         Task task;
         CancellationTokenSource cancel;
         UnityWebRequestAsyncOperation op;
@@ -41,16 +39,10 @@ namespace UnityEngine.Networking
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
-        public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        // Unity escapes the whole string as form data before sending it.
-        public static UnityWebRequest Post(string uri, string postData) => WithBody(uri, kHttpVerbPOST,
-            Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData ?? "")), "application/x-www-form-urlencoded");
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
             var r = WithBody(uri, kHttpVerbPOST, formData.data, null);
@@ -63,15 +55,10 @@ namespace UnityEngine.Networking
             return WithBody(uri, kHttpVerbPOST, MultipartFormSections.Serialize(multipartFormSections, boundary), "multipart/form-data; boundary=" + boundary);
         }
         static int boundaries;
-        public static UnityWebRequest Put(string uri, string bodyData) => WithBody(uri, kHttpVerbPUT, Encoding.UTF8.GetBytes(bodyData ?? ""), null);
-        public static UnityWebRequest Put(string uri, byte[] bodyData) => WithBody(uri, kHttpVerbPUT, bodyData, null);
         static UnityWebRequest WithBody(string uri, string verb, byte[] body, string contentType)
             => new UnityWebRequest(uri, verb, new DownloadHandlerBuffer(), new UploadHandlerRaw(body) { contentType = contentType });
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out var v) ? v : null;
-        public string GetResponseHeader(string name) => isDone && responseHeaders != null && responseHeaders.TryGetValue(name, out var v) ? v : null;
-        public Dictionary<string, string> GetResponseHeaders() => isDone ? responseHeaders : null;
 
         public bool isDone { get { Poll(); return done; } }
         public bool isNetworkError => isDone && netError;
@@ -79,9 +66,7 @@ namespace UnityEngine.Networking
         public long responseCode => isDone ? code : 0;
         public string error => isDone ? err : null;
         public float downloadProgress => isDone ? 1f : 0f;
-        public float uploadProgress => isDone ? 1f : 0f;
         internal string reasonPhrase => reason;
-        internal byte[] rawData => received;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -115,9 +100,6 @@ namespace UnityEngine.Networking
                 received = await resp.Content.ReadAsByteArrayAsync(cancel.Token);
                 code = (long)resp.StatusCode;
                 reason = resp.ReasonPhrase;
-                responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                foreach (var h in resp.Headers) responseHeaders[h.Key] = string.Join(", ", h.Value);
-                foreach (var h in resp.Content.Headers) responseHeaders[h.Key] = string.Join(", ", h.Value);
                 if (code >= 400) err = $"HTTP/1.1 {code} {reason}";
                 downloadHandler?.Received(received, code < 400);
             }
@@ -156,7 +138,6 @@ namespace UnityEngine.Networking
     {
         public UnityWebRequest webRequest { get; internal set; }
         public override bool isDone => webRequest.isDone;
-        public override float progress => webRequest.downloadProgress;
     }
 
     public class UploadHandler : IDisposable
@@ -189,8 +170,6 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
         Texture2D tex;
-        public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { }
         public Texture2D texture
         {
             get
@@ -205,6 +184,5 @@ namespace UnityEngine.Networking
     public static class UnityWebRequestTexture
     {
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(), null);
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable) => GetTexture(uri);
     }
 }

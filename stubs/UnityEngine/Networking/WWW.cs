@@ -59,7 +59,6 @@ namespace UnityEngine
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
         public byte[] data
         {
@@ -76,29 +75,19 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly UnityWebRequest req;
-        Texture2D tex;
-        public WWW(string url) : this(UnityWebRequest.Get(url), null) { }
-        public WWW(string url, WWWForm form) : this(UnityWebRequest.Post(url, form), null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-            : this(new UnityWebRequest(url, postData == null ? "GET" : "POST", new DownloadHandlerBuffer(), postData == null ? null : new UploadHandlerRaw(postData) { contentType = "application/x-www-form-urlencoded" }), headers) { }
-        WWW(UnityWebRequest request, Dictionary<string, string> headers)
+        public WWW(string url) : this(UnityWebRequest.Get(url)) { }
+        public WWW(string url, WWWForm form) : this(UnityWebRequest.Post(url, form)) { }
+        WWW(UnityWebRequest request)
         {
             req = request;
-            if (headers != null) foreach (var h in headers) req.SetRequestHeader(h.Key, h.Value);
             req.SendWebRequest();
         }
 
-        public string url => req.url;
         public bool isDone => req.isDone;
-        public float progress => req.downloadProgress;
         public override bool keepWaiting => !isDone;
         // Network failures give the transport's message, HTTP failures "code reason".
         public string error => !isDone ? null : req.isNetworkError ? req.error : req.responseCode >= 400 ? $"{req.responseCode} {req.reasonPhrase}" : null;
         public byte[] bytes => isDone ? req.downloadHandler.data ?? new byte[0] : new byte[0];
-        public string text => isDone ? req.downloadHandler.text ?? "" : "";
-        public Dictionary<string, string> responseHeaders => isDone ? req.GetResponseHeaders() ?? new Dictionary<string, string>() : new Dictionary<string, string>();
-        public Texture2D texture { get { if (tex == null) { tex = new Texture2D(2, 2); tex.LoadImage(bytes); } return tex; } }
         public void Dispose() => req.Dispose();
     }
 }

@@ -4,23 +4,20 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Spanish = 34, Unknown = 42 }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public enum KeyCode { None = 0, Space = 32, Escape = 27, Return = 13, E = 101, F = 102, Q = 113, R = 114, W = 119 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork }
+    public enum SystemLanguage { English = 10 }
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, AutoRotation = 5 }
+    public enum KeyCode { Space = 32, E = 101, F = 102, Q = 113, R = 114, W = 119 }
 
     public static class Application
     {
         public static string version => "1.0.0";
         public static string identifier => "com.example.slotgame";
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         // UNITY_PERSISTENT_DATA_PATH when set, else a folder under the user's local application data; made if missing.
         public static string persistentDataPath
@@ -36,7 +33,6 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-        public static void Quit() => Debug.Log("Application.Quit");
     }
 
     [Serializable]
@@ -58,15 +54,12 @@ namespace UnityEngine
         static bool Portrait => w < h;
         public static int width => w;
         public static int height => h;
-        public static float dpi => 420f;
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; } = -2;
         public static bool autorotateToPortrait { get; set; }
         public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
         public static Resolution currentResolution => new Resolution { width = Portrait ? Short : Long, height = Portrait ? Long : Short, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
         public static ScreenOrientation orientation
         {
             get => orient;
@@ -83,7 +76,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel => "Stand-in Phone";
-        public static string deviceName => "stand-in";
         // Stable per machine and user: a hash of both names.
         public static string deviceUniqueIdentifier
         {
@@ -101,12 +93,6 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKey(KeyCode key) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
         public static Vector3 mousePosition => Vector3.zero;
-        public static int touchCount => 0;
     }
 }

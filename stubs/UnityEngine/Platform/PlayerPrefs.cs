@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    // Each value is stored as its type letter (s, i, f) followed by its text, so a key read as another type gives the default.
+    // Each value is stored as its type letter (s, i) followed by its text, so a key read as another type gives the default.
     public static class PlayerPrefs
     {
         static Dictionary<string, string> prefs;
@@ -28,13 +28,9 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
         public static int GetInt(string key, int defaultValue = 0) { var v = Get(key, 'i'); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
-        public static float GetFloat(string key, float defaultValue = 0f) { var v = Get(key, 'f'); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
         public static void SetString(string key, string value) => Set(key, 's', value ?? "");
         public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-        public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs, new JsonSerializerOptions { WriteIndented = true }));
     }
 }
