@@ -13,7 +13,6 @@ namespace UnityEngine
         public float panStereo { get; set; }
         public bool mute { get; set; }
         public bool loop { get; set; }
-        public bool playOnAwake { get; set; } = true;
 
         float Length => clip == null ? 0f : clip.length / System.Math.Max(System.Math.Abs(pitch), 1e-3f);
         // Seconds into the clip (0 before its start when delayed).

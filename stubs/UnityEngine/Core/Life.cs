@@ -94,8 +94,7 @@ namespace UnityEngine
             if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract) { Debug.LogError($"AddComponent: {t} is not a component type"); return null; }
             if (typeof(Transform).IsAssignableFrom(t)) return t.IsInstanceOfType(go.tr) ? go.tr : t == typeof(RectTransform) ? ToRect(go) : null;
             foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (rt != null && !rt.IsAbstract && go.GetComponent(rt) == null) Add(go, rt, null);
+                if (r.m_Type0 != null && !r.m_Type0.IsAbstract && go.GetComponent(r.m_Type0) == null) Add(go, r.m_Type0, null);
             Component c;
             try { c = (Component)Activator.CreateInstance(t, true); }
             catch (Exception e) { Debug.LogException(e); return null; }

@@ -6,7 +6,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
@@ -42,7 +41,7 @@ namespace UnityEngine.SceneManagement
             foreach (var g in Engine.roots.ToArray()) if (!g.keep) Object.Destroy(g);
             Life.Flush();
             if (!names.Contains(name)) names.Add(name);
-            active = new Scene { name = name, buildIndex = names.IndexOf(name) };
+            active = new Scene { name = name };
             var t = Engine.FindType(name);
             if (t == null || !typeof(Component).IsAssignableFrom(t) || t.IsAbstract)
             {

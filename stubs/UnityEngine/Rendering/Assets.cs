@@ -3,23 +3,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureFormat { RGBA32 = 4 }
 
     public class Texture : Object
     {
         protected int m_Width = 8, m_Height = 8;
         public virtual int width { get => m_Width; set => m_Width = value; }
         public virtual int height { get => m_Height; set => m_Height = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
     {
-        public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
         public Texture2D() { }
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { format = textureFormat; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
         // Reads the size from a PNG or JPEG header (pixels are not kept); other data fails and leaves an 8x8 texture.
         public bool LoadImage(byte[] data)
@@ -45,37 +42,30 @@ namespace UnityEngine
             m_Width = ok ? w : 8; m_Height = ok ? h : 8;
             return ok;
         }
-        public void Apply() { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Sprite() { rect = new Rect(0, 0, 8, 8); }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            => new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
     }
 
     // Named properties kept as set; an unset colour reads white and an unset float reads 0.
     public class Material : Object
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public int renderQueue { get; set; } = 2000;
         public Material() { }
         public Material(Material source)
         {
             name = source.name; renderQueue = source.renderQueue;
-            colors = new Dictionary<string, Color>(source.colors); floats = new Dictionary<string, float>(source.floats);
+            colors = new Dictionary<string, Color>(source.colors);
         }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
         public void SetColor(string name, Color value) => colors[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public void SetFloat(string name, float value) => floats[name] = value;
     }
 
     // A blank clip lasts one second (its length may be given by a view as m_Length).
@@ -83,8 +73,6 @@ namespace UnityEngine
     {
         [SerializeField] float m_Length = 1f;
         public float length => m_Length;
-        public int frequency => 44100;
-        public int samples => (int)(m_Length * frequency);
     }
 
     public class Font : Object { }
@@ -93,7 +81,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly List<string> layers = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-        public int value;
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
@@ -104,8 +91,5 @@ namespace UnityEngine
                 return i;
             }
         }
-        public static string LayerToName(int layer) { lock (layers) return layer >= 0 && layer < layers.Count ? layers[layer] : ""; }
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 }

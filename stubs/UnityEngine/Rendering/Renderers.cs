@@ -1,15 +1,14 @@
 // Unity engine stand-in: renderers, TextMesh, Camera, Canvas and CanvasGroup — plain state, nothing is drawn.
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum CameraClearFlags { Depth = 3 }
+    public enum RenderMode { ScreenSpaceCamera = 1 }
 
     public class Renderer : Component
     {
         Material m_Material;
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Material sharedMaterial { get; set; }
         // Reading gives this renderer its own copy of the shared material, as Unity does.
         public Material material
@@ -17,15 +16,12 @@ namespace UnityEngine
             get => m_Material ?? (m_Material = sharedMaterial != null ? new Material(sharedMaterial) : new Material());
             set => m_Material = sharedMaterial = value;
         }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -35,29 +31,22 @@ namespace UnityEngine
         Vector3[] positions = new Vector3[2];
         public int positionCount { get => positions.Length; set => System.Array.Resize(ref positions, value); }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
     }
 
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
         public Color color { get; set; } = Color.white;
-        public int fontSize { get; set; }
-        public Font font { get; set; }
     }
 
     public class Camera : Behaviour
     {
         public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        public CameraClearFlags clearFlags { get; set; }
         public float depth { get; set; }
     }
 
@@ -67,9 +56,6 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public float planeDistance { get; set; } = 100f;
     }
 
     // Alpha, interactable and blocksRaycasts reach the UI below it (Selectable and the host's click read them).
