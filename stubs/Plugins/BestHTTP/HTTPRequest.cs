@@ -8,8 +8,8 @@ using UnityEngine;
 
 namespace BestHTTP
 {
-    public enum HTTPMethods { Get, Post }
-    public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
+    public enum HTTPMethods { Post }
+    public enum HTTPRequestStates { Processing, Finished, Error, ConnectionTimedOut, TimedOut }
 
     public static class HTTPManager
     {
@@ -28,12 +28,11 @@ namespace BestHTTP
     public class HTTPRequest : CustomYieldInstruction, IDisposable
     {
         readonly Uri uri;
-        readonly HTTPMethods method;
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         CancellationTokenSource cts;
         volatile HTTPRequestStates state;
 
-        public HTTPRequest(Uri uri, HTTPMethods methodType) { this.uri = uri; method = methodType; }
+        public HTTPRequest(Uri uri, HTTPMethods methodType) { this.uri = uri; }
 
         public HTTPRequestStates State => state;
         public override bool keepWaiting => state < HTTPRequestStates.Finished;
@@ -52,7 +51,7 @@ namespace BestHTTP
         {
             try
             {
-                var msg = new HttpRequestMessage(method == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, uri);
+                var msg = new HttpRequestMessage(HttpMethod.Post, uri);
                 if (fields.Count > 0) msg.Content = new FormUrlEncodedContent(fields);
                 using (var resp = await http.SendAsync(msg, timeout.Token))
                     await resp.Content.ReadAsByteArrayAsync(timeout.Token);

@@ -90,12 +90,11 @@ namespace DG.Tweening
     {
         readonly List<(float at, Tween t)> items = new List<(float, Tween)>();
         readonly List<(float at, TweenCallback cb)> calls = new List<(float, TweenCallback)>();
-        float lastAt, pos = -1f;
+        float pos = -1f;
 
         internal Sequence() { ease = Ease.Linear; }
 
         public Sequence Append(Tween t) => Insert(duration, t);
-        public Sequence Join(Tween t) => Insert(lastAt, t);
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
         public Sequence AppendCallback(TweenCallback callback) => InsertCallback(duration, callback);
         public Sequence InsertCallback(float atPosition, TweenCallback callback)
@@ -109,7 +108,6 @@ namespace DG.Tweening
         {
             t.parent = this;
             items.Add((atPosition, t));
-            lastAt = atPosition;
             duration = Math.Max(duration, atPosition + t.FullDuration);
             return this;
         }
@@ -181,12 +179,9 @@ namespace DG.Tweening
             => new Core<T>(target, g, s, end, d, lerp);
 
         public static Tweener To(DOGetter<float> g, DOSetter<float> s, float end, float d) => Make(null, g, s, end, d, (a, b, f) => a + (b - a) * f);
-        public static Tweener To(DOGetter<double> g, DOSetter<double> s, double end, float d) => Make(null, g, s, end, d, (a, b, f) => a + (b - a) * f);
         public static Tweener To(DOGetter<int> g, DOSetter<int> s, int end, float d) => Make(null, g, s, end, d, (a, b, f) => (int)Math.Round(a + ((double)b - a) * f));
-        public static Tweener To(DOGetter<uint> g, DOSetter<uint> s, uint end, float d) => Make(null, g, s, end, d, (a, b, f) => (uint)Math.Max(0, Math.Round(a + ((double)b - a) * f)));
         public static Tweener To(DOGetter<long> g, DOSetter<long> s, long end, float d) => Make(null, g, s, end, d, (a, b, f) => (long)Math.Round(a + ((double)b - a) * f));
         public static Tweener To(DOGetter<ulong> g, DOSetter<ulong> s, ulong end, float d) => Make(null, g, s, end, d, (a, b, f) => (ulong)Math.Max(0, Math.Round(a + ((double)b - a) * f)));
-        public static Tweener To(DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float d) => Make(null, g, s, end, d, ShortcutExtensions.Lerp);
         public static Tweener To(DOGetter<Color> g, DOSetter<Color> s, Color end, float d) => Make(null, g, s, end, d, ShortcutExtensions.Lerp);
     }
 

@@ -39,7 +39,7 @@ namespace Firebase.Messaging
         {
             add
             {
-                if (!hooked) { hooked = true; Engine.OnUpdate += Deliver; Engine.OnReset += () => { waiting.Clear(); MessageReceived = null; }; }
+                if (!hooked) { hooked = true; Engine.OnUpdate += Deliver; Engine.OnReset += () => waiting.Clear(); }
                 waiting.Add(value);
             }
             remove { waiting.Remove(value); }

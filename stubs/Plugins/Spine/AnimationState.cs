@@ -4,16 +4,10 @@ using System.Collections.Generic;
 
 namespace Spine
 {
-    public class Animation
-    {
-        public string Name { get; }
-        public float Duration { get; }
-        public Animation(string name, float duration) { Name = name; Duration = duration; }
-    }
+    public class Animation { }
 
     public class TrackEntry
     {
-        public Animation Animation { get; internal set; }
         public int TrackIndex { get; internal set; }
         public bool Loop { get; set; }
         public float TimeScale { get; set; } = 1f;
@@ -36,7 +30,7 @@ namespace Spine
         public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
 
         static TrackEntry NewEntry(int track, string name, float length, bool loop)
-            => new TrackEntry { Animation = new Animation(name, length), TrackIndex = track, Loop = loop, AnimationEnd = length };
+            => new TrackEntry { TrackIndex = track, Loop = loop, AnimationEnd = length };
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
             => SetCurrent(NewEntry(trackIndex, animationName, AnimationLength, loop));

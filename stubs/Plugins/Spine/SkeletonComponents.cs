@@ -14,12 +14,7 @@ namespace Spine.Unity
     [AttributeUsage(AttributeTargets.Field)]
     public class SpineAnimation : Attribute
     {
-        public string startsWith, dataField;
-        public bool includeNone;
-        public SpineAnimation(string startsWith = "", string dataField = "", bool includeNone = true)
-        {
-            this.startsWith = startsWith; this.dataField = dataField; this.includeNone = includeNone;
-        }
+        public SpineAnimation(string startsWith = "", string dataField = "", bool includeNone = true) { }
     }
 
     public static class SkeletonExtensions
@@ -78,7 +73,6 @@ namespace Spine.Unity
 
     public class SkeletonGraphic : MaskableGraphic, ISkeletonComponent, IAnimationStateComponent
     {
-        public SkeletonDataAsset skeletonDataAsset;
         public string initialSkinName;
         [NonSerialized] SkeletonState s;
 

@@ -10,7 +10,7 @@ namespace Billing
     /// <summary>A paid purchase: the store's order id and receipt, for the game server to verify.</summary>
     public sealed class Purchase
     {
-        public string productId, orderId, purchaseToken, receipt, time;
+        public string orderId, purchaseToken, receipt, time;
     }
 
     public static class Store
@@ -36,7 +36,7 @@ namespace Billing
             Console.WriteLine($"[store] buy {productId}: paid, order {order}");
             onPaid(new Purchase
             {
-                productId = productId, orderId = order, purchaseToken = "token." + order,
+                orderId = order, purchaseToken = "token." + order,
                 receipt = "receipt:" + productId + ":" + order, time = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"),
             });
         }
