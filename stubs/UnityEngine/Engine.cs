@@ -119,7 +119,7 @@ namespace UnityEngine
             Frame(() =>
             {
                 var p = hit.tr.position;
-                var e = new PointerEventData { position = new Vector2(p.x, p.y), pointerId = 0 };
+                var e = new PointerEventData { position = new Vector2(p.x, p.y) };
                 handled = Send<IPointerDownHandler>(hit, h => h.OnPointerDown(e)) | Send<IPointerUpHandler>(hit, h => h.OnPointerUp(e))
                     | Send<IPointerClickHandler>(hit, h => h.OnPointerClick(e));
             });

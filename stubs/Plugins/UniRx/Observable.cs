@@ -10,7 +10,6 @@ namespace UniRx
     public struct Unit
     {
         public static readonly Unit Default = new Unit();
-        public override string ToString() => "()";
     }
 
     sealed class Disp : IDisposable
@@ -81,8 +80,6 @@ namespace UniRx
             observer.OnNext(value);
             return d;
         }
-
-        public override string ToString() => value == null ? "(null)" : value.ToString();
     }
 
     public static class Observable

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal bool self = true, template, keep, torn;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             m_Name = name;

@@ -1,4 +1,4 @@
-// Unity engine stand-in: Resources and TextAsset, reading the plain JSON views and data in Resources/.
+// Unity engine stand-in: Resources, reading the plain JSON views and data in Resources/.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,9 +27,8 @@ namespace UnityEngine
         {
             type = type ?? typeof(Object);
             var file = FindFile(path);
-            bool text = type == typeof(TextAsset);
-            string key = path + "|" + (text ? "T" : file != null || Prefabish(type) ? "A" : type.FullName);
-            if (!cache.TryGetValue(key, out var o) || o.destroyed) { o = Make(path, file, type, text); if (o != null) cache[key] = o; }
+            string key = path + "|" + (file != null || Prefabish(type) ? "A" : type.FullName);
+            if (!cache.TryGetValue(key, out var o) || o.destroyed) { o = Make(path, file, type); if (o != null) cache[key] = o; }
             Object r = o == null ? null : type.IsInstanceOfType(o) ? o : o is GameObject g && typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : null;
             if (r == null && warn) Debug.LogWarning($"Resources.Load: nothing at '{path}' as {type.Name}");
             return r;
@@ -52,14 +51,14 @@ namespace UnityEngine
             return files.TryGetValue(path.Replace('\\', '/').Trim('/').ToLowerInvariant(), out var hit) ? hit : null;
         }
 
-        static Object Make(string path, string file, Type type, bool text)
+        static Object Make(string path, string file, Type type)
         {
             var name = Last(path);
             if (file != null)
             {
                 var bytes = File.ReadAllBytes(file);
                 JsonObject j = null;
-                if (!text && (file.EndsWith(".json") || file.EndsWith(".txt"))) try { j = Ser.Parse(Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF')) as JsonObject; } catch (Exception) { }
+                if (file.EndsWith(".json") || file.EndsWith(".txt")) try { j = Ser.Parse(Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF')) as JsonObject; } catch (Exception) { }
                 if (j != null && (j.ContainsKey("component") || j.ContainsKey("components") || j.ContainsKey("children"))) return Prefab(j, name);
                 if (j != null && j["type"] is JsonValue tn)
                 {
@@ -69,9 +68,8 @@ namespace UnityEngine
                     if (a != null) a.m_Name = name;
                     return a;
                 }
-                return new TextAsset(bytes) { m_Name = name };
+                return null;
             }
-            if (text) return null;
             if (Prefabish(type))
             {
                 var t = Engine.FindType(name);
@@ -132,15 +130,5 @@ namespace UnityEngine
             }
             return g;
         }
-    }
-
-    public class TextAsset : Object
-    {
-        readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
-        internal TextAsset(byte[] bytes) { data = bytes; }
-        public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public override string ToString() => text;
     }
 }

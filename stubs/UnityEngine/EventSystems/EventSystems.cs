@@ -12,9 +12,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
-        public override string ToString() => $"pointer {pointerId} at {position}";
     }
 
     // Base of the UI components: Unity's messages as protected virtuals for subclasses to override.

@@ -40,8 +40,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     // The display is 1920x1080 held landscape; turning to a portrait orientation swaps the sides.
@@ -59,7 +57,7 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static Resolution currentResolution => new Resolution { width = Portrait ? Short : Long, height = Portrait ? Long : Short, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = Portrait ? Short : Long, height = Portrait ? Long : Short };
         public static ScreenOrientation orientation
         {
             get => orient;
