@@ -53,7 +53,7 @@ namespace UnityEngine
             => new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
     }
 
-    // Named properties kept as set; an unset colour reads white and an unset float reads 0.
+    // Named colours kept as set; an unset one reads white.
     public class Material : Object
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
