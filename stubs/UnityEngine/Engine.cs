@@ -29,7 +29,7 @@ namespace UnityEngine
             for (int i = 0; i < 5 && roots.Count > 0; i++) Frame(() => { foreach (var g in roots.ToArray()) Object.Destroy(g); });
             foreach (var g in roots) g.destroyed = true;
             roots.Clear(); live.Clear();
-            Scheduler.Clear(); Life.Clear(); Resources.Clear(); AssetBundle.Clear(); SceneManager.Clear(); Time.Reset();
+            Scheduler.Clear(); Life.Clear(); Resources.Clear(); SceneManager.Clear(); Time.Reset();
             lock (pending) pending.Clear();
             OnReset?.Invoke();
         }
@@ -119,7 +119,7 @@ namespace UnityEngine
             Frame(() =>
             {
                 var p = hit.tr.position;
-                var e = new PointerEventData { position = new Vector2(p.x, p.y), pressPosition = new Vector2(p.x, p.y), pointerPress = hit, pointerEnter = hit, pointerId = 0 };
+                var e = new PointerEventData { position = new Vector2(p.x, p.y) };
                 handled = Send<IPointerDownHandler>(hit, h => h.OnPointerDown(e)) | Send<IPointerUpHandler>(hit, h => h.OnPointerUp(e))
                     | Send<IPointerClickHandler>(hit, h => h.OnPointerClick(e));
             });
