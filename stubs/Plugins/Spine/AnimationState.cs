@@ -4,10 +4,15 @@ using System.Collections.Generic;
 
 namespace Spine
 {
-    public class Animation { }
+    public class Animation
+    {
+        public string Name { get; }
+        public Animation(string name) { Name = name; }
+    }
 
     public class TrackEntry
     {
+        public Animation Animation { get; internal set; }
         public int TrackIndex { get; internal set; }
         public bool Loop { get; set; }
         public float TimeScale { get; set; } = 1f;
@@ -30,7 +35,7 @@ namespace Spine
         public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
 
         static TrackEntry NewEntry(int track, string name, float length, bool loop)
-            => new TrackEntry { TrackIndex = track, Loop = loop, AnimationEnd = length };
+            => new TrackEntry { Animation = new Animation(name), TrackIndex = track, Loop = loop, AnimationEnd = length };
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
             => SetCurrent(NewEntry(trackIndex, animationName, AnimationLength, loop));
