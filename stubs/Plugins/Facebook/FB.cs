@@ -8,36 +8,31 @@ using UnityEngine;
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
-    public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
         string Error { get; }
         bool Cancelled { get; }
         string RawResult { get; }
-        IDictionary<string, object> ResultDictionary { get; }
     }
     public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
     public interface IGraphResult : IResult { }
-    public interface IAppRequestResult : IResult { string RequestID { get; } IEnumerable<string> To { get; } }
+    public interface IAppRequestResult : IResult { }
 
     sealed class Result : ILoginResult, IGraphResult, IAppRequestResult
     {
         public string Error { get; set; }
         public bool Cancelled { get; set; }
         public string RawResult { get; set; }
-        public IDictionary<string, object> ResultDictionary { get; set; }
         public AccessToken AccessToken { get; set; }
-        public string RequestID { get; set; }
-        public IEnumerable<string> To { get; set; }
 
         internal Result(Dictionary<string, object> data, string error = null)
         {
-            ResultDictionary = data ?? new Dictionary<string, object>();
-            if (error != null) ResultDictionary["error"] = Error = error;
-            RawResult = JsonSerializer.Serialize(ResultDictionary);
+            data = data ?? new Dictionary<string, object>();
+            if (error != null) data["error"] = Error = error;
+            RawResult = JsonSerializer.Serialize(data);
         }
     }
 
@@ -46,12 +41,10 @@ namespace Facebook.Unity
         public static AccessToken CurrentAccessToken { get; internal set; }
         public string TokenString { get; }
         public string UserId { get; }
-        public DateTime ExpirationTime { get; }
-        public IEnumerable<string> Permissions { get; }
 
-        internal AccessToken(string token, string userId, IEnumerable<string> permissions)
+        internal AccessToken(string token, string userId)
         {
-            TokenString = token; UserId = userId; Permissions = permissions; ExpirationTime = DateTime.UtcNow.AddDays(60);
+            TokenString = token; UserId = userId;
         }
     }
 
@@ -79,7 +72,7 @@ namespace Facebook.Unity
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
             onInitComplete?.Invoke();
@@ -93,11 +86,11 @@ namespace Facebook.Unity
             Debug.Log("FB event " + logEvent + (valueToSum.HasValue ? " " + valueToSum : "") + (parameters != null ? " " + JsonSerializer.Serialize(parameters) : ""));
         }
 
-        // Signs the test user in at once with the asked permissions and a fresh token.
+        // Signs the test user in at once with a fresh token; the result lists the asked permissions as granted.
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             var perms = permissions?.ToList() ?? new List<string> { "public_profile" };
-            AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), userId, perms);
+            AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), userId);
             installed.Add(userId);
             callback?.Invoke(new Result(new Dictionary<string, object>
             {
@@ -132,7 +125,7 @@ namespace Facebook.Unity
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            callback?.Invoke(new Result(new Dictionary<string, object> { ["cancelled"] = true }) { Cancelled = true, To = new List<string>() });
+            callback?.Invoke(new Result(new Dictionary<string, object> { ["cancelled"] = true }) { Cancelled = true });
         }
     }
 }
