@@ -41,15 +41,20 @@ static class TestSetup
         return (LobbyScene)Caltador.Scene.Scene.runningScene;
     }
 
+    // The welcome bonus and the launch notices closed, as a player does before picking a slot.
+    internal static void CloseLobbyPopups()
+    {
+        Engine.Run(1);
+        Engine.Click("CollectButton");
+        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
+    }
+
     // A new guest (or the guest of the given device) enters a slot from the lobby's list (a premium slot unlocked first,
     // as the gacha would), through the loading scene, and waits until it is idle.
     internal static GameScene EnterSlot(int kind, string deviceId = null)
     {
         var model = GuestInLobby(deviceId ?? "slot-" + kind + "-" + Guid.NewGuid().ToString("N")).model;
-        // The welcome bonus and the launch notices closed, as a player does before picking a slot.
-        Engine.Run(1);
-        Engine.Click("CollectButton");
-        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
+        CloseLobbyPopups();
         var info = model.mainLobbyListInfo.itemList.Concat(model.premiumLobbyListInfo.itemList).SelectMany(l => l)
             .OfType<Caltador.Lobby.LobbySlotInfo>().First(i => i.id == kind);
         if (info is Caltador.Lobby.LobbyPremiumSlotInfo) Server.Unlock(User.Instance.userID.Value, kind);

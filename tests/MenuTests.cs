@@ -27,10 +27,7 @@ public class MenuTests : IDisposable
         Engine.Step();
         Assert.True(Engine.Click(button));
         Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.topUI != null, 20));
-        // The welcome bonus and the launch notices come first.
-        Engine.Run(1);
-        Engine.Click("CollectButton");
-        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
+        TestSetup.CloseLobbyPopups();
     }
 
     [Fact]

@@ -1,8 +1,6 @@
 using System.Linq;
 using Caltador;
-using Caltador.Lobby;
 using Caltador.Slot;
-using JALNEDOR;
 using JALNEDOR.Slot;
 using LitJson;
 using UnityEngine;
@@ -13,6 +11,16 @@ public class SlotsCTests
 {
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
     static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
+
+    // The free spins end with the slot's own result (its congratulation) and back on the normal reels, the common result
+    // popup never opening meanwhile.
+    static void EndWithTheSlotsOwnResultOnly(SlotMachine slot, float seconds)
+    {
+        bool common = false;
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, seconds));
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
+        Assert.False(common);
+    }
 
     // Six bonus symbols (2048) on reels 0 and 2, none on reel 1 so no line pays: a respin round on the minigame.
     static readonly int[] Six18 = { 2048, 1, 2048, 8, 16, 2048, 2, 2048, 32, 64, 2048, 4, 2048, 128, 1 };
@@ -72,10 +80,7 @@ public class SlotsCTests
         Assert.Equal("10", GameObject.Find("m_TxtFreeCount").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Engine.RunUntil(() => GameObject.Find("Retrigger") != null, 60));
         Assert.Equal("10", GameObject.Find("m_TxtFreeRetriggerCount").GetComponent<UnityEngine.UI.Text>().text);
-        bool common = false;
-        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, 300));
-        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
-        Assert.False(common);
+        EndWithTheSlotsOwnResultOnly(slot, 300);
     }
 
     [Fact]
@@ -148,10 +153,7 @@ public class SlotsCTests
         Assert.Contains("Slot22_IntroPopup", Engine.Tree());
         TestSetup.Spin(Enumerable.Range(0, 11).Select(i => i == 0 ? Slot22Scatters : Plain).ToArray());
         Assert.True(Engine.RunUntil(() => GameObject.Find("Intro") != null, 30));
-        bool common = false;
-        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, 200));
-        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
-        Assert.False(common);
+        EndWithTheSlotsOwnResultOnly(slot, 200);
     }
 
     // Five wilds in a free spin fill the ghost gauge: the multiplier rises to 2, and the spin's win shows "x2" as paid.

@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using Caltador;
-using Caltador.Lobby;
-using Caltador.Slot;
-using JALNEDOR;
 using JALNEDOR.Slot;
 using LitJson;
 using UnityEngine;
