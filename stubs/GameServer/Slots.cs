@@ -293,6 +293,7 @@ namespace GameServer
             }
             long before = u.coin, totBefore = ss.totWin;
             u.coin += win;
+            long credited = u.coin;
             if (next) ss.totWin += win;
             int winType = win >= total * 50 ? 3 : win >= total * 25 ? 2 : win >= total * 10 ? 1 : 0;
             if (win > 0) QuestAdd(u, "win", 1, done);
@@ -308,6 +309,7 @@ namespace GameServer
                 u.surpriseFree = 100000 + 10000L * u.level;
             }
             AddXp(u, next ? 0 : Math.Max(1, total / 10), s, res, done);
+            long rewards = u.coin - credited;   // quests completed by the win and the level-up bonus
             res["fivekind"] = five ? 1 : 0;
             res["win_type"] = winType;
             res = SpinReply(res, u, s, ss, grid, pays, freegame, win, done);
@@ -317,8 +319,9 @@ namespace GameServer
             if (ss.freeTotal > 0 && !s_FreeWinsAtOnce.Contains(kind))
             {
                 // The client credits a free-spin round's wins (the trigger's too: its pays) as one total when the round
-                // ends, and on a resumed round the enter answer's totwin: the coins wait for the end the same way.
-                u.coin = before + L(res["levelup_bonus"], "total_coins");
+                // ends, and on a resumed round the enter answer's totwin: the coins wait for the end the same way,
+                // while the spin's quest rewards and level-up bonus are paid now.
+                u.coin = before + rewards;
                 ss.totWin = totBefore + res["pays"].AsArray().Where(p => L(p, "jackpot", -1) < 0).Sum(p => L(p, "pay"));
                 if (next && ss.freeIndex >= ss.freeTotal && ss.respinLeft == 0) u.coin += ss.totWin;
                 res["coin"] = u.coin; res["totwin"] = ss.totWin;

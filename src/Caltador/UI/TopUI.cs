@@ -48,6 +48,8 @@ namespace Caltador.UI
             get { return m_CollectCoinTr; }
         }
 
+        Queue<LevelUpBonusInfo> m_LevelUpQueue = new Queue<LevelUpBonusInfo>();
+        bool m_LevelUpShowing;
         Queue<QuestCompleteInfo> m_QuestCompleteQueue = new Queue<QuestCompleteInfo>();
         bool m_QuestCompleteShowing;
         bool m_BroadcastLikeStarted;
@@ -139,10 +141,25 @@ namespace Caltador.UI
             });
         }
 
+        /// <summary>
+        /// Level-ups that come one after another are shown one after the other, each with its own reward.
+        /// </summary>
         public void OpenLevelUpPopup(LevelUpBonusInfo levelUpBonusInfo)
         {
-            // The popup calls its completion back without a null check.
-            m_LevelUpPopup.Init(levelUpBonusInfo, () => { });
+            m_LevelUpQueue.Enqueue(levelUpBonusInfo);
+            if (!m_LevelUpShowing)
+            {
+                ShowNextLevelUp();
+            }
+        }
+
+        void ShowNextLevelUp()
+        {
+            m_LevelUpShowing = m_LevelUpQueue.Count > 0;
+            if (m_LevelUpShowing)
+            {
+                m_LevelUpPopup.Init(m_LevelUpQueue.Dequeue(), ShowNextLevelUp);
+            }
         }
 
         /// <summary>
