@@ -107,6 +107,24 @@ public class LobbyTests : IDisposable
         Assert.Null(GameObject.Find("LobbyLaunchPopup"));
     }
 
+    // A notice closed with its close button leads to the next; following one (BUY COINS) ends the rest: once the shop
+    // closes, no notice follows.
+    [Fact]
+    public void FollowingALaunchNoticeEndsTheNotices()
+    {
+        TestSetup.GuestInLobby("lobby-notice-go-" + Guid.NewGuid().ToString("N"));
+        Engine.Run(1);
+        Assert.True(Engine.Click("CollectButton"));
+        Func<string> button = () => GameObject.Find("LobbyLaunchPopup")?.transform.Find("m_txtButton").GetComponent<Text>().text;
+        Assert.True(Engine.RunUntil(() => button() == "GO", 5));
+        Assert.True(Engine.Click("m_btnClose"));
+        Assert.True(Engine.RunUntil(() => button() == "BUY COINS", 5));
+        Assert.True(Engine.Click("GoButton"));
+        Assert.True(Engine.RunUntil(() => Engine.Click("CoinShopCloseButton"), 5));
+        Engine.Run(3);
+        Assert.Null(GameObject.Find("LobbyLaunchPopup"));
+    }
+
     // A ticker item rolling that broadcast win, with its coins.
     static bool Rolls(string broadId, string coins) => UnityEngine.Object.FindObjectsOfType<BroadcastItem>().Any(i => i.isMove
         && i.GetBroadId() == broadId && i.GetComponentsInChildren<Text>().Any(t => t.name == "m_WinCoin" && t.text == coins));

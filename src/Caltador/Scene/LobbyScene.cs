@@ -81,7 +81,7 @@ namespace Caltador.Scene
             // The launch notices come with the login; a return from a slot or the gacha shows them no more.
             if (prevSceneName == Constants.SCENE_LOGIN)
             {
-                OpenLaunchPopup(0);
+                OpenLaunchPopups();
             }
             StartCoroutine(BroadcastCoroutine());
         }
@@ -166,33 +166,27 @@ namespace Caltador.Scene
         }
 
         /// <summary>
-        /// The launch notices the login gave, shown one after another in their view order.
+        /// The launch notices the login gave, queued in their view order as one sequence: closing a
+        /// notice shows the next, and following one (ClearSequence) ends the rest.
         /// </summary>
-        void OpenLaunchPopup(int index)
+        void OpenLaunchPopups()
         {
             List<LobbyPopupInfo> infos = Singleton<User>.Instance.lobbyPopupInfos;
             if (infos == null)
             {
                 return;
             }
-            if (index == 0)
+            infos.Sort((a, b) => a.CompareTo(b));
+            foreach (LobbyPopupInfo info in infos)
             {
-                infos.Sort((a, b) => a.CompareTo(b));
+                if (info.isShow)
+                {
+                    PopupManager.Instance.SequenceOpen<LobbyLaunchPopup>(PopupOptions.New(resourcePath: Constants.RESOURCES_PATH_PREFABS_POPUP + DEF.CACHED_LOBBY_POPUP, id: DEF.CACHED_LOBBY_POPUP), (popup) =>
+                    {
+                        popup.Init(info);
+                    });
+                }
             }
-            while (index < infos.Count && !infos[index].isShow)
-            {
-                index++;
-            }
-            if (index >= infos.Count)
-            {
-                return;
-            }
-
-            LobbyPopupInfo info = infos[index];
-            PopupManager.Instance.SequenceOpenCachedPopup<LobbyLaunchPopup>(DEF.CACHED_LOBBY_POPUP, (popup) =>
-            {
-                popup.Init(info);
-            }, () => OpenLaunchPopup(index + 1));
         }
 
         /// <summary>
@@ -202,7 +196,6 @@ namespace Caltador.Scene
         {
             AddPopupCache<DailySpinPopup>(DEF.CACHED_DAILY_SPIN_POPUP_ID);
             AddPopupCache<DailyStampPopup>(DEF.CACHED_DAILY_STAMP_POPUP_ID);
-            AddPopupCache<LobbyLaunchPopup>(DEF.CACHED_LOBBY_POPUP);
             AddPopupCache<TopMenuPopup2>(DEF.CACHED_MENU_POPUP_ID);
             AddPopupCache<ShopPopup>(DEF.CACHED_SHOP_POPUP_ID);
             AddPopupCache<MembershipPopup>(DEF.CACHED_MEMBERSHIP_POPUP_ID);
