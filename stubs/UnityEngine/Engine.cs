@@ -65,10 +65,9 @@ namespace UnityEngine
                 var now = live.ToArray();
                 foreach (var c in now) if (c is MonoBehaviour b && !b.started && b.enabledCalled && !b.destroyed) { b.started = true; Life.Call(b, "Start"); }
                 foreach (var c in now) if (c is MonoBehaviour b && b.started && b.enabledCalled && !b.destroyed) Life.Call(b, "Update");
-                Scheduler.Tick(false);
+                Scheduler.Tick();
                 if (OnUpdate != null) foreach (Action a in OnUpdate.GetInvocationList()) try { a(); } catch (Exception e) { Debug.LogException(e); }
                 foreach (var c in now) if (c is MonoBehaviour b && b.started && b.enabledCalled && !b.destroyed) Life.Call(b, "LateUpdate");
-                Scheduler.Tick(true);
             });
             live.RemoveAll(c => c.destroyed);
         }
@@ -131,7 +130,7 @@ namespace UnityEngine
             for (var t = g.tr; t != null; t = t.p)
             {
                 var cg = t.go.GetComponent<CanvasGroup>();
-                if (cg != null && cg.enabled) { if (!cg.blocksRaycasts) return false; if (cg.ignoreParentGroups) break; }
+                if (cg != null && cg.enabled && !cg.blocksRaycasts) return false;
             }
             return true;
         }

@@ -51,12 +51,9 @@ namespace UnityEngine
 
         static void End(Coroutine co) { co.done = true; all.Remove(co); }
 
-        static bool Ready(Coroutine co, bool endOfFrame)
+        static bool Ready(Coroutine co)
         {
-            var y = co.wait;
-            if (y is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
-            switch (y)
+            switch (co.wait)
             {
                 case Coroutine c: return c.done;
                 case AsyncOperation a: return a.isDone;
@@ -66,11 +63,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void Tick(bool endOfFrame)
+        internal static void Tick()
         {
             foreach (var co in all.ToArray())
-                if (!co.done && !co.owner.destroyed && Ready(co, endOfFrame)) { co.wait = null; Run(co); }
-            if (endOfFrame) return;
+                if (!co.done && !co.owner.destroyed && Ready(co)) { co.wait = null; Run(co); }
             foreach (var c in calls.ToArray())
             {
                 if (!calls.Contains(c) || Time.t + Eps < c.at) continue;

@@ -1,4 +1,4 @@
-// Unity engine stand-in: Mathf, Random, AnimationCurve, Keyframe.
+// Unity engine stand-in: Mathf, Random, AnimationCurve.
 using System;
 
 namespace UnityEngine
@@ -39,33 +39,10 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Keyframe
-    {
-        public float time, value, inTangent, outTangent;
-    }
-
-    [Serializable]
     public class AnimationCurve
     {
-        public Keyframe[] keys;
-        // With no keys the curve reads as the straight line from (0,0) to (1,1): a blank part stands for a curve set
-        // in the editor, and an ease that goes from start to end is what the callers' moves expect.
-        public AnimationCurve() : this(new Keyframe[0]) { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        // Cubic Hermite between neighbouring keys; flat before the first and after the last key.
-        public float Evaluate(float t)
-        {
-            if (keys.Length == 0) return Mathf.Clamp01(t);
-            if (t <= keys[0].time) return keys[0].value;
-            for (int i = 1; i < keys.Length; i++)
-            {
-                Keyframe a = keys[i - 1], b = keys[i];
-                if (t > b.time) continue;
-                float dt = b.time - a.time, u = (t - a.time) / dt, u2 = u * u, u3 = u2 * u;
-                return (2 * u3 - 3 * u2 + 1) * a.value + (u3 - 2 * u2 + u) * dt * a.outTangent
-                     + (-2 * u3 + 3 * u2) * b.value + (u3 - u2) * dt * b.inTangent;
-            }
-            return keys[keys.Length - 1].value;
-        }
+        // The curve reads as the straight line from (0,0) to (1,1): a blank part stands for a curve set in the editor,
+        // and an ease that goes from start to end is what the callers' moves expect.
+        public float Evaluate(float t) => Mathf.Clamp01(t);
     }
 }

@@ -20,13 +20,11 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get; set; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         // The sprite's pixel size, at a canvas reference of 100 pixels per unit.
         public override void SetNativeSize()
         {
-            var s = overrideSprite ?? m_Sprite;
-            if (s != null && rectTransform != null) rectTransform.sizeDelta = s.rect.size * (100f / s.pixelsPerUnit);
+            if (m_Sprite != null && rectTransform != null) rectTransform.sizeDelta = m_Sprite.rect.size * (100f / m_Sprite.pixelsPerUnit);
         }
     }
 
@@ -46,13 +44,11 @@ namespace UnityEngine.UI
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
         public Font font { get; set; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public float lineSpacing { get; set; } = 1f;
-        public bool supportRichText { get; set; } = true;
 
         // Laid out as if each character were half the font size wide and each line 1.15 font sizes high;
         // rich-text tags take no room.
-        string[] Lines => System.Text.RegularExpressions.Regex.Replace(m_Text, supportRichText ? "<[^>]*>" : "$^", "").Split('\n');
+        string[] Lines => System.Text.RegularExpressions.Regex.Replace(m_Text, "<[^>]*>", "").Split('\n');
         public virtual float preferredWidth { get { int n = 0; foreach (var l in Lines) n = Math.Max(n, l.Length); return n * fontSize * 0.5f; } }
-        public virtual float preferredHeight => m_Text.Length == 0 ? 0f : Lines.Length * fontSize * 1.15f * lineSpacing;
+        public virtual float preferredHeight => m_Text.Length == 0 ? 0f : Lines.Length * fontSize * 1.15f;
     }
 }

@@ -20,18 +20,14 @@ namespace UnityEngine.UI
         }
         public Image image { get => targetGraphic as Image; set => m_TargetGraphic = value; }
 
-        // Interactable, and no CanvasGroup above (up to one that ignores its parents) switches interaction off.
+        // Interactable, and no CanvasGroup above switches interaction off.
         public virtual bool IsInteractable()
         {
             if (!m_Interactable) return false;
             for (var t = transform; t != null; t = t.parent)
             {
                 var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled)
-                {
-                    if (!g.interactable) return false;
-                    if (g.ignoreParentGroups) break;
-                }
+                if (g != null && g.enabled && !g.interactable) return false;
             }
             return true;
         }
