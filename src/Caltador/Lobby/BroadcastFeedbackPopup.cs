@@ -66,7 +66,7 @@ namespace Caltador.Lobby
 				StartCoroutine(SpawnCastItem(broadFeedbackInfo, () =>
 				{
 					m_IsDummy = false;
-					// The queue loop marks a dummy run as playing; left so, no real feedback was read again.
+					// The queue loop marks a dummy run as playing; cleared, the loop reads real feedback again.
 					m_IsPlaying = false;
 				}));
 			}

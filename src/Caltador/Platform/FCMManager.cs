@@ -12,7 +12,7 @@ namespace Caltador.Platform
         /// </summary>
         private DependencyStatus dependencyStatus = DependencyStatus.UnavailableOther;
 
-		// Topic names may not hold a space, so "Caltador studios" was refused: the space is an underscore.
+		// Topic names may not hold a space: an underscore joins the two words.
 		private string topic = "Caltador_studios";
 
 		private FCMManager()

@@ -62,8 +62,7 @@ namespace Caltador.Popup
 
         public void OnRateUsHandler()
         {
-            // The menu's items open the menu popups every scene caches (Scene.CachedPopups); this
-            // body was empty and settings and about had no item, so nothing opened them.
+            // The menu's items open the menu popups every scene caches (Scene.CachedPopups).
             OpenMenuPopup<MenuRateUsPopup>(DEF.CACHED_MENU_RATEUS_POPUP_ID);
         }
 

@@ -48,7 +48,7 @@ namespace Caltador.Scene
                         }
 
                         string tag = string.Format(Constants.ASSETBUNDLE_GACHA_NAME, m_Kind);
-                        // The tag was left unused: the gacha opens here as GachaLoadingScene opens it.
+                        // The gacha's bundle loads under its tag, as GachaLoadingScene loads it.
                         int version = GachaDataManager.Instance.GetVersion(m_Kind);
                         GameObjectSingleton<JALNEDOR.AssetBundleManager>.Instance.Load(GachaDataManager.Instance.GetPath(m_Kind, version), tag, version, Constants.ASSETBUNDLE_DEFAULT_VARIANT, (success) =>
                         {

@@ -108,7 +108,7 @@ namespace Caltador.Scene
                                 }
 
                                 string tag = SlotUtil.GetAssetBundleName(m_AssetBundleName);
-                                // The tag was left unused: the slot opens here as GameLoadingScene opens it.
+                                // The slot's bundle loads under its tag, as GameLoadingScene loads it.
                                 int version = SlotDataManager.Instance.GetSlotVersion(m_AssetBundleName);
                                 JALNEDOR.AssetBundleManager.Instance.Load(SlotDataManager.Instance.GetSlotPath(m_AssetBundleName, version), tag, version, Constants.ASSETBUNDLE_DEFAULT_VARIANT, (success) =>
                                 {

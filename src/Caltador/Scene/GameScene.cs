@@ -147,8 +147,7 @@ namespace Caltador.Scene
 
                     // The win and free-result popups are cached only for normal lobbies. OnDestroy
                     // removes both caches.
-                    // LobbyKind.Normal was never declared: a slot of the normal lobby is one that is
-                    // not from the premium lobby.
+                    // A slot of the normal lobby is one that is not from the premium lobby.
                     if(!(m_SlotInfo is Caltador.Lobby.LobbyPremiumSlotInfo))
                     {
                         CachedIngamePopups();
@@ -439,8 +438,8 @@ namespace Caltador.Scene
 
         public void OpenCommonJackpotPopup(ulong winCoin, ulong currnetLineBet, int lines, Action onCloseCallback)
         {
-            // Left empty, a slot waiting for this callback (slot 18's grand jackpot) waited for ever: the cached win popup
-            // shows the jackpot and calls back on close.
+            // The cached win popup shows the jackpot and, on close, calls back the slot that waits for it (slot 18's
+            // grand jackpot).
             PopupManager.Instance.OpenCachedPopup<SlotWinPopup>(DEF.CACHED_SLOT_WIN_POPUP_ID, popup => popup.Init(winCoin, WinType.JACKPOT, onCloseCallback));
         }
         public void OpenCommonEpicwinPopup(ulong winCoin, ulong currnetLineBet, int lines, Action onCloseCallback)
@@ -579,8 +578,8 @@ namespace Caltador.Scene
 
         public void OpenCommonFreespinResultPopup(ulong winCoin, Action onCloseCallback)
         {
-            // Left empty, a slot without its own result popup waited for this callback for ever
-            // at the end of free spins: the cached result popup is shown and calls back on close.
+            // The free spins of a slot without its own result popup end here: the cached result popup shows their win and,
+            // on close, calls the slot back.
             PopupManager.Instance.OpenCachedPopup<FreeResultPopup>(DEF.CACHED_FREERESULT_POPUP_ID, popup =>
                 popup.Init(winCoin, FreePopupType.CONGRATULATION, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, closeType => onCloseCallback()));
         }
