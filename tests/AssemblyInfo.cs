@@ -64,6 +64,26 @@ static class TestSetup
         return (GameScene)Caltador.Scene.Scene.runningScene;
     }
 
+    internal static bool Idle(JALNEDOR.Slot.SlotMachine slot) => slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState;
+
+    // A grid, row by row, of windows of the mode's reel strips as the server deals them: where a reel is named, the window
+    // that has that symbol at that row, else the first window without the symbol none (0: the window at the strip's start).
+    internal static int[] Grid(JALNEDOR.Slot.SlotMachine slot, string mode, int none, params (int reel, int id, int row)[] wants)
+    {
+        int cols = slot.reelController.GetCount(), rows = slot.model.reelRow;
+        var strips = slot.model.reelStripList.First(s => s.id == mode).symbolIdList;
+        var grid = new int[rows * cols];
+        for (int c = 0; c < cols; c++)
+        {
+            var st = strips[c].Split(',').Select(int.Parse).ToArray();
+            var w = wants.FirstOrDefault(x => x.reel == c && x.id != 0);
+            int k = Enumerable.Range(0, st.Length).First(i => w.id != 0 ? st[(i + w.row) % st.Length] == w.id
+                : Enumerable.Range(i, rows).All(j => st[j % st.Length] != none));
+            for (int r = 0; r < rows; r++) grid[r * cols + c] = st[(k + r) % st.Length];
+        }
+        return grid;
+    }
+
     // The server deals these grids (row by row from the top) to the player's next spins, in turn; then the player
     // presses spin once the slot takes it. Gives the spin answer.
     internal static LitJson.JsonData Spin(params int[][] grids)

@@ -23,27 +23,6 @@ public class DevTests
         return (DevGameScene)Scene.runningScene;
     }
 
-    // Presses spin once the slot takes it and gives the spin answer.
-    internal static JsonData Spin()
-    {
-        JsonData answer = null;
-        var owner = new object();
-        CFHTTPManager.Instance.AddListener(owner, "spin", r => answer = r.json);
-        // The button takes a press once the slot has settled after entering.
-        Assert.True(Engine.RunUntil(() => Engine.Click("SpinButton") && Engine.RunUntil(() => answer != null, 2), 30));
-        CFHTTPManager.Instance.RemoveListener(owner, "spin");
-        return answer;
-    }
-
-    // The debug reel editor's preset 0 for slot 1000, taken into the next spin by its spin button.
-    internal static void ForceNextGrid(int[] grid)
-    {
-        FileIO.WriteStringToFile(Serializer.ObjectToStringSerialize(new Dictionary<int, int[]> { { 0, grid } }), "UserDefineDebug_1000.sav");
-        Assert.True(Engine.Click("UserDefinedButton"));
-        Engine.Step();
-        Assert.True(Engine.Click("m_SpinButton"));
-    }
-
     [Fact]
     public void DevGameSceneEntersItsSlotAndSpins()
     {
@@ -53,7 +32,7 @@ public class DevTests
         ulong before = User.Instance.coin.Value;
         long won = 0;
         CFHTTPManager.Instance.AddListener(this, "next", r => won += (long)r.json["win"]);
-        won += (long)Spin()["win"];
+        won += (long)TestSetup.Spin()["win"];
         Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState && !scene.slotModel.isFreeSpin.Value, 300));
         CFHTTPManager.Instance.RemoveListener(this, "next");
         Assert.Equal(before - scene.slotModel.totalBet.Value + (ulong)won, User.Instance.coin.Value);
@@ -76,8 +55,12 @@ public class DevTests
     {
         var slot = EnterSlot("dev-editor").slot;
         var grid = new[] { 1, 2, 3, 4, 5, 6, 7, 8, 1, 2, 3, 4, 5, 6, 7 };
-        ForceNextGrid(grid);
-        Assert.Equal(grid, JsonMapper.ToObject<int[]>(Spin()["syms"].ToJson()));
+        // The debug reel editor's preset 0 for slot 1000, taken into the next spin by its spin button.
+        FileIO.WriteStringToFile(Serializer.ObjectToStringSerialize(new Dictionary<int, int[]> { { 0, grid } }), "UserDefineDebug_1000.sav");
+        Assert.True(Engine.Click("UserDefinedButton"));
+        Engine.Step();
+        Assert.True(Engine.Click("m_SpinButton"));
+        Assert.Equal(grid, JsonMapper.ToObject<int[]>(TestSetup.Spin()["syms"].ToJson()));
         Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
         Assert.Equal(grid, Enumerable.Range(0, 15).Select(i => slot.reelController.GetReel(i % 5).GetSymbol(2 - i / 5).ID));
     }

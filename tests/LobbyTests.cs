@@ -115,8 +115,7 @@ public class LobbyTests : IDisposable
     public void TheTickerRollsTheBigWinsOfOtherPlayers()
     {
         DevTests.EnterSlot("lobby-winner-" + Guid.NewGuid().ToString("N"));
-        DevTests.ForceNextGrid(Enumerable.Repeat(2, 15).ToArray());
-        LitJson.JsonData win = DevTests.Spin();
+        LitJson.JsonData win = TestSetup.Spin(Enumerable.Repeat(2, 15).ToArray());
         string broadId = win["broad_id"].ToString(), coins = ((long)win["win"]).ToString("#,#0");
 
         // The winner's own lobby does not offer the win; another player's does.

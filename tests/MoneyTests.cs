@@ -64,7 +64,7 @@ public class MoneyTests : IDisposable
     public void BreakingAPiggyBankSpinsFilledIsRefusedInPlay()
     {
         var scene = DevTests.EnterSlot("money-piggy-" + Guid.NewGuid().ToString("N"));
-        DevTests.Spin();
+        TestSetup.Spin();
         Assert.True(Engine.RunUntil(() => scene.slot.GetCurrentState() == JALNEDOR.Slot.SlotState.IdleState, 30));
         PopupManager.Instance.OpenCachedPopup<PiggyBankPopup>(DEF.CACHED_PIGGYBANK_POPUP_ID, x => x.Init(PausePopupType.INGAME));
         Assert.True(Engine.RunUntil(() => User.Instance.piggyBankInfo.Value?.piggyCoin > 0, 5));
@@ -81,7 +81,7 @@ public class MoneyTests : IDisposable
         var scene = DevTests.EnterSlot("money-surprise-" + Guid.NewGuid().ToString("N"));
         // At the top bet the coins left fall below five spins' worth.
         Assert.True(Engine.RunUntil(() => Engine.Click("MaxBetButton") && scene.slot.IsLastBet(), 30));
-        Assert.Equal(1, (int)DevTests.Spin()["surprise_bonus"]);
+        Assert.Equal(1, (int)TestSetup.Spin()["surprise_bonus"]);
         Assert.True(Engine.RunUntil(() => GameObject.Find("SurpriseBonusPopup") != null, 30));
     }
 }

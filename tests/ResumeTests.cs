@@ -1,7 +1,5 @@
 using System.Linq;
 using Caltador;
-using Caltador.Lobby;
-using Caltador.Slot;
 using JALNEDOR.Slot;
 using UnityEngine;
 using Xunit;
@@ -9,15 +7,6 @@ using Xunit;
 // A round left unfinished (the game closed) and resumed after a new login, through the lobby, the loading scene and the server.
 public class ResumeTests
 {
-    // The same player logs in again and enters the slot from the lobby's list; gives the machine.
-    static SlotMachine Resume(string device, int kind)
-    {
-        var info = TestSetup.GuestInLobby(device).model.mainLobbyListInfo.itemList.SelectMany(l => l).OfType<LobbySlotInfo>().First(i => i.id == kind);
-        Caltador.Scene.Scene.Load(Constants.SCENE_GAME_LOADING, kind, SlotDataManager.Instance.GetSlotVersion(kind), info);
-        Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is Caltador.Scene.GameScene g && g.slot != null, 30));
-        return ((Caltador.Scene.GameScene)Caltador.Scene.Scene.runningScene).slot;
-    }
-
     [Fact]
     public void ResumedFreeSpinsCreditEachWinOnce()
     {
@@ -29,7 +18,7 @@ public class ResumeTests
         TestSetup.Spin(new[] { new[] { 256, 32, 256, 1, 256, 1, 1, 1, 128, 1, 2, 2, 32, 1, 16 }, win, win }.Concat(Enumerable.Repeat(plain, 8)).ToArray());
         Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 2, 60));
         // The game closes and starts again: the free spins go on where they were, and the client credits their total at the end.
-        slot = Resume(device, 3);
+        slot = TestSetup.EnterSlot(3, device).slot;
         Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && slot.GetCurrentState() == SlotState.IdleState, 200));
         ulong shown = User.Instance.coin.Value;
         // The server's balance, read by one more login, is the one the player saw.

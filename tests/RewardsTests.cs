@@ -22,13 +22,7 @@ public class RewardsTests : IDisposable
     {
         User.Instance.fbUser.Value = null;
         TestSetup.GuestInLobby("rewards-" + Guid.NewGuid().ToString("N"));
-        Engine.Run(2);
-        Assert.True(Engine.Click("CollectButton"));
-        for (int i = 0; i < 10; i++)
-        {
-            Engine.Run(1);
-            Engine.Click("m_btnClose");
-        }
+        TestSetup.CloseLobbyPopups();
         return (LobbyScene)Caltador.Scene.Scene.runningScene;
     }
 
@@ -159,9 +153,7 @@ public class RewardsTests : IDisposable
     {
         Assert.True(Engine.RunUntil(() => Engine.Click("m_btnFacebook"), 10));
         Assert.True(Engine.RunUntil(() => Caltador.Scene.Scene.runningScene is LobbyScene lobby && lobby.bottomUI != null, 20));
-        Engine.Run(1);
-        Engine.Click("CollectButton");
-        while (Engine.RunUntil(() => Engine.Click("m_btnClose"), 2)) { }
+        TestSetup.CloseLobbyPopups();
         return User.Instance.fbUser.Value;
     }
 
@@ -203,8 +195,7 @@ public class RewardsTests : IDisposable
     public void ABigWinCompletesAQuestWhoseBannerShowsInPlay()
     {
         DevTests.EnterSlot("rewards-quest-" + Guid.NewGuid().ToString("N"));
-        DevTests.ForceNextGrid(Enumerable.Repeat(2, 15).ToArray());
-        Assert.True(DevTests.Spin().Keys.Contains("daily_quest"));
+        Assert.True(TestSetup.Spin(Enumerable.Repeat(2, 15).ToArray()).Keys.Contains("daily_quest"));
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_QuestCompletePopup") != null && Text("m_QuestCompletePopup", "m_txtTitle") == "GET A BIG WIN", 30));
     }
 

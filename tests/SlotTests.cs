@@ -13,7 +13,7 @@ public class SlotTests
     public void TheReelsStopOnTheServersGrid()
     {
         var reels = DevTests.EnterSlot("slot-grid").slot.reelController;
-        var syms = JsonMapper.ToObject<int[]>(DevTests.Spin()["syms"].ToJson());
+        var syms = JsonMapper.ToObject<int[]>(TestSetup.Spin()["syms"].ToJson());
         Assert.True(Engine.RunUntil(() => !reels.IsSpin(), 30));
         // The answer counts row by row from the top; a reel's rows count from the bottom.
         int cols = reels.GetCount(), rows = syms.Length / cols;
@@ -48,8 +48,7 @@ public class SlotTests
     {
         DevTests.EnterSlot("slot-free");
         // Three scatters (9) start free spins.
-        DevTests.ForceNextGrid(new[] { 9, 3, 9, 4, 9, 5, 6, 7, 8, 1, 2, 4, 6, 8, 3 });
-        Assert.True((int)DevTests.Spin()["freegame"] > 0);
+        Assert.True((int)TestSetup.Spin(new[] { 9, 3, 9, 4, 9, 5, 6, 7, 8, 1, 2, 4, 6, 8, 3 })["freegame"] > 0);
         Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<FreeResultPopup>() != null, 300));
     }
 

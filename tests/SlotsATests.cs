@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Caltador;
-using Caltador.Lobby;
-using Caltador.Scene;
 using Caltador.Slot;
 using JALNEDOR.Popup;
 using JALNEDOR.Slot;
@@ -11,40 +9,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Slots 1, 3-11: each entered from the lobby list through the loading scene, then spun with an answer fed
-// through the machine the way GameScene hands it over.
+// Slots 1, 3-11: each entered from the lobby list through the loading scene, its grids dealt by the server stand-in.
 public class SlotsATests : IDisposable
 {
     public void Dispose() { Settings.LastLogin = 0; }
 
-    static GameScene Scene => (GameScene)Caltador.Scene.Scene.runningScene;
-
     static SlotMachine EnterSlot(int kind) => TestSetup.EnterSlot(kind).slot;
-
-    // A spin sent to the server with its grid forced (debug, debug_syms row by row), its answer fed to the machine.
-    static void SpinWith(SlotMachine slot, params int[] syms)
-    {
-        var m = slot.model;
-        Scene.RequestSlotSpin(m.kind, m.betChansIndex.Value, m.lineBet.Value, m.paylineCount, false, m.lineBetIndex.Value, 1, syms,
-            json => slot.Spin(true, json));
-    }
-
-    // A grid, row by row, of windows of the reels' normal strips as the server deals them: where a reel is
-    // named, the window that has that symbol at that row, else the window at the strip's start.
-    static int[] Grid(SlotMachine slot, params (int reel, int id, int row)[] wants)
-    {
-        int cols = slot.reelController.GetCount(), rows = slot.model.reelRow;
-        var strips = slot.model.reelStripList.First(s => s.id == "normal").symbolIdList;
-        var grid = new int[rows * cols];
-        for (int c = 0; c < cols; c++)
-        {
-            var st = strips[c].Split(',').Select(int.Parse).ToArray();
-            var w = wants.FirstOrDefault(x => x.reel == c && x.id != 0);
-            int k = w.id == 0 ? 0 : Enumerable.Range(0, st.Length).First(i => st[(i + w.row) % st.Length] == w.id);
-            for (int r = 0; r < rows; r++) grid[r * cols + c] = st[(k + r) % st.Length];
-        }
-        return grid;
-    }
 
     static GameObject Part(SlotMachine slot, string path) => slot.transform.Find(path).gameObject;
     static bool Opened<T>() where T : JALNEDOR.Popup.Popup => PopupManager.Instance.GetPopup<T>() != null;
@@ -54,7 +24,7 @@ public class SlotsATests : IDisposable
     {
         var slot = EnterSlot(1);
         // Three reels of five rows: three scatters (128) on the middle row.
-        SpinWith(slot, Grid(slot, (0, 128, 2), (1, 128, 2), (2, 128, 2)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 128, 2), (1, 128, 2), (2, 128, 2)));
         Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot1.Slot1_FreeSpinPopup>(), 20));
         Assert.True(Engine.RunUntil(() => slot.GetComponentInChildren<FreeSpinLCD>().IsShow, 20));
         Assert.True(Engine.RunUntil(() => Opened<FreeResultPopup>(), 300));
@@ -65,7 +35,7 @@ public class SlotsATests : IDisposable
     {
         var slot = EnterSlot(3);
         Assert.Equal(slot.model.progs.Value[0].ToString("n0"), Part(slot, "TopLcdInfo").GetComponentsInChildren<Text>(true).Last().text);
-        SpinWith(slot, Grid(slot, (0, 256, 0), (2, 256, 0), (4, 256, 0)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 256, 0), (2, 256, 0), (4, 256, 0)));
         Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot3.Slot3_FreeSpinPopup>(), 20));
         Assert.True(Engine.RunUntil(() => Opened<FreeResultPopup>(), 300));
         Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState && !Opened<FreeResultPopup>(), 60));
@@ -78,7 +48,7 @@ public class SlotsATests : IDisposable
     {
         var slot = EnterSlot(3);
         var light = slot.GetComponent<Slot3_UIManager>().reelLight[0];
-        SpinWith(slot, Grid(slot));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0));
         Assert.True(Engine.RunUntil(() => light.GetCurrentAnimatorStateInfo(0).IsName("03_ReelLight_Spin"), 10));
         Assert.True(Engine.RunUntil(() => light.GetCurrentAnimatorStateInfo(0).IsName("03_ReelLight_Idle"), 20));
         Assert.True(Engine.Click("FoldButton"));
@@ -91,7 +61,7 @@ public class SlotsATests : IDisposable
         var slot = EnterSlot(4);
         ulong totalBet = slot.model.totalBet.Value;
         Assert.Equal((100 * totalBet).ToString("n0"), Part(slot, "m_Texts0").GetComponent<Text>().text);
-        SpinWith(slot, Grid(slot, (0, 512, 0), (2, 512, 0), (4, 512, 0)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 512, 0), (2, 512, 0), (4, 512, 0)));
         Assert.True(Engine.RunUntil(() => Part(slot, "freePopup/choiceBody").activeInHierarchy, 20));
         Assert.True(Engine.Click("choiceButtons1"));
         Assert.True(Engine.RunUntil(() => slot.model.isFreeSpin.Value && slot.model.freeSpins.Value == 10, 20));
@@ -102,7 +72,7 @@ public class SlotsATests : IDisposable
     {
         var slot = EnterSlot(4);
         // T (4096) at the top of reels 1-3, no letter on reels 0 and 4: 3 + 3 + 3 = 9, the jackpot tier, paid the first progressive.
-        SpinWith(slot, Grid(slot, (0, 64, 0), (1, 4096, 0), (2, 4096, 0), (3, 4096, 0)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 64, 0), (1, 4096, 0), (2, 4096, 0), (3, 4096, 0)));
         Assert.True(Engine.RunUntil(() => Opened<SlotWinPopup>(), 30));
         Assert.Contains(slot.model.spinResult.Value.paylineHitDataList, p => p.prog > 0 && p.pay == p.prog);
     }
@@ -112,7 +82,7 @@ public class SlotsATests : IDisposable
     {
         var slot = EnterSlot(5);
         // Bonus symbols (1024) on the top row of reels 0-2: the server spins a wheel on each.
-        SpinWith(slot, Grid(slot, (0, 1024, 0), (1, 1024, 0), (2, 1024, 0)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 1024, 0), (1, 1024, 0), (2, 1024, 0)));
         Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot5.Slot5_BonusPopup>(), 30));
     }
 
@@ -120,7 +90,7 @@ public class SlotsATests : IDisposable
     public void Slot6JackpotSymbolLengthensTheNextReel()
     {
         var slot = EnterSlot(6);
-        SpinWith(slot, Grid(slot, (0, 32, 2)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 32, 2)));
         Assert.True(Engine.RunUntil(() => Part(slot, "reelAccelObj0").activeSelf, 10));
         Assert.True(Engine.RunUntil(() => !Part(slot, "reelAccelObj0").activeSelf, 10));
     }
@@ -130,7 +100,7 @@ public class SlotsATests : IDisposable
     {
         var slot = EnterSlot(7);
         // Three jackpot symbols (16) on the middle line: the server pays the jackpot.
-        SpinWith(slot, Grid(slot, (0, 16, 2), (1, 16, 2), (2, 16, 2)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 16, 2), (1, 16, 2), (2, 16, 2)));
         Assert.True(Engine.RunUntil(() => Opened<SlotWinPopup>(), 30));
     }
 
@@ -139,7 +109,7 @@ public class SlotsATests : IDisposable
     {
         var slot = EnterSlot(8);
         // Moon (64) in the middle of the centre reel, the nudge symbol (32768) in the middle of reel 0.
-        SpinWith(slot, Grid(slot, (0, 32768, 2), (1, 64, 2)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 32768, 2), (1, 64, 2)));
         Assert.True(Engine.RunUntil(() => Part(slot, "bgObj1").activeSelf, 20));
         var moved = slot.reelController.GetReel(0).GetSymbol(1).transform;
         float y = moved.localPosition.y;
@@ -152,7 +122,7 @@ public class SlotsATests : IDisposable
         var slot = EnterSlot(9);
         var deco = Part(slot, "ReelTopDeco/decoBG1").GetComponent<Animator>();
         Assert.True(Engine.RunUntil(() => deco.GetFloat("speed") == 1f, 5));
-        SpinWith(slot, Grid(slot));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0));
         Assert.True(Engine.RunUntil(() => deco.GetFloat("speed") == 2f, 10));
         Assert.True(Engine.RunUntil(() => deco.GetFloat("speed") == 1f, 20));
     }
@@ -165,7 +135,7 @@ public class SlotsATests : IDisposable
         var states = new List<SymbolState>();
         slot.reelController.onSlowdownEnd += (i, reel) => states.Add(reel.GetSymbol(2).GetState());
         // The 2x, 3x and 5x wilds (64, 128, 256) in the middle row.
-        SpinWith(slot, Grid(slot, (0, 64, 2), (1, 128, 2), (2, 256, 2)));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 64, 2), (1, 128, 2), (2, 256, 2)));
         Assert.True(Engine.RunUntil(() => states.Count == 3, 10));
         Assert.All(states, s => Assert.Equal(SymbolState.ETC_1, s));
     }
@@ -176,7 +146,7 @@ public class SlotsATests : IDisposable
         var slot = (Caltador.Slot.Slot11.Slot11)EnterSlot(11);
         Assert.True(Engine.RunUntil(() => slot.reelLCD.gameObject.activeSelf, 10));
         Assert.Equal(2f, slot.reelDia.speed);
-        SpinWith(slot, Grid(slot));
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0));
         Assert.True(Engine.RunUntil(() => slot.reelDia.speed == 0.8f, 10));
     }
 }

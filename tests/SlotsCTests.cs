@@ -10,7 +10,6 @@ using Xunit;
 public class SlotsCTests
 {
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
-    static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
 
     // The free spins end with the slot's own result (its congratulation) and back on the normal reels, the common result
     // popup never opening meanwhile.
@@ -18,7 +17,7 @@ public class SlotsCTests
     {
         bool common = false;
         Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || GameObject.Find("Congratulation") != null, seconds));
-        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && Idle(slot), 60));
+        Assert.True(Engine.RunUntil(() => (common |= JALNEDOR.Popup.PopupManager.Instance.GetPopup<FreeResultPopup>() != null) || slot.model.mode.Value == "normal" && TestSetup.Idle(slot), 60));
         Assert.False(common);
     }
 
@@ -34,7 +33,7 @@ public class SlotsCTests
         Assert.True(Engine.RunUntil(() =>
         {
             if (ulong.TryParse(GameObject.Find("m_BonusCoinText")?.GetComponent<UnityEngine.UI.Text>().text, System.Globalization.NumberStyles.AllowThousands, null, out v)) shown = System.Math.Max(shown, v);
-            return GameObject.Find("m_Minigame") == null && Idle(slot);
+            return GameObject.Find("m_Minigame") == null && TestSetup.Idle(slot);
         }, 90));
         return shown;
     }
@@ -103,7 +102,7 @@ public class SlotsCTests
         var all = Enumerable.Repeat(1, 15).ToArray();
         var first = TestSetup.Spin(all, all, all, all, Plain);
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_Dragon0") != null, 60));
-        Assert.True(Engine.RunUntil(() => last != null && (int)last["respin"] == 0 && Idle(slot), 60));
+        Assert.True(Engine.RunUntil(() => last != null && (int)last["respin"] == 0 && TestSetup.Idle(slot), 60));
         Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
         long win = (long)first["win"];
         Assert.Equal((long)first["coin"] + 7 * win, (long)last["coin"]);
@@ -118,7 +117,7 @@ public class SlotsCTests
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_FreePopups0") != null, 60));
         Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "freespin", 30));
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_FreePopups1") != null, 200));
-        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "normal" && Idle(slot), 60));
+        Assert.True(Engine.RunUntil(() => slot.model.mode.Value == "normal" && TestSetup.Idle(slot), 60));
     }
 
     [Fact]

@@ -7,7 +7,6 @@ using Xunit;
 // Slots 28, 29 and 30: each entered from the lobby, its grids dealt by the server stand-in.
 public class SlotsD2Tests
 {
-    static bool Idle(SlotMachine slot) => slot.GetCurrentState() == SlotState.IdleState;
 
     [Fact]
     public void Slot28FullGaugeOpensTheTilePickThenTheJackpotPopup()
@@ -25,7 +24,7 @@ public class SlotsD2Tests
         Assert.True(Engine.RunUntil(() => Engine.Tree().Contains(win.ToString("n0")), 10));
         Engine.Run(1.5f);
         Assert.True(Engine.Click("m_Collect") || Engine.Click("m_Share"));
-        Assert.True(Engine.RunUntil(() => Idle(slot) && !game.gameObject.activeSelf, 60));
+        Assert.True(Engine.RunUntil(() => TestSetup.Idle(slot) && !game.gameObject.activeSelf, 60));
         Assert.Equal(before - slot.model.totalBet.Value + (ulong)win, User.Instance.coin.Value);
     }
 
@@ -62,7 +61,7 @@ public class SlotsD2Tests
         Assert.True(Engine.RunUntil(() =>
         {
             if (counted.LastOrDefault() != text.text) counted.Add(text.text);
-            return slot.model.mode.Value == "normal" && Idle(slot);
+            return slot.model.mode.Value == "normal" && TestSetup.Idle(slot);
         }, 90));
         Assert.Equal(new[] { "3", "2", "1" }, counted.Take(3));
         Assert.False(tab.activeSelf);

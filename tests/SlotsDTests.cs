@@ -11,28 +11,15 @@ public class SlotsDTests
 {
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
 
-    // A grid, row by row, of windows of the mode's strips: on the named reels the window that starts with id, elsewhere one without it.
-    static int[] Window(SlotMachine slot, string mode, int id, params int[] reels)
-    {
-        var strips = slot.model.reelStripList.First(s => s.id == mode).symbolIdList;
-        var grid = new int[15];
-        for (int c = 0; c < 5; c++)
-        {
-            var st = Array.ConvertAll(strips[c].Split(','), int.Parse);
-            int k = reels.Contains(c) ? Array.IndexOf(st, id) : Enumerable.Range(0, st.Length).First(i => Enumerable.Range(i, 3).All(j => st[j % st.Length] != id));
-            for (int r = 0; r < 3; r++) grid[r * 5 + c] = st[(k + r) % st.Length];
-        }
-        return grid;
-    }
-
     [Fact]
     public void Slot23FreeSpinsOfTheClonedReelsPlayThroughARetrigger()
     {
         var slot = (Caltador.Slot.Slot23.Slot23)TestSetup.EnterSlot(23).slot;
-        var plain = Window(slot, "choice2", 1024);
+        var plain = TestSetup.Grid(slot, "choice2", 1024);
         // Scatters (1024) on reels 1 to 3; then the free spins of choice 2: the first (the choice's answer) plain, the
         // second a scatter on reel 1, which the cloned reels 2 and 3 repeat, then plain ones.
-        var grids = new[] { Window(slot, "normal", 1024, 1, 2, 3), plain, Window(slot, "choice2", 1024, 1) };
+        var grids = new[] { TestSetup.Grid(slot, "normal", 1024, (1, 1024, 0), (2, 1024, 0), (3, 1024, 0)), plain,
+            TestSetup.Grid(slot, "choice2", 1024, (1, 1024, 0)) };
         var answer = TestSetup.Spin(grids.Concat(Enumerable.Repeat(plain, 18)).ToArray());
         Assert.Equal(10, (int)answer["freespin"]);
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnChoice2") != null, 60));
