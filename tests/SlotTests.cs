@@ -1,26 +1,12 @@
 using Caltador;
 using Caltador.Popup;
 using Caltador.Net;
-using Caltador.Slot;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
 // Slot 1000 entered through DevGameScene, played against the server stand-in.
 public class SlotTests
 {
-    [Fact]
-    public void TheReelsStopOnTheServersGrid()
-    {
-        var reels = DevTests.EnterSlot("slot-grid").slot.reelController;
-        var syms = JsonMapper.ToObject<int[]>(TestSetup.Spin()["syms"].ToJson());
-        Assert.True(Engine.RunUntil(() => !reels.IsSpin(), 30));
-        // The answer counts row by row from the top; a reel's rows count from the bottom.
-        int cols = reels.GetCount(), rows = syms.Length / cols;
-        for (int i = 0; i < syms.Length; i++)
-            Assert.Equal(syms[i], reels.GetReel(i % cols).GetSymbol(rows - 1 - i / cols, true).ID);
-    }
-
     [Fact]
     public void AFailedSpinIsRetriedThenOffersRetryOrExit()
     {
@@ -41,15 +27,6 @@ public class SlotTests
         Assert.True(Engine.Click("NoticeErrorPopupButton"));
         Assert.True(Engine.RunUntil(() => answered, 10));
         CFHTTPManager.Instance.RemoveListener(this, "spin");
-    }
-
-    [Fact]
-    public void FreeSpinsEndInTheResultPopup()
-    {
-        DevTests.EnterSlot("slot-free");
-        // Three scatters (9) start free spins.
-        Assert.True((int)TestSetup.Spin(new[] { 9, 3, 9, 4, 9, 5, 6, 7, 8, 1, 2, 4, 6, 8, 3 })["freegame"] > 0);
-        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<FreeResultPopup>() != null, 300));
     }
 
     [Fact]

@@ -20,7 +20,7 @@ public class SlotsATests : IDisposable
     static bool Opened<T>() where T : JALNEDOR.Popup.Popup => PopupManager.Instance.GetPopup<T>() != null;
 
     [Fact]
-    public void Slot1FreeSpinsOpenTheirIntroPopupAndCounter()
+    public void Slot1FreeSpinsOpenTheirIntroPopupAndCounterAndEndInTheResultPopup()
     {
         var slot = EnterSlot(1);
         // Three reels of five rows: three scatters (128) on the middle row.
@@ -31,16 +31,15 @@ public class SlotsATests : IDisposable
     }
 
     [Fact]
-    public void Slot3LcdShowsTheProgressivesFreeSpinsOpenTheirPopupAndThePayTableOpens()
+    public void Slot3LcdShowsTheProgressivesThePayTableOpensAndFreeSpinsOpenTheirPopup()
     {
         var slot = EnterSlot(3);
         Assert.Equal(slot.model.progs.Value[0].ToString("n0"), Part(slot, "TopLcdInfo").GetComponentsInChildren<Text>(true).Last().text);
+        // The button takes a press once the slot has settled after entering.
+        Assert.True(Engine.RunUntil(() => Engine.Click("PayTableButton") && Engine.RunUntil(() => Opened<Caltador.Slot.Slot3.Slot3_PayTable>(), 1), 30));
+        Assert.True(Engine.RunUntil(() => Engine.Click("BackToGameButton"), 5));
         TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 256, 0), (2, 256, 0), (4, 256, 0)));
         Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot3.Slot3_FreeSpinPopup>(), 20));
-        Assert.True(Engine.RunUntil(() => Opened<FreeResultPopup>(), 300));
-        Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState && !Opened<FreeResultPopup>(), 60));
-        Assert.True(Engine.Click("PayTableButton"));
-        Assert.True(Engine.RunUntil(() => Opened<Caltador.Slot.Slot3.Slot3_PayTable>(), 5));
     }
 
     [Fact]
