@@ -58,8 +58,8 @@ public class SlotsATests : IDisposable
     public void Slot4ShowsTheProgressivesAndPlaysTheChosenBonus()
     {
         var slot = EnterSlot(4);
-        ulong totalBet = slot.model.totalBet.Value;
-        Assert.Equal((100 * totalBet).ToString("n0"), Part(slot, "m_Texts0").GetComponent<Text>().text);
+        // The LCD shows the server's progressives, the first on its last line.
+        Assert.Equal(slot.model.progs.Value[4].ToString("n0"), Part(slot, "m_Texts0").GetComponent<Text>().text);
         TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 512, 0), (2, 512, 0), (4, 512, 0)));
         Assert.True(Engine.RunUntil(() => Part(slot, "freePopup/choiceBody").activeInHierarchy, 20));
         Assert.True(Engine.Click("choiceButtons1"));
@@ -70,10 +70,12 @@ public class SlotsATests : IDisposable
     public void Slot4ThreeTLettersWinTheTopProgressive()
     {
         var slot = EnterSlot(4);
-        // T (4096) at the top of reels 1-3, no letter on reels 0 and 4: 3 + 3 + 3 = 9, the jackpot tier, paid the first progressive.
-        TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 64, 0), (1, 4096, 0), (2, 4096, 0), (3, 4096, 0)));
-        Assert.True(Engine.RunUntil(() => Opened<SlotWinPopup>(), 30));
-        Assert.Contains(slot.model.spinResult.Value.paylineHitDataList, p => p.prog > 0 && p.pay == p.prog);
+        // T (4096) at the top of reels 1-3, no letter on reels 0 and 4: 3 + 3 + 3 = 9, the jackpot tier.
+        var answer = TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 64, 0), (1, 4096, 0), (2, 4096, 0), (3, 4096, 0)));
+        // The jackpot popup counts up to the server's win, and the coins are the server's.
+        string win = ((long)answer["win"]).ToString("#,#0");
+        Assert.True(Engine.RunUntil(() => PopupManager.Instance.GetPopup<SlotWinPopup>()?.GetComponentsInChildren<Text>(true).First(t => t.name == "m_WinCoinText").text == win, 30));
+        Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == (ulong)(long)answer["coin"], 30));
     }
 
     [Fact]

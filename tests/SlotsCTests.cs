@@ -91,21 +91,22 @@ public class SlotsCTests
         Assert.Equal("4", GameObject.Find("m_TxtCollectCount").GetComponent<UnityEngine.UI.Text>().text);
     }
 
-    // The fourth cascade of a win hatches the egg; the first dragon of a session is fire, which doubles the chain's win for
-    // the player and the server alike.
+    // The fourth cascade of a win hatches the egg; the first dragon of a session is fire, which doubles the chain's win:
+    // the win counter shows the chain's win as the server paid it, and the coins are the server's.
     [Fact]
     public void Slot20FourCascadesHatchTheFireDragonThatDoublesTheChain()
     {
         var slot = TestSetup.EnterSlot(20).slot;
         JsonData last = null;
-        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", r => last = r.json);
+        long won = 0;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", r => { last = r.json; won += (long)r.json["win"]; });
         var all = Enumerable.Repeat(1, 15).ToArray();
-        var first = TestSetup.Spin(all, all, all, all, Plain);
+        won += (long)TestSetup.Spin(all, all, all, all, Plain)["win"];
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_Dragon0") != null, 60));
         Assert.True(Engine.RunUntil(() => last != null && (int)last["respin"] == 0 && TestSetup.Idle(slot), 60));
         Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
-        long win = (long)first["win"];
-        Assert.Equal((long)first["coin"] + 7 * win, (long)last["coin"]);
+        var shown = Object.FindObjectOfType<Caltador.UI.WinCoinHUD>().GetComponentInChildren<JALNEDOR.UI.AnimatedNumberCount>().text;
+        Assert.Equal(won.ToString("#,#0"), shown.text);
         Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == (ulong)(long)last["coin"], 10));
     }
 

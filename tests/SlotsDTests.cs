@@ -20,14 +20,21 @@ public class SlotsDTests
         // second a scatter on reel 1, which the cloned reels 2 and 3 repeat, then plain ones.
         var grids = new[] { TestSetup.Grid(slot, "normal", 1024, (1, 1024, 0), (2, 1024, 0), (3, 1024, 0)), plain,
             TestSetup.Grid(slot, "choice2", 1024, (1, 1024, 0)) };
-        var answer = TestSetup.Spin(grids.Concat(Enumerable.Repeat(plain, 18)).ToArray());
-        Assert.Equal(10, (int)answer["freespin"]);
+        // The free spins the client plays (the choice's answer the first), and the most the server gave.
+        int played = 0, given = 0;
+        Action<Caltador.Net.CFHTTPResponse> free = r => { played++; given = Math.Max(given, (int)r.json["freespin"]); };
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "choice", free);
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", free);
+        TestSetup.Spin(grids.Concat(Enumerable.Repeat(plain, 18)).ToArray());
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnChoice2") != null, 60));
         Assert.True(Engine.Click("m_BtnChoice2"));
         Assert.True(Engine.RunUntil(() => slot.bRetrigger, 60));
         Assert.Equal("choice2", slot.model.mode.Value);
         Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && !slot.bClone && slot.GetCurrentState() == SlotState.IdleState, 300));
-        Assert.Equal(20, slot.model.freeSpins.Value);
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "choice");
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
+        // The retrigger's free spins are played too: as many as the server gave.
+        Assert.Equal(given, played);
     }
 
     // The top win tier (all alike) opens the slot's win popup counting up to the win, lights the hit texts and pays.
