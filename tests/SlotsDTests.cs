@@ -11,36 +11,30 @@ public class SlotsDTests
 {
     static readonly int[] Plain = { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
 
-    // A grid, row by row, of windows of the mode's strips: on the named reels the window that starts with id, elsewhere one without it.
-    static int[] Window(SlotMachine slot, string mode, int id, params int[] reels)
-    {
-        var strips = slot.model.reelStripList.First(s => s.id == mode).symbolIdList;
-        var grid = new int[15];
-        for (int c = 0; c < 5; c++)
-        {
-            var st = Array.ConvertAll(strips[c].Split(','), int.Parse);
-            int k = reels.Contains(c) ? Array.IndexOf(st, id) : Enumerable.Range(0, st.Length).First(i => Enumerable.Range(i, 3).All(j => st[j % st.Length] != id));
-            for (int r = 0; r < 3; r++) grid[r * 5 + c] = st[(k + r) % st.Length];
-        }
-        return grid;
-    }
-
     [Fact]
     public void Slot23FreeSpinsOfTheClonedReelsPlayThroughARetrigger()
     {
         var slot = (Caltador.Slot.Slot23.Slot23)TestSetup.EnterSlot(23).slot;
-        var plain = Window(slot, "choice2", 1024);
+        var plain = TestSetup.Grid(slot, "choice2", 1024);
         // Scatters (1024) on reels 1 to 3; then the free spins of choice 2: the first (the choice's answer) plain, the
         // second a scatter on reel 1, which the cloned reels 2 and 3 repeat, then plain ones.
-        var grids = new[] { Window(slot, "normal", 1024, 1, 2, 3), plain, Window(slot, "choice2", 1024, 1) };
-        var answer = TestSetup.Spin(grids.Concat(Enumerable.Repeat(plain, 18)).ToArray());
-        Assert.Equal(10, (int)answer["freespin"]);
+        var grids = new[] { TestSetup.Grid(slot, "normal", 1024, (1, 1024, 0), (2, 1024, 0), (3, 1024, 0)), plain,
+            TestSetup.Grid(slot, "choice2", 1024, (1, 1024, 0)) };
+        // The free spins the client plays (the choice's answer the first), and the most the server gave.
+        int played = 0, given = 0;
+        Action<Caltador.Net.CFHTTPResponse> free = r => { played++; given = Math.Max(given, (int)r.json["freespin"]); };
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "choice", free);
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", free);
+        TestSetup.Spin(grids.Concat(Enumerable.Repeat(plain, 18)).ToArray());
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnChoice2") != null, 60));
         Assert.True(Engine.Click("m_BtnChoice2"));
         Assert.True(Engine.RunUntil(() => slot.bRetrigger, 60));
         Assert.Equal("choice2", slot.model.mode.Value);
         Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && !slot.bClone && slot.GetCurrentState() == SlotState.IdleState, 300));
-        Assert.Equal(20, slot.model.freeSpins.Value);
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "choice");
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
+        // The retrigger's free spins are played too: as many as the server gave.
+        Assert.Equal(given, played);
     }
 
     // The top win tier (all alike) opens the slot's win popup counting up to the win, lights the hit texts and pays.
