@@ -1,7 +1,6 @@
 using System.Linq;
 using Caltador;
 using Caltador.Net;
-using JALNEDOR.Slot;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +20,7 @@ public class CoinsTests
         var plain = new[] { 1, 2, 4, 8, 16, 32, 64, 128, 1, 2, 4, 8, 16, 32, 64 };
         var answer = TestSetup.Spin(new[] { scatters }.Concat(Enumerable.Repeat(plain, 10)).ToArray());
         Assert.Contains("\"levelup\"", answer["daily_quest"]["quest_complete"].ToJson());
-        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && slot.model.mode.Value == "normal" && slot.GetCurrentState() == SlotState.IdleState, 300));
+        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpinEnd.Value && slot.model.mode.Value == "normal" && TestSetup.Idle(slot), 300));
         CFHTTPManager.Instance.RemoveListener(this, "next");
         Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == (ulong)coin, 10));
     }
@@ -64,7 +63,7 @@ public class CoinsTests
         {
             watch();
             return !scene.slotModel.activateAutoSpin.Value && !scene.slotModel.isFreeSpin.Value && !body.activeSelf
-                && scene.slot.GetCurrentState() == SlotState.IdleState && User.Instance.coin.Value == (ulong)coin;
+                && TestSetup.Idle(scene.slot) && User.Instance.coin.Value == (ulong)coin;
         }, 300));
         CFHTTPManager.Instance.RemoveListener(this, "spin");
         CFHTTPManager.Instance.RemoveListener(this, "next");
