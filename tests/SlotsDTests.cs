@@ -61,8 +61,10 @@ public class SlotsDTests
         var answer = TestSetup.Spin(new[] { 32768, 32768, 4, 8, 16, 32, 64, 4096, 65536, 32768, 131072, 2, 4, 8, 16 });
         Assert.True(Engine.RunUntil(() => slot.reelController.name == "CoinReelController", 30));
         Assert.True(Engine.RunUntil(() => slot.reelController.name == "ReelController" && slot.GetCurrentState() == SlotState.IdleState, 300));
+        // The main reels take the final coins; where the rounds filled the board, the grand shows the plain coin (4000) on each.
+        bool full = Enumerable.Range(0, 15).All(c => (long)answer["extras"][c] != 0);
         for (int c = 0; c < 15; c++)
-            if ((long)answer["extras"][c] >= 32768) Assert.Equal((int)answer["extras"][c], slot.reelController.GetReel(c % 5).GetSymbol(2 - c / 5, true).ID);
+            if ((long)answer["extras"][c] >= 32768) Assert.Equal(full ? 4000 : (int)answer["extras"][c], slot.reelController.GetReel(c % 5).GetSymbol(2 - c / 5, true).ID);
         Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(long)answer["win"], User.Instance.coin.Value);
     }
 
