@@ -66,20 +66,26 @@ public class SlotsCTests
     }
 
     // Three scatters open the intro, three more in a free spin the retrigger; the round ends with the slot's own result
-    // popup alone.
+    // popup alone. At the highest bet a new player's trigger spin also levels up, completing the level-up quest, whose
+    // reward is kept with the round's wins: the coins end as the server's.
     [Fact]
     public void Slot19FreeSpinsOpenTheIntroAndRetriggerAndEndWithOneResult()
     {
         var slot = TestSetup.EnterSlot(19).slot;
+        Assert.True(Engine.RunUntil(() => Engine.Click("MaxBetButton") && slot.IsLastBet(), 30));
+        long coin = 0;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(this, "next", r => coin = (long)r.json["coin"]);
         var scatters = new[] { 512, 2, 4, 8, 16, 32, 64, 512, 1, 2, 4, 8, 16, 32, 512 };
         var grids = new int[21][];
         for (int i = 0; i < grids.Length; i++) grids[i] = i < 2 ? scatters : Plain;
-        TestSetup.Spin(grids);
+        Assert.Contains("\"levelup\"", TestSetup.Spin(grids)["daily_quest"]["quest_complete"].ToJson());
         Assert.True(Engine.RunUntil(() => GameObject.Find("Intro") != null, 30));
         Assert.Equal("10", GameObject.Find("m_TxtFreeCount").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(Engine.RunUntil(() => GameObject.Find("Retrigger") != null, 60));
         Assert.Equal("10", GameObject.Find("m_TxtFreeRetriggerCount").GetComponent<UnityEngine.UI.Text>().text);
         EndWithTheSlotsOwnResultOnly(slot, 300);
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(this, "next");
+        Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == (ulong)coin, 10));
     }
 
     [Fact]
