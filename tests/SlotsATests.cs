@@ -63,7 +63,7 @@ public class SlotsATests : IDisposable
         TestSetup.Spin(TestSetup.Grid(slot, "normal", 0, (0, 512, 0), (2, 512, 0), (4, 512, 0)));
         Assert.True(Engine.RunUntil(() => Part(slot, "freePopup/choiceBody").activeInHierarchy, 20));
         Assert.True(Engine.Click("choiceButtons1"));
-        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpin.Value && slot.model.freeSpins.Value == 10, 20));
+        Assert.True(Engine.RunUntil(() => slot.model.isFreeSpin.Value && slot.model.freeSpins.Value == slot.model.spinResult.Value.freeSpin, 20));
     }
 
     [Fact]

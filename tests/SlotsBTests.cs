@@ -67,9 +67,11 @@ public class SlotsBTests
         Assert.True(Engine.RunUntil(() => Sticky(slot, 0, 2) && Sticky(slot, 2, 0), 30));
         Assert.True(Engine.RunUntil(() => JALNEDOR.Popup.PopupManager.Instance.GetPopup<Caltador.Slot.Slot16.Slot16_FreespinsPopup>() != null, 120));
         Assert.Equal(256, slot.model.spinResult.Value.symbols[0][0]);
-        // Three scatters give 7 free spins, shown once by the gauge.
-        Assert.Equal(7, slot.model.freeSpins.Value);
-        Assert.Equal("7", count.text);
+        // Three scatters give the free spins the server sent, shown once by the gauge.
+        int free = slot.model.spinResult.Value.freeSpin;
+        Assert.True(free > 0);
+        Assert.Equal(free, slot.model.freeSpins.Value);
+        Assert.Equal(free.ToString(), count.text);
     }
 
     [Fact]

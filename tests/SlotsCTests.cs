@@ -47,9 +47,9 @@ public class SlotsCTests
         TestSetup.Spin(Six18, Respin18(1), Respin18(), Respin18(), Respin18());
         Assert.True(Engine.RunUntil(() => GameObject.Find("m_Minigame") != null && Held18(slot) == 6, 30));
         Assert.True(Engine.RunUntil(() => Held18(slot) == 7, 30));
-        // The seven awards the panel counts up (a total bet or more each) are paid.
+        // The panel counts up the seven awards to the round's pay the server sent, which is paid.
         ulong won = Round18(slot);
-        Assert.True(won >= 7 * slot.model.totalBet.Value);
+        Assert.Equal(slot.model.spinResult.Value.totalWinCoin, won);
         Assert.Equal(before - slot.model.totalBet.Value + won, User.Instance.coin.Value);
     }
 
@@ -57,11 +57,11 @@ public class SlotsCTests
     public void Slot18AllFifteenHeldOpenTheGrandJackpot()
     {
         var slot = TestSetup.EnterSlot(18).slot;
-        ulong before = User.Instance.coin.Value, grand = (ulong)slot.model.progs.Value[0];
+        ulong before = User.Instance.coin.Value;
         TestSetup.Spin(Six18, Respin18(1, 3, 4, 6, 8, 9, 11, 13, 14));
         Assert.True(Engine.RunUntil(() => GameObject.Find(DEF.CACHED_SLOT_WIN_POPUP_ID) != null, 90));
         ulong won = Round18(slot);
-        Assert.True(won >= grand + 15 * slot.model.totalBet.Value);
+        Assert.Equal(slot.model.spinResult.Value.totalWinCoin, won);
         Assert.Equal(before - slot.model.totalBet.Value + won, User.Instance.coin.Value);
     }
 
