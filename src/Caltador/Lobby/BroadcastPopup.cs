@@ -101,7 +101,7 @@ namespace Caltador.Lobby {
                         bool isDone = false;
 
                         // Item views are used round-robin through m_CurItemCount, which wraps at
-                        // 10, so m_BroadcastItem needs at least 10 entries.
+                        // the number of entries in m_BroadcastItem.
                         m_BroadcastItem[m_CurItemCount].Spawn(m_BroadItemInfoList[i], m_BroadMoveInfo, 
                             () => {
                                 isDone = true;
@@ -109,7 +109,7 @@ namespace Caltador.Lobby {
 
                         m_CurItemCount += 1;
 
-                        if (m_CurItemCount >= 10) {
+                        if (m_CurItemCount >= m_BroadcastItem.Count) {
                             m_CurItemCount = 0;
                         }
 
