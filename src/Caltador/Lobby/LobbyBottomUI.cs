@@ -214,8 +214,7 @@ namespace Caltador.Lobby
                 else
                 {
                     DailySpinInfo info = ParseDailySpin(resp.json);
-                    // When parsing fails no popup opens and nothing calls LockButtons(false), so
-                    // the lobby buttons stay locked.
+                    // When parsing fails no popup opens, so the lobby buttons are unlocked here.
                     if (info != null)
                     {
                         PopupManager.Instance.SequenceOpenCachedPopup<DailySpinPopup>(DEF.CACHED_DAILY_SPIN_POPUP_ID, (obj) =>
@@ -223,6 +222,8 @@ namespace Caltador.Lobby
                             obj.Init(info, () => { m_LobbyScene.LockButtons(false); });
                         });
                     }
+                    else
+                        m_LobbyScene.LockButtons(false);
                 }
             });
         }
