@@ -21,6 +21,11 @@ namespace Caltador.Lobby
 		/// </summary>
 		Dictionary<int,LobbyItemContainer> m_containerDic = new Dictionary<int, LobbyItemContainer>();
 
+		/// <summary>
+		/// List index of each container that is still being filled.
+		/// </summary>
+		Dictionary<LobbyItemContainer,int> m_containerIndexDic = new Dictionary<LobbyItemContainer, int>();
+
         public override void Init(CaltadorLobbyModel model, LobbyViewController lobbyViewController)
         {
             base.Init(model,lobbyViewController);
@@ -73,6 +78,7 @@ namespace Caltador.Lobby
 				if (container.Count == 0 ) {
 					
 					listView.AddMultiItem (container.rectTransform);
+					m_containerIndexDic[container] = listView.Count () - 1;
 					position++;
 					try
 					{
@@ -96,15 +102,15 @@ namespace Caltador.Lobby
 
 				if (info is LobbySlotInfo) {
 					LobbySlotInfo slotInfo = info as LobbySlotInfo;
-					// The list index is the last entry, which is this item's container only while
-					// no divider was added after it; the slot index is the container's count
-					// before this item is added.
-					LobbyViewLocationManager.AddItemLocation (LobbyItemType.SLOT, this.id, slotInfo.id, listView.Count () - 1, container.Count);
+					// The list index is the one recorded when this item's container was added;
+					// the slot index is the container's count before this item is added.
+					LobbyViewLocationManager.AddItemLocation (LobbyItemType.SLOT, this.id, slotInfo.id, m_containerIndexDic[container], container.Count);
 				}
 				container.AddItem (item);
 
 				if (container.IsFull ()) {
 					m_containerDic.Remove (info.size);
+					m_containerIndexDic.Remove (container);
 				}
 			}
 		}
