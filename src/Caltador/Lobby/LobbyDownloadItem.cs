@@ -168,7 +168,7 @@ namespace Caltador.Lobby
 				// idle and can be started again.
 				m_Info.hasDownloaded = success;
 				UpdateVisual();
-				if (OnExecuteDownloadCallback != null)
+				if (success && OnExecuteDownloadCallback != null)
 				{
 					StartCoroutine(LateExecute());
 				}
@@ -177,7 +177,7 @@ namespace Caltador.Lobby
 
 		/// <summary>
 		/// Ignored while downloading. Already downloaded runs the callback now; otherwise the
-		/// callback is kept and runs after completion, even when the download failed.
+		/// callback is kept and runs after a successful completion.
 		/// </summary>
 		public void Execute(System.Action OnExecuteCallback)
 		{
