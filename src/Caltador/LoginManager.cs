@@ -219,7 +219,7 @@ namespace Caltador
 		private void ParseLobbyPopupInfo(JsonData json)
 		{
 			// Without a "popups" key, the lobbyPopupInfos set earlier is kept unchanged.
-			JsonData popupInfo = json["popups"];
+			JsonData popupInfo = json.GetArray("popups");
 
             if (popupInfo != null)
             {
