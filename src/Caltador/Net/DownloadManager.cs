@@ -22,6 +22,11 @@ namespace Caltador.Net {
 			/// Kept so Cancel can stop this exact coroutine.
 			/// </summary>
 			public Coroutine coroutine;
+
+			/// <summary>
+			/// Kept so Cancel can release the request of a stopped coroutine.
+			/// </summary>
+			public UnityWebRequest request;
 		}
 
 		//특정 미리 정의된 값으로 제한된, 유한하다는 의미로 정하여진 값들입니다. - 자원종류
@@ -109,6 +114,8 @@ namespace Caltador.Net {
 				// The coroutine is stopped before the entry is removed, so it can no longer report
 				// progress or completion for this id.
 				StopCoroutine(info.coroutine);
+				if (info.request != null)
+					info.request.Dispose();
 
 				dic.Remove(info.id);
 				// Listeners still get a completion, with success false. For textures the request
@@ -127,6 +134,8 @@ namespace Caltador.Net {
 			{
 				var info = item.Value;
 				StopCoroutine(info.coroutine);
+				if (info.request != null)
+					info.request.Dispose();
 
 				dic.Remove(info.id);
 				DispathComplete(downloadType, info.id, null, false);
@@ -198,6 +207,7 @@ namespace Caltador.Net {
             using (UnityWebRequest request = (downloadType == DownloadType.ASSET_BUNDLE) ?
               UnityWebRequestAssetBundle.GetAssetBundle(info.url, (uint)info.version, 0) : UnityWebRequestTexture.GetTexture(info.url))
             {
+                info.request = request;
                 request.SendWebRequest();
                 while (!request.isDone)
                 {
@@ -245,7 +255,7 @@ namespace Caltador.Net {
             else
             {
                 if (OnTextureDownloadComplete != null)
-                    OnTextureDownloadComplete(id, req == null ? null : DownloadHandlerTexture.GetContent(req), success);
+                    OnTextureDownloadComplete(id, (req == null || !success) ? null : DownloadHandlerTexture.GetContent(req), success);
             }
         }
 
