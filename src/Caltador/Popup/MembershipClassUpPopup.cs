@@ -81,8 +81,7 @@ namespace Caltador.Popup
 
         /// <summary>
         /// A failed or empty response retries immediately with no limit and no delay, and the retry
-        /// gets an empty callback, so onCompleteCallback of the first call never runs after a
-        /// failure.
+        /// carries the same callback, so onCompleteCallback runs once a retry succeeds.
         /// </summary>
         public void RequestMembership(Action onCompleteCallback)
         {            
@@ -91,9 +90,9 @@ namespace Caltador.Popup
             {
                 if (!resp.isSuccess || resp.json is null)
                 {
-                    // A waiter on the first callback, such as PopupCoroutine, keeps waiting even
-                    // after a later retry succeeds.
-                    RequestMembership(() => {});
+                    // A waiter on the first callback, such as PopupCoroutine, is released when a
+                    // later retry succeeds.
+                    RequestMembership(onCompleteCallback);
                     return;
                 }
 
