@@ -46,7 +46,7 @@ namespace Caltador.Popup
                 yield return null;
             }
 
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 request.Dispose();
                 m_OnCompleteCallback(false);
