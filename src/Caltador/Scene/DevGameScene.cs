@@ -126,8 +126,8 @@ namespace Caltador.Scene
                         }
                         else
                         {
-                            // A failed profile request leaves the scene through Exit.
-                            Exit();
+                            // A failed profile request goes back to the lobby, as no slot was loaded.
+                            ToLobby();
                         }
                     });
                 }

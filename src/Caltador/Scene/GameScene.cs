@@ -102,6 +102,7 @@ namespace Caltador.Scene
             else
             {
                 ToLobby();
+                return;
             }
             
             string path = slotModel.assetBundleName;
@@ -118,6 +119,7 @@ namespace Caltador.Scene
             if (go == null)
             {
                 ToLobby();
+                return;
             }
             else
             {
@@ -125,6 +127,7 @@ namespace Caltador.Scene
                 if (slot == null)
                 {
                     ToLobby();
+                    return;
                 }
                 else
                 {
