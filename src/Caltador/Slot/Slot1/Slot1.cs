@@ -640,7 +640,7 @@ namespace Caltador.Slot.Slot1
                 if (extraSymbolType == ResultExtraSymbolAnimationType.SCATTER)
                 {
                     yield return StartCoroutine(ShowScatterSymbols());
-                    SetFreespins(true, model.freeSpinCount.Value, model.freeSpins.Value);
+                    yield return StartCoroutine(SetFreespins(true, model.freeSpinCount.Value, model.freeSpins.Value));
                 }
                 else
                 {
