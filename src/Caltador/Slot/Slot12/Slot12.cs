@@ -536,7 +536,7 @@ namespace Caltador.Slot.Slot12
 
                     // The extra-spin count is set without animation right after the scatters are
                     // highlighted.
-                    SetFreespins(true, model.freeSpinCount.Value, model.freeSpins.Value);
+                    yield return StartCoroutine(SetFreespins(true, model.freeSpinCount.Value, model.freeSpins.Value));
                 } else {
                     yield return StartCoroutine(ShowExtraSymbols());
                 }
