@@ -135,15 +135,17 @@ namespace Caltador.Slot.Slot15
             // Each multiplier step is one full gauge of 4 stars, e.g. going from 1 to 3 runs two
             // rounds.
             int rndGauge = multiplier - m_Multiplier;
+            int usedCount = 0;
 
             for (int i = 0; i < rndGauge; i++)
             {
                 // Stars still needed to fill this gauge. Only that many symbols go to the first
                 // Fill, and the rest go to the leftover fill after the last highlight.
                 int remainFillCount = 4 - m_MultiplierBonus.FillCount;
-                if(symbols != null && symbols.Count >= remainFillCount)
+                if(symbols != null && symbols.Count - usedCount >= remainFillCount)
                 {
-                    yield return StartCoroutine(m_MultiplierBonus.Fill(4, symbols.GetRange(0, remainFillCount)));
+                    yield return StartCoroutine(m_MultiplierBonus.Fill(4, symbols.GetRange(usedCount, remainFillCount)));
+                    usedCount += remainFillCount;
                 }
                 else
                 {
@@ -157,9 +159,9 @@ namespace Caltador.Slot.Slot15
                 {
                     if(i >= rndGauge - 1 && gaugeCount > 0)
                     {
-                        if(symbols != null && symbols.Count > m_MultiplierBonus.FillCount)
+                        if(symbols != null && symbols.Count > usedCount)
                         {
-                            yield return StartCoroutine(m_MultiplierBonus.Fill(gaugeCount, symbols.GetRange(remainFillCount, symbols.Count - remainFillCount)));
+                            yield return StartCoroutine(m_MultiplierBonus.Fill(gaugeCount, symbols.GetRange(usedCount, symbols.Count - usedCount)));
                         }
                         else
                         {
@@ -175,13 +177,15 @@ namespace Caltador.Slot.Slot15
             // Each full gauge adds 2 free spins, e.g. going from 0 to 4 runs two rounds. An odd
             // difference is rounded down.
             int rndGauge = (addFreecount - m_AddFreecount) / 2;
+            int usedCount = 0;
 
             for (int i = 0; i < rndGauge; i++)
             {
                 int remainFillCount = 4 - m_FreespinBonus.FillCount;
-                if(symbols != null && symbols.Count > remainFillCount)
+                if(symbols != null && symbols.Count - usedCount >= remainFillCount)
                 {
-                    yield return StartCoroutine(m_FreespinBonus.Fill(4, symbols.GetRange(0, remainFillCount)));
+                    yield return StartCoroutine(m_FreespinBonus.Fill(4, symbols.GetRange(usedCount, remainFillCount)));
+                    usedCount += remainFillCount;
                 }
                 else
                 {
@@ -193,9 +197,9 @@ namespace Caltador.Slot.Slot15
                 // Only after the last round are the stars left over on the new gauge filled.
                 if (i >= rndGauge - 1 && gaugeCount > 0)
                 {
-                    if(symbols != null && symbols.Count > m_FreespinBonus.FillCount)
+                    if(symbols != null && symbols.Count > usedCount)
                     {
-                        yield return StartCoroutine(m_FreespinBonus.Fill(gaugeCount, symbols.GetRange(remainFillCount, symbols.Count - remainFillCount)));
+                        yield return StartCoroutine(m_FreespinBonus.Fill(gaugeCount, symbols.GetRange(usedCount, symbols.Count - usedCount)));
                     }
                     else
                     {
