@@ -31,8 +31,11 @@ namespace Caltador.Slot.Slot17
 
         public override void ShowInstantWinCoins(ulong coins)
         {
-            // Stops a running hide tween so its completion cannot clear the coins being shown now.
+            // Stops a running hide (move and both fades) so neither its completion nor its fade-out
+            // clears the coins being shown now.
             m_HideTween.Kill();
+            m_InstantWinCoinsText.text.DOKill();
+            m_InstantWinCoinsTextShadow.text.DOKill();
             // During free spins, after the free-spin start, the display sits at the free-spin
             // position; otherwise at the normal one.
             if (m_SlotMachine.model.isFreeSpin.Value && !m_SlotMachine.model.isFreeSpinStart.Value)
