@@ -377,7 +377,7 @@ namespace Caltador.Slot.Slot20
 
 			// Dragons of any type other than 1 swap a symbol, in SwapSymbolCoroutine. Type 1
 			// instead doubles the accumulated respin win, below.
-			if (m_Hatched && m_CascadeInfo.dragonType1 != 1)
+			if (m_Hatched && (m_CascadeInfo.dragonType1 != 1 || m_CascadeInfo.dragonType2 > 1))
 			{
 				yield return StartCoroutine(SwapSymbolCoroutine());
 			}
@@ -623,7 +623,7 @@ namespace Caltador.Slot.Slot20
 		IEnumerator SwapSymbolCoroutine()
 		{
 			// Dragon Type1 처리
-			if (m_CascadeInfo.dragonType1 > 0)
+			if (m_CascadeInfo.dragonType1 > 1)
 			{
 				// Hatches the dragon over the target cell and waits until the breath lands before
 				// applying its effect.
