@@ -116,6 +116,20 @@ public class SlotsCTests
         Assert.True(Engine.RunUntil(() => User.Instance.coin.Value == (ulong)(long)last["coin"], 10));
     }
 
+    // A win on the middle row only: each symbol above it drops one cell into its place.
+    [Fact]
+    public void Slot20ACascadeDropsTheSymbolsAboveAWinIntoPlace()
+    {
+        var slot = TestSetup.EnterSlot(20).slot;
+        JsonData next = null;
+        Caltador.Net.CFHTTPManager.Instance.AddListener(slot, "next", r => next = r.json);
+        TestSetup.Spin(new[] { 2, 4, 8, 16, 32, 1, 1, 1, 1, 1, 4, 8, 16, 32, 64 }, Plain);
+        Assert.True(Engine.RunUntil(() => next != null && TestSetup.Idle(slot), 60));
+        Caltador.Net.CFHTTPManager.Instance.RemoveListener(slot, "next");
+        var reel = slot.reelController.GetReel(0);
+        Assert.Equal(3, Enumerable.Range(0, 3).Select(row => reel.GetSymbol(row).transform.localPosition.y).Distinct().Count());
+    }
+
     [Fact]
     public void Slot20ThreeScattersPlayTheFreeSpinsToTheirEnd()
     {

@@ -273,7 +273,7 @@ namespace Caltador.Slot.Slot20
                     var dist = GetDist(newSymbol.transform.position.y, goPos);
                     // Symbols that move less than one cell do not animate, but the stagger delay
                     // still grows for the next symbol.
-                    if (dist > m_SymbolSize.y)
+                    if (dist > m_SymbolSize.y || Mathf.Approximately(dist, m_SymbolSize.y))
                     {
                         newSymbol.transform.DOLocalMoveY(goPos, slowdownSpinDuration * 0.5f)
                             .SetEase(m_SlowdownSpinCurve)
