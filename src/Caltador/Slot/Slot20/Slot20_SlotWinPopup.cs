@@ -203,14 +203,15 @@ namespace Caltador.Slot.Slot20
                 GameObjectSingleton<SoundManager>.Instance.StopFX(winTypeDpInfo[winTypeNum].winSFX.id, false, 0.3f);
                 GameObjectSingleton<SoundManager>.Instance.PlayFX(skipSFX.id, skipSFX.audioClip, 1f, 1, 0f, 0f, 0f, false, 0.3f);
             });
-            // The closing fade lasts endDuration, and OnComplete fires right as this interval
-            // ends, so Close can cut the fade short.
+            // The closing fade lasts endDuration, and a further interval of the same length lets
+            // it finish before OnComplete calls Close.
             seq.Append(winTypeDpInfo[winTypeNum].endDuration, () =>
             {
                 m_WinTypeAnims[winTypeNum].SetTrigger("End");
                 m_WincoinText.DOFade(0f, winTypeDpInfo[winTypeNum].endDuration);
                 GameObjectSingleton<SoundManager>.Instance.PlayFX(popupCloseSFX.id, popupCloseSFX.audioClip, 1f, 1, 0f, 0f, 0f, false, 0.3f);
             });
+            seq.AppendInterval(winTypeDpInfo[winTypeNum].endDuration);
             seq.OnComplete(() =>
             {
                 m_WincoinText.gameObject.SetActive(false);
