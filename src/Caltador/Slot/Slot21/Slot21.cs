@@ -1019,9 +1019,9 @@ namespace Caltador.Slot.Slot21
                 SoundManager.Instance.ResumeBGM();
             }
 
-            // These lines run in normal mode too; NormalModeUI turns the free-spin background
-            // effect off again.
-            bgFx_FreeSpin.SetActive(true);
+            // These lines run in normal mode too; the free-spin background effect comes back
+            // only while free mode is on.
+            bgFx_FreeSpin.SetActive(isFree);
             bgFx_FreeSpin_Win.SetActive(false);
 
         }
