@@ -313,6 +313,11 @@ namespace Caltador.Slot.Slot22
                 StopCoroutine(item);
             }
             m_pathMoveCoroutines.Clear();
+            foreach (var ghost in m_ghosts)
+            {
+                ghost.transform.DOKill();
+                ghost.SetActive(false);
+            }
             StartCoroutine(FillGaugeCoroutine(fillCount, multiplier, onCompleteCallback));
         }
         IEnumerator FillGaugeCoroutine(int fillCount, int multiplier, Action onCompleteCallback)
