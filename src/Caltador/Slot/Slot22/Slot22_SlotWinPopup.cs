@@ -218,7 +218,7 @@ namespace Caltador.Slot.Slot22
             {
                 m_WinTypeAnims[winTypeNum].SetTrigger("End");
                 m_WincoinText.DOFade(0, winTypeDpInfo[winTypeNum].endDuration);
-            }).OnComplete(() =>
+            }).AppendInterval(winTypeDpInfo[winTypeNum].endDuration).OnComplete(() =>
             {
                 m_WincoinText.gameObject.SetActive(false);
                 Close();
