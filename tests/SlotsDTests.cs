@@ -37,6 +37,22 @@ public class SlotsDTests
         Assert.Equal(given, played);
     }
 
+    // A big win on the first free spin, which the choice answers, opens the win popup once.
+    [Fact]
+    public void Slot23BigWinOnTheChoicesFreeSpinOpensOneWinPopup()
+    {
+        var slot = (Caltador.Slot.Slot23.Slot23)TestSetup.EnterSlot(23).slot;
+        int opened = 0;
+        JALNEDOR.Popup.PopupManager.EventPopupDelegate count = p => { if (p.name == "Slot23_SlotWinPopup") opened++; };
+        JALNEDOR.Popup.PopupManager.Instance.EventOpenPopup += count;
+        TestSetup.Spin(TestSetup.Grid(slot, "normal", 1024, (1, 1024, 0), (2, 1024, 0), (3, 1024, 0)), Enumerable.Repeat(1, 15).ToArray());
+        Assert.True(Engine.RunUntil(() => GameObject.Find("m_BtnChoice1") != null, 60));
+        Assert.True(Engine.Click("m_BtnChoice1"));
+        Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 1 && TestSetup.Idle(slot), 120));
+        JALNEDOR.Popup.PopupManager.Instance.EventOpenPopup -= count;
+        Assert.Equal(1, opened);
+    }
+
     // The top win tier (all alike) opens the slot's win popup counting up to the win, lights the hit texts and pays.
     [Fact]
     public void Slot26WinTierOpensItsWinPopupLightsTheHitTextAndPays()

@@ -418,7 +418,7 @@ namespace Caltador.Slot.Slot23 {
 					m_CurrentSpinResult = model.spinResult.Value;
 					SpinResult spinData2 = model.spinResult.Value;
 					ulong totalWinCoin2 = winCoinsType == ResultWincoinsType.ALL ? spinData2.totalWinCoin : spinData2.totalWinCoinExceptNotExistLine;
-					if( IsBigWin ( totalWinCoin2) ) {
+					if( hitSymbolsAllType == ResultHitSymbolsAllType.NONE && IsBigWin ( totalWinCoin2) ) {
 						yield return StartCoroutine ( OpenBigwinPopup ( totalWinCoin2 ) ); // 빅윈 팝업
 
 					}
