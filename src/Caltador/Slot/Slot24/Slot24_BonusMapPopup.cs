@@ -76,6 +76,9 @@ namespace Caltador.Slot.Slot24
 			// Closing is allowed only after the animation finishes, so a tap during it is ignored.
 			m_CanClose = true;
 			yield return new WaitForSeconds(5f);
+			if (m_CanClose == false)
+				yield break;
+			m_CanClose = false;
 			GameObjectSingleton<JALNEDOR.Sound.SoundManager>.Instance.PlayFX(bonusMapCloseSFX.id, bonusMapCloseSFX.audioClip, 1f, 1, 0f, 0f, 0f, false, 0.3f);
 			Close();
 		}
