@@ -150,6 +150,7 @@ namespace Caltador.Slot.Slot28
             }
             else
             {
+                this.currentStep = 0;
                 this.m_JackpotUI.AnimationState.SetAnimation(0, "gauge1", false);
                 this.m_JackpotUI.AnimationState.GetCurrent(0).TimeScale = 0f;
             }
@@ -501,6 +502,7 @@ namespace Caltador.Slot.Slot28
 
             GameObjectSingleton<SoundManager>.Instance.StopFX(MinigameOutro.id);
 
+            this.currentStep = 0;
             this.m_JackpotUI.AnimationState.SetAnimation(0, "gauge1", false);
             this.m_JackpotUI.AnimationState.GetCurrent(0).TimeScale = 0f;
             this.m_JackpotUIDoor.AnimationState.SetAnimation(0, "jpuiOpen", false);
