@@ -76,9 +76,9 @@ namespace Caltador.Slot.Slot29
         /// <summary>
         /// Each pig counter runs through these states: 0..4 is the number of gold pigs counted so
         /// far. -1 means the counter is full and its pigs are waiting to be turned in
-        /// ChangeToPigsCalling. -2 means the pigs have already been turned, so they are neither
-        /// turned again nor counted up in the usual way. InitMidGoldCnt resets all four counters to
-        /// 0 when free spins end.
+        /// ChangeToPigsCalling; further pigs of that kind in the same spin leave it at -1. -2 means
+        /// the pigs have already been turned; a later gold pig of that kind moves it to -1, so that
+        /// pig is turned too. InitMidGoldCnt resets all four counters to 0 when free spins end.
         /// </summary>
         private int nGoldMid1Cnt = 0;
         private int nGoldMid2Cnt = 0;
@@ -237,8 +237,8 @@ namespace Caltador.Slot.Slot29
                 bExistsLastFreeSpin = true;
                 showFreeUI();
                 // The code indexes enterExtras up to [3], so a non-empty list must hold at least
-                // four entries.
-                if (model.enterExtras.Count > 0)
+                // four entries. An enter answer without extras leaves it null.
+                if (model.enterExtras != null && model.enterExtras.Count > 0)
                 {
                     nGoldMid1Cnt = (int)model.enterExtras[0];
                     nGoldMid2Cnt = (int)model.enterExtras[1];
@@ -279,9 +279,10 @@ namespace Caltador.Slot.Slot29
         protected override ReelStrips OnSpinHandler(Int32 reelIndex, ReelStrips reelStrips)
         {
 
-            // The enterExtras and extras arrays are indexed 0..3 without a length check, so each
-            // one must hold at least four entries whenever it is non-null.
-            if( model.enterExtras != null)
+            // enterExtras is read only for a resumed session. The extras array is indexed 0..3
+            // without a length check, so it must hold at least four entries whenever it is
+            // non-null.
+            if( bExistsLastFreeSpin && model.enterExtras != null)
             {
                 if ((int)model.enterExtras[0] == 4 && !nPopGoldSymbols.Contains(512))
                 {
@@ -808,7 +809,7 @@ namespace Caltador.Slot.Slot29
             for (Int32 i = 0; i < 5; i++)
             {
                 Reel reel = reelController.GetReel(i);
-                for (Int32 j = reel.activeSymbolCount; j >= 0; j--)
+                for (Int32 j = reel.activeSymbolCount - 1; j >= 0; j--)
                 {
                     if (reel.GetSymbol(j, false).scatter == true)
                     {
@@ -861,7 +862,7 @@ namespace Caltador.Slot.Slot29
         }
 
         /// <summary>
-        /// Walks every reel, increments the pig counter for each gold symbol and waits for its
+        /// Walks every reel, increments the pig counter of each gold symbol (a full counter, -1, stays) and waits for its
         /// reveal to finish before moving to the next one. Reveals therefore run one at a time, and
         /// the counter value read inside startWildAnimation1 is the one just incremented.
         /// </summary>
@@ -872,7 +873,7 @@ namespace Caltador.Slot.Slot29
             for (int i = 0; i < reelController.GetCount(); i++)
             {
                 Reel reel = reelController.GetReel(i);
-                for (int j = reel.activeSymbolCount; j >= 0; j--)
+                for (int j = reel.activeSymbolCount - 1; j >= 0; j--)
                 {
                     // IDs of 65600 and above are treated as gold pigs, which is the same threshold
                     // OnReelSlowdownEndHandler uses to set bExistsGold.
@@ -880,19 +881,19 @@ namespace Caltador.Slot.Slot29
                     {
                         if (reel.GetSymbol(j, false).ID == 66048)
                         {
-                            nGoldMid1Cnt++;
+                            if (nGoldMid1Cnt != -1) nGoldMid1Cnt++;
                         }
                         else if (reel.GetSymbol(j, false).ID == 65792)
                         {
-                            nGoldMid2Cnt++;
+                            if (nGoldMid2Cnt != -1) nGoldMid2Cnt++;
                         }
                         else if (reel.GetSymbol(j, false).ID == 65664)
                         {
-                            nGoldMid3Cnt++;
+                            if (nGoldMid3Cnt != -1) nGoldMid3Cnt++;
                         }
                         else if (reel.GetSymbol(j, false).ID == 65600)
                         {
-                            nGoldMid4Cnt++;
+                            if (nGoldMid4Cnt != -1) nGoldMid4Cnt++;
                         }
 
                         Symbol symbol = reel.GetSymbol(j, false);
@@ -1124,7 +1125,7 @@ namespace Caltador.Slot.Slot29
                 for (Int32 i = 0; i < reelController.GetCount(); i++)
                 {
                     Reel reel = reelController.GetReel(i);
-                    for (Int32 j = reel.activeSymbolCount; j >= 0; j--)
+                    for (Int32 j = reel.activeSymbolCount - 1; j >= 0; j--)
                     {
                         // IDs from 8192 to 32768, plus 2048, are treated as multiplier wilds. The
                         // 8192 and 16384 branches choose the 2x and 3x sounds.
