@@ -32,9 +32,11 @@ namespace Caltador.Slot.Slot29{
 
 		private Slot29 m_slotMachine;
 		private int m_freespinCnt;
+		private bool m_isClosing;
 
 		public void Init(Slot29 slotMachine, int freespinCnt, float autoCloseDelay, System.Action<CloseType> onCloseCallback = null){
 			base.Init(autoCloseDelay, onCloseCallback);
+			m_isClosing = false;
 
             freeSpinIntro_1.gameObject.SetActive(true);
             freeSpinIntro_1.AnimationState.SetAnimation(0, "piggy_bonus", false);
@@ -94,11 +96,13 @@ namespace Caltador.Slot.Slot29{
 		}
 
 		/// <summary>
-		/// Every call starts the intro again, so calling Close twice plays the sound twice and
-		/// calls showFreeUI twice.
+		/// Only the first call starts the intro; later calls are ignored until the popup is
+		/// initialised again.
 		/// </summary>
 		public override void Close()
 		{
+			if (m_isClosing) return;
+			m_isClosing = true;
 			StartCoroutine(ShowFreespinIntroAni());
 		}
 
