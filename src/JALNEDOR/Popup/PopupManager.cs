@@ -510,6 +510,10 @@ namespace JALNEDOR.Popup
                 // entry is tried at once. A popup with ignoreBlock set is shown anyway.
                 if (currentInfo.ignoreBlock == false && GetBlockToday(currentInfo.id))
                 {
+                    if (currentInfo == m_currentSequencePopupInfo)
+                    {
+                        NextSequencePopup();
+                    }
                     Load();
                     return;
                 }
@@ -617,6 +621,18 @@ namespace JALNEDOR.Popup
             }
 
             var popup = currentInfo.popup;
+            // The entry may have been closed while it was loading: a new instance is then destroyed,
+            // a cached one stays in the cache, and the next entry loads.
+            if (m_popupList.Contains(currentInfo) == false)
+            {
+                if (string.IsNullOrEmpty(currentInfo.cacheID))
+                {
+                    Destroy(popup.gameObject);
+                }
+                m_loadCoroutine = null;
+                Load();
+                yield break;
+            }
             popup.transform.SetParent(m_root, false);
             // The list is ordered by layer, so a popup that is not last must sit just below the
             // next higher one among the root's children. Otherwise it would draw on top of it.
@@ -913,6 +929,11 @@ namespace JALNEDOR.Popup
             }
             m_popupList.Clear();
             Count = 0;
+
+            if (m_currentSequencePopupInfo != null)
+            {
+                NextSequencePopup();
+            }
 
             UpdatePanels();
         }
