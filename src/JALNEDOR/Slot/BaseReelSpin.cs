@@ -90,6 +90,7 @@ namespace JALNEDOR.Slot
         protected bool m_NudgeImmediately;
         protected bool m_IsNudge;
         private Coroutine m_FSMCoroutine;
+        private Coroutine m_StateCoroutine;
 
         private Dictionary<SymbolState, int> m_SubIndexDic;
 
@@ -141,6 +142,11 @@ namespace JALNEDOR.Slot
             {
                 StopCoroutine(m_FSMCoroutine);
                 m_FSMCoroutine = null;
+            }
+            if (m_StateCoroutine != null)
+            {
+                StopCoroutine(m_StateCoroutine);
+                m_StateCoroutine = null;
             }
         }
 
@@ -239,7 +245,8 @@ namespace JALNEDOR.Slot
                     m_IsForceStop = false;
                 }
 
-                yield return StartCoroutine(nextStateName);
+                m_StateCoroutine = StartCoroutine(nextStateName);
+                yield return m_StateCoroutine;
             }
         }
 
