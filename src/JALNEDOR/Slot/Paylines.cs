@@ -354,7 +354,7 @@ namespace JALNEDOR.Slot
             BoxAndHarmonyLine,                      // 박스 & 조화 라인 (릴 개수만큼)
         }
 
-        private struct PaylineItem
+        private class PaylineItem
         {
             public bool isIdle;
             public List<LineRenderer> lines;
