@@ -72,7 +72,7 @@ namespace JALNEDOR.Slot
         /** <summary>릴 넛지 시작</summary> */
         public void StartNudge()
         {
-            // Unlike the other spin calls, this one has no null check.
+            if (m_ReelSpin == null) return;
             m_ReelSpin.StartNudge();
         }
 
@@ -295,9 +295,8 @@ namespace JALNEDOR.Slot
         /** <summary>릴에 해당 심볼이 존재하는지 여부(버퍼 심볼 포함)</summary>  */
         public bool ContainSymbolIncludeExtraSymbols(int symbolID, bool includeSticky = false)
         {
-            // Only list indices 0 to activeSymbolCount - 1 are scanned. With buffers, that
-            // includes the top buffer symbols and leaves out the last ones.
-            for (int i = 0; i < m_ActiveSymbolCount; i++)
+            // Every list index is scanned, including the top and bottom buffer symbols.
+            for (int i = 0; i < m_SymbolList.Count; i++)
             {
                 if (GetSymbolIncludeExtraSymbols(i, includeSticky).ID == symbolID)
                 {
