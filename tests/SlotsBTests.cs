@@ -84,6 +84,8 @@ public class SlotsBTests
             new[] { 8, 128, 256, 256, 1, 4, 64, 512, 32, 64, 4, 8, 64, 64, 4 },
             new[] { 4, 128, 4, 4, 4, 4, 64, 4, 4, 4, 8, 8, 4, 4, 4 });
         Assert.True(Engine.RunUntil(() => slot.model.freeSpinCount.Value == 2 && slot.GetCurrentState() == SlotState.IdleState, 60));
+        // The reels stand side by side, left to right.
+        Assert.True(slot.reelController.GetReel(0).transform.localPosition.x < slot.reelController.GetReel(4).transform.localPosition.x);
         // The wild held from the first free spin moved to reel 1, where the server pays it: 4, wild, 4 on the middle line.
         Assert.Equal(512, slot.model.spinResult.Value.symbols[1][1]);
         Assert.Contains(slot.model.spinResult.Value.paylineHitDataList, p => p.line == 0);

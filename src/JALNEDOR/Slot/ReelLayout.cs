@@ -21,6 +21,7 @@ namespace JALNEDOR.Slot
 
         void OnEnable()
         {
+            UpdatePosition();
         }
 
         void OnDestroy()
