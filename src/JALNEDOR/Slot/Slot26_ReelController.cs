@@ -313,6 +313,13 @@ namespace JALNEDOR.Slot
 					// 스핀중인 경우
 					if(info.reel.isSpin)
 					{
+						// Waits for this reel's stop delay plus its one-shot extra delay; a forced stop cuts it short.
+						float t = 0.0f;
+						while(t < info.stopDelay + info.additionalStopDelayTime && m_ForceStop == false)
+						{
+							t += Time.deltaTime;
+							yield return null;
+						}
 						float stopDurationTime = 0.0f;
 						info.additionalStopDelayTime = 0.0f;
 						// nudgeCountArr is indexed by reel index, not by position in the flag.
