@@ -63,6 +63,7 @@ public class SlotsDTests
         Assert.True(Engine.RunUntil(() => Engine.Tree().Contains("Slot26_SlotWinPopup"), 10));
         Assert.True(Engine.RunUntil(() => Engine.Tree().Contains(((long)answer["win"]).ToString("#,#0")), 10));
         Assert.True(Engine.RunUntil(() => slot.GetCurrentState() == SlotState.IdleState, 30));
+        Assert.True(slot.reelController.GetReel(0).transform.localPosition.x < slot.reelController.GetReel(4).transform.localPosition.x);
         Assert.Equal(3005, slot.reelController.GetReel(2).GetSymbol(1, true).transform.Find("hitText").GetComponent<MeshRenderer>().material.renderQueue);
         Assert.Equal(coin - slot.model.totalBet.Value + (ulong)(long)answer["win"], User.Instance.coin.Value);
     }

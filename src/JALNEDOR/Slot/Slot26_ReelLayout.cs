@@ -29,6 +29,7 @@ namespace JALNEDOR.Slot
 		}
 		void OnEnable()
 		{
+			UpdatePosition();
 		}
 		void OnDestroy()
 		{
@@ -64,7 +65,8 @@ namespace JALNEDOR.Slot
 				// px and py are the first reel's centre, chosen so the grid is centred on zero.
 				// With 5 columns of width 1.5 and spacing 0.1 the total width is 7.9, so px is
 				// -3.2 and the fifth reel sits at +3.2.
-				float px    = (reelWidth  * column + (column - 1) *  spaceX) * -0.5f + reelWidth * 0.5f;
+				int usedColumns = Mathf.CeilToInt((float)reelNumber / (float)row);
+				float px    = (reelWidth  * usedColumns + (usedColumns - 1) *  spaceX) * -0.5f + reelWidth * 0.5f;
 				float py    = (reelHeight *    row + (    row - 1) *  spaceY) * 0.5f	- reelHeight * 0.5f;
 				for(int i=0; i < reelNumber; i++)
 				{
@@ -101,17 +103,16 @@ namespace JALNEDOR.Slot
 						int rowNumber    = i / column;
 						float x = 0f;
 						float y = 0f;
-						// The case value is also the reel index here, so only reel 1 keeps its
-						// plain slot. Later reels shift right by margen and earlier ones shift
-						// left.
-						if( ReelStateIndex == i )
+						// Reels in the column equal to the case value keep their plain slot. Later
+						// columns shift right by margen and earlier ones shift left.
+						if( ReelStateIndex == columnNumber )
 						{	
 							x = px + columnNumber * reelWidth  + columnNumber *  spaceX;
 							y = py - rowNumber  * reelHeight - rowNumber * spaceY;
 						}
 						else
 						{
-							if( i > ReelStateIndex )
+							if( columnNumber > ReelStateIndex )
 							{
 								x = px + columnNumber*reelWidth + columnNumber * spaceX + margen;
 							}
