@@ -345,6 +345,13 @@ namespace JALNEDOR.Slot {
 
                     if( reelInfo.reel.isSpin ) {
 
+                        // Waits for this reel's stop delay plus its one-shot extra delay; a forced stop cuts it short.
+                        float t = 0f;
+                        while( t < reelInfo.stopDelay + reelInfo.additionalStopDelayTime && m_ForceStop == false ) {
+                            t += Time.deltaTime;
+                            yield return null;
+                        }
+
                         float additionalTime = 0f;  
 
                         // The one-shot extra delay set by SetAdditionalDurationTimeOnce is reset
