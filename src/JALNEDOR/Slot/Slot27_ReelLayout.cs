@@ -61,7 +61,7 @@ namespace JALNEDOR.Slot {
         }
 
         void OnEnable() {
-
+            UpdatePosition();
         }
 
         void OnDestroy() {
@@ -82,7 +82,8 @@ namespace JALNEDOR.Slot {
                 int row = Mathf.CeilToInt( (float)reelCount / (float)column );            
         
                 // 시작 X 위치 찾아서
-                float   startX  = (  ( reelWidth * column + ( column - 1 ) * spaceX ) * -0.5f  ) + reelWidth * 0.5f;        // 전체 크기를 구해서 중앙에서 반을 빼줘서 처음 시작 X 위치를 구한다.      
+                int     usedColumns = Mathf.CeilToInt( (float)reelCount / (float)row );
+                float   startX  = (  ( reelWidth * usedColumns + ( usedColumns - 1 ) * spaceX ) * -0.5f  ) + reelWidth * 0.5f;        // 전체 크기를 구해서 중앙에서 반을 빼줘서 처음 시작 X 위치를 구한다.      
                 // Centres the grid vertically with the top row first. Example: row 3, reelHeight
                 // 1.5, spaceY 0.1 gives (4.5+0.2)*0.5-0.75 = 1.6.
                 float   startY  = ( ( reelHeight * row + ( row - 1 )* spaceY ) * 0.5f ) - reelHeight * 0.5f;                 // 전체 높이 구해서 윗 단에 위치 시켜준다. ( 일단 위 -> 아래 방식으로 만듬 )
@@ -141,9 +142,9 @@ namespace JALNEDOR.Slot {
                                 float ox = 0.0f;
                                 float oy = 0.0f;
 
-                                // The reel whose index equals ReelStateIndex gets the unshifted
+                                // Reels whose column equals ReelStateIndex get the unshifted
                                 // position; the others move away from it by wildReelPad.
-                                if (ReelStateIndex == i)
+                                if (ReelStateIndex == c)
                                 {
                                     ox = startX + (c * reelWidth) + (c * spaceX);
                                     oy = startY - (r * reelHeight) - (r * spaceY);
@@ -151,7 +152,7 @@ namespace JALNEDOR.Slot {
                                 }
                                 else
                                 {
-                                    if (i > ReelStateIndex)
+                                    if (c > ReelStateIndex)
                                     {
                                         ox = startX + (c * reelWidth) + (c * spaceX) + wildReelPad;
                                         oy = startY - (r * reelHeight) - (r * spaceY);
