@@ -751,13 +751,17 @@ namespace JALNEDOR.Slot {
 
 		protected virtual IEnumerator ShowStickySymbolsForRespin(List<long> extras, int startIndex = 0, bool showHighlightPanel = true) {
 			int rowIndex = -1;
-			for (int i = 0; i < extras.Count; i++) {
+			for (int i = 0; i < model.reelColumn * model.reelRow; i++) {
 				// The row advances each time the converted index lands on reel 0, so cells must
 				// arrive row by row.
 				int widthIndex = SlotUtil.ConvertPosIndex(i, model.reelColumn, model.reelRow);
 				int reelIndex = widthIndex % model.reelColumn;
 				if (reelIndex == 0) {
 					rowIndex++;
+				}
+
+				if (widthIndex + startIndex >= extras.Count) {
+					continue;
 				}
 
 				int id = (int)extras[widthIndex + startIndex];
