@@ -76,10 +76,23 @@ namespace JALNEDOR.Slot
             for (var i = 0; i < info.imageList.Length; i++)
             {
                 var image = info.imageList[i];
+                if (image == null)
+                {
+                    continue;
+                }
+
                 // Images already showing are skipped so that a shared, visible image does not
                 // flash back to zero alpha.
-                if (image == null || image.gameObject.activeInHierarchy)
+                if (image.gameObject.activeInHierarchy)
                 {
+                    // A running fade is replaced without completing it, so a pending hide callback
+                    // does not turn the image off; it then fades back in from its current alpha.
+                    if (DOTween.IsTweening(image))
+                    {
+                        image.DOKill();
+                        image.DOFade(1f, m_TweenDuration);
+                    }
+
                     continue;
                 }
 

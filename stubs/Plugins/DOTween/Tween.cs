@@ -158,6 +158,8 @@ namespace DG.Tweening
             return n;
         }
 
+        public static bool IsTweening(object target) => tweens.Exists(t => !t.killed && t.parent == null && t.target == target);
+
         internal static float Evaluate(Ease e, float t)
         {
             switch (e)
