@@ -550,10 +550,11 @@ namespace JALNEDOR.Slot
             }
             else
             {
-                // betCount is spread by the number of channels. For example, betCount 7 with 3
-                // channels gives channel index 2 and line index 0.
-                betChansMaxIndex.Value = (betCount - 1) / betChansList.Count;
-                lineBetMaxIndex.Value = (betCount - 1) % betChansList.Count;
+                // betCount is spread over the bets per channel. For example, betCount 7 with 3
+                // bets per channel gives channel index 2 and line index 0.
+                int betsPerChan = betChansList[betChansList.Count - 1].Count;
+                betChansMaxIndex.Value = (betCount - 1) / betsPerChan;
+                lineBetMaxIndex.Value = (betCount - 1) % betsPerChan;
             }
         }
     }
