@@ -122,16 +122,11 @@ public class LcdMsg_Image : MonoBehaviour
         }
         else
         {
-            if (!bIsFreeSpin)
-            {
-                // The free-spin array is indexed by the same counter as the normal loop, so it
-                // needs at least as many entries as loopSpriteArray.
-                msgImage[1].sprite = loopSpriteArray[currentNum];
-            }
-            else
-            {
-                msgImage[1].sprite = freeloopSpriteArray[currentNum];
-            }
+            // Both modes share one counter, which restarts when it is past the array in use.
+            Sprite[] sprites = bIsFreeSpin ? freeloopSpriteArray : loopSpriteArray;
+            if (currentNum >= sprites.Length)
+                currentNum = 0;
+            msgImage[1].sprite = sprites[currentNum];
             
         }
 
@@ -143,8 +138,8 @@ public class LcdMsg_Image : MonoBehaviour
         msgImage[0] = msgImage[1];
         msgImage[1] = temp;
 
-        // The counter wraps at the length of loopSpriteArray in both modes.
-        if (currentNum < loopSpriteArray.Length - 1)
+        // The counter wraps at the length of the sprite array used in the current mode.
+        if (currentNum < (bIsFreeSpin ? freeloopSpriteArray : loopSpriteArray).Length - 1)
             currentNum += 1;
         else
             currentNum = 0;
