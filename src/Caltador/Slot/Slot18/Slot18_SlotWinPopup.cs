@@ -299,7 +299,7 @@ namespace Caltador.Slot.Slot18
 			});
 
 			// The end animation and fade start after a further endDuration, and the popup closes
-			// when the sequence finishes.
+			// once they have played for endDuration.
 			seq.Append(winTypeDpInfo[winTypeNum].endDuration, () => {
 				m_SkeletonAnim.AnimationState.SetAnimation(0, winTypeDpInfo[winTypeNum].endAnim, false);
 				m_WincoinCount.DOFade(0f, winTypeDpInfo[winTypeNum].endDuration);
@@ -307,6 +307,7 @@ namespace Caltador.Slot.Slot18
 				SoundManager.Instance.PlayFX(popupCloseSFX.id, popupCloseSFX.audioClip, 1, 1, 0, 0, 0, false, 0.3f);
 				m_PopupFX_New.SetActive(false);
 			});
+			seq.AppendInterval(winTypeDpInfo[winTypeNum].endDuration);
 
 			seq.OnComplete(()=> {
 				 m_WincoinCount.gameObject.SetActive(false);

@@ -201,6 +201,7 @@ namespace Caltador.Slot.Slot21
                 m_WincoinText.DOFade(0f, winTypeDpInfo[winTypeNum].endDuration);
                 SoundManager.Instance.PlayFX(popupCloseSFX.id, popupCloseSFX.audioClip, 1f, 1, 0f, 0f, 0f, false, 0.3f);
             });
+            skipSeq.AppendInterval(winTypeDpInfo[winTypeNum].endDuration);
 
             skipSeq.OnComplete(() =>
             {

@@ -160,6 +160,7 @@ namespace Caltador.Slot.Slot26
                 m_WinTypeAnims[winTypeNum].SetTrigger("End");
                 m_WinCoinText.DOFade(0.0f, winTypeDpInfo[winTypeNum].endDuration);
             }, null);
+            s.AppendInterval(winTypeDpInfo[winTypeNum].endDuration);
             s.OnComplete(() =>
             {
                 m_WinCoinText.gameObject.SetActive(false);

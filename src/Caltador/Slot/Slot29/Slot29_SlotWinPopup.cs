@@ -237,7 +237,8 @@ namespace Caltador.Slot.Slot29{
                 m_SkeletonAnim.state.SetAnimation(0, winTypeDpInfo[(int)m_WinType].endAnim, false);
                 m_WincoinCount.text.DOFade(0f, 0.5f);
             });
-            // Hides the count and closes the popup once the last callback has fired.
+            sequence.AppendInterval(winTypeDpInfo[(int)m_WinType].endDuration);
+            // Hides the count and closes the popup endDuration after the last callback has fired.
             sequence.OnComplete(delegate {
                 m_WincoinCount.gameObject.SetActive(false);
                 Close();
