@@ -10,6 +10,8 @@ namespace Caltador.Slot.Slot19
     {
         public override void ShowInstantWinCoins(ulong coins)
         {
+            // Stops a running fade-out, whose completion would hide the coins shown now.
+            m_InstantWinCoinsText.text.DOKill();
             base.ShowInstantWinCoins(coins);
 
             // Alpha is set to zero after the base call, so the text fades in from clear each time.

@@ -12,6 +12,8 @@ namespace Caltador.Slot.Slot20
     {
         public override void ShowInstantWinCoins(ulong coins)
         {
+            // Stops a running fade-out, whose completion would hide the coins shown now.
+            m_InstantWinCoinsText.text.DOKill();
             if (!m_InstantWinCoinsText.gameObject.active)
                 m_InstantWinCoinsText.gameObject.SetActive(true);
 
