@@ -31,6 +31,7 @@ namespace Caltador.Slot.Slot15
         bool runIntro = false;
         bool runCongrat = false;
         bool runComplete = false;
+        bool m_IsClosing = false;
 
         FreePopupType m_PopupType;
 
@@ -75,6 +76,7 @@ namespace Caltador.Slot.Slot15
         public void Init(FreePopupType freePopupType, System.Action onCloseCallback = null, ulong totalFreeWinCoin = 0)
         {
             Init();
+            m_IsClosing = false;
 
             m_PopupType = freePopupType;
             m_OnCloseCallback = onCloseCallback;
@@ -112,10 +114,12 @@ namespace Caltador.Slot.Slot15
         /// </summary>
         public override void Close()
         {
+            // Only the first call after Init closes; a second Close from the coroutine or a skip
+            // during the fade is ignored.
+            if (m_IsClosing) return;
+            m_IsClosing = true;
             m_SkeletonAnim.state.SetAnimation(0, "3_End", false);
 
-            // The run flag is cleared before the fade. A second Close from the coroutine or a skip
-            // during the fade then takes the final branch and calls the callback again.
             if (runIntro)
             {
                 runIntro = false;

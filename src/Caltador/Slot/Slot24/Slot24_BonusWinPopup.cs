@@ -16,6 +16,7 @@ namespace Caltador.Slot.Slot24
 		[SerializeField] GameObject[] m_TxtYouWin = null;
 		public JALNEDOR.SFXAudioClipInfo popupSFX;
 		public JALNEDOR.SFXAudioClipInfo bonusWinCoinSFX;
+		bool m_IsClosing;
 
 		void Awake()
 		{
@@ -33,6 +34,7 @@ namespace Caltador.Slot.Slot24
 			GameObjectSingleton<JALNEDOR.Sound.SoundManager>.Instance.PlayFX(popupSFX.id, popupSFX.audioClip, 1f, 1, 0f, 0f, 0f, false, 0.3f);
 
 			base.Init(autoCloseDelay, onCloseCallback);
+			m_IsClosing = false;
 
 			m_Body.transform.localScale = Vector3.zero;
 			m_Body.SetActive (true);
@@ -55,7 +57,10 @@ namespace Caltador.Slot.Slot24
 
 		public override void Close()
 		{
-			// base.Close runs only after the scale-out finishes.
+			// Only the first call after Init closes, so the auto close and a tap on Collect during
+			// the scale-out close once. base.Close runs only after the scale-out finishes.
+			if (m_IsClosing) return;
+			m_IsClosing = true;
 			m_Body.transform.DOScale(0f, 0.5f).SetEase(Ease.InBack)
 												.OnComplete
 												(
