@@ -241,25 +241,24 @@ namespace Caltador.Slot.Slot28
 		{
 			Vector3 position = button.transform.position;
 			button.gameObject.SetActive(false);
-			int num = m_ResultQueue.Dequeue();
-			// num2 ends as the index of the latest earlier item of the same type, and num3 counts
-			// them.
-			int num2 = -1;
-			int num3 = 0;
+			int pickedType = m_ResultQueue.Dequeue();
+			// The index of the latest earlier item of the same type, and how many there are.
+			int lastSameIndex = -1;
+			int sameTypeCount = 0;
 			for (int i = 0; i < m_JackpotItemObjIdx.Count; i++)
 			{
-				if (m_JackpotItemObjIdx[i] == num)
+				if (m_JackpotItemObjIdx[i] == pickedType)
 				{
-					num2 = i;
-					num3++;
+					lastSameIndex = i;
+					sameTypeCount++;
 				}
 			}
-			SkeletonGraphic skeletonGraphic = UnityEngine.Object.Instantiate(m_JackpotItemObjects[num]);
+			SkeletonGraphic skeletonGraphic = UnityEngine.Object.Instantiate(m_JackpotItemObjects[pickedType]);
 			skeletonGraphic.transform.SetParent(m_ItemRoot.transform, false);
 			skeletonGraphic.transform.position = position;
 			skeletonGraphic.AnimationState.SetAnimation(0, "pick", false);
 			m_JackpotItemGameObjectList.Add(skeletonGraphic);
-			m_JackpotItemObjIdx.Add(num);
+			m_JackpotItemObjIdx.Add(pickedType);
 			if (bPlaySFX)
 			{
 				GameObjectSingleton<SoundManager>.Instance.PlayFX(PickClick.id, PickClick.audioClip, 1f, 1, 0f, 0f, 0f, false, 0.3f);
@@ -267,9 +266,9 @@ namespace Caltador.Slot.Slot28
 			float animationEnd = skeletonGraphic.AnimationState.GetCurrent(0).AnimationEnd;
 			// On the second item of a type, both matching items switch to a looping animation
 			// after the pick animation.
-			if (num2 != -1 && num3 == 1)
+			if (lastSameIndex != -1 && sameTypeCount == 1)
 			{
-				SkeletonGraphic prvItem = m_JackpotItemGameObjectList[num2];
+				SkeletonGraphic prvItem = m_JackpotItemGameObjectList[lastSameIndex];
 				Observable.Timer(TimeSpan.FromSeconds(animationEnd)).Subscribe(delegate
 				{
 					prvItem.AnimationState.SetAnimation(0, "loop", true);
@@ -278,7 +277,7 @@ namespace Caltador.Slot.Slot28
 			}
 			// Every item of the winning type is collected for the win animation, and its pick
 			// duration sets the wait time.
-			if (m_jackpotType == num)
+			if (m_jackpotType == pickedType)
 			{
 				m_winPlayTime = animationEnd;
 				m_JackpotSkel.Add(skeletonGraphic);
