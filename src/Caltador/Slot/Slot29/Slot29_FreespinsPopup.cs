@@ -92,7 +92,7 @@ namespace Caltador.Slot.Slot29{
             // The free-spin UI is shown 0.8 seconds into the intro, before the popup itself
             // closes.
             m_slotMachine.showFreeUI();
-			bio();
+			base.Close();
 		}
 
 		/// <summary>
@@ -105,11 +105,5 @@ namespace Caltador.Slot.Slot29{
 			m_isClosing = true;
 			StartCoroutine(ShowFreespinIntroAni());
 		}
-
-		[System.Diagnostics.DebuggerHidden]
-		void bio()
-		{
-            base.Close();
-        }
     }
 }
