@@ -1443,21 +1443,21 @@ namespace JALNEDOR.Slot {
 		}
 
 		public void RequestSlotSpin(System.Action<JsonData> callback) {
-			int[] multipliers = null;
-			object pter = null;
-			slotHandler.RequestSlotSpin(model.kind, model.betChansIndex.Value, model.lineBet.Value, model.paylineCount, model.activateAutoSpin.Value, model.lineBetIndex.Value,  pter, multipliers, callback);
+			int[] userDefinedArr = null;
+			object debug = null;
+			slotHandler.RequestSlotSpin(model.kind, model.betChansIndex.Value, model.lineBet.Value, model.paylineCount, model.activateAutoSpin.Value, model.lineBetIndex.Value,  debug, userDefinedArr, callback);
 		}
 
 		public void RequestSlotNext(System.Action<JsonData> callback) {
-			int[] multipliers = null;
-			object pter = null;
-			slotHandler.RequestSlotNext(model.kind, model.betChansIndex.Value, model.lineBet.Value, model.paylineCount, model.respin, model.nRespinCnt, model.freeSpinCount.Value, model.activateAutoSpin.Value, model.lineBetIndex.Value, pter, multipliers, callback);
+			int[] userDefinedArr = null;
+			object debug = null;
+			slotHandler.RequestSlotNext(model.kind, model.betChansIndex.Value, model.lineBet.Value, model.paylineCount, model.respin, model.nRespinCnt, model.freeSpinCount.Value, model.activateAutoSpin.Value, model.lineBetIndex.Value, debug, userDefinedArr, callback);
 		}
 
 		public void RequestSlotChoice(int choice, System.Action<JsonData> callback) {
-			int[] multipliers = null;
-			object pter = null;
-			slotHandler.RequestSlotChoice(choice, model.kind, model.betChansIndex.Value, model.lineBet.Value, model.paylineCount, model.activateAutoSpin.Value, model.lineBetIndex.Value, pter, multipliers, callback);
+			int[] userDefinedArr = null;
+			object debug = null;
+			slotHandler.RequestSlotChoice(choice, model.kind, model.betChansIndex.Value, model.lineBet.Value, model.paylineCount, model.activateAutoSpin.Value, model.lineBetIndex.Value, debug, userDefinedArr, callback);
 		}
 
 		public void RequestSlotLeave() {
