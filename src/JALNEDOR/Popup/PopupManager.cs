@@ -140,20 +140,19 @@ namespace JALNEDOR.Popup
         /// </summary>
         public void SetBlockToday(string id, bool value)
         {
-            string key = id;
-            string value2 = string.Empty;
+            string date = string.Empty;
             if (value == true)
             {
-                value2 = DateTime.Now.ToString("yyyy-MM-dd");
+                date = DateTime.Now.ToString("yyyy-MM-dd");
             }
 
-            if (m_blockDic.ContainsKey(key) == false)
+            if (m_blockDic.ContainsKey(id) == false)
             {
-                m_blockDic.Add(key, value2);
+                m_blockDic.Add(id, date);
             }
             else
             {
-                m_blockDic[key] = value2;
+                m_blockDic[id] = date;
             }
 
             SaveOptions();
@@ -161,10 +160,9 @@ namespace JALNEDOR.Popup
 
         public bool GetBlockToday(string id)
         {
-            string key = id;
-            if (m_blockDic.ContainsKey(key) == false) return false;
+            if (m_blockDic.ContainsKey(id) == false) return false;
 
-            string date = m_blockDic[key];
+            string date = m_blockDic[id];
             if (date == string.Empty)
             {
                 return false;
