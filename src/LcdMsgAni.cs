@@ -190,8 +190,7 @@ public class LcdMsgAni : MonoBehaviour
             sprRenderer[1].sprite = loopSpriteArray[currentNum];
         }
 
-        SpriteRenderer temp = sprRenderer[1];
-        temp = sprRenderer[0];
+        SpriteRenderer temp = sprRenderer[0];
         sprRenderer[0] = sprRenderer[1];
         sprRenderer[1] = temp;
 

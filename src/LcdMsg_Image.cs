@@ -133,8 +133,7 @@ public class LcdMsg_Image : MonoBehaviour
 
         // Swaps the two image references so the newly loaded sprite becomes image 0, the one that
         // fades in.
-        Image temp = msgImage[1];
-        temp = msgImage[0];
+        Image temp = msgImage[0];
         msgImage[0] = msgImage[1];
         msgImage[1] = temp;
 
@@ -156,8 +155,7 @@ public class LcdMsg_Image : MonoBehaviour
 
     public void NormalMode()
     {
-        Image temp = msgImage[1];
-        temp = msgImage[0];
+        Image temp = msgImage[0];
         msgImage[0] = msgImage[1];
         msgImage[1] = temp;
 
@@ -175,8 +173,7 @@ public class LcdMsg_Image : MonoBehaviour
     public void FreeMode()
     {
         StopAllCoroutines();
-        Image temp = msgImage[1];
-        temp = msgImage[0];
+        Image temp = msgImage[0];
         msgImage[0] = msgImage[1];
         msgImage[1] = temp;
         msgImage[0].color = new Color(1, 1, 1, 1);
