@@ -683,7 +683,6 @@ namespace Caltador.Slot.Slot29
         private ReelStrips replaceGoldenSymbolInReelstrip(int reelIndex, ReelStrips reelStrips)
         {
             Boolean bChange = false;
-            bChange = false;
             string[] sReelstripArray = model.reelStripList[1].symbolIdList[reelIndex].Split(',');
             for (int k = 0; k < sReelstripArray.Length; k++)
             {
