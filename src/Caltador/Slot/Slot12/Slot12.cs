@@ -567,7 +567,7 @@ namespace Caltador.Slot.Slot12
             bool isDone = false;
             PopupManager.Instance.OpenCachedPopup<FreeResultPopup>(DEF.CACHED_FREERESULT_POPUP_ID, a =>
             {
-                a.Init((ulong)(model.totalFreespinWinCoin.Value), FreePopupType.CONGRATULATION, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, closeType =>
+                a.Init(model.totalFreespinWinCoin.Value, FreePopupType.CONGRATULATION, Constants.SLOT_FREESPINSRESULT_POPUP_AUTOCLOSE_TIME, closeType =>
                 {
                     isDone = true;
                 });

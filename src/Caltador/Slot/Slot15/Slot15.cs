@@ -748,11 +748,11 @@ namespace Caltador.Slot.Slot15
             // Tiers are based on the total bet: at least 100x is Epic, at least 30x is Mega, and
             // anything else reaching here is Big. Whether it is a big win at all was already
             // decided by IsBigWin.
-            if(coins >= (ulong)(model.totalBet.Value * 100))
+            if(coins >= model.totalBet.Value * 100)
             {
                 winType = WinType.EPIKWIN;
             }
-            else if(coins >= (ulong)(model.totalBet.Value * 30) && coins < (ulong)(model.totalBet.Value * 100)) 
+            else if(coins >= model.totalBet.Value * 30 && coins < model.totalBet.Value * 100) 
             {
                 winType = WinType.MEGAWIN;
             }
