@@ -23,7 +23,7 @@ namespace Caltador.Lobby
             }
 
             // Shop types not listed fall back to the normal decoration.
-            int deco = 0;
+            int deco = DECO_NORMAL;
             switch (shopType)
             {
                 case ShopType.NORMAL:

@@ -192,7 +192,7 @@ namespace Caltador.Slot.Slot20
             // Stops the popup coroutine and fades the intro sounds before the close sound plays.
             StopAllCoroutines();
             GameObjectSingleton<SoundManager>.Instance.StopFX(m_FreeStartSFX.id, true, 0.3f);
-            GameObjectSingleton<SoundManager>.Instance.StopFX(m_FreePopupSFXs[0].id, false, 0.3f);
+            GameObjectSingleton<SoundManager>.Instance.StopFX(m_FreePopupSFXs[POPUP_INTRO].id, false, 0.3f);
             GameObjectSingleton<SoundManager>.Instance.PlayFX(m_FreeCloseSFX.id, m_FreeCloseSFX.audioClip);
 
             Close();
