@@ -2142,7 +2142,7 @@ namespace Caltador.Slot.Slot27
 					{
 						case 32768:
 						case 32769:
-							tempCoin = tempCoin;//1*base
+							// 1 × base: the coin stays as it is.
 							break;
 						case 65536:
 						case 65537:
@@ -2290,7 +2290,7 @@ namespace Caltador.Slot.Slot27
 					{
 						case 32768:
 						case 32769:
-							currentCoin = currentCoin;//1*base
+							// 1 × base: the coin stays as it is.
 							break;
 						case 65536:
 						case 65537:
