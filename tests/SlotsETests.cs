@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Slots 28, 29 and 30: each entered from the lobby, its grids dealt by the server stand-in.
-public class SlotsD2Tests
+public class SlotsETests
 {
 
     [Fact]
