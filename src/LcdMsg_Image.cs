@@ -114,6 +114,8 @@ public class LcdMsg_Image : MonoBehaviour
 
     private void ChangeSprite()
     {
+        // Both modes share one counter, which restarts when it is past the array in use.
+        Sprite[] sprites = bIsFreeSpin ? freeloopSpriteArray : loopSpriteArray;
         if (bIdle)
         {
             msgImage[1].sprite = IdleSprite;
@@ -122,8 +124,6 @@ public class LcdMsg_Image : MonoBehaviour
         }
         else
         {
-            // Both modes share one counter, which restarts when it is past the array in use.
-            Sprite[] sprites = bIsFreeSpin ? freeloopSpriteArray : loopSpriteArray;
             if (currentNum >= sprites.Length)
                 currentNum = 0;
             msgImage[1].sprite = sprites[currentNum];
@@ -138,7 +138,7 @@ public class LcdMsg_Image : MonoBehaviour
         msgImage[1] = temp;
 
         // The counter wraps at the length of the sprite array used in the current mode.
-        if (currentNum < (bIsFreeSpin ? freeloopSpriteArray : loopSpriteArray).Length - 1)
+        if (currentNum < sprites.Length - 1)
             currentNum += 1;
         else
             currentNum = 0;

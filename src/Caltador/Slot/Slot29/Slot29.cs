@@ -861,9 +861,10 @@ namespace Caltador.Slot.Slot29
         }
 
         /// <summary>
-        /// Walks every reel, increments the pig counter of each gold symbol (a full counter, -1, stays) and waits for its
-        /// reveal to finish before moving to the next one. Reveals therefore run one at a time, and
-        /// the counter value read inside startWildAnimation1 is the one just incremented.
+        /// Walks every reel, increments the pig counter of each gold symbol (a full counter, -1,
+        /// stays) and waits for its reveal to finish before moving to the next one. Reveals
+        /// therefore run one at a time, and the counter value read inside startWildAnimation1 is
+        /// the one just incremented.
         /// </summary>
         IEnumerator GoldSymbolsCoroutine()
         {
