@@ -142,10 +142,12 @@ public class RewardsTests : IDisposable
         Assert.True(Engine.RunUntil(() => Coins == before + 150000, 5));
         Assert.Null(GameObject.Find("m_goCollect"));
 
-        // The coupon is left; it is used in the coin shop.
+        // The coupon is left; it is used in the coin shop, which shows its kind (the 20% coupon's decoration).
         Assert.True(Engine.Click("CouponButton"));
         Assert.True(Engine.RunUntil(() => Open<CoinShopPopup>(), 5));
         Assert.False(Open<InboxPopup>());
+        Assert.True(Engine.RunUntil(() => GameObject.Find("goDecos3") == null, 5));
+        Assert.NotNull(GameObject.Find("goDecos2"));
     }
 
     // A Facebook login from the login scene into the lobby, its popups closed; gives the player's Facebook profile.

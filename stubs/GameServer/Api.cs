@@ -59,7 +59,7 @@ namespace GameServer
             u.dailySpinAt = u.created;
             u.inbox.Add(Inbox("FREECOIN", "FREECOIN", "WELCOME BONUS", "Welcome to the casino!", 100000, 0));
             u.inbox.Add(Inbox("FREECOIN", "FREECOIN", "FIRST DAY GIFT", "A gift for your first day.", 50000, 0));
-            u.inbox.Add(Inbox("COUPON", "COUPON_40", "40% MORE COINS", "Use it in the coin shop.", 0, 0));
+            u.inbox.Add(Inbox("COUPON", "COUPON_20", "20% MORE COINS", "Use it in the coin shop.", 0, 0));
             m_ById[u.id] = u;
             return u;
         }

@@ -93,11 +93,11 @@ namespace Caltador.Lobby {
             }
 
             try {
-                // The inbox is closed before the coin shop opens, and the coupon's inbox id is
-                // passed to the shop.
+                // The inbox is closed before the coin shop opens, and the coupon's kind and inbox
+                // id are passed to the shop.
                 m_inboxPopup.Close();
                 GameObjectSingleton<PopupManager>.Instance.SequenceOpenCachedPopup<CoinShopPopup>(DEF.CACHED_COINSHOP_POPUP_ID, a => {
-                    a.Init(ShopType.NORMAL, CouponType.COUPON_40, (long)tableData[cell.DataIndex].inboxId);
+                    a.Init(ShopType.NORMAL, tableData[cell.DataIndex].subCategory == InBoxSubCategory.COUPON_20 ? CouponType.COUPON_20 : CouponType.COUPON_40, (long)tableData[cell.DataIndex].inboxId);
                 }, null);
             }
             catch (System.Exception) {
