@@ -6,7 +6,8 @@ using Xunit;
 public class ReelStripsTests
 {
     // The reels join the server's column to the slot's strip: the symbol under the window must be the strip's own
-    // neighbour of that run, wherever the run stands, overlapping runs and runs wrapping past the end included.
+    // neighbour of that run, wherever the run stands, overlapping runs and runs wrapping past the end included, and
+    // runs holding a mystery symbol that the reels show as another.
     [Fact]
     public void AnyRunOfTheStripContinuesWithItsOwnNeighbour()
     {
@@ -15,6 +16,7 @@ public class ReelStripsTests
         {
             new SlotDataReelStrips { id = "normal", symbolIdList = new List<string> { string.Join(",", strip) } },
         }, null);
+        helper.AddMysterySymbol(16, 7);
         for (int n = 3; n <= 5; n++)
             for (int k = 0; k < strip.Length; k++)
             {

@@ -160,9 +160,9 @@ namespace JALNEDOR.Slot
                 {
                     for (int i = 0, j = currentReelStripArr.Length; i < j; ++i)
                     {
-                        // The strip is compared against the mapped id, not originID, so a mystery
-                        // swap can stop a match from being found.
-                        if (currentReelStripArr[i] == reelStrips.reelStripsSymbolInfoList[tempPatternCnt].id)
+                        // The strip holds unmapped ids, so it is compared against originID and a
+                        // mystery swap does not stop a match.
+                        if (currentReelStripArr[i] == reelStrips.reelStripsSymbolInfoList[tempPatternCnt].originID)
                         {
                             tempPatternCnt++;
 
@@ -192,7 +192,7 @@ namespace JALNEDOR.Slot
                         int patternLastIndexBeforeRandomIndex = reelStripsSymbolInfoListCount - tempPatternCnt;
                         for (int i = 0; i < patternLastIndexBeforeRandomIndex; ++i)
                         {
-                            if (currentReelStripArr[i] == reelStrips.reelStripsSymbolInfoList[tempPatternCnt].id)
+                            if (currentReelStripArr[i] == reelStrips.reelStripsSymbolInfoList[tempPatternCnt].originID)
                             {
                                 tempPatternCnt++;
 
