@@ -16,8 +16,6 @@ public class Slot21_Fx_SoundManager : MonoBehaviour
     /// </summary>
     public void PlaySfx(AudioClip ac, float volume, float stereoPan, bool bLoop)
     {
-        fx_AudioSource.loop = bLoop;
-        fx_AudioSource.clip = ac;
         fx_AudioSource.panStereo = stereoPan;
 
         if (bLoop == false)
@@ -26,6 +24,8 @@ public class Slot21_Fx_SoundManager : MonoBehaviour
         }
         else
         {
+            fx_AudioSource.loop = bLoop;
+            fx_AudioSource.clip = ac;
             fx_AudioSource.Play();
         }
         
