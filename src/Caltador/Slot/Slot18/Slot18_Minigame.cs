@@ -585,10 +585,11 @@ namespace Caltador.Slot.Slot18
             NextState();
         }
 
+        /// <summary>
+        /// Waits for the reels that StopSpin stops once the server's result is in.
+        /// </summary>
         IEnumerator SpinState()
         {
-            m_ReelController.StopSpin();
-
             while (m_State == MinigameState.Spin)
             {
                 if (m_ReelController.IsSpin() == false)
