@@ -8,7 +8,7 @@ using Xunit;
 public class CoinsTests
 {
     // Auto spin at the highest bet levels up on spin after spin: each level-up's popup shows its own reward, one after the
-    // other, and the counter ends at the server's balance.
+    // other, and the counter ends at the server's balance. The last spin levels up: the XP bar shows the new level's share.
     [Fact]
     public void LevelUpsOnConsecutiveSpinsAreEachPaid()
     {
@@ -50,5 +50,8 @@ public class CoinsTests
         CFHTTPManager.Instance.RemoveListener(this, "spin");
         CFHTTPManager.Instance.RemoveListener(this, "next");
         Assert.Equal(rewards, shown);
+        Engine.Run(1);
+        Assert.Equal(Mathf.FloorToInt((float)User.Instance.xp.Value / User.Instance.nextXP.Value * 100f),
+            scene.slotUI.topUI.GetComponentInChildren<Caltador.UI.LevelHUD>().tweenXpVal);
     }
 }
